@@ -1,0 +1,8 @@
+using static System.AppDomain;
+
+namespace RevitAddin.ConsoleExample.Revit
+{
+    class ConsoleAttribute : System.Attribute
+    {
+    }
+}

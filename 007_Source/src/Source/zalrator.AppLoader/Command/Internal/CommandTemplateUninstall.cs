@@ -1,0 +1,23 @@
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using zalrator.AppLoader.Services;
+
+namespace zalrator.AppLoader.Command.Internal
+{
+    [Transaction(TransactionMode.ReadOnly)]
+    public class CommandTemplateUninstall : IExternalCommand
+    {
+        public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elementSet)
+        {
+            UIApplication uiapp = commandData.Application;
+
+            TemplateDotnetService templateDotnetService = new TemplateDotnetService();
+            var uninstall = templateDotnetService.Uninstall(false);
+
+            new MessageService().Show(uninstall.Trim(),false);
+
+            return Result.Succeeded;
+        }
+    }
+}

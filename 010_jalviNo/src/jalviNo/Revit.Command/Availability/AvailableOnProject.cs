@@ -1,0 +1,16 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+
+namespace jalviNo.Revit.Command.Availability
+{
+    public class AvailableOnProject : IExternalCommandAvailability
+    {
+        public bool IsCommandAvailable(UIApplication uiapp, CategorySet categorySet)
+        {
+            if (uiapp.ActiveUIDocument == null) return false;
+            if (uiapp.ActiveUIDocument.Document == null) return false;
+            if (uiapp.ActiveUIDocument.Document.IsFamilyDocument) return false;
+            return true;
+        }
+    }
+}

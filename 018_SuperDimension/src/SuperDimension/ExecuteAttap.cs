@@ -1,0 +1,6 @@
+using System;
+
+namespace zalrator.SuperDimension
+{
+    internal class AppLoaderAttribute : Attribute { }
+}

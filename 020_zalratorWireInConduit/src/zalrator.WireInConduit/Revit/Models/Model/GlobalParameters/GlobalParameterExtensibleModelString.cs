@@ -1,0 +1,39 @@
+using Autodesk.Revit.DB;
+using zalrator.Revit.ExtensibleParameter.Parameters;
+using System;
+
+namespace zalrator.WireInConduit.Revit.Models.Model.GlobalParameters
+{
+    public class GlobalParameterExtensibleModelString : GlobalParameterModel
+    {
+        public GlobalParameterExtensibleModelString(GlobalParameter globalParameter) : base(globalParameter)
+        {
+        }
+
+        public Type ValueType => Value.GetType();
+
+        public override string ToString()
+        {
+            return $"{Value}";
+        }
+
+        public string Value
+        {
+            get
+            {
+                return GlobalParameter.AsValueString();
+            }
+            set
+            {
+                try
+                {
+                    GlobalParameter.SetFormula(string.Empty);
+                    GlobalParameter.SetValue<string>(value);
+                }
+                catch
+                {
+                }
+            }
+        }
+    }
+}

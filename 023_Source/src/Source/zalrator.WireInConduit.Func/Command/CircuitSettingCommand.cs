@@ -1,0 +1,20 @@
+using Commands;
+using zalrator.Revit.UI.ContextMenu;
+using System.ComponentModel;
+
+namespace zalrator.WireInConduit.Revit.Command
+{
+    [DisplayName("Command - Circuit Setting")]
+    [Autodesk.Revit.Attributes.Transaction(Autodesk.Revit.Attributes.TransactionMode.Manual)]
+    public class CircuitSettingCommand : ExternalCommand
+    {
+        public override Autodesk.Revit.UI.Result Execute(Autodesk.Revit.UI.ExternalCommandData commandData)
+        {
+            var UIApplication = commandData.Application;
+
+            new SpeedCircuitCommand(UIApplication).Execute();
+
+            return Autodesk.Revit.UI.Result.Succeeded;
+        }
+    }
+}

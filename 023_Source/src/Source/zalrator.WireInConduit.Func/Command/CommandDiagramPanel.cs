@@ -1,0 +1,24 @@
+using CircuitParameterHelpers;
+using Resources;
+using zalrator.Revit.UI.ContextMenu;
+using zalrator.WireInConduit.Revit.Services;
+using System.ComponentModel;
+
+namespace zalrator.WireInConduit.Revit.Command
+{
+    [DisplayName("Command - Diagram")]
+    [Autodesk.Revit.Attributes.Transaction(Autodesk.Revit.Attributes.TransactionMode.Manual)]
+    public class CommandDiagramPanel : ExternalCommand
+    {
+        public override Autodesk.Revit.UI.Result Execute(Autodesk.Revit.UI.ExternalCommandData commandData)
+        {
+            var UIApplication = commandData.Application;
+
+            if (WarningVersionUtils.WarningVersionEquals(UIApplication.Application, StringTable.StringAt882(), StringTable.StringAt883()))
+                return Autodesk.Revit.UI.Result.Cancelled;
+
+            new CircuitParameterUpdater(UIApplication).RunForActiveDocument();
+            return Autodesk.Revit.UI.Result.Succeeded;
+        }
+    }
+}

@@ -1,0 +1,20 @@
+using CircuitParameterHelpers;
+using zalrator.Revit.UI.ContextMenu;
+using System.ComponentModel;
+
+namespace zalrator.WireInConduit.Revit.Command
+{
+    [DisplayName("Command - WireInConduit")]
+    [Autodesk.Revit.Attributes.Transaction(Autodesk.Revit.Attributes.TransactionMode.Manual)]
+    public class CommandWireInConduit : ExternalCommand
+    {
+        public override Autodesk.Revit.UI.Result Execute(Autodesk.Revit.UI.ExternalCommandData commandData)
+        {
+            var UIApplication = commandData.Application;
+
+            new WireFamilyGenerator(UIApplication).ShowAbout();
+
+            return Autodesk.Revit.UI.Result.Succeeded;
+        }
+    }
+}

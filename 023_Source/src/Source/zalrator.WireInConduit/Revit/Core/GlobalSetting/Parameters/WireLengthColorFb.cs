@@ -1,0 +1,17 @@
+using Autodesk.Revit.DB;
+using zalrator.Revit.ExtensibleParameter.Services;
+using Resources;
+
+namespace zalrator.WireInConduit.Revit.Core.GlobalSetting.Parameters
+{
+    public class WireLengthColorFb : AbstractGlobalParameter<string>
+    {
+        public override GlobalParameterSetting Setting => new()
+        {
+            Name = StringTable.dq(),
+            Type = ForgeParameterTypeId.String.Text,
+            Group = ForgeGroupTypeId.Electrical,
+            Value = StringTable.dR(),
+        };
+    }
+}

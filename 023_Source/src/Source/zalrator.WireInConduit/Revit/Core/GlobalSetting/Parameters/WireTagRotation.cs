@@ -1,0 +1,17 @@
+using Autodesk.Revit.DB;
+using zalrator.Revit.ExtensibleParameter.Services;
+using Resources;
+
+namespace zalrator.WireInConduit.Revit.Core.GlobalSetting.Parameters
+{
+    public class WireTagRotation : AbstractGlobalParameter<bool>
+    {
+        public override GlobalParameterSetting Setting => new()
+        {
+            Name = StringTable.dz(),
+            Type = ForgeParameterTypeId.Boolean.YesNo,
+            Group = ForgeGroupTypeId.Electrical,
+            Value = true,
+        };
+    }
+}

@@ -1,0 +1,27 @@
+using System;
+using Resources;
+
+namespace zalrator.WireInConduit;
+
+[Serializable]
+public class BoolItem : ItemBase
+{
+    private bool value;
+
+    public bool Value
+    {
+        get
+        {
+            return this.value;
+        }
+        set
+        {
+            this.value = value;
+        }
+    }
+
+    public override string ToString()
+    {
+        return string.Format(StringTable.gW(), base.Label, this.Value);
+    }
+}

@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+
+namespace zalrator.WireInConduit
+{
+    public class SuperWireComparer : IComparer<SuperWire>
+    {
+        public int Compare(SuperWire x, SuperWire y)
+        {
+            if (x.Similar(y) == false)
+                return 1;
+            return (x == y) ? 0 : 1;
+        }
+    }
+}
