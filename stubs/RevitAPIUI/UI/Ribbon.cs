@@ -1,0 +1,188 @@
+// Part of the stand-in for Autodesk Revit: ribbon tabs, panels and buttons; the host records them and --press runs a button.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Media;
+
+namespace Autodesk.Revit.UI
+{
+    public enum RibbonItemType { PushButton, PulldownButton, SplitButton, ToggleButton, RadioButtonGroup, ComboBox, TextBox, SplitButtonItem }
+
+    public abstract partial class RibbonItemData
+    {
+        protected RibbonItemData(string name) { Name = name; }
+        public string Name { get; }
+        public string Text { get; set; }
+        public string ToolTip { get; set; }
+        public string LongDescription { get; set; }
+    }
+
+    public abstract partial class ButtonData : RibbonItemData
+    {
+        object image, largeImage, toolTipImage;
+        protected ButtonData(string name, string text) : base(name) { Text = text; }
+        public ImageSource Image { get => (ImageSource)image; set => image = value; }
+        public ImageSource LargeImage { get => (ImageSource)largeImage; set => largeImage = value; }
+        public ImageSource ToolTipImage { get => (ImageSource)toolTipImage; set => toolTipImage = value; }
+    }
+
+    public partial class PushButtonData : ButtonData
+    {
+        public PushButtonData(string name, string text, string assemblyName, string className) : base(name, text) { AssemblyName = assemblyName; ClassName = className; }
+        public string AssemblyName { get; set; }
+        public string ClassName { get; set; }
+        public string AvailabilityClassName { get; set; }
+    }
+
+    public partial class PulldownButtonData : ButtonData
+    {
+        public PulldownButtonData(string name, string text) : base(name, text) { }
+    }
+
+    public partial class SplitButtonData : PulldownButtonData
+    {
+        public SplitButtonData(string name, string text) : base(name, text) { }
+    }
+
+    public abstract partial class RibbonItem
+    {
+        protected RibbonItem(RibbonItemData data, RibbonPanel panel) { Name = data.Name; ItemText = data.Text; ToolTip = data.ToolTip; LongDescription = data.LongDescription; Panel = panel; }
+        public string Name { get; }
+        public string ItemText { get; set; }
+        public string ToolTip { get; set; }
+        public string LongDescription { get; set; }
+        public bool Enabled { get; set; } = true;
+        public bool Visible { get; set; } = true;
+        public abstract RibbonItemType ItemType { get; }
+        internal RibbonPanel Panel { get; }
+    }
+
+    public partial class RibbonButton : RibbonItem
+    {
+        object image, largeImage, toolTipImage;
+        protected RibbonButton(ButtonData data, RibbonPanel panel) : base(data, panel) { image = data.Image; largeImage = data.LargeImage; toolTipImage = data.ToolTipImage; }
+        public ImageSource Image { get => (ImageSource)image; set => image = value; }
+        public ImageSource LargeImage { get => (ImageSource)largeImage; set => largeImage = value; }
+        public ImageSource ToolTipImage { get => (ImageSource)toolTipImage; set => toolTipImage = value; }
+        public override RibbonItemType ItemType => RibbonItemType.PushButton;
+    }
+
+    public partial class PushButton : RibbonButton
+    {
+        internal PushButton(PushButtonData data, RibbonPanel panel) : base(data, panel) { AssemblyName = data.AssemblyName; ClassName = data.ClassName; AvailabilityClassName = data.AvailabilityClassName; }
+        public string AssemblyName { get; set; }
+        public string ClassName { get; }
+        public string AvailabilityClassName { get; set; }
+    }
+
+    public partial class PulldownButton : RibbonButton
+    {
+        internal readonly List<PushButton> items = new List<PushButton>();
+        internal PulldownButton(PulldownButtonData data, RibbonPanel panel) : base(data, panel) { }
+        public override RibbonItemType ItemType => RibbonItemType.PulldownButton;
+        public PushButton AddPushButton(PushButtonData data) { var b = new PushButton(data, Panel); items.Add(b); return b; }
+        public IList<PushButton> GetItems() => items.ToList();
+        public void AddSeparator() { }
+    }
+
+    public partial class SplitButton : PulldownButton
+    {
+        internal SplitButton(SplitButtonData data, RibbonPanel panel) : base(data, panel) { }
+        public override RibbonItemType ItemType => RibbonItemType.SplitButton;
+        public bool IsSynchronizedWithCurrentItem { get; set; } = true;
+        public PushButton CurrentButton { get => items.FirstOrDefault(); set { } }
+    }
+
+    public partial class RibbonPanel
+    {
+        internal readonly List<RibbonItem> items = new List<RibbonItem>();
+        internal RibbonPanel(string tab, string name) { TabName = tab; Name = name; Title = name; }
+        public string Name { get; }
+        public string Title { get; set; }
+        public bool Enabled { get; set; } = true;
+        public bool Visible { get; set; } = true;
+        internal string TabName { get; }
+
+        public RibbonItem AddItem(RibbonItemData data)
+        {
+            if (items.Any(i => i.Name == data.Name)) throw new Autodesk.Revit.Exceptions.ArgumentException($"An item named {data.Name} already exists in the panel {Name}.");
+            RibbonItem item;
+            switch (data)
+            {
+                case PushButtonData push: item = new PushButton(push, this); break;
+                case SplitButtonData split: item = new SplitButton(split, this); break;
+                case PulldownButtonData pulldown: item = new PulldownButton(pulldown, this); break;
+                default: throw new NotSupportedException(data.GetType().Name);
+            }
+            items.Add(item);
+            return item;
+        }
+
+        public IList<RibbonItem> AddStackedItems(RibbonItemData a, RibbonItemData b) => new List<RibbonItem> { AddItem(a), AddItem(b) };
+        public IList<RibbonItem> AddStackedItems(RibbonItemData a, RibbonItemData b, RibbonItemData c) => new List<RibbonItem> { AddItem(a), AddItem(b), AddItem(c) };
+        public void AddSeparator() { }
+        public void AddSlideOut() { }
+        public IList<RibbonItem> GetItems() => items.ToList();
+    }
+
+    /// <summary>The stand-in's own: the tabs and panels that add-ins created.</summary>
+    internal static class Ribbon
+    {
+        internal const string AddInsTab = "Add-Ins";
+        internal static readonly List<string> Tabs = new List<string>();
+        internal static readonly List<RibbonPanel> Panels = new List<RibbonPanel>();
+
+        internal static void Clear() { Tabs.Clear(); Panels.Clear(); }
+
+        internal static void CreateTab(string tab)
+        {
+            if (Tabs.Contains(tab)) throw new Autodesk.Revit.Exceptions.ArgumentException($"The tab {tab} already exists.");
+            Tabs.Add(tab);
+        }
+
+        internal static RibbonPanel CreatePanel(string tab, string panel)
+        {
+            if (tab != AddInsTab && !Tabs.Contains(tab)) throw new Autodesk.Revit.Exceptions.ArgumentException($"The tab {tab} does not exist.");
+            if (Panels.Any(p => p.TabName == tab && p.Name == panel)) throw new Autodesk.Revit.Exceptions.ArgumentException($"The panel {panel} already exists in the tab {tab}.");
+            var result = new RibbonPanel(tab, panel);
+            Panels.Add(result);
+            return result;
+        }
+
+        internal static List<RibbonPanel> GetPanels(string tab)
+        {
+            if (tab != AddInsTab && !Tabs.Contains(tab)) throw new Autodesk.Revit.Exceptions.ArgumentException($"The tab {tab} does not exist.");
+            return Panels.Where(p => p.TabName == tab).ToList();
+        }
+
+        /// <summary>The push button at "Tab/Panel/Button" (by name or text, also inside pulldown and split buttons).</summary>
+        internal static PushButton Find(string path)
+        {
+            var parts = path.Split('/');
+            if (parts.Length != 3) return null;
+            bool Is(RibbonItem i) => i.Name == parts[2] || i.ItemText == parts[2];
+            var items = Panels.Where(p => p.TabName == parts[0] && (p.Name == parts[1] || p.Title == parts[1])).SelectMany(p => p.items).ToList();
+            return items.OfType<PushButton>().FirstOrDefault(Is)
+                ?? items.OfType<PulldownButton>().SelectMany(p => p.items).FirstOrDefault(Is)
+                ?? items.OfType<PulldownButton>().Where(Is).Select(p => p.items.FirstOrDefault()).FirstOrDefault();
+        }
+    }
+
+    public partial class UIControlledApplication
+    {
+        public void CreateRibbonTab(string tabName) => Ribbon.CreateTab(tabName);
+        public RibbonPanel CreateRibbonPanel(string panelName) => Ribbon.CreatePanel(Ribbon.AddInsTab, panelName);
+        public RibbonPanel CreateRibbonPanel(string tabName, string panelName) => Ribbon.CreatePanel(tabName, panelName);
+        public List<RibbonPanel> GetRibbonPanels() => Ribbon.GetPanels(Ribbon.AddInsTab);
+        public List<RibbonPanel> GetRibbonPanels(string tabName) => Ribbon.GetPanels(tabName);
+    }
+
+    public partial class UIApplication
+    {
+        public void CreateRibbonTab(string tabName) => Ribbon.CreateTab(tabName);
+        public RibbonPanel CreateRibbonPanel(string panelName) => Ribbon.CreatePanel(Ribbon.AddInsTab, panelName);
+        public RibbonPanel CreateRibbonPanel(string tabName, string panelName) => Ribbon.CreatePanel(tabName, panelName);
+        public List<RibbonPanel> GetRibbonPanels() => Ribbon.GetPanels(Ribbon.AddInsTab);
+        public List<RibbonPanel> GetRibbonPanels(string tabName) => Ribbon.GetPanels(tabName);
+    }
+}
