@@ -67,7 +67,7 @@ namespace Autodesk.Revit.DB
         public void SaveAs(string filepath) { JsonModel.Write(this, filepath); PathName = System.IO.Path.GetFullPath(filepath); IsModified = false; }
         public void Save() { if (PathName != "") SaveAs(PathName); }
         public bool Close() => Close(false);
-        public bool Close(bool saveModified) { IsClosed = true; Application?.CloseDocument(this); return true; }
+        public bool Close(bool saveModified) { Application?.CloseDocument(this); IsClosed = true; return true; }
         public override string ToString() => Title;
 
         /// <summary>The stand-in's own: puts a new element in the document (inside a transaction, or while a model is loaded).</summary>
@@ -122,6 +122,9 @@ namespace Autodesk.Revit.DB
             undo.RemoveRange(mark, undo.Count - mark);
         }
 
-        internal void ClearChanges() { undo.Clear(); added.Clear(); modified.Clear(); deleted.Clear(); }
+        /// <summary>Hook of the transaction groups: keeps the undo log of a committed transaction.</summary>
+        partial void KeepUndo();
+
+        internal void ClearChanges() { KeepUndo(); undo.Clear(); added.Clear(); modified.Clear(); deleted.Clear(); }
     }
 }
