@@ -59,6 +59,7 @@ namespace Autodesk.Revit.DB
             if (json["parameters"] is JObject parameters)
                 foreach (var property in parameters.Properties())
                     ReadParameter(element, property.Name, property.Value);
+            element.ReadEntities(json);
             element.ReadJson(json);
             return element;
         }
@@ -122,6 +123,7 @@ namespace Autodesk.Revit.DB
                 if (p.IsShared) parameters[p.Definition.Name]["guid"] = p.SharedGuid.ToString();
             }
             if (parameters.Count > 0) json["parameters"] = parameters;
+            element.WriteEntities(json);
             element.WriteJson(json);
             return json;
         }
