@@ -385,6 +385,22 @@ namespace zalrator.Revit.Api.Services
         }
 
         /// <summary>
+        /// Write the text to the file, stamped to be read back unchanged within 7 days
+        /// </summary>
+        public bool Write(string name, string text)
+        {
+            return SetFileCheck(name, text);
+        }
+
+        /// <summary>
+        /// Read the text written by Write, null if missing, changed or older than 7 days
+        /// </summary>
+        public string Read(string name)
+        {
+            return GetFileCheck(name);
+        }
+
+        /// <summary>
         /// Get Icon of .bundle 
         /// </summary>
         /// <returns>Return Bitmap Image.</returns>

@@ -51,6 +51,12 @@ namespace Contracts
         }
 
         /// <summary>
+        /// Gets the username (ITextSource title).
+        /// </summary>
+        /// <returns>string</returns>
+        public string GetTitle() => GetUsername();
+
+        /// <summary>
         /// Ids the of login user.
         /// </summary>
         /// <returns>string</returns>

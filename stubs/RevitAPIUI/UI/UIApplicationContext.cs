@@ -1,0 +1,44 @@
+// Part of the stand-in for Autodesk Revit: the running session as add-ins reach it from anywhere (ribbon event
+// arguments, the UIApplication that a UIControlledApplication wraps), the active add-in and package loading.
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+
+namespace Autodesk.Revit.UI
+{
+    public partial class UIApplication
+    {
+        /// <summary>The add-in whose code Revit is running; none outside a command or an event.</summary>
+        public AddInId ActiveAddInId => null;
+
+        /// <summary>Loads the add-ins of a bundle's PackageContents.xml; the stand-in records the file.</summary>
+        public void LoadPackageContents(string packageContentsFileName)
+        {
+            UIHost.PackageContents.Add(System.IO.Path.GetFullPath(packageContentsFileName));
+        }
+    }
+
+    public partial class UIControlledApplication
+    {
+        readonly UIApplication uiApplication = UIHost.UIApplication;
+
+        internal UIControlledApplication(UIApplication application) : this(application.ControlledApplication)
+        {
+            uiApplication = application;
+        }
+    }
+
+    internal static partial class UIHost
+    {
+        internal static readonly List<string> PackageContents = new List<string>();
+    }
+}
+
+namespace Autodesk.Revit.UI.Events
+{
+    public partial class RibbonItemEventArgs : RevitAPIEventArgs
+    {
+        public RibbonItemEventArgs() { }
+
+        public UIApplication Application => UIHost.UIApplication;
+    }
+}

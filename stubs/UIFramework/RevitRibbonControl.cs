@@ -1,0 +1,10 @@
+// Part of the stand-in for Autodesk Revit: Revit's ribbon control; the stand-in shows no ribbon window, so there is none.
+namespace UIFramework
+{
+    public partial class RevitRibbonControl : System.Windows.Threading.DispatcherObject
+    {
+        RevitRibbonControl() { }
+
+        public static RevitRibbonControl RibbonControl => null;
+    }
+}

@@ -1,0 +1,213 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Reflection;
+using System.Reflection.Emit;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using zalrator.Revit.Api;
+using zalrator.Revit.Api.Commands;
+using zalrator.Revit.Api.Revit;
+using zalrator.Revit.Api.Services;
+using zalrator.Tests.Support;
+using Xunit;
+
+namespace zalrator.Tests.Api
+{
+    public class ApiTests
+    {
+        /// <summary>Saves an empty assembly with the given name, version and informational version in a folder and loads it from there.</summary>
+        static Assembly AppAssembly(string folder, string name, string version, string informationalVersion)
+        {
+            Directory.CreateDirectory(folder);
+            var builder = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName(name) { Version = new Version(version) }, AssemblyBuilderAccess.Save, folder);
+            builder.SetCustomAttribute(new CustomAttributeBuilder(typeof(AssemblyInformationalVersionAttribute).GetConstructor(new[] { typeof(string) }), new object[] { informationalVersion }));
+            builder.DefineDynamicModule(name, name + ".dll");
+            builder.Save(name + ".dll");
+            return Assembly.LoadFile(Path.Combine(folder, name + ".dll"));
+        }
+
+        static string TempFolder() => Path.Combine(Path.GetTempPath(), "api-" + Guid.NewGuid().ToString("N"));
+
+        static string Zip(string folder, params (string entry, string text)[] files)
+        {
+            var zip = Path.Combine(folder, "Update.bundle.zip");
+            using (var archive = ZipFile.Open(zip, ZipArchiveMode.Create))
+                foreach (var (entry, text) in files)
+                    using (var writer = new StreamWriter(archive.CreateEntry(entry).Open())) writer.Write(text);
+            return zip;
+        }
+
+        [Fact]
+        public void AssemblyExtensionGivesAppVersionAndSemanticVersion()
+        {
+            var assembly = AppAssembly(TempFolder(), "zalrator.Sample.2024", "1.2.3.0", "1.2.3-beta+4f2c");
+            Assert.Equal("zalrator.Sample", assembly.GetApp());
+            Assert.Equal("1.2.3", assembly.GetVersion());
+            Assert.Equal("1.2.3-beta", assembly.GetSemanticVersion());
+
+            var release = AppAssembly(TempFolder(), "zalrator.Sample.Dev.Local", "2.0.1.0", "2.0.1");
+            Assert.Equal("zalrator.Sample", release.GetApp());
+            Assert.Equal(release.GetVersion(), release.GetSemanticVersion());
+
+            Assert.True(SemanticVersion.TryParse("v3.4", out var shortVersion));
+            Assert.Equal("3.4.0", shortVersion.ToString());
+            Assert.False(SemanticVersion.TryParse("1.x.3", out _));
+        }
+
+        [Fact]
+        public void BundleServiceExtractsZipOverTheBundleFolder()
+        {
+            var bundle = Path.Combine(TempFolder(), "App.bundle");
+            Directory.CreateDirectory(Path.Combine(bundle, "Contents"));
+            File.WriteAllText(Path.Combine(bundle, "PackageContents.xml"), "old");
+            var zip = Zip(Path.GetDirectoryName(bundle), ("App.bundle/PackageContents.xml", "new"), ("App.bundle/Contents/App.addin", "addin"));
+
+            var service = new BundleService(Path.Combine(bundle, "Contents"));
+            var completed = false;
+            service.DownloadFileCompleted += () => completed = true;
+            Assert.True(service.Download(zip));
+
+            Assert.True(completed);
+            Assert.Equal("new", File.ReadAllText(Path.Combine(bundle, "PackageContents.xml")));
+            Assert.Equal("addin", File.ReadAllText(Path.Combine(bundle, "Contents", "App.addin")));
+            Assert.False(File.Exists(Path.Combine(bundle, "Update.bundle.zip")));
+
+            Assert.False(new BundleService(Path.GetTempPath()).Download(zip));
+            Assert.False(service.Download(Path.Combine(Path.GetDirectoryName(bundle), "other.zip")));
+        }
+
+        /// <summary>Serves one request on 127.0.0.1 with the reply; returns the body and headers received.</summary>
+        static (string url, Task<(string body, NameValueCollectionLike headers)> received) Serve(int status, string reply, string contentType = "application/json")
+        {
+            var port = new Random().Next(20000, 40000);
+            var listener = new HttpListener();
+            var url = $"http://127.0.0.1:{port}/";
+            listener.Prefixes.Add(url);
+            listener.Start();
+            var received = Task.Run(() =>
+            {
+                var context = listener.GetContext();
+                string body;
+                using (var reader = new StreamReader(context.Request.InputStream)) body = reader.ReadToEnd();
+                var headers = new NameValueCollectionLike(context.Request.Headers.AllKeys.ToDictionary(k => k, k => context.Request.Headers[k]));
+                var bytes = Encoding.UTF8.GetBytes(reply);
+                context.Response.StatusCode = status;
+                context.Response.ContentType = contentType;
+                context.Response.ContentLength64 = bytes.Length;
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+                listener.Stop();
+                return (body, headers);
+            });
+            return (url, received);
+        }
+
+        public class NameValueCollectionLike : System.Collections.Generic.Dictionary<string, string>
+        {
+            public NameValueCollectionLike(System.Collections.Generic.IDictionary<string, string> d) : base(d, StringComparer.OrdinalIgnoreCase) { }
+        }
+
+        public class Reply { public int IsValid { get; set; } public string Message { get; set; } }
+
+        [Fact]
+        public void RequestClientPostsJsonAndReadsTheReply()
+        {
+            var (url, received) = Serve(200, "{\"IsValid\":5,\"Message\":\"ok\"}");
+            var reply = RequestClient.PostAsync<Reply>(url + "app/v1/check", new { AppId = "zalrator.Sample", AppCount = 2 }).Result;
+
+            Assert.Equal(5, reply.IsValid);
+            Assert.Equal("ok", reply.Message);
+            var (body, headers) = received.Result;
+            Assert.Equal("{\"AppId\":\"zalrator.Sample\",\"AppCount\":2}", body);
+            Assert.Equal("CLIENT_ID", headers["zalrator-Client"]);
+            Assert.Equal("zalrator.Revit.Api", headers["zalrator-Platform"]);
+            Assert.StartsWith("application/json", headers["Content-Type"]);
+        }
+
+        [Fact]
+        public void RequestClientRaisesOnAnErrorStatusWithTheReplyText()
+        {
+            var (url, _) = Serve(403, "denied", "text/plain");
+            var error = Assert.Throws<AggregateException>(() => RequestClient.PostAsync<Reply>(url, "text").Result);
+            Assert.IsType<HttpRequestException>(error.InnerException);
+            Assert.Equal("denied", error.InnerException.Message);
+        }
+
+        [Fact]
+        public void BundleServiceDownloadsTheZipWithProgress()
+        {
+            var bundle = Path.Combine(TempFolder(), "App.bundle");
+            Directory.CreateDirectory(bundle);
+            var bytes = File.ReadAllBytes(Zip(Path.GetDirectoryName(bundle), ("App.bundle/PackageContents.xml", "package"), ("App.bundle/Contents/App.addin", "downloaded")));
+            var port = new Random().Next(20000, 40000);
+            var listener = new HttpListener();
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Start();
+            Task.Run(() =>
+            {
+                var context = listener.GetContext();
+                context.Response.ContentLength64 = bytes.Length;
+                context.Response.OutputStream.Write(bytes, 0, bytes.Length);
+                context.Response.Close();
+            });
+
+            var service = new BundleService(bundle);
+            var done = new ManualResetEventSlim();
+            var progress = 0;
+            Exception exception = null;
+            service.DownloadProgressChanged += p => progress = p;
+            service.DownloadFileCompleted += done.Set;
+            service.DownloadFileException += e => { exception = e; done.Set(); };
+            Assert.True(service.Download($"http://127.0.0.1:{port}/App.bundle.zip"));
+            Assert.True(done.Wait(10000));
+            listener.Stop();
+
+            Assert.Null(exception);
+            Assert.Equal(100, progress);
+            Assert.Equal("downloaded", File.ReadAllText(Path.Combine(bundle, "Contents", "App.addin")));
+        }
+
+        [Fact]
+        public void DownloadCommandUpdatesTheBundleAndDeletesOlderVersions()
+        {
+            var contents = Path.Combine(TempFolder(), "zalrator.Sample.bundle", "Contents");
+            var assembly = AppAssembly(contents, "zalrator.Sample", "1.2.3.0", "1.2.3");
+            Directory.CreateDirectory(Path.Combine(contents, "zalrator.Sample.1.0.0"));
+            Directory.CreateDirectory(Path.Combine(contents, "zalrator.Sample.1.2.3"));
+            File.WriteAllText(Path.Combine(contents, "zalrator.Sample.1.2.2.dll"), "");
+            File.WriteAllText(Path.Combine(contents, "zalrator.Sample.2.0.0-beta.dll"), "");
+            File.WriteAllText(Path.Combine(contents, "zalrator.Other.1.0.0.dll"), "");
+            var zip = Zip(Directory.CreateDirectory(TempFolder()).FullName, ("zalrator.Sample.bundle/PackageContents.xml", "package"), ("zalrator.Sample.bundle/Contents/Sample.addin", "new"));
+
+            Assert.True(new ApiCommandDownload(assembly, null).ExecuteCommand("Download", new object[] { zip }, out var exception));
+            Assert.Null(exception);
+            Assert.Equal("new", File.ReadAllText(Path.Combine(contents, "Sample.addin")));
+            Assert.Equal(new[] { "zalrator.Sample.1.2.3" }, Directory.GetDirectories(contents).Select(Path.GetFileName));
+            Assert.Equal(new[] { "Sample.addin", "zalrator.Other.1.0.0.dll", "zalrator.Sample.2.0.0-beta.dll", "zalrator.Sample.dll" },
+                Directory.GetFiles(contents).Select(Path.GetFileName).OrderBy(f => f, StringComparer.Ordinal));
+
+            Assert.False(new ApiCommandDownload(assembly, null).ExecuteCommand("Unknown", new object[0], out exception));
+        }
+
+        [Fact]
+        public void RevitApplicationGivesTheHostsApplicationsAndNoPreviewBypass()
+        {
+            using (var run = new HostRun())
+            {
+                Assert.Same(run.Host.UIApplication, RevitApplication.UIApplication);
+                Assert.Same(run.Host.Application, RevitDBApplication.Application);
+                Assert.Same(run.Host.UIApplication, RevitApplication.UIControlledApplication.GetUIApplication());
+                Assert.Same(run.Host.UIApplication, run.Host.UIControlledApplication.GetUIApplication());
+                Assert.Same(run.Host.Application, RevitDBApplication.ControlledApplication.GetApplication());
+                Assert.False(RevitApplication.IsInContext);
+                Assert.False(RevitApplicationPreview.IsPreviewRelease());
+                Assert.False(RevitApplicationPreview.IsPreviewReleaseNotLoggedIn());
+            }
+        }
+    }
+}
