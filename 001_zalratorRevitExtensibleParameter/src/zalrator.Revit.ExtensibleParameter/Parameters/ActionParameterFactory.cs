@@ -74,7 +74,7 @@ namespace zalrator.Revit.ExtensibleParameter.Parameters
         /// <inheritdoc/>
         public bool HasValue() => IsValueClear() == false;
         /// <inheritdoc/>
-        public bool? IsValueClear() => Value == null || Value.Equals(default(T)) ? (bool?)true : null;
+        public bool? IsValueClear() => Value == null || Value.Equals(default(T)) ? (bool?)true : false;
 
         /// <summary>
         /// Creates a Parameter that uses a function to set and get a value.
