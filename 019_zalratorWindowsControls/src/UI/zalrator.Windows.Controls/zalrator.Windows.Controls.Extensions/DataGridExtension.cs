@@ -34,7 +34,18 @@ namespace zalrator.Windows.Controls.Extensions
         {
             dataGrid.PreviewKeyDown -= DataGrid_PreviewKeyDown;
             dataGrid.PreviewTextInput -= DataGrid_PreviewTextInput;
+            if (CellChangedServices.TryGetValue(dataGrid, out var service))
+            {
+                service.Dispose();
+                CellChangedServices.Remove(dataGrid);
+            }
         }
+
+        /// <summary>
+        /// The multi-cell edit service started for each DataGrid by <see cref="RegisterLoadedCopyPasteEvents"/>
+        /// </summary>
+        private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<DataGrid, DataGridCellChangedService> CellChangedServices =
+            new System.Runtime.CompilerServices.ConditionalWeakTable<DataGrid, DataGridCellChangedService>();
         #endregion
         #region Event
 
@@ -46,6 +57,7 @@ namespace zalrator.Windows.Controls.Extensions
             dataGrid.UnregisterLoadedCopyPasteEvents();
             dataGrid.PreviewKeyDown += DataGrid_PreviewKeyDown;
             dataGrid.PreviewTextInput += DataGrid_PreviewTextInput;
+            CellChangedServices.Add(dataGrid, new DataGridCellChangedService(dataGrid));
         }
 
         /// <summary>

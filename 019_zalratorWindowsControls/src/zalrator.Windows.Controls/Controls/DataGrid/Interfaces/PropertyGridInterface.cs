@@ -48,24 +48,28 @@ namespace zalrator.Windows.Controls.Interfaces
 
             dataGrid.RegisterLoadedCopyPasteEvents();
 
-            dataGrid.Loaded += (s, e) =>
-            {
-                var m_Columns = dataGrid.Columns.AsParallel();
-                foreach (var column in m_Columns)
-                {
-                    column.Width = new DataGridLength(1, DataGridLengthUnitType.Star);
-                }
-                dataGrid.RowStyle = new Style(typeof(DataGridRow));
-
-                if (dataGrid.TryFindResource(typeof(DataGridRow)) is Style ogStyle)
-                {
-                    dataGrid.RowStyle.BasedOn = ogStyle;
-                }
-
-                dataGrid.RowStyle.Setters.Add(new Setter(ToolTipService.ToolTipProperty, new Binding(BindingToolTipName)));
-            };
+            dataGrid.Loaded -= DataGrid_Loaded;
+            dataGrid.Loaded += DataGrid_Loaded;
 
             AddResourcesAndColumns(dataGrid);
+        }
+
+        private void DataGrid_Loaded(object sender, RoutedEventArgs e)
+        {
+            var dataGrid = (DataGrid)sender;
+            var m_Columns = dataGrid.Columns.AsParallel();
+            foreach (var column in m_Columns)
+            {
+                column.Width = new DataGridLength(1, DataGridLengthUnitType.Star);
+            }
+            dataGrid.RowStyle = new Style(typeof(DataGridRow));
+
+            if (dataGrid.TryFindResource(typeof(DataGridRow)) is Style ogStyle)
+            {
+                dataGrid.RowStyle.BasedOn = ogStyle;
+            }
+
+            dataGrid.RowStyle.Setters.Add(new Setter(ToolTipService.ToolTipProperty, new Binding(BindingToolTipName)));
         }
 
         private void AddResourcesAndColumns(DataGrid dataGrid)
@@ -114,7 +118,15 @@ namespace zalrator.Windows.Controls.Interfaces
         /// </summary>
         public virtual void Dispose(DataGrid datagrid)
         {
+            datagrid.UnregisterLoadedCopyPasteEvents();
+            datagrid.Loaded -= DataGrid_Loaded;
 
+            // the Name and Value columns added by Initialize
+            var columns = datagrid.Columns.OfType<DataGridTemplateColumn>()
+                .Where(column => column.ClipboardContentBinding is Binding binding && (binding.Path?.Path == "Name" || binding.Path?.Path == "Value"))
+                .ToList();
+            foreach (var column in columns)
+                datagrid.Columns.Remove(column);
         }
 
         /// <summary>
