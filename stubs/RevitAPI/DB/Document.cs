@@ -53,6 +53,7 @@ namespace Autodesk.Revit.DB
                 if (element == null) throw new Exceptions.ArgumentException($"The element {id} does not exist in the document.");
                 foreach (var dependent in Dependents(element).ToList())
                     if (!result.Contains(dependent.Id) && !ids.Contains(dependent.Id)) { Remove(dependent); result.Add(dependent.Id); }
+                element.OnDelete();
                 Remove(element);
                 result.Add(id);
             }
