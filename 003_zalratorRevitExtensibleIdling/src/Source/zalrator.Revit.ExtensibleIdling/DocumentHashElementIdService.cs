@@ -147,7 +147,7 @@ namespace zalrator.Revit.ExtensibleIdling
             var uiapp = GetUIApplication();
             if (uiapp != null)
             {
-                foreach (var item in DocumentHashElementId)
+                foreach (var item in DocumentHashElementId.ToList())
                 {
                     var hash = item.Key;
                     var document = uiapp.Application.Documents.OfType<Document>().FirstOrDefault(e => e.GetHashCode() == hash);
