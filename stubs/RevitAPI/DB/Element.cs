@@ -31,7 +31,7 @@ namespace Autodesk.Revit.DB
         public Parameter LookupParameter(string name) => parameters.FirstOrDefault(p => p.Definition.Name == name);
         public IList<Parameter> GetParameters(string name) => parameters.Where(p => p.Definition.Name == name).ToList();
         public IList<Parameter> GetOrderedParameters() => parameters.ToList();
-        public Parameter get_Parameter(BuiltInParameter builtIn) => parameters.FirstOrDefault(p => (p.Definition as InternalDefinition)?.BuiltInParameter == builtIn && builtIn != BuiltInParameter.INVALID);
+        public Parameter get_Parameter(BuiltInParameter builtIn) => parameters.FirstOrDefault(p => p.Definition is InternalDefinition d && BuiltInParameters.Same(d.BuiltInParameter, builtIn) && builtIn != BuiltInParameter.INVALID);
         public Parameter get_Parameter(Guid guid) => parameters.FirstOrDefault(p => p.SharedGuid == guid);
         public Parameter get_Parameter(Definition definition) => parameters.FirstOrDefault(p => p.Definition == definition || (definition is ExternalDefinition e && p.SharedGuid == e.GUID));
 
