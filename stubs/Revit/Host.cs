@@ -73,10 +73,12 @@ namespace RevitHost
                 Start(addIn, i => ((IExternalDBApplication)i).OnStartup(UIHost.ControlledApplication).ToString());
             foreach (var addIn in AddIns.Where(a => a.Type == "Application"))
                 Start(addIn, i => ((IExternalApplication)i).OnStartup(UIHost.UIControlledApplication).ToString());
+            UIHost.ActiveAddInId = null;
         }
 
         void Start(AddInEntry addIn, Func<object, string> startup)
         {
+            UIHost.ActiveAddInId = Guid.TryParse(addIn.ClientId, out var clientId) ? new AddInId(clientId) : null;
             try
             {
                 addIn.Instance = Activator.CreateInstance(FindType(addIn.Assembly, addIn.FullClassName), true);

@@ -122,6 +122,6 @@ namespace Autodesk.Revit.DB
             undo.RemoveRange(mark, undo.Count - mark);
         }
 
-        internal void ClearChanges() { undo.Clear(); added.Clear(); modified.Clear(); deleted.Clear(); }
+        internal void ClearChanges() { undo.Clear(); added.Clear(); modified.Clear(); deleted.Clear(); changedParameters.Clear(); }
     }
 }

@@ -77,6 +77,7 @@ namespace Autodesk.Revit.DB
             value = v;
             document?.Record(() => value = old);
             document?.Modified(Element);
+            document?.ParameterChanged(this);
             return true;
         }
 

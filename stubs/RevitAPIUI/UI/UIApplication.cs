@@ -31,7 +31,7 @@ namespace Autodesk.Revit.UI
         internal UIControlledApplication(ControlledApplication application) { ControlledApplication = application; }
 
         public ControlledApplication ControlledApplication { get; }
-        public string ActiveAddInId => null;
+        public AddInId ActiveAddInId => UIHost.ActiveAddInId;
 
         public event EventHandler<IdlingEventArgs> Idling { add => UIHost.Idling += value; remove => UIHost.Idling -= value; }
     }
