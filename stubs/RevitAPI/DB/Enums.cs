@@ -47,6 +47,7 @@ namespace Autodesk.Revit.DB
         ALL_MODEL_MARK,
         ALL_MODEL_TYPE_NAME,
         ELEM_TYPE_PARAM,
+        SYMBOL_ID_PARAM,
         SYMBOL_NAME_PARAM,
         ELEM_FAMILY_PARAM,
         ELEM_FAMILY_AND_TYPE_PARAM,
