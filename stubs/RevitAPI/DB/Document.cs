@@ -126,6 +126,6 @@ namespace Autodesk.Revit.DB
         /// <summary>Hook of the transaction groups: keeps the undo log of a committed transaction.</summary>
         partial void KeepUndo();
 
-        internal void ClearChanges() { KeepUndo(); undo.Clear(); added.Clear(); modified.Clear(); deleted.Clear(); }
+        internal void ClearChanges() { KeepUndo(); undo.Clear(); added.Clear(); modified.Clear(); deleted.Clear(); changedParameters.Clear(); }
     }
 }
