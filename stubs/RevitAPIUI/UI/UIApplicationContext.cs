@@ -8,7 +8,7 @@ namespace Autodesk.Revit.UI
     public partial class UIApplication
     {
         /// <summary>The add-in whose code Revit is running; none outside a command or an event.</summary>
-        public AddInId ActiveAddInId => null;
+        public AddInId ActiveAddInId => UIHost.ActiveAddInId;
 
         /// <summary>Loads the add-ins of a bundle's PackageContents.xml; the stand-in records the file.</summary>
         public void LoadPackageContents(string packageContentsFileName)
