@@ -33,7 +33,6 @@ namespace Autodesk.Revit.DB
 
     public partial class Settings
     {
-        internal Settings() { }
         public Categories Categories { get; } = new Categories();
     }
 
@@ -149,10 +148,8 @@ namespace Autodesk.Revit.DB
     public partial class Document
     {
         BindingMap bindings;
-        Settings settings;
 
         public BindingMap ParameterBindings => bindings ?? (bindings = new BindingMap(this));
-        public Settings Settings => settings ?? (settings = new Settings());
     }
 }
 
