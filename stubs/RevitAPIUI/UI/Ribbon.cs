@@ -19,7 +19,7 @@ namespace Autodesk.Revit.UI
 
     public abstract partial class ButtonData : RibbonItemData
     {
-        object image, largeImage, toolTipImage;
+        internal object image, largeImage, toolTipImage;
         protected ButtonData(string name, string text) : base(name) { Text = text; }
         public ImageSource Image { get => (ImageSource)image; set => image = value; }
         public ImageSource LargeImage { get => (ImageSource)largeImage; set => largeImage = value; }
@@ -46,21 +46,29 @@ namespace Autodesk.Revit.UI
 
     public abstract partial class RibbonItem
     {
-        protected RibbonItem(RibbonItemData data, RibbonPanel panel) { Name = data.Name; ItemText = data.Text; ToolTip = data.ToolTip; LongDescription = data.LongDescription; Panel = panel; }
+        internal readonly Autodesk.Windows.RibbonItem m_RibbonItem;
+        protected RibbonItem(RibbonItemData data, RibbonPanel panel)
+        {
+            m_RibbonItem = this is PulldownButton ? new Autodesk.Windows.RibbonSplitButton() : new Autodesk.Windows.RibbonButton();
+            m_RibbonItem.Id = $"CustomCtrl_%CustomCtrl_%{panel.TabName}%{panel.Name}%{data.Name}";
+            m_RibbonItem.Name = data.Name;
+            Name = data.Name; ItemText = data.Text; ToolTip = data.ToolTip; LongDescription = data.LongDescription; Panel = panel;
+        }
         public string Name { get; }
-        public string ItemText { get; set; }
-        public string ToolTip { get; set; }
+        public string ItemText { get => m_RibbonItem.Text; set => m_RibbonItem.Text = value; }
+        public string ToolTip { get => m_RibbonItem.ToolTip as string; set => m_RibbonItem.ToolTip = value; }
         public string LongDescription { get; set; }
-        public bool Enabled { get; set; } = true;
-        public bool Visible { get; set; } = true;
+        public bool Enabled { get => m_RibbonItem.IsEnabled; set => m_RibbonItem.IsEnabled = value; }
+        public bool Visible { get => m_RibbonItem.IsVisible; set => m_RibbonItem.IsVisible = value; }
         public abstract RibbonItemType ItemType { get; }
         internal RibbonPanel Panel { get; }
+        Autodesk.Windows.RibbonItem getRibbonItem() => m_RibbonItem;
     }
 
     public partial class RibbonButton : RibbonItem
     {
         object image, largeImage, toolTipImage;
-        protected RibbonButton(ButtonData data, RibbonPanel panel) : base(data, panel) { image = data.Image; largeImage = data.LargeImage; toolTipImage = data.ToolTipImage; }
+        protected RibbonButton(ButtonData data, RibbonPanel panel) : base(data, panel) { image = data.image; largeImage = data.largeImage; toolTipImage = data.toolTipImage; }
         public ImageSource Image { get => (ImageSource)image; set => image = value; }
         public ImageSource LargeImage { get => (ImageSource)largeImage; set => largeImage = value; }
         public ImageSource ToolTipImage { get => (ImageSource)toolTipImage; set => toolTipImage = value; }
@@ -80,7 +88,14 @@ namespace Autodesk.Revit.UI
         internal readonly List<PushButton> items = new List<PushButton>();
         internal PulldownButton(PulldownButtonData data, RibbonPanel panel) : base(data, panel) { }
         public override RibbonItemType ItemType => RibbonItemType.PulldownButton;
-        public PushButton AddPushButton(PushButtonData data) { var b = new PushButton(data, Panel); items.Add(b); return b; }
+        public PushButton AddPushButton(PushButtonData data)
+        {
+            var b = new PushButton(data, Panel);
+            b.m_RibbonItem.Id = $"CustomCtrl_%CustomCtrl_%CustomCtrl_%{Panel.TabName}%{Panel.Name}%{Name}%{data.Name}";
+            items.Add(b);
+            ((Autodesk.Windows.RibbonListButton)m_RibbonItem).Items.Add(b.m_RibbonItem);
+            return b;
+        }
         public IList<PushButton> GetItems() => items.ToList();
         public void AddSeparator() { }
     }
@@ -96,11 +111,17 @@ namespace Autodesk.Revit.UI
     public partial class RibbonPanel
     {
         internal readonly List<RibbonItem> items = new List<RibbonItem>();
-        internal RibbonPanel(string tab, string name) { TabName = tab; Name = name; Title = name; }
+        internal readonly Autodesk.Windows.RibbonPanel m_RibbonPanel = new Autodesk.Windows.RibbonPanel { Source = new Autodesk.Windows.RibbonPanelSource() };
+        internal RibbonPanel(string tab, string name)
+        {
+            TabName = tab; Name = name; Title = name;
+            m_RibbonPanel.Source.Id = $"CustomCtrl_%{tab}%{name}";
+            m_RibbonPanel.Source.Name = name;
+        }
         public string Name { get; }
-        public string Title { get; set; }
-        public bool Enabled { get; set; } = true;
-        public bool Visible { get; set; } = true;
+        public string Title { get => m_RibbonPanel.Source.Title; set => m_RibbonPanel.Source.Title = value; }
+        public bool Enabled { get => m_RibbonPanel.IsEnabled; set => m_RibbonPanel.IsEnabled = value; }
+        public bool Visible { get => m_RibbonPanel.IsVisible; set => m_RibbonPanel.IsVisible = value; }
         internal string TabName { get; }
 
         public RibbonItem AddItem(RibbonItemData data)
@@ -115,6 +136,7 @@ namespace Autodesk.Revit.UI
                 default: throw new NotSupportedException(data.GetType().Name);
             }
             items.Add(item);
+            m_RibbonPanel.Source.Items.Add(item.m_RibbonItem);
             return item;
         }
 
@@ -125,19 +147,25 @@ namespace Autodesk.Revit.UI
         public IList<RibbonItem> GetItems() => items.ToList();
     }
 
-    /// <summary>The stand-in's own: the tabs and panels that add-ins created.</summary>
+    /// <summary>The stand-in's own: the tabs and panels that add-ins created; each also stands on AdWindows' ribbon.</summary>
     internal static class Ribbon
     {
         internal const string AddInsTab = "Add-Ins";
         internal static readonly List<string> Tabs = new List<string>();
         internal static readonly List<RibbonPanel> Panels = new List<RibbonPanel>();
 
-        internal static void Clear() { Tabs.Clear(); Panels.Clear(); }
+        internal static void Clear()
+        {
+            Tabs.Clear(); Panels.Clear();
+            Autodesk.Windows.ComponentManager.Ribbon.Tabs.Clear();
+            Autodesk.Windows.ComponentManager.Ribbon.Tabs.Add(new Autodesk.Windows.RibbonTab { Id = AddInsTab, Name = AddInsTab, Title = AddInsTab });
+        }
 
         internal static void CreateTab(string tab)
         {
             if (Tabs.Contains(tab)) throw new Autodesk.Revit.Exceptions.ArgumentException($"The tab {tab} already exists.");
             Tabs.Add(tab);
+            Autodesk.Windows.ComponentManager.Ribbon.Tabs.Add(new Autodesk.Windows.RibbonTab { Id = tab, Name = tab, Title = tab });
         }
 
         internal static RibbonPanel CreatePanel(string tab, string panel)
@@ -146,6 +174,7 @@ namespace Autodesk.Revit.UI
             if (Panels.Any(p => p.TabName == tab && p.Name == panel)) throw new Autodesk.Revit.Exceptions.ArgumentException($"The panel {panel} already exists in the tab {tab}.");
             var result = new RibbonPanel(tab, panel);
             Panels.Add(result);
+            Autodesk.Windows.ComponentManager.Ribbon.FindTab(tab)?.Panels.Add(result.m_RibbonPanel);
             return result;
         }
 
@@ -155,13 +184,16 @@ namespace Autodesk.Revit.UI
             return Panels.Where(p => p.TabName == tab).ToList();
         }
 
-        /// <summary>The push button at "Tab/Panel/Button" (by name or text, also inside pulldown and split buttons).</summary>
+        /// <summary>The push button at "Tab/Panel/Button" (by name or text, also inside pulldown and split buttons),
+        /// where the panel stands now on AdWindows' ribbon (a removed panel has no buttons to press).</summary>
         internal static PushButton Find(string path)
         {
             var parts = path.Split('/');
             if (parts.Length != 3) return null;
             bool Is(RibbonItem i) => i.Name == parts[2] || i.ItemText == parts[2];
-            var items = Panels.Where(p => p.TabName == parts[0] && (p.Name == parts[1] || p.Title == parts[1])).SelectMany(p => p.items).ToList();
+            bool OnTab(RibbonPanel p) => p.m_RibbonPanel.Tab is Autodesk.Windows.RibbonTab t && (t.Id == parts[0] || t.Title == parts[0])
+                && Autodesk.Windows.ComponentManager.Ribbon.Tabs.Contains(t);
+            var items = Panels.Where(p => OnTab(p) && (p.Name == parts[1] || p.Title == parts[1])).SelectMany(p => p.items).ToList();
             return items.OfType<PushButton>().FirstOrDefault(Is)
                 ?? items.OfType<PulldownButton>().SelectMany(p => p.items).FirstOrDefault(Is)
                 ?? items.OfType<PulldownButton>().Where(Is).Select(p => p.items.FirstOrDefault()).FirstOrDefault();
