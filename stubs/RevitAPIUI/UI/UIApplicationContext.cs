@@ -1,5 +1,5 @@
-// Part of the stand-in for Autodesk Revit: the running session as add-ins reach it from anywhere (ribbon event
-// arguments, the UIApplication that a UIControlledApplication wraps), the active add-in and package loading.
+// Part of the stand-in for Autodesk Revit: the UIApplication that a UIControlledApplication wraps, the active add-in
+// and package loading.
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 
@@ -30,15 +30,5 @@ namespace Autodesk.Revit.UI
     internal static partial class UIHost
     {
         internal static readonly List<string> PackageContents = new List<string>();
-    }
-}
-
-namespace Autodesk.Revit.UI.Events
-{
-    public partial class RibbonItemEventArgs : RevitAPIEventArgs
-    {
-        public RibbonItemEventArgs() { }
-
-        public UIApplication Application => UIHost.UIApplication;
     }
 }
