@@ -155,7 +155,7 @@ namespace Autodesk.Revit.DB
     public partial class Reference
     {
         public Reference(Element element) { ElementId = element.Id; }
-        internal Reference(Reference parent, int index) { ElementId = parent.ElementId; Index = index; }
+        internal Reference(Reference parent, int index) { ElementId = parent.ElementId; Index = index; Type = parent.Type; GeometryId = parent.GeometryId; }
         public ElementId ElementId { get; }
         public ElementId LinkedElementId => ElementId.InvalidElementId;
         public XYZ GlobalPoint { get; internal set; }

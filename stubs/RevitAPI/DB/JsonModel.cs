@@ -61,6 +61,7 @@ namespace Autodesk.Revit.DB
                     ReadParameter(element, property.Name, property.Value);
             element.ReadEntities(json);
             element.ReadJson(json);
+            element.ReadGeometryJson(json);
             return element;
         }
 
@@ -125,6 +126,7 @@ namespace Autodesk.Revit.DB
             if (parameters.Count > 0) json["parameters"] = parameters;
             element.WriteEntities(json);
             element.WriteJson(json);
+            element.WriteGeometryJson(json);
             return json;
         }
     }

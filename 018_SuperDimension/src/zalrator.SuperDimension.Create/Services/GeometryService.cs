@@ -167,6 +167,30 @@ namespace zalrator.SuperDimension.Services
             return geometryElement;
         }
 
+        public IEnumerable<T> GetGeometry<T>(Element element, View? view = null) where T : GeometryObject
+        {
+            var geometries = new List<T>();
+            var geometryElement = GetGeometryElement(element, view);
+            if (geometryElement is null) return geometries;
+            foreach (var geometryObject in geometryElement)
+            {
+                if (geometryObject is T geometry)
+                    geometries.Add(geometry);
+                if (geometryObject is GeometryInstance geometryInstance)
+                    geometries.AddRange(geometryInstance.GetInstanceGeometry().OfType<T>());
+            }
+            return geometries;
+        }
+
+        public IEnumerable<T> GetInstanceGeometry<T>(Element element, View? view = null) where T : GeometryObject
+        {
+            var geometryElement = GetGeometryElement(element, view);
+            if (geometryElement is null) return new List<T>();
+            return geometryElement.OfType<GeometryInstance>()
+                .SelectMany(e => e.GetInstanceGeometry().OfType<T>())
+                .ToList();
+        }
+
         #endregion GeometryBase
 
         #region GeometryReference

@@ -102,7 +102,7 @@ namespace zalrator.SuperDimension.Revit.Commands.Private
         {
             bool isValid = false;
 
-            var line = curveService.NewModelLine(document, geometry.Origin, geometry.ReferenceDirection);
+            var line = curveService.NewModelLine(document, geometry.Origin, geometry.ReferenceDirection, 1);
 
             var newDim = dimensionService.CreateNewDimensionReferences(document, view, XYZ.Zero, geometry.ReferenceDirection,
             new Reference(line),

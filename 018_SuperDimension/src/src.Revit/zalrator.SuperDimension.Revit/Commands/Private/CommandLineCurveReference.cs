@@ -34,7 +34,7 @@ public class CommandLineCurveReference : IExternalCommand
         {
             transaction.Start("TransactionName");
 
-            var instanceReferences = instances.SelectMany(g => geometryService.GetGeometryFaces(g, view, showPoints: true));
+            var instanceReferences = instances.SelectMany(g => geometryService.GetGeometryFaces(g, view, onlySymbol: true));
             var mechanicalReferences = mechanicals.SelectMany(g => geometryService.GetGeometryLines(g, view, false));
             var geometries = geometryService.GroupGeometryBase(mechanicalReferences, instanceReferences);
 

@@ -35,8 +35,8 @@ public class CommandLineReferences : IExternalCommand
         {
             transaction.Start("TransactionName");
 
-            var gridReferences = grids.SelectMany(g => geometryService.GetGeometryLines(g, view, showPoints: false));
-            var instanceReferences = instances.SelectMany(g => geometryService.GetGeometryLines(g, view, showPoints: true));
+            var gridReferences = grids.SelectMany(g => geometryService.GetGeometryLines(g, view, onlySymbol: false));
+            var instanceReferences = instances.SelectMany(g => geometryService.GetGeometryLines(g, view, onlySymbol: true));
             var wallsReferences = walls.SelectMany(g => geometryService.GetGeometryFaces(g, view, false));
 
             System.Console.WriteLine(wallsReferences.Count());
