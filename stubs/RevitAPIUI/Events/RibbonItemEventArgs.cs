@@ -1,9 +1,10 @@
-// Part of the stand-in for Autodesk Revit: the event arguments of ribbon items; their Application is the running UIApplication.
+// Part of the stand-in for Autodesk Revit: the arguments of a ribbon item's event, which reach the running session.
 namespace Autodesk.Revit.UI.Events
 {
     public partial class RibbonItemEventArgs : RevitAPIEventArgs
     {
         public RibbonItemEventArgs() { }
+
         public UIApplication Application => UIHost.UIApplication;
     }
 }
