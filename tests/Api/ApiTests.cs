@@ -194,6 +194,32 @@ namespace zalrator.Tests.Api
             Assert.False(new ApiCommandDownload(assembly, null).ExecuteCommand("Unknown", new object[0], out exception));
         }
 
+        class SampleApp : IApp
+        {
+            public string App() => "zalrator.Sample";
+            public string AppVersion() => "1.0.0";
+        }
+
+        [Fact]
+        public void ServerMessagesShowAsBalloonsWithoutTagsAndDotsShowNothing()
+        {
+            var console = new StringWriter();
+            var previous = Console.Out;
+            Console.SetOut(console);
+            try
+            {
+                var commands = new[]
+                {
+                    new zalrator.Revit.Api.Models.ApiResponseCommand { Command = "Message", Parameters = new object[] { " New <b>version</b> ready ", "https://apps.example/sample" } },
+                    new zalrator.Revit.Api.Models.ApiResponseCommand { Command = "Message", Parameters = new object[] { ".." } },
+                    new zalrator.Revit.Api.Models.ApiResponseCommand { Command = "Download", Parameters = new object[] { "x" } },
+                };
+                CommandsResponseExtension.ExecuteAsync(commands, new ApiCommandMessage(new SampleApp())).Wait();
+            }
+            finally { Console.SetOut(previous); }
+            Assert.Equal("[Balloon] zalrator.Sample: New version ready https://apps.example/sample" + Environment.NewLine, console.ToString());
+        }
+
         [Fact]
         public void RevitApplicationGivesTheHostsApplicationsAndNoPreviewBypass()
         {
