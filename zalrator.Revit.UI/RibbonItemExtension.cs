@@ -30,6 +30,15 @@ namespace zalrator.Revit.UI
         }
 
         /// <summary>
+        /// Shows or hides the text of the item on the ribbon (the image stays).
+        /// </summary>
+        public static T SetShowText<T>(this T ribbonItem, bool showText) where T : RibbonItem
+        {
+            ribbonItem.GetRibbonItem().ShowText = showText;
+            return ribbonItem;
+        }
+
+        /// <summary>
         /// Sets the url that F1 opens on the item.
         /// </summary>
         public static T SetContextualHelp<T>(this T ribbonItem, string url) where T : RibbonItem

@@ -78,6 +78,8 @@ namespace Autodesk.Windows
         public object ToolTip { get; set; }
         public bool IsVisible { get; set; } = true;
         public bool IsEnabled { get; set; } = true;
+        public bool ShowText { get; set; } = true;
+        public bool AllowInToolBar { get; set; } = true;
 
         internal virtual RibbonItem Find(string id) => Id == id ? this : null;
     }
@@ -95,5 +97,13 @@ namespace Autodesk.Windows
 
     public partial class RibbonSplitButton : RibbonListButton
     {
+    }
+
+    /// <summary>A row of items standing as one item of a panel.</summary>
+    public partial class RibbonRowPanel : RibbonItem
+    {
+        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
+
+        internal override RibbonItem Find(string id) => base.Find(id) ?? Items.Select(i => i.Find(id)).FirstOrDefault(i => i != null);
     }
 }

@@ -70,7 +70,7 @@ namespace zalrator.Tests.RevitUI
         }
 
         [Fact]
-        public void RemovedPanelLeavesTheRibbonAndCanStandInAnotherTab()
+        public void RemovedPanelLeavesTheRibbonAndPanelsCanStandInAnotherTab()
         {
             using (var run = new HostRun())
             {
@@ -84,6 +84,12 @@ namespace zalrator.Tests.RevitUI
                 run.Host.UIControlledApplication.CreatePanel("Schedule", "Load");
                 "Schedule".GetRibbonTab().Panels.Add(awPanel);
                 Assert.Equal(Result.Succeeded, run.Host.Press("Schedule/Circuits/Rebalance", out _));
+
+                var modify = run.Host.UIControlledApplication.CreatePanel("WireInConduit.Circuit");
+                modify.RowLargeStackedItems(modify.CreatePushButton<RibbonCommand>("Move\rUp").SetShowText(false), modify.CreatePushButton<OtherCommand>("Move\rDown"));
+                modify.MoveToRibbonTab();
+                Assert.Equal(Result.Succeeded, run.Host.Press("Modify/WireInConduit.Circuit/Move\rDown", out _));
+                Assert.Equal(2, Assert.IsType<Autodesk.Windows.RibbonRowPanel>(Assert.Single(modify.GetRibbonPanel().Source.Items)).Items.Count);
             }
         }
 

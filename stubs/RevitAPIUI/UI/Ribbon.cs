@@ -151,6 +151,8 @@ namespace Autodesk.Revit.UI
     internal static class Ribbon
     {
         internal const string AddInsTab = "Add-Ins";
+        /// <summary>Revit's own tab that is always there (add-ins move panels into it).</summary>
+        internal const string ModifyTab = "Modify";
         internal static readonly List<string> Tabs = new List<string>();
         internal static readonly List<RibbonPanel> Panels = new List<RibbonPanel>();
 
@@ -158,6 +160,7 @@ namespace Autodesk.Revit.UI
         {
             Tabs.Clear(); Panels.Clear();
             Autodesk.Windows.ComponentManager.Ribbon.Tabs.Clear();
+            Autodesk.Windows.ComponentManager.Ribbon.Tabs.Add(new Autodesk.Windows.RibbonTab { Id = ModifyTab, Name = ModifyTab, Title = ModifyTab });
             Autodesk.Windows.ComponentManager.Ribbon.Tabs.Add(new Autodesk.Windows.RibbonTab { Id = AddInsTab, Name = AddInsTab, Title = AddInsTab });
         }
 
