@@ -78,7 +78,7 @@ namespace RevitHost
 
         void Start(AddInEntry addIn, Func<object, string> startup)
         {
-            UIHost.ActiveAddInId = Guid.TryParse(addIn.ClientId, out var clientId) ? new AddInId(clientId) : null;
+            UIHost.ActiveAddInId = Guid.TryParse(addIn.ClientId, out var clientId) ? new AddInId(clientId) { Name = addIn.Name } : null;
             try
             {
                 addIn.Instance = Activator.CreateInstance(FindType(addIn.Assembly, addIn.FullClassName), true);
@@ -186,6 +186,7 @@ namespace RevitHost
 
         void Try(AddInEntry addIn, Action action)
         {
+            UIHost.ActiveAddInId = Guid.TryParse(addIn.ClientId, out var clientId) ? new AddInId(clientId) { Name = addIn.Name } : null;
             try { action(); }
             catch (Exception e) { output.WriteLine($"Add-in {addIn.FullClassName} failed to shut down: {Unwrap(e).Message}"); }
         }

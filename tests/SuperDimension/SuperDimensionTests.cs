@@ -144,5 +144,19 @@ namespace zalrator.Tests.SuperDimension
                 Assert.True(dimensions[1].Curve is Line v && v.Direction.CrossProduct(XYZ.BasisY).IsZeroLength());
             }
         }
+        [Fact]
+        public void LoaderThatCannotLoadWpfUnderMonoIsReportedAndTheManifestCommandsStillRun()
+        {
+            using (var run = new HostRun("zalrator.SuperDimension.addin"))
+            {
+                run.Host.Startup();
+                // The loader lists the assembly's types, among them the WPF window MainView: Mono has no PresentationFramework.
+                Assert.Contains("Add-in zalrator.SuperDimension.App failed to start: ReflectionTypeLoadException", run.Output.ToString());
+                run.Model(Model);
+                run.Host.Select(new long[] { 6, 7 });
+                Assert.Equal(Result.Succeeded, run.Command(Commands + "CommandGrid"));
+                Assert.Single(new FilteredElementCollector(run.Host.ActiveDocument).OfClass(typeof(Dimension)));
+            }
+        }
     }
 }

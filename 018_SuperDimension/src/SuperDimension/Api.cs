@@ -9,12 +9,12 @@ namespace zalrator.SuperDimension
         /// <summary>
         /// Controller
         /// </summary>
-        public static Revit.Api.IApiController Controller { get; } = new Revit.Api.ApiController();
+        public static global::zalrator.Revit.Api.IApiController Controller { get; } = new global::zalrator.Revit.Api.ApiController();
 
         /// <summary>
         /// FileService
         /// </summary>
-        public static Revit.Api.Services.IFileService FileService => Controller.GetFileService();
+        public static global::zalrator.Revit.Api.Services.IFileService FileService => Controller.GetFileService();
         private static bool IsInDevelop()
         {
             try
@@ -24,8 +24,8 @@ namespace zalrator.SuperDimension
             catch { }
             return false;
         }
-        private static bool IsPreviewReleaseNotLoggedIn => Revit.Api.Revit.RevitApplicationPreview.IsPreviewReleaseNotLoggedIn();
-        private static bool IsAppPreReleaseVersion => Revit.Api.AssemblyExtension.GetSemanticVersion(typeof(Api).Assembly) != Revit.Api.AssemblyExtension.GetVersion(typeof(Api).Assembly);
+        private static bool IsPreviewReleaseNotLoggedIn => global::zalrator.Revit.Api.Revit.RevitApplicationPreview.IsPreviewReleaseNotLoggedIn();
+        private static bool IsAppPreReleaseVersion => global::zalrator.Revit.Api.AssemblyExtension.GetSemanticVersion(typeof(Api).Assembly) != global::zalrator.Revit.Api.AssemblyExtension.GetVersion(typeof(Api).Assembly);
 
         /// <summary>
         /// CheckIsNotFull
@@ -65,12 +65,12 @@ namespace zalrator.SuperDimension
         /// <summary>
         /// App
         /// </summary>
-        public static string App => Revit.Api.AssemblyExtension.GetApp(typeof(Api).Assembly);
+        public static string App => global::zalrator.Revit.Api.AssemblyExtension.GetApp(typeof(Api).Assembly);
 
         /// <summary>
         /// Version
         /// </summary>
-        public static string Version => Revit.Api.AssemblyExtension.GetSemanticVersion(typeof(Api).Assembly);
+        public static string Version => global::zalrator.Revit.Api.AssemblyExtension.GetSemanticVersion(typeof(Api).Assembly);
 
         /// <summary>
         /// App and Version
