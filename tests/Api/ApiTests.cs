@@ -7,7 +7,6 @@ using System.Net.Http;
 using System.Reflection;
 using System.Reflection.Emit;
 using System.Text;
-using System.Threading;
 using System.Threading.Tasks;
 using zalrator.Revit.Api;
 using zalrator.Revit.Api.Commands;
@@ -138,12 +137,9 @@ namespace zalrator.Tests.Api
             Assert.Equal("denied", error.InnerException.Message);
         }
 
-        [Fact]
-        public void BundleServiceDownloadsTheZipWithProgress()
+        /// <summary>Serves the bytes once on 127.0.0.1; returns the address.</summary>
+        static string ServeFile(byte[] bytes, string name)
         {
-            var bundle = Path.Combine(TempFolder(), "App.bundle");
-            Directory.CreateDirectory(bundle);
-            var bytes = File.ReadAllBytes(Zip(Path.GetDirectoryName(bundle), ("App.bundle/PackageContents.xml", "package"), ("App.bundle/Contents/App.addin", "downloaded")));
             var port = new Random().Next(20000, 40000);
             var listener = new HttpListener();
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");
@@ -154,22 +150,59 @@ namespace zalrator.Tests.Api
                 context.Response.ContentLength64 = bytes.Length;
                 context.Response.OutputStream.Write(bytes, 0, bytes.Length);
                 context.Response.Close();
+                listener.Stop();
             });
+            return $"http://127.0.0.1:{port}/{name}";
+        }
+
+        [Fact]
+        public void BundleServiceDownloadsTheZipWithProgressBeforeItReturns()
+        {
+            var bundle = Path.Combine(TempFolder(), "App.bundle");
+            Directory.CreateDirectory(bundle);
+            var bytes = File.ReadAllBytes(Zip(Path.GetDirectoryName(bundle), ("App.bundle/PackageContents.xml", "package"), ("App.bundle/Contents/App.addin", "downloaded")));
 
             var service = new BundleService(bundle);
-            var done = new ManualResetEventSlim();
             var progress = 0;
             Exception exception = null;
             service.DownloadProgressChanged += p => progress = p;
-            service.DownloadFileCompleted += done.Set;
-            service.DownloadFileException += e => { exception = e; done.Set(); };
-            Assert.True(service.Download($"http://127.0.0.1:{port}/App.bundle.zip"));
-            Assert.True(done.Wait(10000));
-            listener.Stop();
+            service.DownloadFileException += e => exception = e;
+            Assert.True(service.Download(ServeFile(bytes, "App.bundle.zip")));
 
             Assert.Null(exception);
             Assert.Equal(100, progress);
             Assert.Equal("downloaded", File.ReadAllText(Path.Combine(bundle, "Contents", "App.addin")));
+        }
+
+        class QueuedRevit : IAppRevit
+        {
+            public Action<Autodesk.Revit.UI.UIApplication> Action;
+            public void InvokeRevit(Action<Autodesk.Revit.UI.UIApplication> action) => Action = action;
+        }
+
+        [Fact]
+        public void LoadPackageContentsDownloadsTheBundleAndLoadsItInRevit()
+        {
+            var bytes = File.ReadAllBytes(Zip(Directory.CreateDirectory(TempFolder()).FullName, ("Tool.bundle/PackageContents.xml", "<ApplicationPackage />")));
+            var revit = new QueuedRevit();
+            new RevitLoadPackageContents(revit).DownloadAndLoadPackageContents(ServeFile(bytes, "Tool.bundle.zip"));
+            Assert.NotNull(revit.Action);
+
+            var console = new StringWriter();
+            var previous = Console.Out;
+            Console.SetOut(console);
+            Debugger.On();
+            try
+            {
+                using (var run = new HostRun()) revit.Action(run.Host.UIApplication);
+            }
+            finally { Debugger.Off(); Console.SetOut(previous); }
+            var file = console.ToString().Split(new[] { "LoadPackageContents: " }, StringSplitOptions.None)[1].Trim();
+            Assert.EndsWith(Path.Combine("Tool.bundle", "PackageContents.xml"), file);
+            Assert.Equal("<ApplicationPackage />", File.ReadAllText(file));
+
+            Assert.Throws<FileNotFoundException>(() => new RevitLoadPackageContents(revit).DownloadAndLoadPackageContents(
+                ServeFile(File.ReadAllBytes(Zip(Directory.CreateDirectory(TempFolder()).FullName, ("Other.bundle/readme.txt", "no package"))), "Other.bundle.zip")));
         }
 
         [Fact]

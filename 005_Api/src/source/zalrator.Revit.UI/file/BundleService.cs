@@ -120,7 +120,7 @@ namespace zalrator.Revit.Api.Services
                     catch (Exception ex) { DownloadFileException?.Invoke(ex); }
                     return true;
                 }
-                DownloadFile(path, address);
+                DownloadFile(path, address).Wait();
                 return true;
             }
             return false;
