@@ -142,6 +142,13 @@ namespace zalrator.Tests.SuperDimension
                 Assert.All(dimensions, d => Assert.Equal(type.Id, d.GetTypeId()));
                 Assert.True(dimensions[0].Curve is Line h && h.Direction.CrossProduct(XYZ.BasisX).IsZeroLength());
                 Assert.True(dimensions[1].Curve is Line v && v.Direction.CrossProduct(XYZ.BasisY).IsZeroLength());
+
+                // No type chosen (the window then closes): nothing is dimensioned.
+                RevitTaskDimension.SetDimensionType(null);
+                var none = RevitTaskDimension.ExecuteHorizontal();
+                run.Host.Idle();
+                Assert.False(none.Result);
+                Assert.Equal(2, new FilteredElementCollector(run.Host.ActiveDocument).OfClass(typeof(Dimension)).GetElementCount());
             }
         }
         [Fact]
