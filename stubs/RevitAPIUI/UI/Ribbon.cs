@@ -46,6 +46,7 @@ namespace Autodesk.Revit.UI
 
     public abstract partial class RibbonItem
     {
+        /// <summary>The item on AdWindows' ribbon; add-ins reach it by reflection through getRibbonItem.</summary>
         internal readonly Autodesk.Windows.RibbonItem m_RibbonItem;
         protected RibbonItem(RibbonItemData data, RibbonPanel panel)
         {
@@ -111,6 +112,7 @@ namespace Autodesk.Revit.UI
     public partial class RibbonPanel
     {
         internal readonly List<RibbonItem> items = new List<RibbonItem>();
+        /// <summary>The panel on AdWindows' ribbon; add-ins reach it by reflection through this field's name.</summary>
         internal readonly Autodesk.Windows.RibbonPanel m_RibbonPanel = new Autodesk.Windows.RibbonPanel { Source = new Autodesk.Windows.RibbonPanelSource() };
         internal RibbonPanel(string tab, string name)
         {
