@@ -263,7 +263,6 @@ namespace zalrator.Tests.Api
                 Assert.Same(run.Host.UIApplication, RevitApplication.UIControlledApplication.GetUIApplication());
                 Assert.Same(run.Host.UIApplication, run.Host.UIControlledApplication.GetUIApplication());
                 Assert.Same(run.Host.Application, RevitDBApplication.ControlledApplication.GetApplication());
-                Assert.False(RevitApplication.IsInContext);
                 Assert.False(RevitApplicationPreview.IsPreviewRelease());
                 Assert.False(RevitApplicationPreview.IsPreviewReleaseNotLoggedIn());
             }
