@@ -84,7 +84,7 @@ namespace Autodesk.Revit.DB
             return element;
         }
 
-        internal T Create<T>(T element) where T : Element { EnsureModifiable(); return AddElement(element); }
+        internal T CreateElement<T>(T element) where T : Element { EnsureModifiable(); return AddElement(element); }
 
         void Remove(Element element)
         {

@@ -38,6 +38,7 @@ namespace Autodesk.Revit.DB
         OST_Sprinklers,
         OST_SwitchSystem,
         OST_TelephoneDevices,
+        OST_ConduitStandards,
     }
 
     public enum BuiltInParameter
@@ -155,6 +156,26 @@ namespace Autodesk.Revit.DB
         RBS_CONDUCTOR_SHARED_GROUND_PARAM,
         RBS_CONDUCTOR_SHARED_NEUTRAL_PARAM,
         RBS_CONDUCTOR_TEMPERATURE_RATING_TYPE_PARAM,
+        RBS_CABLETRAY_HEIGHT_PARAM,
+        RBS_CABLETRAY_WIDTH_PARAM,
+        RBS_CONDUIT_DIAMETER_PARAM,
+        RBS_CONDUIT_STANDARD_TYPE_PARAM,
+        CONDUIT_STANDARD_PARAM,
+        RBS_CONDUIT_STANDARD_PARAM,
+        CONDUIT_CABLE_TRAY_SIZE_TYPE,
+        CURVE_ELEM_LENGTH,
+        CABLETRAYCONDUIT_LENGTH_PARAM,
+        RBS_CURVETYPE_DEFAULT_ELBOW_PARAM,
+        RBS_CURVETYPE_DEFAULT_UNION_PARAM,
+        RBS_CURVETYPE_DEFAULT_TRANSITION_PARAM,
+        RBS_CURVETYPE_DEFAULT_TEE_PARAM,
+        CONNECTOR_RADIUS,
+        CONNECTOR_DIAMETER,
+        CONNECTOR_WIDTH,
+        CONNECTOR_HEIGHT,
+        RBS_CALCULATED_SIZE,
+        SYMBOL_ID_PARAM,
+        FAMILY_FEATURE_HOSTED_FLAG,
     }
 
     public enum StorageType { None, Integer, Double, String, ElementId }

@@ -80,7 +80,7 @@ namespace Autodesk.Revit.DB
 
     public partial class Line : Curve
     {
-        readonly XYZ start, end;
+        XYZ start, end;
         Line(XYZ start, XYZ end, bool bound) { this.start = start; this.end = end; IsBound = bound; }
 
         public static Line CreateBound(XYZ endpoint1, XYZ endpoint2)

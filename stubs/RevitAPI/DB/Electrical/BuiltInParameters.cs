@@ -10,6 +10,8 @@ namespace Autodesk.Revit.DB
             new[] { BuiltInParameter.RBS_ELEC_WIRE_TEMPERATURE_PARAM, BuiltInParameter.RBS_CONDUCTOR_TEMPERATURE_RATING_TYPE_PARAM, BuiltInParameter.RBS_WIRE_TEMPERATURE_RATING_PARAM },
             new[] { BuiltInParameter.RBS_ELEC_WIRE_INSULATION_LEVEL_PARA, BuiltInParameter.RBS_CONDUCTOR_INSULATION_TYPE_PARAM, BuiltInParameter.RBS_WIRE_INSULATION_PARAM },
             new[] { BuiltInParameter.RBS_ELEC_WIRE_CONDUCTOR_NAME_OF_SIZE_PARAM, BuiltInParameter.RBS_CONDUCTOR_MAXIMUM_SIZE, BuiltInParameter.RBS_WIRE_MAX_CONDUCTOR_SIZE_PARAM },
+            new[] { BuiltInParameter.RBS_CONDUIT_STANDARD_TYPE_PARAM, BuiltInParameter.CONDUIT_STANDARD_PARAM, BuiltInParameter.RBS_CONDUIT_STANDARD_PARAM, BuiltInParameter.CONDUIT_CABLE_TRAY_SIZE_TYPE },
+            new[] { BuiltInParameter.CURVE_ELEM_LENGTH, BuiltInParameter.CABLETRAYCONDUIT_LENGTH_PARAM },
         };
 
         /// <summary>Whether two built-in parameters name the same value.</summary>

@@ -95,7 +95,7 @@ namespace Autodesk.Revit.DB.Electrical
         public static ElectricalSystem Create(Document document, IList<ElementId> electricalComponents, ElectricalSystemType electricalSystemType)
         {
             document.EnsureModifiable();
-            var system = document.Create(new ElectricalSystem { SystemType = electricalSystemType, Category = Category.Of(BuiltInCategory.OST_ElectricalCircuit) });
+            var system = document.CreateElement(new ElectricalSystem { SystemType = electricalSystemType, Category = Category.Of(BuiltInCategory.OST_ElectricalCircuit) });
             system.memberIds.AddRange(electricalComponents);
             system.Name = $"<{system.Id}>";
             return system;

@@ -73,7 +73,7 @@ namespace Autodesk.Revit.DB.Electrical
         public TemperatureRatingType AddTemperatureRatingType(string name, TemperatureRatingType baseTemperatureRatingType)
         {
             Document.EnsureModifiable();
-            var rating = Document.Create(new TemperatureRatingType { Name = name, MaterialTypeId = Id });
+            var rating = Document.CreateElement(new TemperatureRatingType { Name = name, MaterialTypeId = Id });
             if (baseTemperatureRatingType != null)
             {
                 rating.wireSizes.AddRange(baseTemperatureRatingType.wireSizes);
@@ -161,7 +161,7 @@ namespace Autodesk.Revit.DB.Electrical
         public InsulationType AddInsulationType(string name)
         {
             Document.EnsureModifiable();
-            return Document.Create(new InsulationType { Name = name, TemperatureRatingId = Id });
+            return Document.CreateElement(new InsulationType { Name = name, TemperatureRatingId = Id });
         }
 
         public void RemoveInsulationType(InsulationType insulationType) => Document.Delete(insulationType.Id);
@@ -252,7 +252,7 @@ namespace Autodesk.Revit.DB.Electrical
         public WireMaterialType AddWireMaterialType(string name, WireMaterialType baseMaterial)
         {
             Document.EnsureModifiable();
-            var material = Document.Create(new WireMaterialType { Name = name });
+            var material = Document.CreateElement(new WireMaterialType { Name = name });
             if (baseMaterial != null)
             {
                 material.groundConductorSizes.AddRange(baseMaterial.groundConductorSizes);
@@ -267,7 +267,7 @@ namespace Autodesk.Revit.DB.Electrical
         public WireType AddWireType(string name, WireMaterialType materialType, TemperatureRatingType temperatureRating, InsulationType insulation, WireSize maxSize, double neutralMultiplier, bool neutralRequired, NeutralMode neutralMode, WireConduitType conduit)
         {
             Document.EnsureModifiable();
-            var wireType = Document.Create(new WireType { Name = name, Category = Category.Of(BuiltInCategory.OST_Wire) });
+            var wireType = Document.CreateElement(new WireType { Name = name, Category = Category.Of(BuiltInCategory.OST_Wire) });
             wireType.WireMaterial = materialType;
             wireType.TemperatureRating = temperatureRating;
             wireType.Insulation = insulation;

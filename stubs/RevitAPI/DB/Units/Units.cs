@@ -27,6 +27,7 @@ namespace Autodesk.Revit.DB
             [SpecTypeId.Number] = new[] { U(UnitTypeId.General, 1), U(UnitTypeId.Fixed, 1) },
             [SpecTypeId.Length] = lengths,
             [SpecTypeId.WireDiameter] = lengths,
+            [SpecTypeId.ConduitSize] = lengths,
             [SpecTypeId.Current] = new[] { U(UnitTypeId.Amperes, 1, SymbolTypeId.Ampere), U(UnitTypeId.Kiloamperes, 0.001, SymbolTypeId.KA), U(UnitTypeId.Milliamperes, 1000, SymbolTypeId.MA) },
             [SpecTypeId.ElectricalPotential] = new[] { U(UnitTypeId.Volts, 1, SymbolTypeId.Volt), U(UnitTypeId.Kilovolts, 0.001, SymbolTypeId.KV) },
         };
@@ -42,6 +43,7 @@ namespace Autodesk.Revit.DB
         {
             if (spec == SpecTypeId.Length) return new FormatOptions(UnitTypeId.Millimeters) { Accuracy = 1 };
             if (spec == SpecTypeId.WireDiameter) return new FormatOptions(UnitTypeId.Millimeters, SymbolTypeId.Mm) { Accuracy = 0.01 };
+            if (spec == SpecTypeId.ConduitSize) return new FormatOptions(UnitTypeId.Millimeters, SymbolTypeId.Mm) { Accuracy = 1 };
             if (spec == SpecTypeId.Current) return new FormatOptions(UnitTypeId.Amperes, SymbolTypeId.Ampere) { Accuracy = 0.01 };
             if (spec == SpecTypeId.ElectricalPotential) return new FormatOptions(UnitTypeId.Volts, SymbolTypeId.Volt) { Accuracy = 1 };
             return new FormatOptions(UnitTypeId.General) { Accuracy = 0.01 };

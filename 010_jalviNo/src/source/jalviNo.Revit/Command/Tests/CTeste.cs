@@ -2,7 +2,6 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using jalviNo.Services;
-using jalviNo.Tests.Services;
 
 namespace jalviNo.Revit.Command
 {
