@@ -48,6 +48,7 @@ namespace Autodesk.Revit.DB
         ALL_MODEL_MARK,
         ALL_MODEL_TYPE_NAME,
         ELEM_TYPE_PARAM,
+        SYMBOL_ID_PARAM,
         SYMBOL_NAME_PARAM,
         ELEM_FAMILY_PARAM,
         ELEM_FAMILY_AND_TYPE_PARAM,
@@ -174,7 +175,6 @@ namespace Autodesk.Revit.DB
         CONNECTOR_WIDTH,
         CONNECTOR_HEIGHT,
         RBS_CALCULATED_SIZE,
-        SYMBOL_ID_PARAM,
         FAMILY_FEATURE_HOSTED_FLAG,
     }
 

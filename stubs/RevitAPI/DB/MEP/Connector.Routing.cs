@@ -142,13 +142,4 @@ namespace Autodesk.Revit.DB
             }
         }
     }
-
-    public abstract partial class ParameterValue { }
-
-    public partial class DoubleParameterValue : ParameterValue
-    {
-        public DoubleParameterValue() { }
-        public DoubleParameterValue(double value) { Value = value; }
-        public double Value { get; set; }
-    }
 }

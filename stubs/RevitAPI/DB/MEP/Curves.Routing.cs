@@ -1,5 +1,5 @@
 // Part of the stand-in for Autodesk Revit: what MEP routing asks of curves: points along a curve, projection of a point,
-// end parameters, bounding a copy of a curve between two parameters; family parameters as elements.
+// end parameters, bounding a copy of a curve between two parameters.
 using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB
@@ -47,18 +47,5 @@ namespace Autodesk.Revit.DB
         public XYZ XYZPoint { get; internal set; }
         public double Parameter { get; internal set; }
         public double Distance { get; internal set; }
-    }
-
-    /// <summary>A family parameter or project parameter as an element: its definition is found on elements by name.</summary>
-    public partial class ParameterElement : Element
-    {
-        internal InternalDefinition Definition { get; set; }
-
-        public InternalDefinition GetDefinition()
-        {
-            if (Definition == null) Definition = new InternalDefinition { Name = Name };
-            Definition.Id = Id;
-            return Definition;
-        }
     }
 }
