@@ -83,20 +83,3 @@ namespace Autodesk.Revit.DB
         }
     }
 }
-
-namespace Autodesk.Revit.Creation
-{
-    public partial class Document
-    {
-        readonly DB.Document document;
-        internal Document(DB.Document document) { this.document = document; }
-    }
-}
-
-namespace Autodesk.Revit.DB
-{
-    public partial class Document
-    {
-        public Creation.Document Create => new Creation.Document(this);
-    }
-}
