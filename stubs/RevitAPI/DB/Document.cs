@@ -85,7 +85,10 @@ namespace Autodesk.Revit.DB
             return element;
         }
 
-        internal T Create<T>(T element) where T : Element { EnsureModifiable(); return AddElement(element); }
+        internal T Create<T>(T element) where T : Element { EnsureModifiable(); AddElement(element); Created(element); return element; }
+
+        /// <summary>Hook of the parts of the stand-in that act on a new element (bound parameters).</summary>
+        partial void Created(Element element);
 
         void Remove(Element element)
         {

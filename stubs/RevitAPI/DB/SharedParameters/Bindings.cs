@@ -150,6 +150,14 @@ namespace Autodesk.Revit.DB
         BindingMap bindings;
 
         public BindingMap ParameterBindings => bindings ?? (bindings = new BindingMap(this));
+
+        /// <summary>A new element gets the parameters bound to its category.</summary>
+        partial void Created(Element element)
+        {
+            if (element.Category == null) return;
+            foreach (var item in ParameterBindings.items.Where(i => i.Key.IsValidObject && i.Value.Categories.Contains(element.Category) && (element is ElementType) == (i.Value is TypeBinding)).ToList())
+                item.Key.AddTo(element);
+        }
     }
 }
 
