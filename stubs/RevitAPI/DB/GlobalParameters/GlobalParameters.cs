@@ -61,7 +61,7 @@ namespace Autodesk.Revit.DB
             if (!GlobalParametersManager.IsUniqueName(document, name)) throw new Exceptions.ArgumentException($"A global parameter {name} already exists.");
             var element = new GlobalParameter { Definition = new InternalDefinition { Name = name, DataType = specTypeId } };
             element.Value = ParameterValue.Of(StorageOf(specTypeId), null).Raw;
-            document.Create(element);
+            document.CreateElement(element);
             element.Definition.Id = element.Id;
             return element;
         }

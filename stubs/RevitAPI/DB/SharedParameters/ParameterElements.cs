@@ -65,7 +65,7 @@ namespace Autodesk.Revit.DB
         {
             var element = new SharedParameterElement { GuidValue = definition.GUID };
             element.Definition = new InternalDefinition { Name = definition.Name, DataType = definition.GetDataType() };
-            document.Create(element);
+            document.CreateElement(element);
             element.Definition.Id = element.Id;
             return element;
         }
