@@ -156,6 +156,15 @@ namespace Autodesk.Revit.DB
         RBS_CONDUCTOR_SHARED_GROUND_PARAM,
         RBS_CONDUCTOR_SHARED_NEUTRAL_PARAM,
         RBS_CONDUCTOR_TEMPERATURE_RATING_TYPE_PARAM,
+        RBS_CABLETRAY_HEIGHT_PARAM,
+        RBS_CABLETRAY_WIDTH_PARAM,
+        RBS_CONDUIT_DIAMETER_PARAM,
+        ELEM_HOST_PARAM,
+        FAMILY_CONTENT_PART_TYPE,
+        RBS_ELEC_CIRCUIT_SWITCH_ID,
+        RBS_ELEC_PANEL_WIRE_SWITCH_ID,
+        // the switch id: the code also names it by its value, (BuiltInParameter)(-1140110)
+        RBS_ELEC_SWITCH_ID_PARAM = -1140110,
     }
 
     public enum StorageType { None, Integer, Double, String, ElementId }

@@ -1,8 +1,5 @@
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Electrical;
-using Autodesk.Revit.DB.Mechanical;
-using Autodesk.Revit.DB.Plumbing;
 using zalrator.WireInConduit.Extensions;
 using zalrator.WireInConduit.Extensions.Electricals;
 using System;
@@ -298,6 +295,23 @@ namespace zalrator.WireInConduit
         public void ClearPenaltyTemp()
         {
             penaltyTemp = 0;
+        }
+
+        public void AddPenalty(double value)
+        {
+            if (CanPenalty())
+            {
+                penalty += value;
+            }
+        }
+
+        public List<Element> FindNearElementsNotUsed()
+        {
+            var element = elementXYZ.Element;
+            var used = GetNeighbourElementIds();
+            return ElementsIntersectsBoundingBox(element.Document, element, BuiltInCategory.OST_Conduit)
+                .Concat(ElementsIntersectsBoundingBox(element.Document, element, BuiltInCategory.OST_CableTray))
+                .Where(e => e.Id != element.Id && !used.Contains(e.Id)).ToList();
         }
 
         public bool CanPenalty()

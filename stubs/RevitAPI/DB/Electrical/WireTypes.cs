@@ -282,27 +282,21 @@ namespace Autodesk.Revit.DB
 {
     public partial class Settings
     {
-        readonly Document document;
-        internal Settings(Document document) { this.document = document; }
+        internal Document Document { get; set; }
 
         /// <summary>The document's one electrical setting element (made on first use when the model has none).</summary>
         public Electrical.ElectricalSetting ElectricalSetting
         {
             get
             {
-                var setting = document.Elements.OfType<Electrical.ElectricalSetting>().FirstOrDefault();
+                var setting = Document.Elements.OfType<Electrical.ElectricalSetting>().FirstOrDefault();
                 if (setting != null) return setting;
-                var loading = document.Loading;
-                document.Loading = true;
-                setting = document.AddElement(new Electrical.ElectricalSetting { Name = "Electrical Settings" });
-                document.Loading = loading;
+                var loading = Document.Loading;
+                Document.Loading = true;
+                setting = Document.AddElement(new Electrical.ElectricalSetting { Name = "Electrical Settings" });
+                Document.Loading = loading;
                 return setting;
             }
         }
-    }
-
-    public partial class Document
-    {
-        public Settings Settings => new Settings(this);
     }
 }

@@ -152,7 +152,7 @@ namespace Autodesk.Revit.DB
         Settings settings;
 
         public BindingMap ParameterBindings => bindings ?? (bindings = new BindingMap(this));
-        public Settings Settings => settings ?? (settings = new Settings());
+        public Settings Settings => settings ?? (settings = new Settings { Document = this });
     }
 }
 

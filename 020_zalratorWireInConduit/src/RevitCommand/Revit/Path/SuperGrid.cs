@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using zalrator.Revit.Mvvm;
 using zalrator.WireInConduit.Extensions;
-using zalrator.WireInConduit.Revit.Mvvm.ViewModels;
 using zalrator.WireInConduit.Revit.Services;
 using System;
 using System.Collections.Generic;

@@ -5,7 +5,7 @@ namespace zalrator.WireInConduit.Extensions
     /// <summary>
     /// Set built-in parameters and compare names of elements
     /// </summary>
-    public static class UtilElementParameter
+    public static class UtilParameter
     {
         public static bool SetParameter(this Element element, BuiltInParameter builtInParameter, ElementId value)
         {

@@ -1,0 +1,41 @@
+using System.Collections.Generic;
+using System.Text;
+
+namespace Resources
+{
+    /// <summary>
+    /// The data of the string table: the texts that 023 moved out of its code (Text0..Text374 decode them from
+    /// <see cref="EncodedBytes"/>), and the named texts
+    /// </summary>
+    internal partial class StringTable
+    {
+        /// <summary>
+        /// Texts by index, taken from the literals of the twins in 020, 021 and 025, else from what the caller needs
+        /// </summary>
+        private static readonly Dictionary<int, string> Texts = new Dictionary<int, string>
+        {
+            [29] = ")",
+            [30] = " ",
+            [115] = " (",
+            [309] = ", ",
+        };
+
+        /// <summary>
+        /// Number of the texts and length of their encoded data, as Text0..Text374 read them (texts not listed stay unknown)
+        /// </summary>
+        private const int Count = 375;
+        private const int Length = 7834;
+
+        static StringTable()
+        {
+            CachedStrings = new string[Count];
+            EncodedBytes = new byte[Length];
+            foreach (var text in Texts)
+                CachedStrings[text.Key] = text.Value;
+        }
+
+        public static string NumberFormat() => "0.###";
+
+        public static string ElementArgumentName() => "element";
+    }
+}
