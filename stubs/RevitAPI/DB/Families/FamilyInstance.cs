@@ -1,6 +1,6 @@
 // Part of the stand-in for Autodesk Revit: families, family types and family instances (with their MEP model).
 // JSON: {"class":"Family","name":"Panel"}, {"class":"FamilySymbol","name":"400A","family":id},
-//       {"class":"FamilyInstance","type":symbolId,"host":id,"superComponent":id,"box":[[min],[max]],"connectors":[...]}
+//       {"class":"FamilyInstance","type":symbolId,"host":id,"superComponent":id,"connectors":[...]}
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -34,7 +34,6 @@ namespace Autodesk.Revit.DB
     {
         internal ElementId hostId = ElementId.InvalidElementId, superComponentId = ElementId.InvalidElementId;
         MEPModel mepModel;
-        internal BoundingBoxXYZ box;
 
         public FamilySymbol Symbol => Document?.GetElement(TypeId) as FamilySymbol;
         public Element Host => Document?.GetElement(hostId);
@@ -47,7 +46,6 @@ namespace Autodesk.Revit.DB
             if (json["host"] != null) hostId = new ElementId((long)json["host"]);
             if (hostId != ElementId.InvalidElementId && get_Parameter(BuiltInParameter.ELEM_HOST_PARAM) == null) AddParameter(nameof(BuiltInParameter.ELEM_HOST_PARAM), StorageType.ElementId, hostId).IsReadOnly = true;
             if (json["superComponent"] != null) superComponentId = new ElementId((long)json["superComponent"]);
-            if (json["box"] is JArray box) this.box = new BoundingBoxXYZ { Min = JsonModel.ReadXYZ((JArray)box[0]), Max = JsonModel.ReadXYZ((JArray)box[1]) };
             Connectors.Read(this, json);
         }
 
@@ -55,7 +53,6 @@ namespace Autodesk.Revit.DB
         {
             if (hostId != ElementId.InvalidElementId) json["host"] = hostId.Value;
             if (superComponentId != ElementId.InvalidElementId) json["superComponent"] = superComponentId.Value;
-            if (box != null) json["box"] = new JArray(JsonModel.WriteXYZ(box.Min), JsonModel.WriteXYZ(box.Max));
             Connectors.Write(this, json);
         }
     }

@@ -8,31 +8,6 @@ namespace Autodesk.Revit.DB
 {
     public partial class Element
     {
-        /// <summary>A family instance's model box, else a box around the location: half a foot around a point, the
-        /// curve's ends widened by half the size of an MEP curve.</summary>
-        public BoundingBoxXYZ get_BoundingBox(View view)
-        {
-            if (this is FamilyInstance instance && instance.box != null) return new BoundingBoxXYZ { Min = instance.box.Min, Max = instance.box.Max };
-            if (Location is LocationPoint point)
-            {
-                var half = new XYZ(0.5, 0.5, 0.5);
-                return new BoundingBoxXYZ { Min = point.Point - half, Max = point.Point + half };
-            }
-            if (Location is LocationCurve curve)
-            {
-                var a = curve.Curve.GetEndPoint(0);
-                var b = curve.Curve.GetEndPoint(1);
-                var mep = this as MEPCurve;
-                var r = mep == null ? 0 : Math.Max(mep.Diameter, Math.Max(mep.Width, mep.Height)) / 2;
-                return new BoundingBoxXYZ
-                {
-                    Min = new XYZ(Math.Min(a.X, b.X) - r, Math.Min(a.Y, b.Y) - r, Math.Min(a.Z, b.Z) - r),
-                    Max = new XYZ(Math.Max(a.X, b.X) + r, Math.Max(a.Y, b.Y) + r, Math.Max(a.Z, b.Z) + r),
-                };
-            }
-            return null;
-        }
-
         /// <summary>Family instances hosted by this element or nested in it, and the instances of a type.</summary>
         public IList<ElementId> GetDependentElements(ElementFilter filter)
         {
@@ -44,9 +19,6 @@ namespace Autodesk.Revit.DB
 
     public partial class Outline
     {
-        public Outline(XYZ minimumPoint, XYZ maximumPoint) { MinimumPoint = minimumPoint; MaximumPoint = maximumPoint; }
-        public XYZ MinimumPoint { get; set; }
-        public XYZ MaximumPoint { get; set; }
         public bool IsEmpty => MinimumPoint.X > MaximumPoint.X || MinimumPoint.Y > MaximumPoint.Y || MinimumPoint.Z > MaximumPoint.Z;
 
         public bool Intersects(Outline other, double tolerance) =>
