@@ -12,7 +12,7 @@ namespace Autodesk.Revit.DB
 {
     public enum Domain { DomainUndefined, DomainHvac, DomainElectrical, DomainPiping, DomainCableTrayConduit }
 
-    public enum ConnectorType { Invalid = 0, End = 1, Curve = 2, Physical = 19, Logical = 64, Reference = 128, NodeReference = 256 }
+    public enum ConnectorType { Invalid = 0, End = 1, Curve = 2, Physical = 19, Logical = 64, Reference = 128, NodeReference = 256, MasterSurface = 512 }
 
     public partial class Connector
     {
@@ -185,6 +185,7 @@ namespace Autodesk.Revit.DB
                 if (c["domain"] != null) connector.Domain = (Domain)System.Enum.Parse(typeof(Domain), (string)c["domain"]);
                 if (c["type"] != null) connector.ConnectorType = (ConnectorType)System.Enum.Parse(typeof(ConnectorType), (string)c["type"]);
                 foreach (JArray r in c["refs"] ?? new JArray()) connector.refs.Add((new ElementId((long)r[0]), (int)r[1]));
+                connector.ReadJson(c);
                 list.Add(connector);
             }
         }
@@ -193,13 +194,13 @@ namespace Autodesk.Revit.DB
         {
             var list = Own(element);
             if (list.Count == 0) return;
-            json["connectors"] = new JArray(list.Select(c => new JObject
+            json["connectors"] = new JArray(list.Select(c => c.WriteJson(new JObject
             {
                 ["origin"] = JsonModel.WriteXYZ(c.Origin),
                 ["domain"] = c.Domain.ToString(),
                 ["type"] = c.ConnectorType.ToString(),
                 ["refs"] = new JArray(c.refs.Select(r => new JArray(r.element.Value, r.index))),
-            }));
+            })));
         }
     }
 }

@@ -18,7 +18,7 @@ namespace Autodesk.Revit.DB
 
 namespace Autodesk.Revit.DB.Electrical
 {
-    public partial class Conduit : MEPCurve { }
+    public partial class Conduit : CableTrayConduitBase { }
 
-    public partial class CableTray : MEPCurve { }
+    public partial class CableTray : CableTrayConduitBase { }
 }
