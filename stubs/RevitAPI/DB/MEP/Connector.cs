@@ -111,8 +111,6 @@ namespace Autodesk.Revit.DB
 
     public partial class MEPSystem
     {
-        public ConnectorManager ConnectorManager => Connectors.ManagerOf(this);
-
         /// <summary>The base equipment and the members, in the order of the system's logical connectors.</summary>
         internal List<ElementId> LogicalMembers() => new[] { baseEquipmentId }.Concat(memberIds).Where(id => id != ElementId.InvalidElementId).Distinct().ToList();
 
