@@ -1,4 +1,9 @@
 using System;
+using System.Collections.Generic;
+using System.Threading;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Electrical;
+using zalrator.Revit.Async.Timeout;
 using zalrator.Revit.Async;
 using zalrator.Tests.Support;
 using Xunit;
@@ -20,6 +25,34 @@ namespace zalrator.Tests.Async
                 run.Host.Idle();
                 Assert.Equal("Async", title.Result);
                 Assert.Equal("in context", Assert.IsType<InvalidOperationException>(failed.Exception.InnerException).Message);
+            }
+        }
+    
+        [Fact]
+        public void TimeoutRunReturnsTheDocumentChangedThatFollowsOrThrowsWhenNoneComes()
+        {
+            using (var run = new HostRun())
+            {
+                run.Model("{ \"title\": \"Timeout\", \"elements\": [ { \"id\": 6, \"class\": \"FamilyInstance\", \"category\": \"OST_ElectricalFixtures\" } ] }");
+                var changed = RevitTaskTimeout.RunAsync(uiapp =>
+                {
+                    var document = uiapp.ActiveUIDocument.Document;
+                    using (var transaction = new Transaction(document, "circuit"))
+                    {
+                        transaction.Start();
+                        ElectricalSystem.Create(document, new List<ElementId> { new ElementId(6) }, ElectricalSystemType.PowerCircuit);
+                        transaction.Commit();
+                    }
+                });
+                run.Host.Idle();
+                Assert.Single(changed.Result.GetAddedElementIds(new ElementCategoryFilter(BuiltInCategory.OST_ElectricalCircuit)));
+                Assert.Empty(changed.Result.GetAddedElementIds(new ElementCategoryFilter(BuiltInCategory.OST_ElectricalFixtures)));
+
+                var none = RevitTaskTimeout.RunAsync(_ => { }, 50);
+                run.Host.Idle();
+                Thread.Sleep(500);
+                run.Host.Idle();
+                Assert.IsType<TimeoutException>(Assert.Throws<AggregateException>(() => none.Wait(1000)).InnerException);
             }
         }
     }
