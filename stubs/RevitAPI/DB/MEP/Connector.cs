@@ -59,9 +59,14 @@ namespace Autodesk.Revit.DB
         {
             var document = Owner?.Document;
             if (document == null) return Enumerable.Empty<Connector>();
+            if (Owner is MEPSystem system)
+                return Connectors.Electrical(document.GetElement(system.LogicalMember(this))).Take(1).ToList();
             var mine = refs.Select(r => Connectors.Of(document.GetElement(r.element)).FirstOrDefault(c => c.Id == r.index)).Where(c => c != null);
-            var theirs = document.Elements.SelectMany(Connectors.Of).Where(c => c.refs.Contains((Owner.Id, Id)));
-            return mine.Union(theirs).Where(c => c != this).ToList();
+            var theirs = document.Elements.Where(e => !(e is MEPSystem)).SelectMany(Connectors.Of).Where(c => c.refs.Contains((Owner.Id, Id)));
+            var systems = Domain == Domain.DomainElectrical && Connectors.Electrical(Owner).FirstOrDefault() == this
+                ? document.Elements.OfType<MEPSystem>().Select(s => Connectors.Of(s).FirstOrDefault(c => s.LogicalMember(c) == Owner.Id)).Where(c => c != null)
+                : Enumerable.Empty<Connector>();
+            return mine.Union(theirs).Union(systems).Where(c => c != this).ToList();
         }
 
         public override string ToString() => $"Connector {Id} of {Owner?.Id}";
@@ -104,30 +109,72 @@ namespace Autodesk.Revit.DB
         public ConnectorManager ConnectorManager => Connectors.ManagerOf(Owner);
     }
 
-    /// <summary>The stand-in's own: the connectors of each element, read from and written to the JSON model.</summary>
+    public partial class MEPSystem
+    {
+        /// <summary>The base equipment and the members, in the order of the system's logical connectors.</summary>
+        internal List<ElementId> LogicalMembers() => new[] { baseEquipmentId }.Concat(memberIds).Where(id => id != ElementId.InvalidElementId).Distinct().ToList();
+
+        /// <summary>The element that a logical connector of this system stands for.</summary>
+        internal ElementId LogicalMember(Connector connector)
+        {
+            var index = Connectors.Of(this).IndexOf(connector);
+            var members = LogicalMembers();
+            return index >= 0 && index < members.Count ? members[index] : ElementId.InvalidElementId;
+        }
+    }
+
+    /// <summary>The stand-in's own: the connectors of each element, read from and written to the JSON model. An MEP
+    /// system has one logical electrical connector for its base equipment and each member; a family instance in a
+    /// system that the model gives no electrical connector gets one at its location, joined to the system.</summary>
     internal static class Connectors
     {
         static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Element, List<Connector>> table = new System.Runtime.CompilerServices.ConditionalWeakTable<Element, List<Connector>>();
+        static readonly System.Runtime.CompilerServices.ConditionalWeakTable<Element, Dictionary<ElementId, Connector>> logical = new System.Runtime.CompilerServices.ConditionalWeakTable<Element, Dictionary<ElementId, Connector>>();
+        const int ImplicitId = 1000;
+
+        static List<Connector> Own(Element element) => table.GetValue(element, e =>
+        {
+            var list = new List<Connector>();
+            if (e is MEPCurve && e.Location is LocationCurve curve)
+                for (var i = 0; i < 2; i++)
+                    list.Add(new Connector(e, i) { Origin = curve.Curve.GetEndPoint(i) });
+            return list;
+        });
 
         internal static List<Connector> Of(Element element)
         {
             if (element == null) return new List<Connector>();
-            return table.GetValue(element, e =>
+            if (element is MEPSystem system)
             {
-                var list = new List<Connector>();
-                if (e is MEPCurve && e.Location is LocationCurve curve)
-                    for (var i = 0; i < 2; i++)
-                        list.Add(new Connector(e, i) { Origin = curve.Curve.GetEndPoint(i) });
-                return list;
-            });
+                var connectors = logical.GetValue(system, s => new Dictionary<ElementId, Connector>());
+                var members = system.LogicalMembers();
+                foreach (var id in members.Where(id => !connectors.ContainsKey(id)))
+                    connectors[id] = new Connector(system, connectors.Count) { Domain = Domain.DomainElectrical, ConnectorType = ConnectorType.Logical, Origin = (system.Document?.GetElement(id)?.Location as LocationPoint)?.Point ?? XYZ.Zero };
+                return members.Select(id => connectors[id]).ToList();
+            }
+            var own = Own(element);
+            if (element is FamilyInstance && !own.Any(c => c.Domain == Domain.DomainElectrical) && InSystem(element))
+                return own.Concat(new[] { logical.GetValue(element, e => new Dictionary<ElementId, Connector>()).Implicit(element) }).ToList();
+            return own;
         }
 
-        internal static ConnectorManager ManagerOf(Element element) => element is FamilyInstance || element is MEPCurve ? new ConnectorManager(element) : null;
+        static Connector Implicit(this Dictionary<ElementId, Connector> cache, Element element)
+        {
+            if (!cache.TryGetValue(element.Id, out var connector))
+                cache[element.Id] = connector = new Connector(element, ImplicitId) { Domain = Domain.DomainElectrical, ConnectorType = ConnectorType.End, Origin = (element.Location as LocationPoint)?.Point ?? XYZ.Zero };
+            return connector;
+        }
+
+        static bool InSystem(Element element) => element.Document?.Elements.OfType<MEPSystem>().Any(s => s.baseEquipmentId == element.Id || s.memberIds.Contains(element.Id)) ?? false;
+
+        internal static IEnumerable<Connector> Electrical(Element element) => Of(element).Where(c => c.Domain == Domain.DomainElectrical);
+
+        internal static ConnectorManager ManagerOf(Element element) => element is FamilyInstance || element is MEPCurve || element is MEPSystem ? new ConnectorManager(element) : null;
 
         internal static void Read(Element element, JObject json)
         {
             if (!(json["connectors"] is JArray array)) return;
-            var list = Of(element);
+            var list = Own(element);
             list.Clear();
             foreach (JObject c in array)
             {
@@ -143,7 +190,7 @@ namespace Autodesk.Revit.DB
 
         internal static void Write(Element element, JObject json)
         {
-            var list = Of(element);
+            var list = Own(element);
             if (list.Count == 0) return;
             json["connectors"] = new JArray(list.Select(c => c.WriteJson(new JObject
             {
