@@ -39,7 +39,7 @@ namespace Autodesk.Revit.DB
         public Element Host => Document?.GetElement(hostId);
         public Element SuperComponent => Document?.GetElement(superComponentId);
         public ICollection<ElementId> GetSubComponentIds() => Document.Elements.OfType<FamilyInstance>().Where(f => f.superComponentId == Id).Select(f => f.Id).ToList();
-        public MEPModel MEPModel => mepModel ?? (mepModel = new MEPModel(this));
+        public MEPModel MEPModel => mepModel ?? (mepModel = MEPModel.Of(this));
 
         internal override void ReadJson(JObject json)
         {

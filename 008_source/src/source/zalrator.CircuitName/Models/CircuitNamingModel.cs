@@ -1,6 +1,9 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using zalrator.CircuitName.Extensions;
+using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace zalrator.CircuitName.Models
 {
@@ -45,6 +48,21 @@ namespace zalrator.CircuitName.Models
                     electricalEquipment.CircuitNamingSchemeId = circuitNamingSchemeId;
                 }
             }
+        }
+
+        /// <summary>
+        /// Every naming type a panel can be set to, then every circuit naming scheme of the document.
+        /// </summary>
+        public static List<CircuitNamingModel> GetAll(Document document)
+        {
+            var namings = Enum.GetValues(typeof(CircuitNaming)).Cast<CircuitNaming>()
+                .Where(e => e != CircuitNaming.ByCircuitNamingScheme)
+                .Select(e => new CircuitNamingModel(e));
+            var schemes = new FilteredElementCollector(document)
+                .OfClass(typeof(CircuitNamingScheme))
+                .Cast<CircuitNamingScheme>()
+                .Select(e => new CircuitNamingModel(e));
+            return namings.Concat(schemes).ToList();
         }
 
         public bool Equal(MEPModel MEPModel)

@@ -12,7 +12,7 @@ namespace zalrator.CircuitName.Models
         public ElectricalEquipmentModel(FamilyInstance familyInstance)
         {
             this.familyInstance = familyInstance;
-            this.Naming = Namings.FirstOrDefault(e => e.Equal(familyInstance.MEPModel));
+            this.naming = Namings.FirstOrDefault(e => e.Equal(familyInstance.MEPModel));
         }
 
         public ElementId Id => familyInstance.Id;
@@ -62,10 +62,7 @@ namespace zalrator.CircuitName.Models
             {
                 if (Equals(naming, value)) return;
                 if (value is null) return;
-                if (naming is not null)
-                {
-                    value.Update(familyInstance.MEPModel);
-                }
+                value.Update(familyInstance.MEPModel);
                 naming = value;
                 RefreshProperty(nameof(Naming));
             }
