@@ -18,6 +18,8 @@ namespace Resources
             [30] = " ",
             [115] = " (",
             [309] = ", ",
+            [336] = "Select Green Elements",
+            [337] = "Select Red Elements",
         };
 
         /// <summary>
@@ -37,5 +39,7 @@ namespace Resources
         public static string NumberFormat() => "0.###";
 
         public static string ElementArgumentName() => "element";
+
+        public static string Ea() => "Update Color";
     }
 }

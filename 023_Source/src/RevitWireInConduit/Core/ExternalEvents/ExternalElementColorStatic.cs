@@ -5,6 +5,7 @@ using App.ConnectorTools;
 using CircuitParameterHelpers;
 using Resources;
 using System.Collections.Generic;
+using zalrator.WireInConduit.Extensions;
 using System.Diagnostics;
 using System.Linq;
 
@@ -18,10 +19,10 @@ namespace zalrator.WireInConduit.Revit.Core.ExternalEvents
         public static bool SelectElements { get; set; } = false;
         public static bool ShowColor { get; set; } = true;
 
-        public ExternalElementColorStatic(bool selectElements = false, bool showColor = true)
+        public ExternalElementColorStatic(bool select = false, bool showColor = true)
         {
             m_ExternalEvent = ExternalEvent.Create(this);
-            ExternalElementColorStatic.SelectElements = selectElements;
+            ExternalElementColorStatic.SelectElements = select;
             ExternalElementColorStatic.ShowColor = showColor;
         }
         public void Execute(UIApplication app)
@@ -140,7 +141,7 @@ namespace zalrator.WireInConduit.Revit.Core.ExternalEvents
                     SetElementOverrides();
                     GraphicOverrideExtensions.ClearOverridesWhere(view, x => x.Transparency == transparency);
 
-                    ProgressDialog.A(StringTable.Ea(), ElementColors,
+                    UpdaterDisposable.Run(StringTable.Ea(), ElementColors,
                     k => {
                         var elementId = k.Key;
                         var color = k.Value;

@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 using Resources;
+using zalrator.Revit.Api.Revit;
 using zalrator.WireInConduit.Revit.Core.ExternalEvents;
 using System;
 using System.Collections.Generic;
