@@ -32,9 +32,9 @@ namespace zalrator.Tests.AppLoader
             Console.SetOut(console);
             try
             {
-                using (var run = new HostRun())
+                using (var run = new HostRun("zalrator.AppLoader.addin"))
                 {
-                    CommandService.UIControlledApplication = run.Host.UIControlledApplication;
+                    run.Host.Startup();
                     var viewModel = AddInManagerFactory.GetAddInManagerViewModel();
                     var path = CopyOfConsoleExample();
 
@@ -58,7 +58,6 @@ namespace zalrator.Tests.AppLoader
                     Assert.NotSame(loaded, AddInManagerFactory.GetCommandService(path).Assembly);
                     Assert.Equal(Result.Succeeded, viewModel.Execute(viewModel.Applications.Single(e => e.Name == "RevitAddin.ConsoleExample").Items[1]));
 
-                    AddInManagerFactory.CommandFactory.ShutdownCommandServices();
                 }
             }
             finally { Console.SetOut(previous); }
@@ -107,6 +106,80 @@ namespace zalrator.Tests.AppLoader
             Assert.Equal(new[] { typeof(string), typeof(bool) }, options.Models.Select(e => e.Type));
             Assert.Equal(new object[] { "zalrator", true }, options.Models.Select(e => e.Value));
             Assert.Equal("Set Project License MIT", options.Models[1].Description);
+        }
+
+        [Theory]
+        [InlineData("AppLoader", "zalrator.AppLoader.Api")]
+        [InlineData("Console", "PresentationFramework")]
+        [InlineData("Message Error", "PresentationFramework")]
+        [InlineData("New Solution", "cmd.exe")]
+        public void ButtonsStopAtTheLicenceCheckWpfOrCmdUnderMono(string button, string reason)
+        {
+            using (var run = new HostRun("zalrator.AppLoader.addin"))
+            {
+                run.Host.Startup();
+                Assert.Equal(Result.Failed, run.Host.Press("Add-Ins/AppLoader/" + button, out var message));
+                Assert.Contains(reason, message);
+            }
+        }
+
+        [Fact]
+        public void TemplateCheckTellsWhetherTheTemplatePackageIsInstalled()
+        {
+            var packages = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".templateengine", "packages");
+            var package = Path.Combine(packages, "zalrator.Revit.Templates.1.2.3.nupkg");
+            var root = Path.GetDirectoryName(packages);
+            var created = !Directory.Exists(root) ? root : !Directory.Exists(packages) ? packages : null;
+            var console = new StringWriter();
+            var previous = Console.Out;
+            Console.SetOut(console);
+            try
+            {
+                using (var run = new HostRun("zalrator.AppLoader.addin"))
+                {
+                    Assert.Equal(Result.Succeeded, run.Command("zalrator.AppLoader.Command.Internal.CommandTemplateCheck"));
+                    Directory.CreateDirectory(packages);
+                    File.WriteAllText(package, "");
+                    Assert.Equal(Result.Succeeded, run.Command("zalrator.AppLoader.Command.Internal.CommandTemplateCheck"));
+                    Assert.Equal("1.2.3", new TemplateDotnetService().GetPackageInstalledVersion());
+                }
+            }
+            finally
+            {
+                Console.SetOut(previous);
+                File.Delete(package);
+                if (created != null) Directory.Delete(created, true);
+            }
+            Assert.Equal(new[] { "False", "True" }, console.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
+        }
+
+        [Fact]
+        public void NugetMetadataOfALocalReplyGivesTheLastListedStableVersion()
+        {
+            var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            var port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            var listener = new System.Net.HttpListener();
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Start();
+            var reply = System.Threading.Tasks.Task.Run(() =>
+            {
+                var context = listener.GetContext();
+                var body = System.Text.Encoding.UTF8.GetBytes("{ \"items\": [ { \"upper\": \"2.0.0-beta\", \"items\": [" +
+                    " { \"catalogEntry\": { \"version\": \"1.0.0\", \"listed\": true } }, { \"catalogEntry\": { \"version\": \"1.1.0\", \"listed\": false } }," +
+                    " { \"catalogEntry\": { \"version\": \"2.0.0-beta\", \"listed\": true } } ] } ] }");
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+            });
+            try
+            {
+                var service = new NugetPackageMetadataService();
+                var text = RequestUtils.DownloadString($"http://127.0.0.1:{port}/v3/registration5-semver1/zalrator.revit.templates/index.json");
+                var model = typeof(NugetPackageMetadataService).GetMethod("GetMetadataTemplateModel", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, new object[] { text });
+                Assert.Equal("1.0.0", typeof(NugetPackageMetadataService).GetMethod("GetLastVersion", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, new[] { model }));
+            }
+            finally { listener.Stop(); }
         }
     }
 }
