@@ -181,6 +181,7 @@ namespace RevitHost
                 Try(addIn, () => ((IExternalApplication)addIn.Instance).OnShutdown(UIHost.UIControlledApplication));
             foreach (var addIn in AddIns.Where(a => a.Type == "DBApplication" && a.Instance != null))
                 Try(addIn, () => ((IExternalDBApplication)addIn.Instance).OnShutdown(UIHost.ControlledApplication));
+            UIHost.ActiveAddInId = null;
             AppDomain.CurrentDomain.AssemblyResolve -= Resolve;
         }
 
