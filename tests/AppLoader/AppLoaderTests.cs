@@ -14,9 +14,19 @@ namespace zalrator.Tests.AppLoader
         static ExternalCommandData CommandData(HostRun run) =>
             (ExternalCommandData)typeof(ExternalCommandData).GetConstructors(BindingFlags.NonPublic | BindingFlags.Instance)[0].Invoke(new object[] { run.Host.UIApplication });
 
+        /// <summary>The manager is static (one per Revit session): each test starts with no apps.</summary>
+        static void NoApps()
+        {
+            AddInManagerFactory.Initialize();
+            foreach (var commandService in AddInManagerFactory.CommandFactory.CommandServices)
+                AddInManagerFactory.CommandFactory.RemoveCommandService(commandService.Name);
+            AddInManagerFactory.GetAddInManagerViewModel().Applications.Clear();
+        }
+
         static string CopyOfConsoleExample()
         {
             Assert.NotNull(typeof(RevitAddin.ConsoleExample.Revit.App).Assembly);
+            NoApps();
             var folder = Path.Combine(Path.GetTempPath(), $"addin-{Guid.NewGuid():N}");
             Directory.CreateDirectory(folder);
             var file = Path.Combine(folder, "RevitAddin.ConsoleExample.dll");
@@ -27,6 +37,7 @@ namespace zalrator.Tests.AppLoader
         [Fact]
         public void ManagerLoadsListsRunsAndReloadsAnAddInWhenItChanges()
         {
+            var path = CopyOfConsoleExample();
             var console = new StringWriter();
             var previous = Console.Out;
             Console.SetOut(console);
@@ -36,7 +47,6 @@ namespace zalrator.Tests.AppLoader
                 {
                     run.Host.Startup();
                     var viewModel = AddInManagerFactory.GetAddInManagerViewModel();
-                    var path = CopyOfConsoleExample();
 
                     AddInManagerFactory.InsertLoadApplicationModelWithPath(path);
                     var application = viewModel.Applications.Single(e => e.Name == "RevitAddin.ConsoleExample");
@@ -180,6 +190,43 @@ namespace zalrator.Tests.AppLoader
                 Assert.Equal("1.0.0", typeof(NugetPackageMetadataService).GetMethod("GetLastVersion", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, new[] { model }));
             }
             finally { listener.Stop(); }
+        }
+
+        [Fact]
+        public void TheSavedListOfAppsIsLoadedAtStartupAndItsEnabledAppsStart()
+        {
+            var file = new CommandFileService().FilePath;
+            var saved = File.Exists(file) ? File.ReadAllText(file) : null;
+            var console = new StringWriter();
+            var previous = Console.Out;
+            try
+            {
+                var path = CopyOfConsoleExample();
+                using (var run = new HostRun("zalrator.AppLoader.addin"))
+                {
+                    run.Host.Startup();
+                    AddInManagerFactory.InsertLoadApplicationModelWithPath(path);
+                    new CommandFileService().Save(AddInManagerFactory.GetAddInManagerViewModel().Applications.Where(e => e.Path == path));
+                }
+                AddInManagerFactory.CommandFactory.RemoveCommandService("RevitAddin.ConsoleExample");
+                AddInManagerFactory.GetAddInManagerViewModel().Applications.Clear();
+
+                Console.SetOut(console);
+                using (var run = new HostRun("zalrator.AppLoader.addin"))
+                {
+                    run.Host.Startup();
+                    var application = AddInManagerFactory.GetAddInManagerViewModel().Applications.Single();
+                    Assert.Equal(path, application.Path);
+                    Assert.True(application.IsEnabled);
+                    Assert.Equal(2, application.Items.Count);
+                }
+            }
+            finally
+            {
+                Console.SetOut(previous);
+                if (saved != null) File.WriteAllText(file, saved); else File.Delete(file);
+            }
+            Assert.Equal(new[] { "Startup", "Shutdown" }, console.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).Where(e => !e.StartsWith("Load")));
         }
     }
 }

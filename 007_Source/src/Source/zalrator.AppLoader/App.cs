@@ -3,6 +3,7 @@ using zalrator.AppLoader.Command.Internal;
 using zalrator.AppLoader.Services;
 using zalrator.Revit.Async;
 using zalrator.Revit.UI;
+using System.Linq;
 
 namespace zalrator.AppLoader
 {
@@ -31,6 +32,8 @@ namespace zalrator.AppLoader
                 ribbonPanel.NewPushButtonData<CommandMessageError>("Message Error"));
 
             applicationUpdaterService = new ApplicationUpdaterService();
+            foreach (var applicationModel in AddInManagerFactory.GetAddInManagerViewModel().Applications.Where(e => e.IsEnabled).ToList())
+                AddInManagerFactory.CommandFactory.EnableDisableCommandService(applicationModel.Name, true);
 
             return Result.Succeeded;
         }
