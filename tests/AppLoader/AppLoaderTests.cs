@@ -14,9 +14,19 @@ namespace zalrator.Tests.AppLoader
         static ExternalCommandData CommandData(HostRun run) =>
             (ExternalCommandData)typeof(ExternalCommandData).GetConstructors(BindingFlags.NonPublic | BindingFlags.Instance)[0].Invoke(new object[] { run.Host.UIApplication });
 
+        /// <summary>The manager is static (one per Revit session): each test starts with no apps.</summary>
+        static void NoApps()
+        {
+            AddInManagerFactory.Initialize();
+            foreach (var commandService in AddInManagerFactory.CommandFactory.CommandServices)
+                AddInManagerFactory.CommandFactory.RemoveCommandService(commandService.Name);
+            AddInManagerFactory.GetAddInManagerViewModel().Applications.Clear();
+        }
+
         static string CopyOfConsoleExample()
         {
             Assert.NotNull(typeof(RevitAddin.ConsoleExample.Revit.App).Assembly);
+            NoApps();
             var folder = Path.Combine(Path.GetTempPath(), $"addin-{Guid.NewGuid():N}");
             Directory.CreateDirectory(folder);
             var file = Path.Combine(folder, "RevitAddin.ConsoleExample.dll");
@@ -27,16 +37,16 @@ namespace zalrator.Tests.AppLoader
         [Fact]
         public void ManagerLoadsListsRunsAndReloadsAnAddInWhenItChanges()
         {
+            var path = CopyOfConsoleExample();
             var console = new StringWriter();
             var previous = Console.Out;
             Console.SetOut(console);
             try
             {
-                using (var run = new HostRun())
+                using (var run = new HostRun("zalrator.AppLoader.addin"))
                 {
-                    CommandService.UIControlledApplication = run.Host.UIControlledApplication;
+                    run.Host.Startup();
                     var viewModel = AddInManagerFactory.GetAddInManagerViewModel();
-                    var path = CopyOfConsoleExample();
 
                     AddInManagerFactory.InsertLoadApplicationModelWithPath(path);
                     var application = viewModel.Applications.Single(e => e.Name == "RevitAddin.ConsoleExample");
@@ -58,7 +68,6 @@ namespace zalrator.Tests.AppLoader
                     Assert.NotSame(loaded, AddInManagerFactory.GetCommandService(path).Assembly);
                     Assert.Equal(Result.Succeeded, viewModel.Execute(viewModel.Applications.Single(e => e.Name == "RevitAddin.ConsoleExample").Items[1]));
 
-                    AddInManagerFactory.CommandFactory.ShutdownCommandServices();
                 }
             }
             finally { Console.SetOut(previous); }
@@ -107,6 +116,117 @@ namespace zalrator.Tests.AppLoader
             Assert.Equal(new[] { typeof(string), typeof(bool) }, options.Models.Select(e => e.Type));
             Assert.Equal(new object[] { "zalrator", true }, options.Models.Select(e => e.Value));
             Assert.Equal("Set Project License MIT", options.Models[1].Description);
+        }
+
+        [Theory]
+        [InlineData("AppLoader", "zalrator.AppLoader.Api")]
+        [InlineData("Console", "PresentationFramework")]
+        [InlineData("Message Error", "PresentationFramework")]
+        [InlineData("New Solution", "cmd.exe")]
+        public void ButtonsStopAtTheLicenceCheckWpfOrCmdUnderMono(string button, string reason)
+        {
+            using (var run = new HostRun("zalrator.AppLoader.addin"))
+            {
+                run.Host.Startup();
+                Assert.Equal(Result.Failed, run.Host.Press("Add-Ins/AppLoader/" + button, out var message));
+                Assert.Contains(reason, message);
+            }
+        }
+
+        [Fact]
+        public void TemplateCheckTellsWhetherTheTemplatePackageIsInstalled()
+        {
+            var packages = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".templateengine", "packages");
+            var package = Path.Combine(packages, "zalrator.Revit.Templates.1.2.3.nupkg");
+            var root = Path.GetDirectoryName(packages);
+            var created = !Directory.Exists(root) ? root : !Directory.Exists(packages) ? packages : null;
+            var console = new StringWriter();
+            var previous = Console.Out;
+            Console.SetOut(console);
+            try
+            {
+                using (var run = new HostRun("zalrator.AppLoader.addin"))
+                {
+                    Assert.Equal(Result.Succeeded, run.Command("zalrator.AppLoader.Command.Internal.CommandTemplateCheck"));
+                    Directory.CreateDirectory(packages);
+                    File.WriteAllText(package, "");
+                    Assert.Equal(Result.Succeeded, run.Command("zalrator.AppLoader.Command.Internal.CommandTemplateCheck"));
+                    Assert.Equal("1.2.3", new TemplateDotnetService().GetPackageInstalledVersion());
+                }
+            }
+            finally
+            {
+                Console.SetOut(previous);
+                File.Delete(package);
+                if (created != null) Directory.Delete(created, true);
+            }
+            Assert.Equal(new[] { "False", "True" }, console.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries));
+        }
+
+        [Fact]
+        public void NugetMetadataOfALocalReplyGivesTheLastListedStableVersion()
+        {
+            var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            var port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            var listener = new System.Net.HttpListener();
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Start();
+            var reply = System.Threading.Tasks.Task.Run(() =>
+            {
+                var context = listener.GetContext();
+                var body = System.Text.Encoding.UTF8.GetBytes("{ \"items\": [ { \"upper\": \"2.0.0-beta\", \"items\": [" +
+                    " { \"catalogEntry\": { \"version\": \"1.0.0\", \"listed\": true } }, { \"catalogEntry\": { \"version\": \"1.1.0\", \"listed\": false } }," +
+                    " { \"catalogEntry\": { \"version\": \"2.0.0-beta\", \"listed\": true } } ] } ] }");
+                context.Response.OutputStream.Write(body, 0, body.Length);
+                context.Response.Close();
+            });
+            try
+            {
+                var service = new NugetPackageMetadataService();
+                var text = RequestUtils.DownloadString($"http://127.0.0.1:{port}/v3/registration5-semver1/zalrator.revit.templates/index.json");
+                var model = typeof(NugetPackageMetadataService).GetMethod("GetMetadataTemplateModel", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, new object[] { text });
+                Assert.Equal("1.0.0", typeof(NugetPackageMetadataService).GetMethod("GetLastVersion", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(service, new[] { model }));
+            }
+            finally { listener.Stop(); }
+        }
+
+        [Fact]
+        public void TheSavedListOfAppsIsLoadedAtStartupAndItsEnabledAppsStart()
+        {
+            var file = new CommandFileService().FilePath;
+            var saved = File.Exists(file) ? File.ReadAllText(file) : null;
+            var console = new StringWriter();
+            var previous = Console.Out;
+            try
+            {
+                var path = CopyOfConsoleExample();
+                using (var run = new HostRun("zalrator.AppLoader.addin"))
+                {
+                    run.Host.Startup();
+                    AddInManagerFactory.InsertLoadApplicationModelWithPath(path);
+                    new CommandFileService().Save(AddInManagerFactory.GetAddInManagerViewModel().Applications.Where(e => e.Path == path));
+                }
+                AddInManagerFactory.CommandFactory.RemoveCommandService("RevitAddin.ConsoleExample");
+                AddInManagerFactory.GetAddInManagerViewModel().Applications.Clear();
+
+                Console.SetOut(console);
+                using (var run = new HostRun("zalrator.AppLoader.addin"))
+                {
+                    run.Host.Startup();
+                    var application = AddInManagerFactory.GetAddInManagerViewModel().Applications.Single();
+                    Assert.Equal(path, application.Path);
+                    Assert.True(application.IsEnabled);
+                    Assert.Equal(2, application.Items.Count);
+                }
+            }
+            finally
+            {
+                Console.SetOut(previous);
+                if (saved != null) File.WriteAllText(file, saved); else File.Delete(file);
+            }
+            Assert.Equal(new[] { "Startup", "Shutdown" }, console.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).Where(e => !e.StartsWith("Load")));
         }
     }
 }
