@@ -62,6 +62,7 @@ namespace Autodesk.Revit.DB
             element.ReadEntities(json);
             element.ReadJson(json);
             element.ReadGeometryJson(json);
+            element.ReadPaintJson(json);
             return element;
         }
 
@@ -127,6 +128,7 @@ namespace Autodesk.Revit.DB
             element.WriteEntities(json);
             element.WriteJson(json);
             element.WriteGeometryJson(json);
+            element.WritePaintJson(json);
             return json;
         }
     }

@@ -24,7 +24,7 @@ namespace Autodesk.Revit.DB
         internal virtual Guid? Guid => null;
 
         internal static StorageType StorageOf(ForgeTypeId spec) =>
-            spec == SpecTypeId.String.Text ? StorageType.String :
+            spec == SpecTypeId.String.Text ? StorageType.String : spec == SpecTypeId.Reference.Material ? StorageType.ElementId :
             spec == SpecTypeId.Boolean.YesNo || spec == SpecTypeId.Int.Integer ? StorageType.Integer : StorageType.Double;
 
         internal void AddTo(Element target)

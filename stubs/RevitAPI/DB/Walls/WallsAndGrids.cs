@@ -81,7 +81,7 @@ namespace Autodesk.Revit.DB
             if (!(Location is LocationCurve lc) || !(lc.Curve is Line line)) return null;
             var copy = Line.CreateBound(line.GetEndPoint(0), line.GetEndPoint(1));
             if (references) copy.Reference = new Reference(Id, ElementReferenceType.REFERENCE_TYPE_LINEAR, 0);
-            return new List<GeometryObject> { copy };
+            return WithSectionSolid(new List<GeometryObject> { copy }, line, references);
         }
     }
 

@@ -1,5 +1,4 @@
 using zalrator.Revit.Aps;
-using zalrator.Revit.Aps.Configurators;
 
 namespace zalrator.ConduitMaterial.Services.Updaters
 {
