@@ -1,19 +1,15 @@
-// Part of the stand-in for Autodesk Revit: conduits and cable trays with their types, and the solid of an MEP curve:
-// a box along its line whose section is the conduit's diameter (RBS_CONDUIT_DIAMETER_PARAM) or the cable tray's width
-// and height (RBS_CABLETRAY_WIDTH_PARAM, RBS_CABLETRAY_HEIGHT_PARAM). A curve with no size has no solid.
+// Part of the stand-in for Autodesk Revit: the solid of an MEP curve (conduit, cable tray): a box along its line whose
+// section is the conduit's diameter, or the cable tray's width and height. A curve with no size has no solid.
 using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB
 {
     public partial class MEPCurve
     {
-        double SectionSize(string parameter) => LookupParameter(parameter)?.AsDouble() ?? 0;
-
         internal IList<GeometryObject> WithSectionSolid(IList<GeometryObject> objects, Line line, bool references)
         {
-            var diameter = SectionSize("RBS_CONDUIT_DIAMETER_PARAM");
-            var width = diameter > 0 ? diameter : SectionSize("RBS_CABLETRAY_WIDTH_PARAM");
-            var height = diameter > 0 ? diameter : SectionSize("RBS_CABLETRAY_HEIGHT_PARAM");
+            var width = Diameter > 0 ? Diameter : Width;
+            var height = Diameter > 0 ? Diameter : Height;
             if (width <= 0 || height <= 0 || line.Length <= 0) return objects;
             var direction = line.Direction;
             var side = XYZ.BasisZ.CrossProduct(direction);
@@ -27,19 +23,4 @@ namespace Autodesk.Revit.DB
             return objects;
         }
     }
-
-    public partial class MEPCurveType : ElementType { }
-}
-
-namespace Autodesk.Revit.DB.Electrical
-{
-    public partial class CableTrayConduitBase : MEPCurve { }
-
-    public partial class Conduit : CableTrayConduitBase { }
-
-    public partial class CableTray : CableTrayConduitBase { }
-
-    public partial class ConduitType : MEPCurveType { }
-
-    public partial class CableTrayType : MEPCurveType { }
 }

@@ -1,6 +1,6 @@
 // Part of the stand-in for Autodesk Revit: families, family types and family instances (with their MEP model).
 // JSON: {"class":"Family","name":"Panel"}, {"class":"FamilySymbol","name":"400A","family":id},
-//       {"class":"FamilyInstance","type":symbolId,"host":id,"superComponent":id}
+//       {"class":"FamilyInstance","type":symbolId,"host":id,"superComponent":id,"connectors":[...]}
 using System.Collections.Generic;
 using System.Linq;
 using Newtonsoft.Json.Linq;
@@ -44,13 +44,16 @@ namespace Autodesk.Revit.DB
         internal override void ReadJson(JObject json)
         {
             if (json["host"] != null) hostId = new ElementId((long)json["host"]);
+            if (hostId != ElementId.InvalidElementId && get_Parameter(BuiltInParameter.ELEM_HOST_PARAM) == null) AddParameter(nameof(BuiltInParameter.ELEM_HOST_PARAM), StorageType.ElementId, hostId).IsReadOnly = true;
             if (json["superComponent"] != null) superComponentId = new ElementId((long)json["superComponent"]);
+            Connectors.Read(this, json);
         }
 
         internal override void WriteJson(JObject json)
         {
             if (hostId != ElementId.InvalidElementId) json["host"] = hostId.Value;
             if (superComponentId != ElementId.InvalidElementId) json["superComponent"] = superComponentId.Value;
+            Connectors.Write(this, json);
         }
     }
 }
