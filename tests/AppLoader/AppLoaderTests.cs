@@ -228,5 +228,33 @@ namespace zalrator.Tests.AppLoader
             }
             Assert.Equal(new[] { "Startup", "Shutdown" }, console.ToString().Split(new[] { Environment.NewLine }, StringSplitOptions.RemoveEmptyEntries).Where(e => !e.StartsWith("Load")));
         }
+
+        [Fact]
+        public void TheLoaderContextLoadsEachCopyFromItsBytes()
+        {
+            var path = CopyOfConsoleExample();
+            AssemblyLoaderFactory.ForceToUseContext = true;
+            try
+            {
+                using (var run = new HostRun())
+                {
+                    var commandService = AddInManagerFactory.GetCommandService(path);
+                    var commands = commandService.GetCommands();
+                    var loaded = commandService.Assembly;
+                    File.SetLastWriteTimeUtc(path, DateTime.UtcNow.AddMinutes(1));
+                    commandService.Update();
+                    Assert.Equal(commands, commandService.GetCommands());
+                    Assert.NotSame(loaded, commandService.Assembly);
+                    Assert.Equal("", commandService.Assembly.Location);
+                    var message = "";
+                    Assert.Equal(Result.Succeeded, commandService.Execute("RevitAddin.ConsoleExample.Revit.Commands.StaticCommand", CommandData(run), ref message, null));
+                }
+            }
+            finally
+            {
+                AssemblyLoaderFactory.ForceToUseContext = false;
+                NoApps();
+            }
+        }
     }
 }
