@@ -421,6 +421,15 @@ namespace zalrator.WireInConduit
             return length;
         }
 
+        private double NewLength()
+        {
+            var document = Circuit?.Document;
+            return document == null ? 0 : ElementIds
+                .Select(id => document.GetElement(id)?.Location)
+                .OfType<LocationCurve>()
+                .Sum(location => location.Curve.Length);
+        }
+
         public string Name
         {
             get

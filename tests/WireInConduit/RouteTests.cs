@@ -3,6 +3,7 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using zalrator.Tests.Support;
 using zalrator.WireInConduit;
+using zalrator.WireInConduit.Revit.Services;
 using Xunit;
 
 namespace zalrator.Tests.WireInConduit
@@ -15,8 +16,10 @@ namespace zalrator.Tests.WireInConduit
   { ""id"": 5, ""class"": ""FamilyInstance"", ""category"": ""OST_ElectricalEquipment"", ""name"": ""QD1"", ""location"": { ""point"": [0, 0, 0] }, ""box"": { ""min"": [-1, -0.5, 0], ""max"": [1, 0.5, 4] },
     ""connectors"": [ { ""origin"": [0, 0, 0], ""refs"": [[10, 0]] }, { ""origin"": [0, 0, 0], ""refs"": [[20, 0]] } ] },
   { ""id"": 6, ""class"": ""FamilyInstance"", ""category"": ""OST_ElectricalFixtures"", ""name"": ""Outlet"", ""location"": { ""point"": [10, 10, 0] }, ""box"": { ""min"": [-0.2, -0.1, 0], ""max"": [0.2, 0.1, 0.3] },
+    ""parameters"": { ""RBS_ELEC_APPARENT_LOAD"": 180.0 },
     ""connectors"": [ { ""origin"": [10, 10, 0], ""refs"": [[12, 1]] }, { ""origin"": [10, 10, 0], ""refs"": [[21, 1]] } ] },
-  { ""id"": 7, ""class"": ""ElectricalSystem"", ""category"": ""OST_ElectricalCircuit"", ""name"": ""1"", ""baseEquipment"": 5, ""elements"": [6] },
+  { ""id"": 7, ""class"": ""ElectricalSystem"", ""category"": ""OST_ElectricalCircuit"", ""name"": ""1"", ""wireType"": 4, ""baseEquipment"": 5, ""elements"": [6],
+    ""parameters"": { ""RBS_ELEC_CIRCUIT_RATING_PARAM"": 20.0, ""RBS_ELEC_NUMBER_OF_POLES"": 1 } },
   { ""id"": 10, ""class"": ""Conduit"", ""category"": ""OST_Conduit"", ""location"": { ""curve"": [[0, 0, 0], [10, 0, 0]] } },
   { ""id"": 11, ""class"": ""FamilyInstance"", ""category"": ""OST_ConduitFitting"", ""name"": ""Elbow"", ""location"": { ""point"": [10, 0, 0] },
     ""connectors"": [ { ""origin"": [10, 0, 0], ""refs"": [[10, 1]] }, { ""origin"": [10, 0, 0], ""refs"": [[12, 0]] } ] },
@@ -42,6 +45,39 @@ namespace zalrator.Tests.WireInConduit
 
                 var path = grid.PathElements(grid.Select(circuit.Id).GetNeighbourElements()).Select(e => e.Id.Value);
                 Assert.Equal(new long[] { 5, 10, 11, 12, 6 }, path.Distinct());
+            }
+        }
+
+        static List<SuperWire> Wires(Document document)
+        {
+            var circuit = document.GetElement(new ElementId(7));
+            var grid = new SuperGrid(document);
+            grid.AddElements(new List<Element> { circuit });
+            var wires = new SuperWires(grid);
+            wires.CalculateWires(new List<Element> { circuit });
+            return wires.SuperWireCollection.ToList();
+        }
+
+        [Fact]
+        public void SuperWiresRouteEachConductorOfTheCircuitAndKeepOffRedRoutes()
+        {
+            using (var run = new HostRun())
+            {
+                run.Model(@"{ ""title"": ""routes"", ""elements"": [" + WireSizeTests.Catalogue + Routes + "] }");
+                var document = run.Host.ActiveDocument;
+
+                var wires = Wires(document);
+                Assert.Equal(new[] { "Hot", "Neutral", "Ground" }, wires.Select(w => w.Type.ToString()));
+                Assert.All(wires, w => Assert.Equal(new long[] { 5, 10, 11, 12, 6 }, w.ElementIds.Select(i => i.Value)));
+                Assert.Equal(20, wires[0].Length(), 6);
+
+                using (var transaction = new Transaction(document, "red"))
+                {
+                    transaction.Start();
+                    new StorageElectricalSystemRoutesService().RedAdd(document.GetElement(new ElementId(7)), new ElementId(10));
+                    transaction.Commit();
+                }
+                Assert.Equal(new long[] { 5, 20, 22, 21, 6 }, Wires(document)[0].ElementIds.Select(i => i.Value));
             }
         }
     }

@@ -20,7 +20,7 @@ namespace Autodesk.Revit.UI
         public TaskDialog(string title) { Title = title; }
 
         public string Title { get; set; }
-        public string TitleAutoPrefix { get; set; }
+        public bool TitleAutoPrefix { get; set; }
         public string MainInstruction { get; set; }
         public string MainContent { get; set; }
         public string ExpandedContent { get; set; }

@@ -38,6 +38,19 @@ namespace zalrator.WireInConduit.Extensions
         }
 
         /// <summary>
+        /// Whether the element has an electrical connector and carries an apparent load
+        /// </summary>
+        public static bool HasConnectorElectricalWithApparetLoad(this Element element)
+        {
+            if (!element.GetConnectors().Any(c => c.Domain == Domain.DomainElectrical))
+                return false;
+            var parameter = element.get_Parameter(BuiltInParameter.RBS_ELEC_APPARENT_LOAD);
+            if (parameter == null && element.Document?.GetElement(element.GetTypeId()) is Element type)
+                parameter = type.get_Parameter(BuiltInParameter.RBS_ELEC_APPARENT_LOAD);
+            return parameter != null && parameter.HasValue && parameter.AsDouble() > 0;
+        }
+
+        /// <summary>
         /// Conduit and cable tray connectors that are joined to nothing
         /// </summary>
         public static List<Connector> GetConnectorNotConnectedCableTrayConduit(this Element element)

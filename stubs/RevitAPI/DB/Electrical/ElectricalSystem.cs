@@ -34,6 +34,9 @@ namespace Autodesk.Revit.DB.Electrical
         public double Voltage => Double(BuiltInParameter.RBS_ELEC_VOLTAGE);
         public double ApparentLoad => Double(BuiltInParameter.RBS_ELEC_APPARENT_LOAD);
         public double ApparentCurrent => Double(BuiltInParameter.RBS_ELEC_APPARENT_CURRENT_PARAM);
+        public double ApparentCurrentPhaseA => Double(BuiltInParameter.RBS_ELEC_APPARENT_CURRENT_PHASEA_PARAM);
+        public double ApparentCurrentPhaseB => Double(BuiltInParameter.RBS_ELEC_APPARENT_CURRENT_PHASEB_PARAM);
+        public double ApparentCurrentPhaseC => Double(BuiltInParameter.RBS_ELEC_APPARENT_CURRENT_PHASEC_PARAM);
         public double TrueLoad => Double(BuiltInParameter.RBS_ELEC_TRUE_LOAD);
         public double PowerFactor => Double(BuiltInParameter.RBS_ELEC_POWER_FACTOR, 1);
         public double Length => Double(BuiltInParameter.RBS_ELEC_CIRCUIT_LENGTH_PARAM);

@@ -224,10 +224,24 @@ namespace Autodesk.Revit.DB.Electrical
             set { Document?.EnsureModifiable(); var old = conduitId; conduitId = value?.Id ?? ElementId.InvalidElementId; Document?.Record(() => conduitId = old); Document?.Modified(this); }
         }
 
+        public bool NeutralRequired { get => get_Parameter(BuiltInParameter.RBS_WIRE_NEUTRAL_INCLUDED_IN_BALANCED_LOAD_PARAM)?.AsInteger() != 0; set => Param(BuiltInParameter.RBS_WIRE_NEUTRAL_INCLUDED_IN_BALANCED_LOAD_PARAM, StorageType.Integer).Set(value ? 1 : 0); }
         public bool IsInUse => Document.Elements.OfType<ElectricalSystem>().Any(e => e.WireType == this);
 
         Element Id(BuiltInParameter builtIn) => Document?.GetElement(get_Parameter(builtIn)?.AsElementId());
         Parameter Param(BuiltInParameter builtIn, StorageType storageType) => get_Parameter(builtIn) ?? AddParameter(builtIn.ToString(), storageType);
+
+        /// <summary>The built-in parameters every wire type has (the catalogue ids, the shared ground and neutral, the type's description fields).</summary>
+        internal void AddBuiltInParameters()
+        {
+            foreach (var builtIn in new[] { BuiltInParameter.RBS_ELEC_WIRE_MAT_PARAM, BuiltInParameter.RBS_ELEC_WIRE_TEMPERATURE_PARAM, BuiltInParameter.RBS_ELEC_WIRE_INSULATION_LEVEL_PARA })
+                Param(builtIn, StorageType.ElementId);
+            Param(BuiltInParameter.RBS_ELEC_WIRE_CONDUCTOR_NAME_OF_SIZE_PARAM, StorageType.String);
+            foreach (var builtIn in new[] { BuiltInParameter.RBS_CONDUCTOR_SHARED_GROUND_PARAM, BuiltInParameter.RBS_CONDUCTOR_SHARED_NEUTRAL_PARAM, BuiltInParameter.RBS_WIRE_NEUTRAL_INCLUDED_IN_BALANCED_LOAD_PARAM })
+                if (get_Parameter(builtIn) == null) AddParameter(builtIn.ToString(), StorageType.Integer, 0);
+            foreach (var builtIn in new[] { BuiltInParameter.ALL_MODEL_DESCRIPTION, BuiltInParameter.ALL_MODEL_TYPE_COMMENTS, BuiltInParameter.ALL_MODEL_MANUFACTURER, BuiltInParameter.ALL_MODEL_MODEL })
+                if (get_Parameter(builtIn) == null) AddParameter(builtIn.ToString(), StorageType.String, "");
+            if (get_Parameter(BuiltInParameter.ALL_MODEL_COST) == null) AddParameter(nameof(BuiltInParameter.ALL_MODEL_COST), StorageType.Double, 0.0);
+        }
 
         internal override void ReadJson(JObject json)
         {
@@ -236,6 +250,7 @@ namespace Autodesk.Revit.DB.Electrical
             if (json["insulation"] != null) Param(BuiltInParameter.RBS_ELEC_WIRE_INSULATION_LEVEL_PARA, StorageType.ElementId).SetRaw(new ElementId((long)json["insulation"]));
             if (json["maxSize"] != null) Param(BuiltInParameter.RBS_ELEC_WIRE_CONDUCTOR_NAME_OF_SIZE_PARAM, StorageType.String).SetRaw((string)json["maxSize"]);
             if (json["conduit"] != null) conduitId = new ElementId((long)json["conduit"]);
+            AddBuiltInParameters();
         }
 
         internal override void WriteJson(JObject json) { if (conduitId != ElementId.InvalidElementId) json["conduit"] = conduitId.Value; }
@@ -246,6 +261,10 @@ namespace Autodesk.Revit.DB.Electrical
         public WireTypeSet WireTypes => new WireTypeSet(Document.Elements.OfType<WireType>());
         public WireMaterialTypeSet WireMaterialTypes => new WireMaterialTypeSet(Document.Elements.OfType<WireMaterialType>());
         public WireConduitTypeSet WireConduitTypes => new WireConduitTypeSet(Document.Elements.OfType<WireConduitType>());
+
+        public string CircuitNamePhaseA { get; set; } = "A";
+        public string CircuitNamePhaseB { get; set; } = "B";
+        public string CircuitNamePhaseC { get; set; } = "C";
 
         public static ElectricalSetting GetElectricalSettings(Document document) => document.Settings.ElectricalSetting;
 
@@ -268,6 +287,7 @@ namespace Autodesk.Revit.DB.Electrical
         {
             Document.EnsureModifiable();
             var wireType = Document.CreateElement(new WireType { Name = name, Category = Category.Of(BuiltInCategory.OST_Wire) });
+            wireType.AddBuiltInParameters();
             wireType.WireMaterial = materialType;
             wireType.TemperatureRating = temperatureRating;
             wireType.Insulation = insulation;

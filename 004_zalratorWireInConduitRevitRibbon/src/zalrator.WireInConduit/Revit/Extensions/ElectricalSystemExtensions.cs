@@ -1,4 +1,7 @@
+using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
+using zalrator.WireInConduit.Revit.Core.SharedSetting.Parameters;
+using System.Linq;
 
 namespace zalrator.WireInConduit.Revit.Extensions
 {
@@ -18,5 +21,50 @@ namespace zalrator.WireInConduit.Revit.Extensions
                 return 0;
             }
         }
+
+        /// <summary>
+        /// The wire type of the circuit, null when it has none
+        /// </summary>
+        public static WireType GetWireType(this ElectricalSystem electricalSystem)
+        {
+            try
+            {
+                return electricalSystem.WireType;
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
+        public static string WireTypeName(this ElectricalSystem electricalSystem)
+        {
+            return electricalSystem.GetWireType()?.Name;
+        }
+
+        /// <summary>
+        /// The conduit or cable tray that stands for its run (the first of the run), else the element
+        /// </summary>
+        public static ElementId GetElementFirstRunId(this Element element)
+        {
+            if (element is CableTrayConduitBase cableTrayConduit && cableTrayConduit.RunId != ElementId.InvalidElementId)
+            {
+                var runId = cableTrayConduit.RunId;
+                return new FilteredElementCollector(element.Document)
+                    .OfClass(typeof(CableTrayConduitBase))
+                    .Cast<CableTrayConduitBase>()
+                    .Where(e => e.RunId == runId)
+                    .Select(e => e.Id)
+                    .DefaultIfEmpty(element.Id)
+                    .Min();
+            }
+            return element.Id;
+        }
+
+        public static string TagMaterialNameParameter(this WireType wireType) => new SharedTagMaterialName().GetValue(wireType);
+        public static bool GroundLightingDevicesParameter(this WireType wireType) => new SharedGroundLightingDevices().GetValue(wireType);
+        public static bool GroundLightingFixturesParameter(this WireType wireType) => new SharedGroundLightingFixtures().GetValue(wireType);
+        public static bool GroundElectricalFixturesParameter(this WireType wireType) => new SharedGroundElectricalFixtures().GetValue(wireType);
+        public static bool GroundElectricalEquipmentParameter(this WireType wireType) => new SharedGroundElectricalEquipment().GetValue(wireType);
     }
 }

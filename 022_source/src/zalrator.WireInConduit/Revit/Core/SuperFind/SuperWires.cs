@@ -101,7 +101,7 @@ namespace zalrator.WireInConduit
 
             var electricalSystem = superWire.ElectricalSystem;
             var superWireFind = SuperWireCollection.Where(e => e.ElectricalSystem?.Id == electricalSystem.Id);
-            superGrid.AddPenaltyTemp(superWire.ElementIds);
+            superGrid.AddPenaltyTemp(superWire.ElementIds, -1);
             var newCollection = GetCalculateWires(new List<Element>()
             {
                 electricalSystem
@@ -140,7 +140,7 @@ namespace zalrator.WireInConduit
                 touched |= SuperWireCollection.Remove(item);
             }
 
-            superGrid.AddPenaltyTemp(superWire.ElementIds);
+            superGrid.AddPenaltyTemp(superWire.ElementIds, -1);
             var newCollection = GetCalculateWires(new List<Element>()
             {
                 electricalSystem
