@@ -51,7 +51,7 @@ namespace zalrator.ElectricalUtils.Automation
             }
             catch (Exception ex)
             {
-                Debug.DebugUtilities.ShowDevelopment(ex);
+                Revit.Debug.DebugUtilities.ShowDevelopment(ex);
             }
 
         }

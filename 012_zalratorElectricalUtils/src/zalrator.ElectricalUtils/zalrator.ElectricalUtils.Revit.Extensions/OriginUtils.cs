@@ -6,7 +6,7 @@ namespace zalrator.ElectricalUtils.Extensions
 {
     public static class OriginUtils
     {
-        public static double GetLength(FamilyInstance familyInstance)
+        public static double GetLength(this FamilyInstance familyInstance)
         {
             return GetCenter(familyInstance).GetLength();
         }

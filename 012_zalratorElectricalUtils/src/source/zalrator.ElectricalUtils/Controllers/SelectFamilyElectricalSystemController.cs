@@ -6,7 +6,7 @@ using zalrator.ElectricalUtils.Services;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace zalrator.ElectricalUtils.Controllers
+namespace zalrator.ElectricalUtils.Services
 {
     public class SelectFamilyElectricalSystemController
     {

@@ -64,6 +64,8 @@ namespace zalrator.ElectricalUtils.Extensions
             return false;
         }
 
+        public static bool Execute(this RibbonItem ribbonItem) => ExecuteCustomOrDocumentItem(ribbonItem);
+
         public static bool Execute(this PostableCommand postableCommand)
         {
             return Dispatcher.Invoke(() =>
