@@ -105,6 +105,9 @@ namespace RevitHost
 
         public void Pick(IEnumerable<long> ids) { foreach (var id in ids) UIHost.Picks.Enqueue(new ElementId(id)); }
 
+        /// <summary>Answers the next PickPoint with the point (x, y, z in feet).</summary>
+        public void PickPoint(params double[] xyz) => UIHost.Points.Enqueue(new XYZ(xyz[0], xyz[1], xyz[2]));
+
         /// <summary>Runs the push button at "Tab/Panel/Button" that an add-in created.</summary>
         public Result Press(string path, out string message)
         {
@@ -169,8 +172,13 @@ namespace RevitHost
             return result;
         }
 
-        /// <summary>Raises Idling; the external events raised so far run there.</summary>
-        public void Idle() => UIHost.RaiseIdling();
+        /// <summary>Reports the commands posted so far (Revit would run them now), then raises Idling; the external events raised so far run there.</summary>
+        public void Idle()
+        {
+            foreach (var posted in UIHost.Posted) output.WriteLine($"Posted command {posted}");
+            UIHost.Posted.Clear();
+            UIHost.RaiseIdling();
+        }
 
         public void Save(string path) => ActiveDocument.SaveAs(path);
 

@@ -7,7 +7,7 @@ namespace RevitHost
 {
     public static class Program
     {
-        const string Usage = "Revit.exe [--addin FILE|FOLDER]... [--model FILE.json] [--select ID,...] [--pick ID,...] [--press \"Tab/Panel/Button\"] [--command Full.Class.Name]... [--save FILE.json]";
+        const string Usage = "Revit.exe [--addin FILE|FOLDER]... [--model FILE.json] [--select ID,...] [--pick ID,...] [--point X,Y,Z] [--press \"Tab/Panel/Button\"] [--command Full.Class.Name]... [--save FILE.json]";
 
         public static int Main(string[] args)
         {
@@ -34,6 +34,7 @@ namespace RevitHost
                     case "--addin": case "--model": case "--save": break;
                     case "--select": host.Select(Ids(step.Value)); break;
                     case "--pick": host.Pick(Ids(step.Value)); break;
+                    case "--point": host.PickPoint(step.Value.Split(',').Select(s => double.Parse(s.Trim(), System.Globalization.CultureInfo.InvariantCulture)).ToArray()); break;
                     case "--press": host.Press(step.Value, out message); break;
                     case "--command": host.RunCommand(step.Value, out message); break;
                     default:

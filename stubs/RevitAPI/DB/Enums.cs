@@ -17,8 +17,8 @@ namespace Autodesk.Revit.DB
         OST_CableTrayFitting,
         OST_ElectricalEquipment,
         OST_ElectricalFixtures,
-        OST_LightingFixtures,
-        OST_LightingDevices,
+        OST_LightingFixtures = -2001120, // Revit's values: the code also names these three by value
+        OST_LightingDevices = -2008087,
         OST_ElectricalCircuit,
         OST_Wire,
         OST_Materials,
@@ -36,8 +36,8 @@ namespace Autodesk.Revit.DB
         OST_SecurityDevices,
         OST_SpecialityEquipment,
         OST_Sprinklers,
-        OST_SwitchSystem,
-        OST_TelephoneDevices,
+        OST_SwitchSystem = -2008101,
+        OST_TelephoneDevices = -2000068,
         OST_ConduitStandards,
     }
 

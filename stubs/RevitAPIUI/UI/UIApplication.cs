@@ -76,7 +76,7 @@ namespace Autodesk.Revit.UI
             ActiveDocument = null;
             Idling = null;
             Pending.Clear();
-            Picks.Clear();
+            Picks.Clear(); Points.Clear(); Posted.Clear();
             Selections.Clear();
             Ribbon.Clear();
         }

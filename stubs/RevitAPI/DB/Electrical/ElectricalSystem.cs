@@ -80,6 +80,7 @@ namespace Autodesk.Revit.DB.Electrical
             var old = baseEquipmentId;
             baseEquipmentId = panel.Id;
             Document.Record(() => baseEquipmentId = old);
+            TakeSlot();
             Document.Modified(this);
         }
 
@@ -89,6 +90,7 @@ namespace Autodesk.Revit.DB.Electrical
             var old = baseEquipmentId;
             baseEquipmentId = ElementId.InvalidElementId;
             Document.Record(() => baseEquipmentId = old);
+            FreeSlot();
             Document.Modified(this);
         }
 

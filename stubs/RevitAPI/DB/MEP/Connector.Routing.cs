@@ -93,6 +93,7 @@ namespace Autodesk.Revit.DB
         {
             if (json["shape"] != null) shape = (ConnectorProfileType)Enum.Parse(typeof(ConnectorProfileType), (string)json["shape"]);
             if (json["direction"] is JArray d) direction = JsonModel.ReadXYZ(d).Normalize();
+            if (json["systemType"] != null) electricalSystemType = (Electrical.ElectricalSystemType)Enum.Parse(typeof(Electrical.ElectricalSystemType), (string)json["systemType"]);
             radius = (double?)json["radius"] ?? radius;
             width = (double?)json["width"] ?? width;
             height = (double?)json["height"] ?? height;
@@ -105,6 +106,7 @@ namespace Autodesk.Revit.DB
             if (Owner is MEPCurve) return json;
             json["shape"] = Shape.ToString();
             if (direction != null) json["direction"] = JsonModel.WriteXYZ(direction);
+            if (electricalSystemType != null) json["systemType"] = electricalSystemType.ToString();
             json["radius"] = radius;
             json["width"] = width;
             json["height"] = height;
