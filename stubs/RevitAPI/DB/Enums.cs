@@ -20,6 +20,7 @@ namespace Autodesk.Revit.DB
         OST_LightingFixtures = -2001120, // Revit's values: the code also names these three by value
         OST_LightingDevices = -2008087,
         OST_ElectricalCircuit,
+        OST_ElectricalLoadClassifications,
         OST_Wire,
         OST_Materials,
         OST_CommunicationDevices,
@@ -61,6 +62,8 @@ namespace Autodesk.Revit.DB
         ALL_MODEL_TYPE_MARK,
         ALL_MODEL_URL,
         FAMILY_LEVEL_PARAM,
+        INSTANCE_SCHEDULE_ONLY_LEVEL_PARAM,
+        FAMILY_CONTENT_PART_TYPE,
         INSTANCE_ELEVATION_PARAM,
         INSTANCE_FREE_HOST_OFFSET_PARAM,
         INSTANCE_FREE_HOST_PARAM,
@@ -177,7 +180,6 @@ namespace Autodesk.Revit.DB
         RBS_CALCULATED_SIZE,
         FAMILY_FEATURE_HOSTED_FLAG,
         ELEM_HOST_PARAM,
-        FAMILY_CONTENT_PART_TYPE,
         RBS_ELEC_CIRCUIT_SWITCH_ID,
         RBS_ELEC_PANEL_WIRE_SWITCH_ID,
         // the switch id: the code also names it by its value, (BuiltInParameter)(-1140110)
