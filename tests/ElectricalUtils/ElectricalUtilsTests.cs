@@ -15,7 +15,8 @@ namespace zalrator.Tests.ElectricalUtils
         const string Actions = "zalrator.ElectricalUtils.Revit.Commands.";
 
         // A power panel (10) at the origin, data panels 11 and 12; data devices 20, 21, 22 along X; lighting fixtures
-        // 30, 31, 32 with power connectors; data circuits 40 (20) and 42 (21) on panel 11; power circuit 41 (30, 32) on panel 10.
+        // 30, 31, 32 with power connectors; data circuits 40 (20) and 42 (21) on panel 11; power circuit 41 (30, 32) on panel 10;
+        // switch system 43 (30).
         const string Model = @"{ ""title"": ""Electrical"", ""elements"": [
             {""id"":1,""class"":""Family"",""name"":""Panel"",""parameters"":{""FAMILY_CONTENT_PART_TYPE"":15}},
             {""id"":2,""class"":""FamilySymbol"",""name"":""400A"",""family"":1,""category"":""OST_ElectricalEquipment""},
@@ -32,7 +33,8 @@ namespace zalrator.Tests.ElectricalUtils
             {""id"":32,""class"":""FamilyInstance"",""category"":""OST_LightingFixtures"",""location"":{""point"":[10,5,9]},""connectors"":[{""domain"":""DomainElectrical"",""systemType"":""PowerCircuit""}]},
             {""id"":40,""class"":""ElectricalSystem"",""category"":""OST_ElectricalCircuit"",""systemType"":""Data"",""baseEquipment"":11,""elements"":[20]},
             {""id"":41,""class"":""ElectricalSystem"",""category"":""OST_ElectricalCircuit"",""systemType"":""PowerCircuit"",""baseEquipment"":10,""elements"":[30,32]},
-            {""id"":42,""class"":""ElectricalSystem"",""category"":""OST_ElectricalCircuit"",""systemType"":""Data"",""baseEquipment"":11,""elements"":[21]}]}";
+            {""id"":42,""class"":""ElectricalSystem"",""category"":""OST_ElectricalCircuit"",""systemType"":""Data"",""baseEquipment"":11,""elements"":[21]},
+            {""id"":43,""class"":""MEPSystem"",""category"":""OST_SwitchSystem"",""elements"":[30]}]}";
 
         static HostRun Start(params long[] selection)
         {
@@ -50,7 +52,7 @@ namespace zalrator.Tests.ElectricalUtils
         static long[] Selection(HostRun run) => Ids(new UIDocument(run.Host.ActiveDocument).Selection.GetElementIds());
 
         [Fact]
-        public void CommandElectricalSystemCreatesACircuitPerSystemTypeOnTheFirstSuitablePanel()
+        public void CommandElectricalSystemCreatesACircuitPerSystemTypeOnTheFirstSuitablePanelOrMovesExistingOnesToAPickedPanel()
         {
             using (var run = Start(22, 31))
             {
@@ -61,6 +63,11 @@ namespace zalrator.Tests.ElectricalUtils
                 var power = Circuits(run, ElectricalSystemType.PowerCircuit).Single(c => c.Id.Value != 41);
                 Assert.Equal(new long[] { 31 }, Ids(power.Elements));
                 Assert.Equal(10, power.BaseEquipment.Id.Value);
+
+                run.Host.Select(new long[] { 20 });
+                run.Host.Pick(new long[] { 12 });
+                Assert.Equal(Result.Succeeded, run.Command(Tests + "CommandElectricalSystem"));
+                Assert.Equal(12, ((ElectricalSystem)run.Host.ActiveDocument.GetElement(new ElementId(40))).BaseEquipment.Id.Value);
             }
         }
 
@@ -86,12 +93,12 @@ namespace zalrator.Tests.ElectricalUtils
             using (var run = Start(20, 30))
             {
                 Assert.Equal(Result.Succeeded, run.Command(Actions + "CommandCircuitSelect"));
-                Assert.Equal(new long[] { 20, 30, 40, 41 }, Selection(run));
+                Assert.Equal(new long[] { 20, 30, 40, 41, 43 }, Selection(run));
             }
         }
 
         [Fact]
-        public void CircuitRemoveTakesTheElementOutAndDeletesACircuitLeftEmpty()
+        public void CircuitRemoveTakesTheElementOutAndDeletesCircuitsLeftEmptyAndItsSwitchSystem()
         {
             using (var run = Start(20, 30))
             {
@@ -100,6 +107,7 @@ namespace zalrator.Tests.ElectricalUtils
                 Assert.Equal(new long[] { 32 }, Ids(power.Elements));
                 Assert.Equal(10, power.BaseEquipment.Id.Value);
                 Assert.Null(run.Host.ActiveDocument.GetElement(new ElementId(40)));
+                Assert.Null(run.Host.ActiveDocument.GetElement(new ElementId(43)));
             }
         }
 
