@@ -140,19 +140,33 @@ namespace zalrator.Tests.ElectricalUtils
         }
 
         [Fact]
-        public void ThemeSaveResourcesAndPostCommand()
+        public void CommandThemeSwitchesTheTheme()
         {
             using (var run = Start())
             {
                 var theme = UIThemeManager.CurrentTheme;
                 Assert.Equal(Result.Succeeded, run.Command(Tests + "CommandTheme"));
                 Assert.NotEqual(theme, UIThemeManager.CurrentTheme);
+            }
+        }
 
+        [Fact]
+        public void CommandSaveResourcesWritesTheIcons()
+        {
+            using (var run = Start())
+            {
                 var file = Path.Combine(Path.GetTempPath(), "zalrator.ElectricalUtils", "Resources", "dark", "circuit_edit_16.png");
                 File.Delete(file);
                 Assert.Equal(Result.Succeeded, run.Command(Tests + "CommandSaveResources"));
                 Assert.True(File.Exists(file));
+            }
+        }
 
+        [Fact]
+        public void CommandPostCommandPostsRevitsPowerCircuitCommand()
+        {
+            using (var run = Start())
+            {
                 Assert.Equal(Result.Succeeded, run.Command(Tests + "CommandPostCommand"));
                 Assert.Contains("Posted command ID_RBS_CREATE_POWER_CIRCUIT", run.Output.ToString());
             }
