@@ -1,4 +1,8 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using zalrator.Tests.Support;
@@ -8,20 +12,51 @@ namespace zalrator.Tests.EasyConduit
 {
     public class EasyConduitTests
     {
-        // A level, the EMT standard with two sizes, an elbow, the EMT conduit type (10) and two boxes (20, 21) with an
-        // open round conduit connector each: 20 points along X at the origin, 21 points back along -Y from (10, 5, 0).
+        // A level, the EMT and PVC standards with their sizes, an elbow and a union, fitting angles 90 and 30, the EMT
+        // conduit type (10) and three boxes with an open round conduit connector each: 20 points along X at the origin,
+        // 21 points back along -Y from (10, 5, 0), 22 has its radius driven by its parameter "Conduit Radius" (7).
         internal const string Model = @"{ ""title"": ""EasyConduit"", ""elements"": [
             { ""id"": 1, ""class"": ""Level"", ""name"": ""Level 1"" },
             { ""id"": 2, ""class"": ""ElementType"", ""category"": ""OST_ConduitStandards"", ""name"": ""EMT"" },
-            { ""id"": 3, ""class"": ""ConduitSizeSettings"", ""standards"": { ""EMT"": [[0.0656, 0.06, 0.07], [0.0984, 0.09, 0.1]] } },
+            { ""id"": 6, ""class"": ""ElementType"", ""category"": ""OST_ConduitStandards"", ""name"": ""PVC"" },
+            { ""id"": 3, ""class"": ""ConduitSizeSettings"", ""standards"": { ""EMT"": [[0.0656, 0.06, 0.07], [0.0984, 0.09, 0.1]], ""PVC"": [[0.0820, 0.08, 0.09]] } },
             { ""id"": 4, ""class"": ""FamilySymbol"", ""category"": ""OST_ConduitFitting"", ""name"": ""Elbow"" },
-            { ""id"": 5, ""class"": ""ElectricalSetting"", ""fittingAngles"": [90, 45] },
+            { ""id"": 8, ""class"": ""FamilySymbol"", ""category"": ""OST_ConduitFitting"", ""name"": ""Union"" },
+            { ""id"": 5, ""class"": ""ElectricalSetting"", ""fittingAngles"": [90, 30] },
+            { ""id"": 7, ""class"": ""ParameterElement"", ""name"": ""Conduit Radius"", ""spec"": ""autodesk.spec.aec:length"", ""group"": """" },
             { ""id"": 10, ""class"": ""ConduitType"", ""category"": ""OST_Conduit"", ""name"": ""EMT"", ""parameters"": {
-                ""RBS_CONDUIT_STANDARD_TYPE_PARAM"": { ""id"": 2 }, ""RBS_CURVETYPE_DEFAULT_ELBOW_PARAM"": { ""id"": 4 } } },
+                ""RBS_CONDUIT_STANDARD_TYPE_PARAM"": { ""id"": 2 }, ""RBS_CURVETYPE_DEFAULT_ELBOW_PARAM"": { ""id"": 4 }, ""RBS_CURVETYPE_DEFAULT_UNION_PARAM"": { ""id"": 8 } } },
             { ""id"": 20, ""class"": ""FamilyInstance"", ""category"": ""OST_ElectricalFixtures"", ""name"": ""Box A"", ""level"": 1, ""location"": { ""point"": [0, 0, 0] },
               ""connectors"": [ { ""origin"": [0, 0, 0], ""direction"": [1, 0, 0], ""shape"": ""Round"", ""radius"": 0.02 } ] },
             { ""id"": 21, ""class"": ""FamilyInstance"", ""category"": ""OST_ElectricalFixtures"", ""name"": ""Box B"", ""level"": 1, ""location"": { ""point"": [10, 5, 0] },
-              ""connectors"": [ { ""origin"": [10, 5, 0], ""direction"": [0, -1, 0], ""shape"": ""Round"", ""radius"": 0.02 } ] } ] }";
+              ""connectors"": [ { ""origin"": [10, 5, 0], ""direction"": [0, -1, 0], ""shape"": ""Round"", ""radius"": 0.02 } ] },
+            { ""id"": 22, ""class"": ""FamilyInstance"", ""category"": ""OST_ElectricalFixtures"", ""name"": ""Box C"", ""level"": 1, ""location"": { ""point"": [0, 9, 0] },
+              ""parameters"": { ""Conduit Radius"": 0.02 },
+              ""connectors"": [ { ""origin"": [0, 9, 0], ""direction"": [0, 0, 1], ""shape"": ""Round"", ""associated"": { ""CONNECTOR_RADIUS"": 7 } } ] } ] }";
+
+        static Element Get(Document document, long id) => document.GetElement(new ElementId(id));
+        static Connector ConnectorOf(Document document, long id) => ((FamilyInstance)Get(document, id)).MEPModel.ConnectorManager.Lookup(0);
+        static List<Conduit> Conduits(Document document) => new FilteredElementCollector(document).OfClass(typeof(Conduit)).Cast<Conduit>().ToList();
+
+        /// <summary>Runs a development command of the manifest on the model with a selection; returns what it printed.</summary>
+        static string Command(string name, Action<Document> assert, params long[] select)
+        {
+            var console = new StringWriter();
+            var previous = Console.Out;
+            Console.SetOut(console);
+            try
+            {
+                using (var run = new HostRun("jalviNo.addin"))
+                {
+                    run.Model(Model);
+                    run.Host.Select(select);
+                    Assert.Equal(Result.Succeeded, run.Command(name));
+                    assert(run.Host.ActiveDocument);
+                }
+            }
+            finally { Console.SetOut(previous); }
+            return console.ToString();
+        }
 
         [Fact]
         public void EngineConnectsTheSelectionWithConduitsOfTheTypeAndSizeAndAnElbow()
@@ -47,5 +82,95 @@ namespace zalrator.Tests.EasyConduit
                 }
             }
         }
-    }
+    
+
+        [Fact]
+        public void CreateConduitsInConnectorStartsAConduitOnEachOpenConnector() => Command("jalviNo.Revit.Command.CTesteCreateConduitsInConnector", document =>
+        {
+            var conduit = Assert.Single(Conduits(document));
+            Assert.True(ConnectorOf(document, 20).IsConnectedTo(conduit.ConnectorManager.Lookup(0)));
+            Assert.Equal(0.2, ((LocationCurve)conduit.Location).Curve.Length, 9);
+        }, 20);
+
+        [Fact]
+        public void ConduitCreateMakesAConduitOfTheFirstConduitsTypeAndLevel()
+        {
+            using (var run = new HostRun("jalviNo.addin"))
+            {
+                run.Model(Model);
+                run.Host.Select(new long[] { 21 });
+                Assert.Equal(Result.Succeeded, run.Command("jalviNo.Revit.Command.CTesteCreateConduitsInConnector"));
+                Assert.Equal(Result.Succeeded, run.Command("jalviNo.Revit.Command.CTesteConduitCreate"));
+                Assert.Contains(Conduits(run.Host.ActiveDocument), c => ((LocationCurve)c.Location).Curve.Length == 10 && c.GetTypeId().Value == 10 && c.LevelId.Value == 1);
+            }
+        }
+
+        [Fact]
+        public void TesteSetsTheFamilyParameterThatDrivesTheConnectorRadius() => Command("jalviNo.Revit.Command.CTeste", document =>
+        {
+            Assert.Equal(0.1, Get(document, 22).LookupParameter("Conduit Radius").AsDouble());
+            Assert.Equal(0.1, ConnectorOf(document, 22).Radius);
+            Assert.Equal(0.02, ConnectorOf(document, 20).Radius);
+        }, 20, 22);
+
+        [Fact]
+        public void ConnectorShowPrintsThePickedElementsConduitConnectors()
+        {
+            using (var run = new HostRun("jalviNo.addin"))
+            {
+                run.Model(Model);
+                run.Host.Pick(new long[] { 21 });
+                var console = new StringWriter();
+                var previous = Console.Out;
+                Console.SetOut(console);
+                try { Assert.Equal(Result.Succeeded, run.Command("jalviNo.Revit.Command.CTesteConnectorShow")); }
+                finally { Console.SetOut(previous); }
+                Assert.Contains("21 (10.0000,5.0000,0.0000)", console.ToString());
+            }
+        }
+
+        [Fact]
+        public void ConnectorSetValueGrowsRoundConnectors() => Command("jalviNo.Revit.Command.CommandConnectorSetValue", document => Assert.Equal(0.07, ConnectorOf(document, 21).Radius, 9), 21);
+
+        [Fact]
+        public void UnionLenghtPrintsTheUnionAndElbowConnectorsAndLeavesNoConduit()
+        {
+            var output = Command("jalviNo.Revit.Command.CommandUnionLenght", document => Assert.Empty(Conduits(document)));
+            Assert.Contains("Union EMT", output);
+            Assert.Contains("Elbow EMT", output);
+            Assert.Contains("\t(-0.065600000, 0.000000000, 0.000000000)", output);
+        }
+
+        [Fact]
+        public void FittingAnglesProbesOnlyTheElbowsTheSettingAllows()
+        {
+            Command("jalviNo.Revit.Command.Tests.CommandFittingAngles", document =>
+            {
+                Assert.Empty(Conduits(document));
+                using (var transaction = new Transaction(document, "Angles"))
+                {
+                    transaction.Start();
+                    Assert.Equal(new double[] { 30, 90 }, new jalviNo.Services.ConduitFittingService().GetElbowAngles(document, (ConduitType)Get(document, 10)));
+                }
+            });
+        }
+
+        [Fact]
+        public void ConduitTypeCommandsChangeStandardDuplicateAndRename()
+        {
+            Command("jalviNo.Revit.Command.Tests.CommandChangeConduitStandards", document => Assert.Equal(6, Get(document, 10).get_Parameter(BuiltInParameter.RBS_CONDUIT_STANDARD_TYPE_PARAM).AsElementId().Value));
+            Command("jalviNo.Revit.Command.Tests.CommandDuplicateConduitType", document =>
+                Assert.Contains(new FilteredElementCollector(document).OfClass(typeof(ConduitType)), t => t.Id.Value != 10 && t.Name.StartsWith("EMT ") && t.get_Parameter(BuiltInParameter.CONDUIT_STANDARD_PARAM).AsElementId().Value == 2));
+            Command("jalviNo.Revit.Command.Tests.CommandRenameConduitType", document => Assert.StartsWith("EMT ", Get(document, 10).Name));
+            Command("jalviNo.Revit.Command.Tests.CommandRenameConduitTypeRollBack", document => Assert.Equal("EMT", Get(document, 10).Name));
+        }
+
+        [Fact]
+        public void ConduitSizeSettingsRemovesTheSmallestSizeOfEachStandard() => Command("jalviNo.Revit.Command.Tests.CommandConduitSizeSettings", document =>
+        {
+            var settings = ConduitSizeSettings.GetConduitSizeSettings(document);
+            Assert.Equal(new[] { 0.0984 }, settings.First(s => s.Key == "EMT").Value.Select(v => v.NominalDiameter));
+            Assert.Equal(1, settings.GetSizeCount("PVC"));
+        });
+}
 }

@@ -1,6 +1,6 @@
 // Part of the stand-in for Autodesk Revit: MEP fittings made between connectors (elbow, union, transition, tee). A
 // fitting is a family instance of the curve type's default fitting, placed where the connectors meet, with one
-// connector joined to each given connector. An elbow takes only the electrical setting's specific angles (when any).
+// connector joined to each given connector; the MEP curves are trimmed back by the fitting's length (the size). An elbow takes only the electrical setting's specific angles (when any).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -59,6 +59,7 @@ namespace Autodesk.Revit.Creation
             var own = Connectors.Of(fitting);
             foreach (var other in connectors)
             {
+                TrimBack(other, other.Shape == ConnectorProfileType.Round ? other.Radius * 2 : other.Width);
                 var connector = new Connector(fitting, own.Count) { Origin = other.Origin, Domain = other.Domain, ConnectorType = ConnectorType.End };
                 connector.direction = -other.CoordinateSystem.BasisZ;
                 connector.CopySize(other);
@@ -66,6 +67,18 @@ namespace Autodesk.Revit.Creation
             }
             for (var i = 0; i < connectors.Length; i++) own[i].ConnectTo(connectors[i]);
             return fitting;
+        }
+
+        /// <summary>The fitting takes room: the end of an MEP curve's connector moves back along the curve by the
+        /// fitting's length (a family's connector stays where it is).</summary>
+        static void TrimBack(Connector connector, double length)
+        {
+            if (!(connector.Owner is MEPCurve curve) || !(curve.Location is LocationCurve location) || connector.Id > 1) return;
+            var start = location.Curve.GetEndPoint(0);
+            var end = location.Curve.GetEndPoint(1);
+            if (start.DistanceTo(end) <= length * 2) return;
+            var point = connector.Origin - connector.CoordinateSystem.BasisZ * length;
+            location.Curve = connector.Id == 0 ? Line.CreateBound(point, end) : Line.CreateBound(start, point);
         }
     }
 }
