@@ -180,7 +180,6 @@ namespace Autodesk.Revit.DB
         RBS_CALCULATED_SIZE,
         FAMILY_FEATURE_HOSTED_FLAG,
         ELEM_HOST_PARAM,
-        FAMILY_CONTENT_PART_TYPE,
         RBS_ELEC_CIRCUIT_SWITCH_ID,
         RBS_ELEC_PANEL_WIRE_SWITCH_ID,
         // the switch id: the code also names it by its value, (BuiltInParameter)(-1140110)
