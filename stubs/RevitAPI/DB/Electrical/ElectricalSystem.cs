@@ -83,6 +83,7 @@ namespace Autodesk.Revit.DB.Electrical
             var old = baseEquipmentId;
             baseEquipmentId = panel.Id;
             Document.Record(() => baseEquipmentId = old);
+            TakeSlot();
             Document.Modified(this);
         }
 
@@ -92,6 +93,7 @@ namespace Autodesk.Revit.DB.Electrical
             var old = baseEquipmentId;
             baseEquipmentId = ElementId.InvalidElementId;
             Document.Record(() => baseEquipmentId = old);
+            FreeSlot();
             Document.Modified(this);
         }
 
