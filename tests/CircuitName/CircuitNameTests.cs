@@ -4,6 +4,8 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.UI;
 using zalrator.CircuitName.Controllers;
+using zalrator.CircuitName.Models;
+using zalrator.CircuitName.Revit.Commands;
 using zalrator.CircuitName.Storages;
 using zalrator.Tests.Support;
 using Xunit;
@@ -116,6 +118,31 @@ namespace zalrator.Tests.CircuitName
                     transaction.Commit();
                 }
                 Assert.Empty(service.Load(document).SystemTypes);
+            }
+        }
+
+        [Fact]
+        public void WindowEditsOfAbbreviationsAndNamingReachTheModelAndTheNames()
+        {
+            using (var run = Start())
+            {
+                var document = run.Host.ActiveDocument;
+                var model = CommandCircuitNameView.CreateModel(document);
+                var power = model.Classification.OfType<LoadClassificationModel>().Single(c => c.Name == "Power");
+                var panel = model.Panel.Single(p => p.Name == "LP1");
+                using (var transaction = new Transaction(document, "Edit"))
+                {
+                    transaction.Start();
+                    model.Classification.OfType<SystemTypeClassificationModel>().Single(c => c.Name == "Power circuit").Abbreviation = "F";
+                    power.Abbreviation = "";
+                    panel.Naming = panel.Namings.Single(n => n.Name == "By project");
+                    transaction.Commit();
+                }
+                Assert.Equal(".", ((ElectricalLoadClassification)document.GetElement(new ElementId(12))).Abbreviation);
+                Assert.Equal("", power.Abbreviation);
+                Assert.Equal(CircuitNaming.ByProject, ((ElectricalEquipment)((FamilyInstance)document.GetElement(new ElementId(2))).MEPModel).GetCircuitNamingSchemeType());
+                run.Command(Commands + "CommandCircuitName");
+                Assert.Equal("LP1-F1", Name(document, 10));
             }
         }
 
