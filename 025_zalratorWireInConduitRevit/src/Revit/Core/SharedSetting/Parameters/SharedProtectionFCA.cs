@@ -1,3 +1,4 @@
+using Autodesk.Revit.DB;
 using zalrator.Revit.ExtensibleParameter.Services;
 
 namespace zalrator.WireInConduit.Revit.Core.SharedSetting.Parameters
