@@ -16,6 +16,7 @@ namespace Resources
         {
             [29] = ")",
             [30] = " ",
+            [89] = "WireInConduit",
             [115] = " (",
             [309] = ", ",
             [336] = "Select Green Elements",

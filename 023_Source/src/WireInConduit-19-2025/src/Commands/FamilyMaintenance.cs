@@ -47,7 +47,7 @@ namespace CircuitParameterHelpers
             FamilyLoadService familyLoadService = new FamilyLoadService();
             bool success = familyLoadService.ReLoadFamily(document, familyName, true) != null;
             if(success is false)
-            Log.Show($"Wire FamilyDocument with name '{familyName}' not found.", "Update", showToast: false);
+            Log.Show($"Wire FamilyDocument with name '{familyName}' not found.", "Update", favorite: false);
         }
 
         /// <summary>

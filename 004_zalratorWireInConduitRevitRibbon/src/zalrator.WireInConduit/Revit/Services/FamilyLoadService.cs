@@ -1,0 +1,54 @@
+using Autodesk.Revit.DB;
+using CircuitParameterHelpers;
+
+namespace zalrator.WireInConduit.Revit.Services
+{
+    /// <summary>
+    /// FamilyLoadService: loads the add-in's families (the .rfa files of the bundle) into a document
+    /// </summary>
+    public class FamilyLoadService
+    {
+        /// <summary>
+        /// Load the family file of that name again (it replaces the family of the document), null when the file is not there
+        /// </summary>
+        public Family ReLoadFamily(Document document, string familyName, bool overwriteParameterValues)
+        {
+            var familyPath = LicenseChecker.GetFileService2().GetRevitFilePath(familyName + ".rfa");
+            if (familyPath == null) return null;
+
+            using (var transaction = new Transaction(document))
+            {
+                transaction.Start($"{familyName}-Family-ReLoad");
+                document.LoadFamily(familyPath, new OnFamilyLoadOverWrite(overwriteParameterValues), out Family family);
+                transaction.Commit();
+                return family;
+            }
+        }
+
+        /// <summary>
+        /// OnFamilyLoadOverWrite: always load the family again
+        /// </summary>
+        public class OnFamilyLoadOverWrite : IFamilyLoadOptions
+        {
+            private readonly bool overwriteParameterValues;
+
+            public OnFamilyLoadOverWrite(bool overwriteParameterValues = true)
+            {
+                this.overwriteParameterValues = overwriteParameterValues;
+            }
+
+            public bool OnFamilyFound(bool familyInUse, out bool overwriteParameterValues)
+            {
+                overwriteParameterValues = this.overwriteParameterValues;
+                return true;
+            }
+
+            public bool OnSharedFamilyFound(Family sharedFamily, bool familyInUse, out FamilySource source, out bool overwriteParameterValues)
+            {
+                source = FamilySource.Family;
+                overwriteParameterValues = this.overwriteParameterValues;
+                return true;
+            }
+        }
+    }
+}
