@@ -184,6 +184,8 @@ namespace Autodesk.Revit.DB
         RBS_ELEC_PANEL_WIRE_SWITCH_ID,
         // the switch id: the code also names it by its value, (BuiltInParameter)(-1140110)
         RBS_ELEC_SWITCH_ID_PARAM = -1140110,
+        // the panel's configuration, named by its value (BuiltInParameter)(-1140170)
+        RBS_ELEC_PANEL_CONFIGURATION_PARAM = -1140170,
     }
 
     public enum StorageType { None, Integer, Double, String, ElementId }

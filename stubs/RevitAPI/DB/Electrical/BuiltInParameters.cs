@@ -14,6 +14,7 @@ namespace Autodesk.Revit.DB
             new[] { BuiltInParameter.RBS_CONDUIT_STANDARD_TYPE_PARAM, BuiltInParameter.CONDUIT_STANDARD_PARAM, BuiltInParameter.RBS_CONDUIT_STANDARD_PARAM, BuiltInParameter.CONDUIT_CABLE_TRAY_SIZE_TYPE },
             new[] { BuiltInParameter.CURVE_ELEM_LENGTH, BuiltInParameter.CABLETRAYCONDUIT_LENGTH_PARAM },
             new[] { BuiltInParameter.RBS_ELEC_SWITCH_ID_PARAM, BuiltInParameter.RBS_ELEC_PANEL_WIRE_SWITCH_ID, BuiltInParameter.RBS_ELEC_CIRCUIT_SWITCH_ID },
+            new[] { BuiltInParameter.FAMILY_CONTENT_PART_TYPE, (BuiltInParameter)(-1114206) },
         };
 
         /// <summary>Whether two built-in parameters name the same value.</summary>

@@ -5,8 +5,6 @@ using Autodesk.Revit.UI;
 using zalrator.Revit.Async;
 using zalrator.WireInConduit.Extensions;
 using zalrator.WireInConduit.Extensions.Electricals;
-using zalrator.WireInConduit.Revit.Common;
-using zalrator.WireInConduit.Revit.Services.Writes;
 using System;
 using System.Collections.Generic;
 using System.IO;

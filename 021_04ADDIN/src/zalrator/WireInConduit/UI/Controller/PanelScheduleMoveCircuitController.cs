@@ -5,6 +5,7 @@ using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.UI;
 using zalrator.Revit.Async;
 using zalrator.WireInConduit.Extensions;
+using zalrator.Revit.DB;
 
 #endregion
 
