@@ -47,7 +47,10 @@ namespace zalrator.Revit.ExtensibleUpdate
             Register(e.Document);
         }
 
-        private void Register(Document document)
+        /// <summary>
+        /// Registers the updaters in the document again: those that can register now are registered, the others not.
+        /// </summary>
+        public void Register(Document document)
         {
             if (!documents.Contains(document)) documents.Add(document);
             foreach (var updater in updaters)

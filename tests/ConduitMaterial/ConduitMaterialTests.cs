@@ -1,17 +1,38 @@
+using System;
 using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.UI;
 using Newtonsoft.Json.Linq;
+using ConduitMaterialApp = zalrator.ConduitMaterial.Revit.App;
 using zalrator.ConduitMaterial.Services;
 using zalrator.ConduitMaterial.Services.ExtensibleStorage;
+using zalrator.ConduitMaterial.Services.Updaters;
 using zalrator.Tests.Support;
 using Xunit;
 
 namespace zalrator.Tests.ConduitMaterial
 {
+    /// <summary>Sets up the four updaters as App.OnStartup does after its ribbon image, where WPF stops the App under Mono.</summary>
+    public class UpdatersApp : IExternalApplication
+    {
+        public Result OnStartup(UIControlledApplication application)
+        {
+            ConduitMaterialApp.RevitUpdaterBuilder
+                .ConfigureUpdater<ConduitMaterialUpdater>()
+                .ConfigureUpdater<ConduitTypeMaterialUpdater>()
+                .ConfigureUpdater<CableTrayMaterialUpdater>()
+                .ConfigureUpdater<CableTrayTypeMaterialUpdater>()
+                .Initialize(application);
+            return Result.Succeeded;
+        }
+        public Result OnShutdown(UIControlledApplication application) { ConduitMaterialApp.RevitUpdaterBuilder.Dispose(); return Result.Succeeded; }
+    }
+
     public class ConduitMaterialTests
     {
+        const string Command = "zalrator.ConduitMaterial.Revit.Commands.ConduitMaterialCommand";
         const string Addin = "zalrator.ConduitMaterial.addin";
         const string Guid = "2F6C1B7E-8D54-4A39-9E0B-3C7A5D1F9E20";
 
@@ -43,6 +64,60 @@ namespace zalrator.Tests.ConduitMaterial
         static long[] Materials(HostRun run, long id) => Paint(run, id).Properties().Select(p => (long)p.Value).ToArray();
 
         [Fact]
+        public void AppPutsTheButtonOnTheRibbonThenFailsAtItsWpfImage()
+        {
+            using (var run = new HostRun(Addin))
+            {
+                run.Host.Startup();
+                run.Model(Model);
+                Assert.Contains("Add-in zalrator.ConduitMaterial.Revit.App failed to start", run.Output.ToString());
+                Assert.Equal(Result.Succeeded, run.Host.Press("zalrator/ConduitMaterial/ConduitMaterialCommand", out _));
+                Assert.True(new StorageService().GetData(run.Host.ActiveDocument).Conduit);
+            }
+        }
+
+        /// <summary>Starts the updaters, switches updating on with the command, then commits the change and returns the saved paint of the element.</summary>
+        static long[] Updated(long id, Func<Document, Element> change)
+        {
+            using (var run = new HostRun(Addin, "ConduitMaterialUpdaters.addin"))
+            {
+                run.Host.Startup();
+                run.Model(Model);
+                Assert.Equal(Result.Succeeded, run.Command(Command));
+                var document = run.Host.ActiveDocument;
+                using (var transaction = new Transaction(document, "change"))
+                {
+                    transaction.Start();
+                    id = change(document)?.Id.Value ?? id;
+                    transaction.Commit();
+                }
+                return Materials(run, id);
+            }
+        }
+
+        static Element SetMaterial(Document document, long typeId, long materialId)
+        {
+            document.GetElement(new ElementId(typeId)).get_Parameter(new Guid(Guid)).Set(new ElementId(materialId));
+            return null;
+        }
+
+        [Fact]
+        public void ConduitMaterialUpdaterPaintsAnAddedConduitWithItsTypeMaterial() =>
+            Assert.Equal(Enumerable.Repeat(30L, 6), Updated(0, d => Conduit.Create(d, new ElementId(21L), XYZ.Zero, new XYZ(0, 0, 8), ElementId.InvalidElementId)));
+
+        [Fact]
+        public void ConduitTypeMaterialUpdaterRepaintsTheConduitsOfTheType() =>
+            Assert.Equal(Enumerable.Repeat(31L, 6), Updated(41, d => SetMaterial(d, 22, 31)));
+
+        [Fact]
+        public void CableTrayMaterialUpdaterPaintsAnAddedCableTrayWithItsTypeMaterial() =>
+            Assert.Equal(Enumerable.Repeat(31L, 6), Updated(0, d => CableTray.Create(d, new ElementId(23L), XYZ.Zero, new XYZ(5, 5, 0), ElementId.InvalidElementId)));
+
+        [Fact]
+        public void CableTrayTypeMaterialUpdaterRepaintsTheCableTraysOfTheType() =>
+            Assert.Equal(Enumerable.Repeat(30L, 6), Updated(43, d => SetMaterial(d, 23, 30)));
+
+        [Fact]
         public void UpdateConduitsPaintsEveryConduitWithItsTypeMaterialAndUnpaintsThoseWithout()
         {
             using (var run = new HostRun(Addin))
@@ -63,13 +138,13 @@ namespace zalrator.Tests.ConduitMaterial
             {
                 run.Model(@"{ ""elements"": [ {""id"":21,""class"":""ConduitType"",""category"":""OST_Conduit"",""name"":""EMT""} ] }");
                 var document = run.Host.ActiveDocument;
-                Assert.Equal(Result.Succeeded, run.Command("zalrator.ConduitMaterial.Revit.Commands.ConduitMaterialCommand"));
+                Assert.Equal(Result.Succeeded, run.Command(Command));
                 Assert.True(new ConduitMaterialService().IsMaterialParameterExists(document));
                 Assert.Equal(StorageType.ElementId, document.GetElement(new ElementId(21L)).get_Parameter(new System.Guid(Guid)).StorageType);
                 var data = new StorageService().GetData(document);
                 Assert.True(data.Conduit && data.CableTray);
 
-                Assert.Equal(Result.Succeeded, run.Command("zalrator.ConduitMaterial.Revit.Commands.ConduitMaterialCommand"));
+                Assert.Equal(Result.Succeeded, run.Command(Command));
                 data = new StorageService().GetData(document);
                 Assert.False(data.Conduit || data.CableTray);
             }

@@ -40,6 +40,8 @@ namespace zalrator.ConduitMaterial.Services
                 transaction.Commit();
             }
 
+            Revit.App.RevitUpdaterBuilder.Register(document);
+
             TaskDialog.Show("Conduit Material", enable ?
                 "Conduit and CableTray Material Updater enabled." :
                 "Conduit and CableTray Material Updater disabled.");
