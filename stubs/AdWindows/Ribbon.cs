@@ -8,7 +8,7 @@ namespace Autodesk.Windows
 {
     public static partial class ComponentManager
     {
-        public static RibbonControl Ribbon { get; } = new RibbonControl();
+        public static RibbonControl Ribbon { get; } = RibbonControl.Create();
     }
 
     public partial class RibbonControl
@@ -21,7 +21,7 @@ namespace Autodesk.Windows
             remove => contextMenuOpening = System.Delegate.Remove((System.Delegate)contextMenuOpening, value);
         }
         public ObservableCollection<RibbonTab> Tabs { get; } = new ObservableCollection<RibbonTab>();
-        public RibbonTab ActiveTab { get; set; }
+        public RibbonTab ActiveTab { get => (RibbonTab)GetValue(ActiveTabProperty); set => SetValue(ActiveTabProperty, value); }
         public RibbonTab FindTab(string id) => Tabs.FirstOrDefault(t => t.Id == id);
     }
 

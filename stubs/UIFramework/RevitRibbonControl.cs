@@ -1,7 +1,8 @@
-// Part of the stand-in for Autodesk Revit: Revit's ribbon control (the stand-in shows no ribbon window; it finds and executes items).
+// Part of the stand-in for Autodesk Revit: Revit's ribbon control, which is AdWindows' ribbon (ComponentManager.Ribbon)
+// (the stand-in shows no ribbon window; it finds and executes items).
 namespace UIFramework
 {
-    public partial class RevitRibbonControl : System.Windows.Threading.DispatcherObject
+    public partial class RevitRibbonControl : Autodesk.Windows.RibbonControl
     {
         RevitRibbonControl() { }
 

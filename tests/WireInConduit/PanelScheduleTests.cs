@@ -1,7 +1,9 @@
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
+using Autodesk.Revit.UI;
 using zalrator.Tests.Support;
+using zalrator.WireInConduit.Revit;
 using zalrator.WireInConduit.Revit.Services;
 using Xunit;
 
@@ -66,6 +68,35 @@ namespace zalrator.Tests.WireInConduit
                 }
 
                 Assert.True(Spread(document) < before);
+            }
+        }
+
+        [Fact]
+        public void TheFirstCircuitOfAPanelCannotMoveUpAndACircuitWithoutPanelCannotMove()
+        {
+            using (var run = new HostRun())
+            {
+                run.Model(Switchboard);
+                var document = run.Host.ActiveDocument;
+                bool Available(IExternalCommandAvailability command, long id)
+                {
+                    run.Host.Select(new[] { id });
+                    var categories = new CategorySet();
+                    categories.Insert(document.GetElement(new ElementId(id)).Category);
+                    return command.IsCommandAvailable(run.Host.UIApplication, categories);
+                }
+
+                Assert.False(Available(new AppMenuMoveCircuit.CommandModifyMoveCircuitUp(), 10));
+                Assert.True(Available(new AppMenuMoveCircuit.CommandModifyMoveCircuitUp(), 11));
+                Assert.True(Available(new AppMenuMoveCircuit.CommandModifyMoveCircuitDown(), 10));
+
+                using (var transaction = new Transaction(document, "Disconnect"))
+                {
+                    transaction.Start();
+                    Circuit(document, 11).DisconnectPanel();
+                    transaction.Commit();
+                }
+                Assert.False(Available(new AppMenuMoveCircuit.CommandModifyMoveCircuitDown(), 11));
             }
         }
     }

@@ -3,6 +3,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.UI;
 using CircuitParameterHelpers;
+using zalrator.Revit.DB;
 using zalrator.WireInConduit.Revit.Services;
 using System.Linq;
 
