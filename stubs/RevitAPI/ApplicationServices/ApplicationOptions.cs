@@ -1,0 +1,9 @@
+// Part of the stand-in for Autodesk Revit: the application's options (electrical discipline, background colour).
+namespace Autodesk.Revit.ApplicationServices
+{
+    public partial class Application
+    {
+        public bool IsElectricalEnabled { get; set; } = true;
+        public DB.Color BackgroundColor { get; set; } = new DB.Color(255, 255, 255);
+    }
+}
