@@ -11,6 +11,9 @@ namespace zalrator.Tests.AppLoader
 {
     public class AppLoaderTests
     {
+        /// <summary>The saved list of apps lives in the user's application data: the tests keep theirs in a folder of their own.</summary>
+        static AppLoaderTests() => Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), $"apploader-tests-{Guid.NewGuid():N}"));
+
         static ExternalCommandData CommandData(HostRun run) =>
             (ExternalCommandData)typeof(ExternalCommandData).GetConstructors(BindingFlags.NonPublic | BindingFlags.Instance)[0].Invoke(new object[] { run.Host.UIApplication });
 
