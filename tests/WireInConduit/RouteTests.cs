@@ -71,12 +71,8 @@ namespace zalrator.Tests.WireInConduit
                 Assert.All(wires, w => Assert.Equal(new long[] { 5, 10, 11, 12, 6 }, w.ElementIds.Select(i => i.Value)));
                 Assert.Equal(20, wires[0].Length(), 6);
 
-                using (var transaction = new Transaction(document, "red"))
-                {
-                    transaction.Start();
-                    new StorageElectricalSystemRoutesService().RedAdd(document.GetElement(new ElementId(7)), new ElementId(10));
-                    transaction.Commit();
-                }
+                run.Host.Select(new long[] { 10 });
+                new RoutesController().SetRed(document.GetElement(new ElementId(7)));
                 Assert.Equal(new long[] { 5, 20, 22, 21, 6 }, Wires(document)[0].ElementIds.Select(i => i.Value));
             }
         }

@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
+using zalrator.Revit.Api.Revit;
 using zalrator.WireInConduit.Revit.Core.ExternalEvents;
 using System;
 using System.Collections.Generic;
@@ -104,7 +105,7 @@ namespace zalrator.WireInConduit.Revit.Services
 
         public void ShowRedAndGreen(Document document)
         {
-            var externalElementColors = new ExternalElementColorStatic(showSelection: false, showColor: true);
+            var externalElementColors = new ExternalElementColorStatic(selectElements: false, showColor: true);
             foreach (var e in storageService.Select(document))
             {
                 var redElementIds = storageService.RedLoad(e);
@@ -117,7 +118,7 @@ namespace zalrator.WireInConduit.Revit.Services
 
         public void ShowRedAndGreen(Element element)
         {
-            var externalElementColors = new ExternalElementColorStatic(showSelection: false, showColor: true);
+            var externalElementColors = new ExternalElementColorStatic(selectElements: false, showColor: true);
             var redElementIds = storageService.RedLoad(element);
             var greenElementIds = storageService.GreenLoad(element);
             externalElementColors.Clear();
@@ -128,7 +129,7 @@ namespace zalrator.WireInConduit.Revit.Services
 
         public void ShowRedAndGreen(Element[] elements)
         {
-            var externalElementColors = new ExternalElementColorStatic(showSelection: false, showColor: true);
+            var externalElementColors = new ExternalElementColorStatic(selectElements: false, showColor: true);
             externalElementColors.Clear();
             foreach (var element in elements)
             {
@@ -142,7 +143,7 @@ namespace zalrator.WireInConduit.Revit.Services
 
         public void ShowClearColor()
         {
-            var externalElementColors = new ExternalElementColorStatic(showSelection: false, showColor: true);
+            var externalElementColors = new ExternalElementColorStatic(selectElements: false, showColor: true);
             externalElementColors.Clear();
             externalElementColors.Raise();
         }
@@ -150,7 +151,7 @@ namespace zalrator.WireInConduit.Revit.Services
         public void ShowSetColor(IEnumerable<ElementId> elementIds, Color color, bool select = false)
         {
             var externalElementColors = new ExternalElementColorStatic(
-                showSelection: select, showColor: true);
+                selectElements: select, showColor: true);
             externalElementColors.Clear();
             externalElementColors.Add(elementIds, color);
             externalElementColors.Raise();
@@ -159,7 +160,7 @@ namespace zalrator.WireInConduit.Revit.Services
         public void ShowSetColor(IEnumerable<ElementId>[] elementIds, Color[] colors, bool select = false, bool showColor = true)
         {
             var externalElementColors = new ExternalElementColorStatic(
-               showSelection: select, showColor: showColor);
+               selectElements: select, showColor: showColor);
             externalElementColors.Clear();
             try
             {
