@@ -10,7 +10,7 @@ namespace zalrator.Tests.WireInConduit
         [Fact]
         public void UnusedTypesOfTheWireTagFamilyAreDeleted()
         {
-            using (var run = new HostRun())
+            using (var run = new HostRun("zalrator.WireInConduit.Commands.addin"))
             {
                 run.Model(@"{ ""title"": ""tags"", ""elements"": [
   { ""id"": 50, ""class"": ""Family"", ""name"": ""WireInConduit"" },
@@ -20,6 +20,10 @@ namespace zalrator.Tests.WireInConduit
   { ""id"": 60, ""class"": ""Family"", ""name"": ""TagInConduit"" },
   { ""id"": 61, ""class"": ""FamilySymbol"", ""name"": ""Unused"", ""family"": 60 } ] }");
                 var document = run.Host.ActiveDocument;
+
+                // CommandWireFamily refuses behind LicenseChecker (no user signed in; under Mono its ApiController cannot load): no type is deleted
+                run.Command("zalrator.WireInConduit.Revit.Command.CommandWireFamily");
+                Assert.NotNull(document.GetElement(new ElementId(52)));
 
                 new FamilyMaintenance(run.Host.UIApplication).DeleteUnusedFamilySymbols();
 
