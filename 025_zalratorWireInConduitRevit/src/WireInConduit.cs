@@ -5,8 +5,6 @@ using zalrator.Revit.Mvvm;
 using zalrator.WireInConduit.Extensions.Electricals;
 using zalrator.WireInConduit.Revit.Core;
 using zalrator.WireInConduit.Revit.Core.GlobalSetting;
-using zalrator.WireInConduit.UI;
-using zalrator.WireInConduit.UI.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;

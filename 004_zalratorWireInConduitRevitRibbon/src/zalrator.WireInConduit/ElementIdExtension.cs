@@ -11,5 +11,13 @@ namespace zalrator.WireInConduit
         {
             return (BuiltInCategory)elementId.IntegerValue;
         }
+
+        /// <summary>
+        /// The value of the id (Revit 2024's Value, IntegerValue before)
+        /// </summary>
+        public static long GetValue(this ElementId elementId)
+        {
+            return elementId.Value;
+        }
     }
 }

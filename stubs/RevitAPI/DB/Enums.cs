@@ -40,6 +40,7 @@ namespace Autodesk.Revit.DB
         OST_SwitchSystem = -2008101,
         OST_TelephoneDevices = -2000068,
         OST_ConduitStandards,
+        OST_ElectricalCircuitTags,
     }
 
     public enum BuiltInParameter
