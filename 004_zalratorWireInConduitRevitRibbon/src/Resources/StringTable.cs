@@ -14,11 +14,15 @@ namespace Resources
         /// </summary>
         private static readonly Dictionary<int, string> Texts = new Dictionary<int, string>
         {
+            [4] = ".",
+            [28] = "(",
             [29] = ")",
             [30] = " ",
             [89] = "WireInConduit",
             [115] = " (",
+            [291] = ",",
             [309] = ", ",
+            [310] = "-#",
             [336] = "Select Green Elements",
             [337] = "Select Red Elements",
         };

@@ -3,6 +3,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
 using Resources;
 using zalrator.WireInConduit;
+using zalrator.WireInConduit.Extensions;
 using zalrator.WireInConduit.Revit.Services;
 using System;
 using System.Collections.Generic;
@@ -141,7 +142,7 @@ namespace CircuitParameterHelpers
             var elements = CollectElements(document);
             SuperWires superWires = null;
 
-            using (ProgressDialog progress = new ProgressDialog(StringTable.Text83(), 0, false))
+            using (UpdaterDisposable progress = new UpdaterDisposable(StringTable.Text83(), 0, false))
             {
                 Log.TimeStart();
 
