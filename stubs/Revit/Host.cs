@@ -74,6 +74,7 @@ namespace RevitHost
             foreach (var addIn in AddIns.Where(a => a.Type == "Application"))
                 Start(addIn, i => ((IExternalApplication)i).OnStartup(UIHost.UIControlledApplication).ToString());
             UIHost.ActiveAddInId = null;
+            UIHost.Application.RaiseApplicationInitialized();
         }
 
         void Start(AddInEntry addIn, Func<object, string> startup)
