@@ -74,7 +74,8 @@ namespace RevitHost
             foreach (var addIn in AddIns.Where(a => a.Type == "Application"))
                 Start(addIn, i => ((IExternalApplication)i).OnStartup(UIHost.UIControlledApplication).ToString());
             UIHost.ActiveAddInId = null;
-            UIHost.Application.RaiseApplicationInitialized();
+            try { UIHost.Application.RaiseApplicationInitialized(); }
+            catch (Exception e) { output.WriteLine($"ApplicationInitialized failed in an add-in: {Unwrap(e).GetType().Name}: {Unwrap(e).Message}"); }
         }
 
         void Start(AddInEntry addIn, Func<object, string> startup)
@@ -178,7 +179,8 @@ namespace RevitHost
         {
             foreach (var posted in UIHost.Posted) output.WriteLine($"Posted command {posted}");
             UIHost.Posted.Clear();
-            UIHost.RaiseIdling();
+            try { UIHost.RaiseIdling(); }
+            catch (Exception e) { output.WriteLine($"An add-in failed at Idling: {Unwrap(e).GetType().Name}: {Unwrap(e).Message}"); }
         }
 
         public void Save(string path) => ActiveDocument.SaveAs(path);

@@ -172,5 +172,34 @@ namespace zalrator.Tests.EasyConduit
             Assert.Equal(new[] { 0.0984 }, settings.First(s => s.Key == "EMT").Value.Select(v => v.NominalDiameter));
             Assert.Equal(1, settings.GetSizeCount("PVC"));
         });
+
+
+        [Fact]
+        public void UpdaterSizesANestedConnectorToItsConduitAndTheWpfAppIsReported()
+        {
+            // A panel (30) with a nested box (31, "RBS_CALCULATED_SIZE") whose round connector is joined to a conduit (40).
+            const string nested = @"{ ""title"": ""Nested"", ""elements"": [
+                { ""id"": 10, ""class"": ""ConduitType"", ""category"": ""OST_Conduit"", ""name"": ""EMT"" },
+                { ""id"": 30, ""class"": ""FamilyInstance"", ""category"": ""OST_ElectricalEquipment"", ""name"": ""Panel"" },
+                { ""id"": 31, ""class"": ""FamilyInstance"", ""category"": ""OST_ElectricalFixtures"", ""name"": ""Box"", ""superComponent"": 30,
+                  ""parameters"": { ""RBS_CALCULATED_SIZE"": ""20 mm"" },
+                  ""connectors"": [ { ""origin"": [0, 0, 0], ""direction"": [1, 0, 0], ""shape"": ""Round"", ""radius"": 0.02, ""refs"": [[40, 0]] } ] },
+                { ""id"": 40, ""class"": ""Conduit"", ""category"": ""OST_Conduit"", ""type"": 10, ""location"": { ""curve"": [[0, 0, 0], [5, 0, 0]] },
+                  ""parameters"": { ""RBS_CONDUIT_DIAMETER_PARAM"": 0.0984 } } ] }";
+            using (var run = new HostRun("jalviNo.addin"))
+            {
+                run.Host.Startup();
+                Assert.Contains("Add-in jalviNo.Revit.App failed to start: TypeInitializationException", run.Output.ToString());
+                run.Model(nested);
+                var document = run.Host.ActiveDocument;
+                using (var transaction = new Transaction(document, "Edit"))
+                {
+                    transaction.Start();
+                    Get(document, 31).LookupParameter("RBS_CALCULATED_SIZE").Set("25 mm");
+                    transaction.Commit();
+                }
+                Assert.Equal(0.0492, ConnectorOf(document, 31).Radius, 9);
+            }
+        }
 }
 }

@@ -88,13 +88,17 @@ namespace Autodesk.Revit.UI
         /// <summary>Raises Idling with the UIApplication as sender, then runs the external events raised so far.</summary>
         internal static void RaiseIdling()
         {
-            Idling?.Invoke(UIApplication, new IdlingEventArgs());
+            // as Revit does, a handler that throws does not keep the others (and the pending events) from running
+            System.Exception failure = null;
+            foreach (System.EventHandler<IdlingEventArgs> handler in Idling?.GetInvocationList() ?? new System.Delegate[0])
+                try { handler(UIApplication, new IdlingEventArgs()); } catch (System.Exception e) { failure = failure ?? e; }
             while (Pending.Count > 0)
             {
                 var next = Pending[0];
                 Pending.RemoveAt(0);
                 next.Run(UIApplication);
             }
+            if (failure != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(failure).Throw();
         }
     }
 }

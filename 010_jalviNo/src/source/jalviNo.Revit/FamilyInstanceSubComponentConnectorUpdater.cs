@@ -71,7 +71,7 @@ namespace jalviNo.Revit
             return
                 connector != null &&
                 connector.Shape == ConnectorProfileType.Round &&
-                connector.Domain == Domain.DomainElectrical &&
+                connector.Domain == Domain.DomainCableTrayConduit &&
                 connector.IsConnected;
         }
 

@@ -25,6 +25,7 @@ namespace Autodesk.Revit.DB
         {
             if (json["family"] != null) familyId = new ElementId((long)json["family"]);
             if (FamilyName == null) FamilyName = Family?.Name;
+            Connectors.Read(this, json);
         }
 
         internal override void WriteJson(JObject json) { json["family"] = familyId.Value; }

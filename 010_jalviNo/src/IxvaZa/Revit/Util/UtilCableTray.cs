@@ -47,6 +47,7 @@ namespace jalviNo
                             if(!worked)
                             {
                                 connector.SetRadius(diameter / 2);
+                                worked = true;
                             }
                         }
                         catch (Exception ex)

@@ -62,7 +62,7 @@ namespace jalviNo
                  .FirstOrDefault().Value
                  .ToList();
 
-            return result;
+            return sizes;
         }
 
         public static List<double> GetSizes(this Conduit conduit)

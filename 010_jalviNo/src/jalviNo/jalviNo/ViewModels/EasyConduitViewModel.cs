@@ -317,13 +317,13 @@ namespace jalviNo.ViewModels
                     var elements = elementIds.Select(id => document.GetElement(id));
                     var conduits = elements.OfType<Autodesk.Revit.DB.Electrical.Conduit>();
 
+                    UpdateConduitTypeModel(document);
+
                     if (elements.Count() == 1 && conduits.Any())
                     {
                         var conduit = conduits.First();
                         UpdateConduitTypeModel(conduit);
                     }
-
-                    UpdateConduitTypeModel(document);
 
                     var easyConduit = new EasyConduit(uiapp);
                     easyConduit.AutoConnectWithConduitTypeId(ConduitType.Id, Size.NominalDiameter);
