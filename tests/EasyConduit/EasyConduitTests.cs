@@ -201,5 +201,50 @@ namespace zalrator.Tests.EasyConduit
                 Assert.Equal(0.0492, ConnectorOf(document, 31).Radius, 9);
             }
         }
+
+
+        [Fact]
+        public void ConnectTeesPlacesTheTypesTeeWhereAConduitEndsOnTheTrayAndSplitsTheTray()
+        {
+            // A cable tray (60) along X whose type (50) gets the "Tee Conduit" parameter naming the tee (51), and a conduit
+            // (40) along Y that ends inside the tray; the tee's connectors: round back along -Y, rectangular along the tray.
+            const string trays = @"{ ""title"": ""Trays"", ""elements"": [
+                { ""id"": 10, ""class"": ""ConduitType"", ""category"": ""OST_Conduit"", ""name"": ""EMT"" },
+                { ""id"": 50, ""class"": ""CableTrayType"", ""category"": ""OST_CableTray"", ""name"": ""Ladder"" },
+                { ""id"": 52, ""class"": ""Family"", ""name"": ""Tap"" },
+                { ""id"": 51, ""class"": ""FamilySymbol"", ""category"": ""OST_CableTrayFitting"", ""name"": ""Tee"", ""family"": 52, ""connectors"": [
+                  { ""origin"": [0, -0.25, 0], ""direction"": [0, -1, 0], ""shape"": ""Round"" },
+                  { ""origin"": [-0.5, 0, 0], ""direction"": [-1, 0, 0], ""shape"": ""Rectangular"" },
+                  { ""origin"": [0.5, 0, 0], ""direction"": [1, 0, 0], ""shape"": ""Rectangular"" } ] },
+                { ""id"": 60, ""class"": ""CableTray"", ""category"": ""OST_CableTray"", ""type"": 50, ""location"": { ""curve"": [[0, 0, 0], [20, 0, 0]] },
+                  ""parameters"": { ""RBS_CABLETRAY_WIDTH_PARAM"": 1.0, ""RBS_CABLETRAY_HEIGHT_PARAM"": 0.25 } },
+                { ""id"": 40, ""class"": ""Conduit"", ""category"": ""OST_Conduit"", ""type"": 10, ""location"": { ""curve"": [[10, -5, 0], [10, -0.4, 0]] },
+                  ""parameters"": { ""RBS_CONDUIT_DIAMETER_PARAM"": 0.0984 } } ] }";
+            using (var run = new HostRun("jalviNo.addin"))
+            {
+                run.Model(trays);
+                var document = run.Host.ActiveDocument;
+                CableTrayConduit.AppCableTrayConduit.CreateParameter(run.Host.UIApplication);
+                Assert.True(CableTrayConduit.AppCableTrayConduit.ExistsParameter(run.Host.UIApplication));
+                var connector = typeof(CableTrayConduit.AppCableTrayConduit).Assembly.GetType("CableTrayConduit.ConduitTeeConnector");
+                using (var transaction = new Transaction(document, "Tee"))
+                {
+                    transaction.Start();
+                    Get(document, 50).LookupParameter("Tee Conduit").Set("Tee");
+                    connector.GetMethod("ConnectTees").Invoke(Activator.CreateInstance(connector), new object[] { document, new[] { new ElementId(60) } });
+                    transaction.Commit();
+                }
+                run.Host.Idle();
+
+                var tee = (FamilyInstance)Assert.Single(new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)));
+                Assert.Equal(51, tee.GetTypeId().Value);
+                var trayLines = new FilteredElementCollector(document).OfClass(typeof(CableTray)).Select(t => ((LocationCurve)t.Location).Curve).ToList();
+                Assert.Equal(new[] { 9.5, 9.5 }, trayLines.Select(c => Math.Round(c.Length, 9)));
+                var teeConnectors = tee.MEPModel.ConnectorManager.Connectors.Cast<Connector>().ToList();
+                Assert.All(teeConnectors, c => Assert.True(c.IsConnected));
+                Assert.Equal(0.0492, teeConnectors[0].Radius, 9);
+                Assert.True(teeConnectors[0].IsConnectedTo(((Conduit)Get(document, 40)).ConnectorManager.Lookup(1)));
+            }
+        }
 }
 }

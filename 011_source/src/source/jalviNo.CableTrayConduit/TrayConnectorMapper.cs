@@ -72,13 +72,13 @@ namespace CableTrayConduit
         /// <summary>The point of the tray's axis nearest the conduit's end.</summary>
         public XYZ GetPoint() => TrayCurve().Project(connector.Origin).XYZPoint;
 
-        /// <summary>At the point: BasisX along the tray, BasisZ up (the world's, or the tray's normal), BasisY across.</summary>
+        /// <summary>At the point: BasisY along the tray, BasisZ up (the world's, or across when the tray is vertical), BasisX across.</summary>
         public Transform GetTrayTransform()
         {
             var curve = TrayCurve();
-            var basisX = (curve.GetEndPoint(1) - curve.GetEndPoint(0)).Normalize();
-            var up = System.Math.Abs(basisX.DotProduct(XYZ.BasisZ)) < 0.9 ? XYZ.BasisZ : XYZ.BasisX;
-            var basisY = up.CrossProduct(basisX).Normalize();
+            var basisY = (curve.GetEndPoint(1) - curve.GetEndPoint(0)).Normalize();
+            var up = System.Math.Abs(basisY.DotProduct(XYZ.BasisZ)) < 0.9 ? XYZ.BasisZ : XYZ.BasisX;
+            var basisX = basisY.CrossProduct(up).Normalize();
             var transform = Transform.Identity;
             transform.Origin = GetPoint();
             transform.BasisX = basisX;

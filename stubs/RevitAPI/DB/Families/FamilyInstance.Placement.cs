@@ -42,6 +42,7 @@ namespace Autodesk.Revit.Creation
                 connector.CopyFrom(definition, axes);
                 own.Add(connector);
             }
+            instance.RefreshBox();
             return instance;
         }
     }
@@ -134,6 +135,16 @@ namespace Autodesk.Revit.DB
                 Document.Record(() => point.Point = oldPoint);
             }
             foreach (var connector in Connectors.Of(this)) connector.TransformBy(transform);
+            RefreshBox();
+        }
+
+        /// <summary>The stand-in's own: a placed instance without a model box is as big as its connectors reach.</summary>
+        internal void RefreshBox()
+        {
+            if (axes == null || !(Location is LocationPoint point) || Connectors.Of(this).Count == 0) return;
+            var reach = Connectors.Of(this).Select(c => c.Origin - point.Point).ToList();
+            BoxMin = new XYZ(reach.Min(r => r.X) - 0.01, reach.Min(r => r.Y) - 0.01, reach.Min(r => r.Z) - 0.01);
+            BoxMax = new XYZ(reach.Max(r => r.X) + 0.01, reach.Max(r => r.Y) + 0.01, reach.Max(r => r.Z) + 0.01);
         }
     }
 
