@@ -58,6 +58,18 @@ namespace zalrator.Tests.WireInConduit
         }
 
         [Fact]
+        public void CommandWireInConduitStopsAtTheLicenceCheck()
+        {
+            using (var run = new HostRun(Manifest))
+            {
+                // under Mono the Api's ApiController cannot load: the About balloon behind Api.Check() is never shown
+                var printed = Printed(() => Assert.Equal(Result.Failed, run.Command("zalrator.WireInConduit.Revit.Command.CommandWireInConduit")));
+                Assert.Contains("zalrator.WireInConduit.Api", printed);
+                Assert.DoesNotContain("[Balloon]", printed);
+            }
+        }
+
+        [Fact]
         public void CommandViewIsDependentPrintsTheActiveView()
         {
             using (var run = new HostRun(Manifest))

@@ -12,7 +12,7 @@ namespace zalrator.WireInConduit.Revit.Command
         {
             var UIApplication = commandData.Application;
 
-            new WireFamilyGenerator(UIApplication).ShowAbout();
+            new WireInConduit(UIApplication).Execute();
 
             return Autodesk.Revit.UI.Result.Succeeded;
         }
