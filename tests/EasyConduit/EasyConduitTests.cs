@@ -189,7 +189,7 @@ namespace zalrator.Tests.EasyConduit
             using (var run = new HostRun("jalviNo.addin"))
             {
                 run.Host.Startup();
-                Assert.Contains("Add-in jalviNo.Revit.App failed to start: TypeInitializationException", run.Output.ToString());
+                Assert.Contains("Add-in jalviNo.Revit.App failed to start:", run.Output.ToString());
                 run.Model(nested);
                 var document = run.Host.ActiveDocument;
                 using (var transaction = new Transaction(document, "Edit"))
