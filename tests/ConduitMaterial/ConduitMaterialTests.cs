@@ -106,6 +106,10 @@ namespace zalrator.Tests.ConduitMaterial
             Assert.Equal(Enumerable.Repeat(30L, 6), Updated(0, d => Conduit.Create(d, new ElementId(21L), XYZ.Zero, new XYZ(0, 0, 8), ElementId.InvalidElementId)));
 
         [Fact]
+        public void ConduitMaterialUpdaterRepaintsAConduitWhoseTypeChanges() =>
+            Assert.Equal(Enumerable.Repeat(30L, 6), Updated(41, d => d.GetElement(new ElementId(41L)).ChangeTypeId(new ElementId(21L))));
+
+        [Fact]
         public void ConduitTypeMaterialUpdaterRepaintsTheConduitsOfTheType() =>
             Assert.Equal(Enumerable.Repeat(31L, 6), Updated(41, d => SetMaterial(d, 22, 31)));
 

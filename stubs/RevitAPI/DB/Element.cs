@@ -26,7 +26,7 @@ namespace Autodesk.Revit.DB
 
         public ElementId GetTypeId() => TypeId;
         public bool CanHaveTypeAssigned() => !(this is ElementType);
-        public virtual Element ChangeTypeId(ElementId typeId) { Document?.EnsureModifiable(); var old = TypeId; TypeId = typeId; Document?.Record(() => TypeId = old); Document?.Modified(this); return this; }
+        public virtual Element ChangeTypeId(ElementId typeId) { Document?.EnsureModifiable(); var old = TypeId; TypeId = typeId; Document?.Record(() => TypeId = old); Document?.Modified(this); Document?.TypeChanged(this); return this; }
 
         public Parameter LookupParameter(string name) => parameters.FirstOrDefault(p => p.Definition.Name == name);
         public IList<Parameter> GetParameters(string name) => parameters.Where(p => p.Definition.Name == name).ToList();

@@ -60,6 +60,12 @@ namespace Autodesk.Revit.DB
 
     public partial class Document
     {
+        /// <summary>The stand-in's own: a changed type is a change of the element's type parameter, for parameter triggers.</summary>
+        internal void TypeChanged(Element element)
+        {
+            if (OpenTransaction != null) changedParameters.Add(System.Tuple.Create(element.Id, new ElementId(BuiltInParameter.ELEM_TYPE_PARAM)));
+        }
+
         Element Paintable(ElementId elementId) => GetElement(elementId) ?? throw new Exceptions.ArgumentException("The element does not exist in the document.");
 
         public void Paint(ElementId elementId, Face face, ElementId materialId)
