@@ -1,4 +1,4 @@
-using System.Collections.Generic;
+using System.ComponentModel;
 using System.Runtime.CompilerServices;
 
 namespace zalrator.Revit.Mvvm
@@ -14,6 +14,11 @@ namespace zalrator.Revit.Mvvm
         protected bool Set<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
         {
             return SetProperty(ref field, value, propertyName);
+        }
+
+        protected void RaisePropertyChanged(PropertyChangedEventArgs e)
+        {
+            OnPropertyChanged(e);
         }
     }
 }
