@@ -49,9 +49,7 @@ namespace zalrator.Tests.Async
                 Assert.Empty(changed.Result.GetAddedElementIds(new ElementCategoryFilter(BuiltInCategory.OST_ElectricalFixtures)));
 
                 var none = RevitTaskTimeout.RunAsync(_ => { }, 50);
-                run.Host.Idle();
-                Thread.Sleep(500);
-                run.Host.Idle();
+                for (var i = 0; i < 100 && !none.IsCompleted; i++) { Thread.Sleep(50); run.Host.Idle(); }
                 Assert.IsType<TimeoutException>(Assert.Throws<AggregateException>(() => none.Wait(1000)).InnerException);
             }
         }
