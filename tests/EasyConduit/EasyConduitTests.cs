@@ -84,6 +84,23 @@ namespace zalrator.Tests.EasyConduit
         }
     
 
+        [Theory]
+        [InlineData("[10, 3, 0]", 3, 2)]
+        [InlineData("[10, 0, 0]", 1, 0)]
+        public void EngineRunsAZBetweenFacingConnectorsSideBySideAndStraightWhenInLine(string boxB, int conduits, int elbows)
+        {
+            using (var run = new HostRun("jalviNo.addin"))
+            {
+                run.Model(Model.Replace(@"""origin"": [10, 5, 0], ""direction"": [0, -1, 0]", $@"""origin"": {boxB}, ""direction"": [-1, 0, 0]"));
+                var document = run.Host.ActiveDocument;
+                run.Host.Select(new long[] { 20, 21 });
+                new jalviNo.EasyConduit(run.Host.UIApplication).AutoConnectWithConduitTypeId(new ElementId(10), 0.0656);
+                Assert.Equal(conduits, Conduits(document).Count);
+                Assert.Equal(elbows, new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_ConduitFitting).WhereElementIsNotElementType().GetElementCount());
+                Assert.True(ConnectorOf(document, 21).IsConnected);
+            }
+        }
+
         [Fact]
         public void CreateConduitsInConnectorStartsAConduitOnEachOpenConnector() => Command("jalviNo.Revit.Command.CTesteCreateConduitsInConnector", document =>
         {
