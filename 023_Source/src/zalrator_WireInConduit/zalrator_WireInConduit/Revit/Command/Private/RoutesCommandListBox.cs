@@ -1,7 +1,7 @@
 using zalrator.Revit.Async;
 using zalrator.Revit.UI;
 using zalrator.WireInConduit.Revit.Core.ExternalEvents;
-using zalrator.WireInConduit.Revit.Models;
+using Autodesk.Revit.DB;
 using zalrator.WireInConduit.Revit.Services;
 using zalrator.WireInConduit.Revit.Views.Utils;
 using Autodesk.Revit.Attributes;
