@@ -24,7 +24,9 @@ namespace zalrator.Tests.WireInConduit
   { ""id"": 11, ""class"": ""ElectricalSystem"", ""category"": ""OST_ElectricalCircuit"", ""wireType"": 4, ""baseEquipment"": 5,
     ""parameters"": { ""RBS_ELEC_CIRCUIT_START_SLOT"": 2, ""RBS_ELEC_PHASE_LABEL"": ""A"", ""RBS_ELEC_APPARENT_LOAD"": 2000.0 } },
   { ""id"": 12, ""class"": ""ElectricalSystem"", ""category"": ""OST_ElectricalCircuit"", ""wireType"": 4, ""baseEquipment"": 5,
-    ""parameters"": { ""RBS_ELEC_CIRCUIT_START_SLOT"": 3, ""RBS_ELEC_PHASE_LABEL"": ""A"", ""RBS_ELEC_APPARENT_LOAD"": 1000.0 } } ] }";
+    ""parameters"": { ""RBS_ELEC_CIRCUIT_START_SLOT"": 3, ""RBS_ELEC_PHASE_LABEL"": ""A"", ""RBS_ELEC_APPARENT_LOAD"": 1000.0 } },
+  { ""id"": 20, ""class"": ""ViewPlan"", ""name"": ""Level 1"" },
+  { ""id"": 21, ""class"": ""PanelScheduleView"", ""name"": ""QGBT"", ""panel"": 5, ""configuration"": ""OneColumn"" } ] }";
 
         static ElectricalSystem Circuit(Document document, long id) => (ElectricalSystem)document.GetElement(new ElementId(id));
 
@@ -47,7 +49,7 @@ namespace zalrator.Tests.WireInConduit
 
                 Assert.Equal(1, Circuit(document, 11).StartSlot);
                 Assert.Equal(2, Circuit(document, 10).StartSlot);
-                Assert.Empty(new FilteredElementCollector(document).OfClass(typeof(PanelScheduleView)).ToElements());
+                Assert.Single(new FilteredElementCollector(document).OfClass(typeof(PanelScheduleView)).ToElements());
             }
         }
 
@@ -97,6 +99,29 @@ namespace zalrator.Tests.WireInConduit
                     transaction.Commit();
                 }
                 Assert.False(Available(new AppMenuMoveCircuit.CommandModifyMoveCircuitDown(), 11));
+            }
+        }
+
+        [Fact]
+        public void RebalanceLoadsIsAvailableOnTheScheduleOfASwitchboardOnly()
+        {
+            using (var run = new HostRun())
+            {
+                run.Model(Switchboard);
+                var document = run.Host.ActiveDocument;
+                var command = new zalrator.WireInConduit.Revit.Command.REVIT2021.PanelScheduleViewCommand();
+
+                Assert.False(command.IsCommandAvailable(run.Host.UIApplication, new CategorySet()));
+                run.Host.UIApplication.ActiveUIDocument.ActiveView = (View)document.GetElement(new ElementId(21));
+                Assert.True(command.IsCommandAvailable(run.Host.UIApplication, new CategorySet()));
+
+                using (var transaction = new Transaction(document, "Panelboard"))
+                {
+                    transaction.Start();
+                    document.GetElement(new ElementId(1)).get_Parameter(BuiltInParameter.FAMILY_CONTENT_PART_TYPE).Set((int)PartType.PanelBoard);
+                    transaction.Commit();
+                }
+                Assert.False(command.IsCommandAvailable(run.Host.UIApplication, new CategorySet()));
             }
         }
     }

@@ -6,6 +6,7 @@
 // switching phases turns each phase of the circuit's phase label to the next (A to B, B to C, C to A).
 // The panel's family gives the configuration and part type: "parameters": {"RBS_ELEC_PANEL_CONFIGURATION_PARAM": 0,
 // "FAMILY_CONTENT_PART_TYPE": 17} (SwitchBoard).
+// JSON: {"class":"PanelScheduleView","name":"QGBT","panel":id,"configuration":"OneColumn","slots":42} (a view of the panel).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -91,6 +92,25 @@ namespace Autodesk.Revit.DB.Electrical
             var view = document.CreateElement(new PanelScheduleView { Name = panel.Name, ViewType = ViewType.PanelSchedule, panelId = panelId });
             view.GenerateInstanceFromTemplate(templateId);
             return view;
+        }
+
+        internal override void ReadJson(Newtonsoft.Json.Linq.JObject json)
+        {
+            base.ReadJson(json);
+            ViewType = ViewType.PanelSchedule;
+            if (json["panel"] != null) panelId = new ElementId((long)json["panel"]);
+            if (json["template"] != null) templateId = new ElementId((long)json["template"]);
+            if (json["configuration"] != null) data.PanelConfiguration = (PanelConfiguration)System.Enum.Parse(typeof(PanelConfiguration), (string)json["configuration"]);
+            data.NumberOfSlots = (int?)json["slots"] ?? data.NumberOfSlots;
+        }
+
+        internal override void WriteJson(Newtonsoft.Json.Linq.JObject json)
+        {
+            base.WriteJson(json);
+            json["panel"] = panelId.Value;
+            json["template"] = templateId.Value;
+            json["configuration"] = data.PanelConfiguration.ToString();
+            json["slots"] = data.NumberOfSlots;
         }
 
         public ElementId GetPanel() => panelId;
