@@ -15,7 +15,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Autodesk.Revit.DB.Electrical
 {
-    public enum NeutralMode { ReducedNeutral, FullNeutral }
+    public enum NeutralMode { ReducedNeutral, FullNeutral, DN_Load }
 
     /// <summary>The stand-in's own: a read-only set of the catalogue's objects.</summary>
     public abstract class CatalogueSet<T> : IEnumerable<T>

@@ -30,6 +30,7 @@ namespace Autodesk.Revit.DB
             [SpecTypeId.ConduitSize] = lengths,
             [SpecTypeId.Current] = new[] { U(UnitTypeId.Amperes, 1, SymbolTypeId.Ampere), U(UnitTypeId.Kiloamperes, 0.001, SymbolTypeId.KA), U(UnitTypeId.Milliamperes, 1000, SymbolTypeId.MA) },
             [SpecTypeId.ElectricalPotential] = new[] { U(UnitTypeId.Volts, 1, SymbolTypeId.Volt), U(UnitTypeId.Kilovolts, 0.001, SymbolTypeId.KV) },
+            [SpecTypeId.ElectricalTemperature] = new[] { U(UnitTypeId.General, 1) }, // temperature ratings are kept as given
         };
 
         internal static readonly Dictionary<ForgeTypeId, string> Labels = new Dictionary<ForgeTypeId, string>

@@ -99,7 +99,7 @@ namespace zalrator.WireInConduit.Revit.Core.Data
             var wireMaterial = document.Settings.ElectricalSetting.GetWireMaterialType(name);
             if (wireMaterial != null)
             {
-                Log.Show($"{name} already exists!", "https://community.example", showToast: false);
+                Log.Show($"{name} already exists!", "https://community.example", false);
                 return;
             }
 
@@ -130,7 +130,7 @@ namespace zalrator.WireInConduit.Revit.Core.Data
                 }
                 group.Assimilate();
             }
-            Log.Show($"{name} created!", "https://community.example", showToast: false);
+            Log.Show($"{name} created!", "https://community.example", false);
         }
 
         [Serializable]

@@ -1,0 +1,36 @@
+// Part of the stand-in for Autodesk Revit: what the wire settings of WireInConduit use besides the catalogue: removing
+// a wire type, the electrical temperature spec, the document's units and the electrical discipline switch.
+namespace Autodesk.Revit.DB.Electrical
+{
+    public partial class ElectricalSetting
+    {
+        public void RemoveWireType(WireType wireType) => Document.Delete(wireType.Id);
+    }
+}
+
+namespace Autodesk.Revit.DB
+{
+    public static partial class SpecTypeId
+    {
+        public static ForgeTypeId ElectricalTemperature { get; } = new ForgeTypeId("autodesk.spec.aec.electrical:electricalTemperature");
+    }
+
+    public partial class Document
+    {
+        public void SetUnits(Units units)
+        {
+            EnsureModifiable();
+            var previous = this.units;
+            this.units = units;
+            Record(() => this.units = previous);
+        }
+    }
+}
+
+namespace Autodesk.Revit.ApplicationServices
+{
+    public partial class Application
+    {
+        public bool IsElectricalEnabled { get; set; } = true;
+    }
+}
