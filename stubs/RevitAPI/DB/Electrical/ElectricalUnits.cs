@@ -1,4 +1,4 @@
-// Part of the stand-in for Autodesk Revit: the electrical temperature ids (not in the stand-in's unit catalog, so they
+// Part of the stand-in for Autodesk Revit: the electrical temperature ids (in the unit catalog as Celsius only, so they
 // do not convert) and whether format options suit a spec.
 using System.Linq;
 

@@ -1,5 +1,5 @@
 // Part of the stand-in for Autodesk Revit: what the wire settings of WireInConduit use besides the catalogue: removing
-// a wire type, the electrical temperature spec, the document's units and the electrical discipline switch.
+// a wire type, the document's units and the electrical discipline switch.
 namespace Autodesk.Revit.DB.Electrical
 {
     public partial class ElectricalSetting
@@ -10,11 +10,6 @@ namespace Autodesk.Revit.DB.Electrical
 
 namespace Autodesk.Revit.DB
 {
-    public static partial class SpecTypeId
-    {
-        public static ForgeTypeId ElectricalTemperature { get; } = new ForgeTypeId("autodesk.spec.aec.electrical:electricalTemperature");
-    }
-
     public partial class Document
     {
         public void SetUnits(Units units)

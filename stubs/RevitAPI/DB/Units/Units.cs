@@ -30,7 +30,7 @@ namespace Autodesk.Revit.DB
             [SpecTypeId.ConduitSize] = lengths,
             [SpecTypeId.Current] = new[] { U(UnitTypeId.Amperes, 1, SymbolTypeId.Ampere), U(UnitTypeId.Kiloamperes, 0.001, SymbolTypeId.KA), U(UnitTypeId.Milliamperes, 1000, SymbolTypeId.MA) },
             [SpecTypeId.ElectricalPotential] = new[] { U(UnitTypeId.Volts, 1, SymbolTypeId.Volt), U(UnitTypeId.Kilovolts, 0.001, SymbolTypeId.KV) },
-            [SpecTypeId.ElectricalTemperature] = new[] { U(UnitTypeId.General, 1) }, // temperature ratings are kept as given
+            [SpecTypeId.ElectricalTemperature] = new[] { U(UnitTypeId.Celsius, 1, SymbolTypeId.DegreeC) }, // kept as given, no conversion
         };
 
         internal static readonly Dictionary<ForgeTypeId, string> Labels = new Dictionary<ForgeTypeId, string>
@@ -47,6 +47,7 @@ namespace Autodesk.Revit.DB
             if (spec == SpecTypeId.ConduitSize) return new FormatOptions(UnitTypeId.Millimeters, SymbolTypeId.Mm) { Accuracy = 1 };
             if (spec == SpecTypeId.Current) return new FormatOptions(UnitTypeId.Amperes, SymbolTypeId.Ampere) { Accuracy = 0.01 };
             if (spec == SpecTypeId.ElectricalPotential) return new FormatOptions(UnitTypeId.Volts, SymbolTypeId.Volt) { Accuracy = 1 };
+            if (spec == SpecTypeId.ElectricalTemperature) return new FormatOptions(UnitTypeId.Celsius, SymbolTypeId.DegreeC) { Accuracy = 1 };
             return new FormatOptions(UnitTypeId.General) { Accuracy = 0.01 };
         }
 
