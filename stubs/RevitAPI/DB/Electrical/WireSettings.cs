@@ -1,5 +1,5 @@
 // Part of the stand-in for Autodesk Revit: what the wire settings of WireInConduit use besides the catalogue: removing
-// a wire type, the document's units and the electrical discipline switch.
+// a wire type, and the document's units.
 namespace Autodesk.Revit.DB.Electrical
 {
     public partial class ElectricalSetting
@@ -19,13 +19,5 @@ namespace Autodesk.Revit.DB
             this.units = units;
             Record(() => this.units = previous);
         }
-    }
-}
-
-namespace Autodesk.Revit.ApplicationServices
-{
-    public partial class Application
-    {
-        public bool IsElectricalEnabled { get; set; } = true;
     }
 }
