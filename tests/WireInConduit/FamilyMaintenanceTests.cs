@@ -10,7 +10,7 @@ namespace zalrator.Tests.WireInConduit
         [Fact]
         public void UnusedTypesOfTheWireTagFamilyAreDeleted()
         {
-            using (var run = new HostRun("zalrator.WireInConduit.Commands.addin"))
+            using (var run = new HostRun("zalrator.WireInConduit.addin"))
             {
                 run.Model(@"{ ""title"": ""tags"", ""elements"": [
   { ""id"": 50, ""class"": ""Family"", ""name"": ""WireInConduit"" },

@@ -19,7 +19,7 @@ namespace zalrator.Tests.WireInConduit
         [Fact]
         public void RedRouteIsStoredOnTheCircuitAndColouredInTheViewThenCleared()
         {
-            using (var run = new HostRun("zalrator.WireInConduit.Commands.addin"))
+            using (var run = new HostRun("zalrator.WireInConduit.addin"))
             {
                 run.Model(Model);
                 var document = run.Host.ActiveDocument;
