@@ -52,8 +52,8 @@ namespace zalrator.WireInConduit.Revit
             {
                 // Update
                 var wireAmpacityService = new WireAmpacityService();
-                string sizeHot = wireAmpacityService.GetWireSizeHotOrConductorSize(electricalSystem);
-                double ampacity = wireAmpacityService.GetWireAmpacity(electricalSystem, false);
+                string sizeHot = wireAmpacityService.GetWireSizeHot(electricalSystem);
+                double ampacity = wireAmpacityService.GetWireAmpacity(electricalSystem);
                 double diameter = wireAmpacityService.GetWireDiameter(electricalSystem);
 
                 // Set

@@ -37,6 +37,7 @@ namespace Autodesk.Revit.DB.Electrical
         public DistributionSysType DistributionSystem
         {
             get => Owner.Document.GetElement(Owner.get_Parameter(BuiltInParameter.RBS_FAMILY_CONTENT_DISTRIBUTION_SYSTEM)?.AsElementId() ?? ElementId.InvalidElementId) as DistributionSysType;
+            set => Owner.get_Parameter(BuiltInParameter.RBS_FAMILY_CONTENT_DISTRIBUTION_SYSTEM).Set(value?.Id ?? ElementId.InvalidElementId);
         }
     }
 }
