@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using System.Linq;
 
 namespace zalrator.WireInConduit.Revit.Services
 {
@@ -17,6 +18,14 @@ namespace zalrator.WireInConduit.Revit.Services
             if (parameter is null || !parameter.HasValue)
                 return PartType.Undefined;
             return (PartType)parameter.AsInteger();
+        }
+
+        /// <summary>
+        /// The family of that name in the document, null when there is none
+        /// </summary>
+        public Family SelectFamily(Document document, string familyName)
+        {
+            return new FilteredElementCollector(document).OfClass(typeof(Family)).Cast<Family>().FirstOrDefault(f => f.Name == familyName);
         }
     }
 }
