@@ -29,5 +29,23 @@ namespace zalrator.Tests.WireInConduit
                 Assert.Equal(2, run.Host.Application.Documents.Size);
             }
         }
+
+        [Fact]
+        public void CommandFamilyEditSavesTheFamilyOfTheSelectedInstanceInTheEditFolder()
+        {
+            using (var run = new HostRun(Manifest))
+            {
+                run.Model(@"{ ""title"": ""project"", ""elements"": [ {""id"":1,""class"":""Family"",""name"":""Clip""},
+                    {""id"":2,""class"":""FamilySymbol"",""name"":""A"",""family"":1}, {""id"":3,""class"":""FamilyInstance"",""type"":2}]}");
+                var path = System.IO.Path.Combine(zalrator.WireInConduit.Revit.Keys.RevitFamily.GetEditFolder(), "WireClipConduit.rfa");
+                System.IO.File.Delete(path);
+                run.Host.Select(new long[] { 3 });
+
+                Assert.Equal(Result.Succeeded, run.Command(Commands + "CommandFamilyEdit"));
+                Assert.Contains("Clip", System.IO.File.ReadAllText(path));
+                Assert.Equal(1, run.Host.Application.Documents.Size);
+                System.IO.File.Delete(path);
+            }
+        }
     }
 }
