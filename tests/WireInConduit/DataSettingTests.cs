@@ -3,6 +3,7 @@ using Autodesk.Revit.DB;
 using zalrator.Tests.Support;
 using zalrator.WireInConduit;
 using zalrator.WireInConduit.Revit.Core.Data;
+using zalrator.WireInConduit.Revit.Models.Model;
 using Xunit;
 
 namespace zalrator.Tests.WireInConduit
@@ -37,6 +38,32 @@ namespace zalrator.Tests.WireInConduit
                 var count = document.Settings.ElectricalSetting.WireTypes.Size;
                 new DataWireTypeService(run.Host.UIApplication).CreateWires();
                 Assert.Equal(count, document.Settings.ElectricalSetting.WireTypes.Size);
+            }
+        }
+
+        /// <summary>The grid of DataSettingCommand's worker (CreateWiresCommand): a row's wire type is the circuit's.</summary>
+        [Fact]
+        public void DataGridRowSetsTheCircuitWireType()
+        {
+            using (var run = new HostRun())
+            {
+                run.Model(@"{ ""title"": ""data"", ""elements"": [" + WireSizeTests.Catalogue + @"
+  { ""id"": 9, ""class"": ""WireType"", ""category"": ""OST_Wire"", ""name"": ""CAT6"", ""material"": 1, ""temperatureRating"": 2, ""insulation"": 3, ""maxSize"": ""14"" },
+  { ""id"": 7, ""class"": ""ElectricalSystem"", ""category"": ""OST_ElectricalCircuit"", ""name"": ""1"", ""wireType"": 4 } ] }");
+                var document = run.Host.ActiveDocument;
+                var circuit = (Autodesk.Revit.DB.Electrical.ElectricalSystem)document.GetElement(new ElementId(7));
+                var model = new DataElectricalSystemModel(circuit);
+                var changed = new System.Collections.Generic.List<string>();
+                model.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+                using (var transaction = new Transaction(document, "data"))
+                {
+                    transaction.Start();
+                    model.SetTransaction(transaction);
+                    model.WireType = (Autodesk.Revit.DB.Electrical.WireType)document.GetElement(new ElementId(9));
+                    transaction.Commit();
+                }
+                Assert.Equal(9, circuit.WireType.Id.IntegerValue);
+                Assert.Contains("WireType", changed);
             }
         }
     }

@@ -4,7 +4,7 @@ namespace zalrator.WireInConduit.Extensions
 {
     public static class UtilUnits
     {
-        public static double UnitsConvertFactorLength(Document document)
+        public static double UnitsConvertFactorLength(this Document document)
         {
             Units projectUnit = document.GetUnits();
             ForgeTypeId spec = SpecTypeId.Length;

@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using zalrator.WireInConduit.Extensions;
 using zalrator.WireInConduit.Extensions.Electricals;
+using zalrator.ElectricalUtils.Extensions;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;

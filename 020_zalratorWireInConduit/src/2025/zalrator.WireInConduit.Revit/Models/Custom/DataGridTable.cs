@@ -1,3 +1,4 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -10,6 +11,7 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
 using zalrator.WireInConduit.Revit.Models.Custom.Utilities;
+using zalrator.Windows.Controls.Extensions;
 
 namespace zalrator.WireInConduit.Revit.Models.Custom;
 
