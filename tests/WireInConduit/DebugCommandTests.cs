@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.UI;
 using zalrator.Tests.Support;
+using zalrator.WireInConduit.Revit.Core.Controller;
 using Xunit;
 
 namespace zalrator.Tests.WireInConduit
@@ -20,6 +21,33 @@ namespace zalrator.Tests.WireInConduit
                 Assert.Equal(Result.Succeeded, run.Command("zalrator.WireInConduit.Revit.Command.Private.CommandElectricalEquipmentUpdate"));
                 Assert.Null((panel.MEPModel as ElectricalEquipment)?.DistributionSystem);
                 Assert.False(run.Host.ActiveDocument.IsModified);
+            }
+        }
+
+        /// <summary>CommandElectricalVisible's grid (ElectricalHideController; its DataGridView is WPF, so the toggle the
+        /// Space key and double click call is run): a circuit is hidden in the active view, then shown again.</summary>
+        [Fact]
+        public void HideControllerTogglesTheCircuitInTheActiveView()
+        {
+            using (var run = new HostRun())
+            {
+                run.Model(@"{ ""title"": ""hide"", ""elements"": [
+  { ""id"": 20, ""class"": ""ViewPlan"", ""name"": ""Level 1"" },
+  { ""id"": 7, ""class"": ""ElectricalSystem"", ""category"": ""OST_ElectricalCircuit"", ""name"": ""1"" } ] }");
+                var document = run.Host.ActiveDocument;
+                var circuit = (ElectricalSystem)document.GetElement(new ElementId(7));
+                var items = new[] { new ElectricalHideController.Model(circuit) };
+                using (var transaction = new Transaction(document, "hide"))
+                {
+                    transaction.Start();
+                    ElectricalHideController.ToggleHiddenItems(items);
+                    Assert.True(circuit.IsHidden(document.ActiveView));
+                    Assert.True(new ElectricalHideController.Model(circuit).Hidden);
+                    ElectricalHideController.ToggleHiddenItems(items);
+                    transaction.Commit();
+                }
+                Assert.False(items[0].Hidden);
+                Assert.False(circuit.IsHidden(document.ActiveView));
             }
         }
     }
