@@ -33,7 +33,7 @@ namespace Autodesk.Revit.DB
         public IList<Parameter> GetOrderedParameters() => parameters.ToList();
         public Parameter get_Parameter(BuiltInParameter builtIn) => parameters.FirstOrDefault(p => p.Definition is InternalDefinition d && BuiltInParameters.Same(d.BuiltInParameter, builtIn) && builtIn != BuiltInParameter.INVALID);
         public Parameter get_Parameter(Guid guid) => parameters.FirstOrDefault(p => p.SharedGuid == guid);
-        public Parameter get_Parameter(Definition definition) => parameters.FirstOrDefault(p => p.Definition == definition || (definition is ExternalDefinition e && p.SharedGuid == e.GUID) || (definition is InternalDefinition d && d.BuiltInParameter == BuiltInParameter.INVALID && d.Id != ElementId.InvalidElementId && p.Definition.Name == d.Name));
+        public Parameter get_Parameter(Definition definition) => parameters.FirstOrDefault(p => p.Definition == definition) ?? parameters.FirstOrDefault(p => (definition is ExternalDefinition e && p.SharedGuid == e.GUID) || (definition is InternalDefinition d && d.BuiltInParameter == BuiltInParameter.INVALID && d.Id != ElementId.InvalidElementId && p.Definition.Name == d.Name));
 
         public void Dispose() { }
         public override string ToString() => $"{GetType().Name} {Id} {Name}";
