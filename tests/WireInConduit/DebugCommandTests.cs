@@ -24,6 +24,26 @@ namespace zalrator.Tests.WireInConduit
             }
         }
 
+        /// <summary>A panel that copy/monitors a panel of a linked model and has no distribution system gets the first one.</summary>
+        [Fact]
+        public void EquipmentUpdateGivesAMonitoringPanelADistributionSystem()
+        {
+            using (var run = new HostRun("zalrator.WireInConduit.addin"))
+            {
+                var link = System.IO.Path.Combine(System.IO.Path.GetTempPath(), $"link-{System.Guid.NewGuid():N}.json");
+                System.IO.File.WriteAllText(link, @"{ ""title"": ""link"", ""elements"": [
+  { ""id"": 5, ""class"": ""FamilyInstance"", ""category"": ""OST_ElectricalEquipment"", ""name"": ""QD1"", ""location"": { ""point"": [0, 0, 0] } } ] }");
+                run.Model(@"{ ""title"": ""equipment"", ""elements"": [
+  { ""id"": 2, ""class"": ""DistributionSysType"", ""name"": ""220/380 Wye"" },
+  { ""id"": 3, ""class"": ""RevitLinkInstance"", ""name"": ""link"", ""linkModel"": " + Newtonsoft.Json.JsonConvert.ToString(link) + @" },
+  { ""id"": 6, ""class"": ""FamilyInstance"", ""category"": ""OST_ElectricalEquipment"", ""name"": ""QD1"", ""location"": { ""point"": [0, 0, 0] },
+    ""monitors"": [ { ""link"": 3, ""element"": 5 } ], ""parameters"": { ""RBS_FAMILY_CONTENT_DISTRIBUTION_SYSTEM"": { ""id"": -1 } } } ] }");
+                var panel = (FamilyInstance)run.Host.ActiveDocument.GetElement(new ElementId(6));
+                Assert.Equal(Result.Succeeded, run.Command("zalrator.WireInConduit.Revit.Command.Private.CommandElectricalEquipmentUpdate"));
+                Assert.Equal("220/380 Wye", ((ElectricalEquipment)panel.MEPModel).DistributionSystem.Name);
+            }
+        }
+
         /// <summary>CommandElectricalVisible's grid (ElectricalHideController; its DataGridView is WPF, so the toggle the
         /// Space key and double click call is run): a circuit is hidden in the active view, then shown again.</summary>
         [Fact]

@@ -63,6 +63,7 @@ namespace Autodesk.Revit.DB
             element.ReadJson(json);
             element.ReadGeometryJson(json);
             element.ReadPaintJson(json);
+            element.ReadLinkJson(json);
             return element;
         }
 

@@ -7,7 +7,7 @@ namespace Autodesk.Revit.DB
     public partial class RevitLinkInstance : Element
     {
         internal Document LinkDocument { get; set; }
-        public Document GetLinkDocument() => LinkDocument;
+        public Document GetLinkDocument() => LinkDocument ?? (LinkDocument = ReadLinkDocument());
     }
 
     public partial class LinkElementId
