@@ -32,6 +32,7 @@ namespace Autodesk.Revit.DB
             var document = new Document(application, (string)root["title"] ?? Path.GetFileNameWithoutExtension(path), Path.GetFullPath(path)) { Loading = true };
             foreach (JObject json in root["elements"] ?? new JArray())
                 document.AddElement(ReadElement(json), (long)json["id"]);
+            foreach (var symbol in document.Elements.OfType<FamilySymbol>().Where(s => s.FamilyName == null)) symbol.FamilyName = symbol.Family?.Name;
             if (document.ProjectInformation == null)
                 document.AddElement(new ProjectInfo { Name = "Project Information", Category = Category.Of(BuiltInCategory.OST_ProjectInformation) });
             var activeView = root["activeView"] != null ? document.GetElement(new ElementId((long)root["activeView"])) as View : null;

@@ -20,5 +20,13 @@ namespace zalrator.WireInConduit.Revit.Views.Extensions
             window.WindowStartupLocation = WindowStartupLocation.CenterScreen;
             new WindowInteropHelper(window).Owner = Autodesk.Windows.ComponentManager.ApplicationWindow;
         }
+
+        /// <summary>
+        /// The Escape key closes the window
+        /// </summary>
+        public static void InitializeCloseEvents(this Window window)
+        {
+            window.KeyDown += (sender, e) => { if (e.Key == System.Windows.Input.Key.Escape) window.Close(); };
+        }
     }
 }
