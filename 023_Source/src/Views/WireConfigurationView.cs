@@ -1,10 +1,8 @@
 using zalrator.Revit.UI;
 using zalrator.WireInConduit.Models;
 using zalrator.WireInConduit.Revit.Core.ExternalEvents;
-using zalrator.WireInConduit.Revit.OutOfData;
 using zalrator.WireInConduit.Revit.RibbonControl;
 using zalrator.WireInConduit.Revit.Views.Extensions;
-using zalrator.WireInConduit.Resource;
 using System;
 using System.Collections.Generic;
 using System.Windows;
@@ -45,7 +43,7 @@ namespace zalrator.WireInConduit.Revit.Views
             MinWidth = 600;
             MinHeight = 300;
 
-            Extensions.WindowExtension.InitializeWindow(this, true);
+            Extensions.WindowExtensions.InitializeWindow(this, true);
             PreviewKeyDown += new KeyEventHandler(HandleEnter);
             Closing += WireConfigurationView_Closing;
         }
