@@ -1,7 +1,6 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using zalrator.Revit.UI;
-using zalrator.Revit.Utils;
 using zalrator.WireInConduit.Revit.Models.Description;
 using zalrator.WireInConduit.Revit.Models.Model.GlobalParameters;
 using zalrator.WireInConduit.Revit.Services;

@@ -12,7 +12,7 @@ namespace zalrator.WireInConduit.Revit.Command
         {
             var UIApplication = commandData.Application;
 
-            new GlobalConfigurationCommand(UIApplication).Run();
+            new zalrator.WireInConduit.Revit.Core.GlobalSetting.GlobalSettingController(UIApplication).Execute();
 
             return Autodesk.Revit.UI.Result.Succeeded;
         }
