@@ -41,6 +41,9 @@ namespace Autodesk.Revit.DB
         OST_TelephoneDevices = -2000068,
         OST_ConduitStandards,
         OST_ElectricalCircuitTags,
+        OST_MultiCategoryTags,
+        OST_ElectricalFixtureTags,
+        OST_GenericAnnotation,
     }
 
     public enum BuiltInParameter

@@ -5,7 +5,9 @@ using Autodesk.Revit.UI;
 using Resources;
 using zalrator.WireInConduit;
 using zalrator.WireInConduit.Models;
+using zalrator.WireInConduit.Revit.Core.GlobalSetting;
 using zalrator.WireInConduit.Revit.Core.GlobalSetting.Parameters;
+using zalrator.WireInConduit.Extensions;
 using zalrator.WireInConduit.Revit.Services;
 using System;
 using System.Collections.Generic;
@@ -50,7 +52,7 @@ namespace CircuitParameterHelpers
                     transactionGroup.RollBack();
                     return;
                 }
-                ParameterInitializer.CreateParameters(document);
+                GlobalSettingConfig.WireGlobalParameter(document);
                 Transaction transaction = new Transaction(document);
                 transaction.Start(StringTable.Text126());
                 View view = this.GetOrCreateDraftingView(familyName);
@@ -63,7 +65,7 @@ namespace CircuitParameterHelpers
                 transaction3.Start(StringTable.Text128());
                 Dictionary<ElementId, List<IndependentTag>> tagsByElement = new Dictionary<ElementId, List<IndependentTag>>();
                 WireRowCollector collector = new WireRowCollector();
-                double lengthMultiplier = ParameterInitializer.LengthMultiplierAccess.GetLengthMultiplier(document);
+                double lengthMultiplier = GlobalSettingConfig.WireLength.Multiply(document);
                 collector.SetLengthMultiplier(lengthMultiplier);
                 foreach (KeyValuePair<ElementId, List<IndependentTag>> item in tagsByElement)
                 {
@@ -117,14 +119,14 @@ namespace CircuitParameterHelpers
                     }
                     else
                     {
-                        ParameterInitializer.CreateParameters(document);
+                        GlobalSettingConfig.WireGlobalParameter(document);
                         View view = this.PrepareTagView(document, familyName);
-                        using (ProgressDialog progress = new ProgressDialog(StringTable.Text129(), list.Count, false))
+                        using (UpdaterDisposable progress = new UpdaterDisposable(StringTable.Text129(), list.Count, false))
                         {
                             using Transaction transaction = new Transaction(document);
                             transaction.Start(StringTable.Text128());
                             WireRowCollector collector = new WireRowCollector();
-                            double lengthMultiplier = ParameterInitializer.LengthMultiplierAccess.GetLengthMultiplier(document);
+                            double lengthMultiplier = GlobalSettingConfig.WireLength.Multiply(document);
                             collector.SetLengthMultiplier(lengthMultiplier);
                             foreach (KeyValuePair<ElementId, List<SuperWire>> item in superWires.SuperWireCollection.GroupBy((SuperWire x) => x.Circuit?.Id ?? ElementId.InvalidElementId).ToDictionary((IGrouping<ElementId, SuperWire> x) => x.Key, (IGrouping<ElementId, SuperWire> x) => x.ToList()))
                             {
@@ -210,41 +212,41 @@ namespace CircuitParameterHelpers
                                             }
                                             if (rowType == StringTable.Text135())
                                             {
-                                                defaultWireType = ParameterInitializer.WireColorAccess.GetPhaseAColor(document);
+                                                defaultWireType = GlobalSettingConfig.WireColor.Fa(document);
                                             }
                                             else if (rowType == StringTable.Text136())
                                             {
-                                                defaultWireType = ParameterInitializer.WireColorAccess.GetPhaseBColor(document);
+                                                defaultWireType = GlobalSettingConfig.WireColor.Fb(document);
                                             }
                                             else if (rowType == StringTable.Text110())
                                             {
-                                                defaultWireType = ParameterInitializer.WireColorAccess.GetPhaseCColor(document);
+                                                defaultWireType = GlobalSettingConfig.WireColor.Fc(document);
                                             }
                                         }
                                         else if (rowType == StringTable.Text113())
                                         {
-                                            defaultWireType = ParameterInitializer.WireColorAccess.GetEarthColor(document);
+                                            defaultWireType = GlobalSettingConfig.WireColor.T(document);
                                         }
                                         else if (rowType == StringTable.Text112())
                                         {
-                                            defaultWireType = ParameterInitializer.WireColorAccess.GetNeutralColor(document);
+                                            defaultWireType = GlobalSettingConfig.WireColor.N(document);
                                         }
                                         else if (superWire.IsTypeReturn())
                                         {
-                                            defaultWireType = ParameterInitializer.WireColorAccess.GetReturnColor(document);
+                                            defaultWireType = GlobalSettingConfig.WireColor.R(document);
                                             rowType = StringTable.Text111();
                                         }
                                         collector.AddDetailedRow(rowType, sizeName, panelName, tagCircuit, length, mark, description, manufacturer, cost, defaultWireType, systemLabel, multiplier);
-                                        progress.D();
+                                        progress.Update();
                                     }
                                 }
                             }
                             List<WireRowCollector.WireRow> rows = collector.GetRows();
-                            using (ProgressDialog placeProgress = new ProgressDialog(StringTable.Text129(), rows.Count + 1, true))
+                            using (UpdaterDisposable placeProgress = new UpdaterDisposable(StringTable.Text129(), rows.Count + 1, true))
                             {
                                 foreach (WireRowCollector.WireRow row in rows)
                                 {
-                                    placeProgress.D();
+                                    placeProgress.Update();
                                     this.PlaceTag(view, row);
                                 }
                             }

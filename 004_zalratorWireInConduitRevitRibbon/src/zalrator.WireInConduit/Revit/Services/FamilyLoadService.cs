@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using CircuitParameterHelpers;
+using System.Linq;
 
 namespace zalrator.WireInConduit.Revit.Services
 {
@@ -23,6 +24,15 @@ namespace zalrator.WireInConduit.Revit.Services
                 transaction.Commit();
                 return family;
             }
+        }
+
+        /// <summary>
+        /// The family of that name in the document, else loaded from its family file (null when the file is not there)
+        /// </summary>
+        public Family LoadFamily(Document document, string familyName, bool overwriteParameterValues = false)
+        {
+            var family = new FilteredElementCollector(document).OfClass(typeof(Family)).Cast<Family>().FirstOrDefault(x => x.Name == familyName);
+            return family ?? this.ReLoadFamily(document, familyName, overwriteParameterValues);
         }
 
         /// <summary>

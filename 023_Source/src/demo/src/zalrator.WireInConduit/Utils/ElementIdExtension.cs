@@ -1,3 +1,4 @@
+using zalrator.WireInConduit;
 using System.Linq;
 using Autodesk.Revit.DB;
 

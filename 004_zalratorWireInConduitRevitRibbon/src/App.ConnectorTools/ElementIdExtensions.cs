@@ -1,0 +1,18 @@
+using Autodesk.Revit.DB;
+
+namespace App.ConnectorTools
+{
+    /// <summary>
+    /// ElementIdExtensions
+    /// </summary>
+    internal static class ElementIdExtensions
+    {
+        /// <summary>
+        /// True for the id of an element of the document (not invalid, not built in)
+        /// </summary>
+        public static bool IsGreaterThanInvalid(this ElementId elementId)
+        {
+            return elementId.Value > ElementId.InvalidElementId.Value;
+        }
+    }
+}

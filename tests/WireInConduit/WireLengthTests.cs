@@ -1,0 +1,59 @@
+using System.Linq;
+using Autodesk.Revit.DB;
+using CircuitParameterHelpers;
+using zalrator.Tests.Support;
+using zalrator.WireInConduit.Revit.Services;
+using Xunit;
+
+namespace zalrator.Tests.WireInConduit
+{
+    public class WireLengthTests
+    {
+        /// <summary>The wire-length tag family (a generic annotation), a drafting view type and the project parameter
+        /// "Wires" on conduits.</summary>
+        internal const string WireLength = @"
+  { ""id"": 40, ""class"": ""Family"", ""name"": ""WireLength"",
+    ""instanceParameters"": { ""Length"": 0.0, ""Circuit"": """", ""Panel"": """", ""Run"": 0, ""Comments"": """" } },
+  { ""id"": 41, ""class"": ""FamilySymbol"", ""name"": ""WireLength"", ""family"": 40, ""category"": ""OST_GenericAnnotation"",
+    ""parameters"": { ""Wire Size"": """", ""Wire Type"": """", ""Wire Color"": """", ""Manufacturer"": """", ""Cost"": 0.0 } },
+  { ""id"": 42, ""class"": ""ViewFamilyType"", ""name"": ""Drafting View"", ""viewFamily"": ""Drafting"" },
+  { ""id"": 43, ""class"": ""ParameterElement"", ""name"": ""Wires"", ""spec"": ""autodesk.spec:spec.string"", ""binding"": { ""type"": false, ""categories"": [""OST_Conduit""] } },";
+
+        static Document Open(HostRun run)
+        {
+            var routes = RouteTests.Routes.Replace(@"""OST_Conduit"",", @"""OST_Conduit"", ""parameters"": { ""Wires"": ""old"" },");
+            run.Model(@"{ ""title"": ""lengths"", ""elements"": [" + WireSizeTests.Catalogue + WireLength + routes + "] }");
+            return run.Host.ActiveDocument;
+        }
+
+        /// <summary>CommandWireLength refuses behind LicenseChecker (no user signed in; under Mono its ApiController cannot
+        /// load); its job begins behind the check: the schedule builder tags each wire with its length, the sum of the
+        /// conduits it runs through, and the wires are written to the conduits' parameter.</summary>
+        [Fact]
+        public void WireLengthsGoToTheScheduleAndTheConduitsParameter()
+        {
+            using (var run = new HostRun("zalrator.WireInConduit.addin"))
+            {
+                var document = Open(run);
+                // a change would drop the cache through TransactionHelpers, whose LicenseChecker cannot load under Mono
+                var wires = WireCache.GetOrCreate(document);
+                WireCache.Release(document);
+                new WireScheduleBuilder(run.Host.UIApplication).GenerateFromWires(wires);
+                new WireInParameter().WireCalculateParameters(wires);
+
+                var tags = new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_GenericAnnotation).WhereElementIsNotElementType().Cast<FamilyInstance>().ToList();
+                Assert.Equal(new[] { "12 A Copper THWN", "12 N Copper THWN", "12 T Copper THWN" }, tags.Select(t => t.Symbol.Name).OrderBy(n => n));
+                Assert.All(tags, t => Assert.Equal(20.0, t.LookupParameter("Length").AsDouble(), 6));
+                Assert.All(tags, t => Assert.Equal("QD1", t.LookupParameter("Panel").AsString()));
+                var schedule = Assert.IsType<ViewSchedule>(document.ActiveView);
+                Assert.False(schedule.Definition.IsItemized);
+                var fields = schedule.Definition.GetFieldOrder().Select(schedule.Definition.GetField);
+                Assert.Contains(fields, f => f.GetName() == "Length" && !f.IsHidden);
+                Assert.Equal(ScheduleFilterType.NotEqual, schedule.Definition.GetFilter(0).FilterType);
+
+                Assert.Equal(3, document.GetElement(new ElementId(10)).LookupParameter("Wires").AsString().Split('\n').Length);
+                Assert.Equal("", document.GetElement(new ElementId(30)).LookupParameter("Wires").AsString());
+            }
+        }
+    }
+}
