@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using zalrator.Tests.Support;
 using zalrator.WireInConduit.Revit.Core.SharedSetting;
+using zalrator.WireInConduit.Revit.Models.Model;
 using Xunit;
 
 namespace zalrator.Tests.WireInConduit
@@ -30,6 +31,36 @@ namespace zalrator.Tests.WireInConduit
                 Assert.Equal(1.0, circuit.LookupParameter("FCA").AsDouble());
                 Assert.Equal(1.0, circuit.LookupParameter("FCT").AsDouble());
                 Assert.Equal(0.8, document.GetElement(new ElementId(7)).LookupParameter("FCA").AsDouble());
+            }
+        }
+
+        /// <summary>A row of CircuitSettingCommand's grid (SpeedCircuitCommand's ElectricalSystemModelSpeed; the view is WPF):
+        /// the breaker current is written to the circuit's RI_DI_Current and rating, and the wire follows.</summary>
+        [Fact]
+        public void CircuitGridRowWritesTheBreakerAndTheWireFollows()
+        {
+            using (var run = new HostRun())
+            {
+                run.Model(@"{ ""title"": ""circuits"", ""elements"": [" + WireSizeTests.Catalogue + @"
+  { ""id"": 7, ""class"": ""ElectricalSystem"", ""category"": ""OST_ElectricalCircuit"", ""name"": ""1"", ""wireType"": 4,
+    ""parameters"": { ""RBS_ELEC_CIRCUIT_RATING_PARAM"": 25.0, ""RBS_ELEC_NUMBER_OF_POLES"": 1, ""FCA"": 1.0, ""FCT"": 1.0,
+      ""RI_DI_Current"": { ""value"": 25.0, ""storage"": ""Double"", ""guid"": ""2C6A7595-8763-4DF6-93C7-E79AE09BDAF9"" } } } ] }");
+                var document = run.Host.ActiveDocument;
+                var circuit = (Autodesk.Revit.DB.Electrical.ElectricalSystem)document.GetElement(new ElementId(7));
+                var model = new ElectricalSystemModelSpeed(circuit);
+                var changed = new System.Collections.Generic.List<string>();
+                model.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+                using (var transaction = new Transaction(document, "circuit"))
+                {
+                    transaction.Start();
+                    model.SetTransaction(transaction);
+                    model.DIcurrent = 40;
+                    transaction.Commit();
+                }
+                Assert.Equal(40, circuit.LookupParameter("RI_DI_Current").AsDouble());
+                Assert.Equal(40, circuit.Rating);
+                Assert.Equal("8", model.Wire.Name);
+                Assert.Contains("DIcurrent", changed);
             }
         }
     }

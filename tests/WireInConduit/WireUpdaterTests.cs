@@ -33,5 +33,34 @@ namespace zalrator.Tests.WireInConduit
                 Assert.Equal(40, circuit.LookupParameter("Wire (Ampacity)").AsDouble());
             }
         }
+
+        /// <summary>EquipmentParameterUpdater: a panel that copy/monitors a panel of a linked model is moved, and it
+        /// gets the first distribution system.</summary>
+        [Fact]
+        public void EquipmentParameterUpdaterGivesAMovedMonitoringPanelADistributionSystem()
+        {
+            using (var run = new HostRun("WireUpdater.addin"))
+            {
+                run.Host.Startup();
+                var link = System.IO.Path.Combine(System.IO.Path.GetTempPath(), $"link-{System.Guid.NewGuid():N}.json");
+                System.IO.File.WriteAllText(link, @"{ ""title"": ""link"", ""elements"": [
+  { ""id"": 5, ""class"": ""FamilyInstance"", ""category"": ""OST_ElectricalEquipment"", ""name"": ""QD1"", ""location"": { ""point"": [0, 0, 0] } } ] }");
+                run.Model(@"{ ""title"": ""equipment"", ""elements"": [
+  { ""id"": 2, ""class"": ""DistributionSysType"", ""name"": ""220/380 Wye"" },
+  { ""id"": 3, ""class"": ""RevitLinkInstance"", ""name"": ""link"", ""linkModel"": " + Newtonsoft.Json.JsonConvert.ToString(link) + @" },
+  { ""id"": 6, ""class"": ""FamilyInstance"", ""category"": ""OST_ElectricalEquipment"", ""name"": ""QD1"", ""location"": { ""point"": [0, 0, 0] },
+    ""monitors"": [ { ""link"": 3, ""element"": 5 } ], ""parameters"": { ""RBS_FAMILY_CONTENT_DISTRIBUTION_SYSTEM"": { ""id"": -1 } } } ] }");
+                var document = run.Host.ActiveDocument;
+                var panel = (FamilyInstance)document.GetElement(new ElementId(6));
+                using (var transaction = new Transaction(document, "move"))
+                {
+                    transaction.Start();
+                    ElementTransformUtils.MoveElement(document, panel.Id, new XYZ(1, 0, 0));
+                    Assert.Null(((ElectricalEquipment)panel.MEPModel).DistributionSystem);
+                    transaction.Commit();
+                }
+                Assert.Equal("220/380 Wye", ((ElectricalEquipment)panel.MEPModel).DistributionSystem.Name);
+            }
+        }
     }
 }

@@ -3,6 +3,7 @@ using Autodesk.Revit.DB.Electrical;
 using zalrator.Revit.ExtensibleParameter.Parameters;
 using zalrator.WireInConduit.Extensions;
 using zalrator.WireInConduit.Extensions.Electricals;
+using zalrator.ElectricalUtils.Extensions;
 using zalrator.WireInConduit.Revit.Core.Circuit.Extensions;
 using zalrator.WireInConduit.Revit.Extensions;
 using zalrator.WireInConduit.Revit.Services;
