@@ -27,5 +27,21 @@ namespace zalrator.WireInConduit.Revit.Services
         {
             return new FilteredElementCollector(document).OfClass(typeof(Family)).Cast<Family>().FirstOrDefault(f => f.Name == familyName);
         }
+
+        /// <summary>
+        /// The first type of the family, null when there is none
+        /// </summary>
+        public FamilySymbol GetFamilySymbol(Family family)
+        {
+            return family?.GetFamilySymbolIds().OrderBy(id => id.Value).Select(id => family.Document.GetElement(id) as FamilySymbol).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// The type of that name of the family of that name, null when there is none
+        /// </summary>
+        public FamilySymbol SelectFamilySymbol(Document document, string familyName, string name)
+        {
+            return new FilteredElementCollector(document).OfClass(typeof(FamilySymbol)).Cast<FamilySymbol>().FirstOrDefault(s => s.FamilyName == familyName && s.Name == name);
+        }
     }
 }
