@@ -20,6 +20,13 @@ namespace Resources
             [30] = " ",
             [89] = "WireInConduit",
             [115] = " (",
+            // sub-categories of SubCategoryColorizer (no twin holds them: 15 characters, as 023's table reads them)
+            [146] = "WireInConduit P",
+            [147] = "WireInConduit N",
+            [148] = "WireInConduit G",
+            [149] = "WireInConduit R",
+            [150] = "WireInConduit S",
+            [151] = "WireInConduit X",
             [291] = ",",
             [309] = ", ",
             [310] = "-#",

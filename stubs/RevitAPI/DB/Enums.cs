@@ -41,6 +41,7 @@ namespace Autodesk.Revit.DB
         OST_TelephoneDevices = -2000068,
         OST_ConduitStandards,
         OST_ElectricalCircuitTags,
+        OST_GenericAnnotation,
     }
 
     public enum BuiltInParameter

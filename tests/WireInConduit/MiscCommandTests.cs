@@ -1,0 +1,31 @@
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using zalrator.Tests.Support;
+using Xunit;
+
+namespace zalrator.Tests.WireInConduit
+{
+    public class MiscCommandTests
+    {
+        const string Manifest = "zalrator.WireInConduit.addin";
+        const string Commands = "zalrator.WireInConduit.Revit.Command.Private.";
+
+        [Fact]
+        public void CommandLineStyleColoursTheWireSubCategoriesOfGenericAnnotations()
+        {
+            using (var run = new HostRun(Manifest))
+            {
+                run.Model(@"{ ""title"": ""project"", ""elements"": [ {""id"":2,""class"":""ViewPlan"",""name"":""Level 1""} ]}");
+
+                Assert.Equal(Result.Succeeded, run.Command(Commands + "CommandLineStyle"));
+                var colours = new FilteredElementCollector(run.Host.ActiveDocument).OfClass(typeof(GraphicsStyle)).Cast<GraphicsStyle>()
+                    .Select(s => s.GraphicsStyleCategory).ToDictionary(c => c.Name, c => (c.Parent.Name, c.LineColor.Red, c.LineColor.Green, c.LineColor.Blue));
+                Assert.Equal(6, colours.Count);
+                Assert.Equal(("GenericAnnotation", (byte)255, (byte)0, (byte)0), colours["WireInConduit P"]);
+                Assert.Equal(("GenericAnnotation", (byte)0, (byte)128, (byte)0), colours["WireInConduit G"]);
+                Assert.Equal(255, run.Host.Application.BackgroundColor.Red);
+            }
+        }
+    }
+}
