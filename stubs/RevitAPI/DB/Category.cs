@@ -19,8 +19,8 @@ namespace Autodesk.Revit.DB
         public string Name { get; internal set; }
         public BuiltInCategory BuiltInCategory { get; }
 
-        public static Category GetCategory(Document document, BuiltInCategory builtIn) => Of(builtIn);
-        public static Category GetCategory(Document document, ElementId id) => Enum.IsDefined(typeof(BuiltInCategory), (int)id.Value) ? Of((BuiltInCategory)(int)id.Value) : null;
+        public static Category GetCategory(Document document, BuiltInCategory builtIn) => Of(document, builtIn);
+        public static Category GetCategory(Document document, ElementId id) => Enum.IsDefined(typeof(BuiltInCategory), (int)id.Value) ? Of(document, (BuiltInCategory)(int)id.Value) : null;
 
         internal static Category Of(BuiltInCategory builtIn)
         {

@@ -1,6 +1,7 @@
-// Part of the stand-in for Autodesk Revit: sub-categories (line styles are the sub-categories of Lines). The stand-in's
-// categories are shared by all documents; a sub-category lives in its document as a GraphicsStyle element (made, undone
-// and deleted like any element), and a category lists the sub-categories of the documents still open.
+// Part of the stand-in for Autodesk Revit: sub-categories (line styles are the sub-categories of Lines). A category
+// reached through a document (Settings.Categories, Category.GetCategory) is that document's: it holds the document's
+// sub-categories, and equals the category of the same BuiltInCategory reached elsewhere. A sub-category lives in its
+// document as a GraphicsStyle element (made, undone and deleted like any element).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -32,8 +33,27 @@ namespace Autodesk.Revit.DB
             style.GraphicsStyleCategory = this;
         }
 
+        Category(BuiltInCategory builtIn, Document document) : this(builtIn) { this.document = document; }
+
+        readonly Document document;
+
+        /// <summary>The category as the document holds it.</summary>
+        internal static Category Of(Document document, BuiltInCategory builtIn)
+        {
+            if (document == null || builtIn == BuiltInCategory.INVALID) return Of(builtIn);
+            lock (document.categories)
+            {
+                if (!document.categories.TryGetValue(builtIn, out var category))
+                    document.categories[builtIn] = category = new Category(builtIn, document);
+                return category;
+            }
+        }
+
+        public override bool Equals(object obj) => obj is Category c && (ReferenceEquals(this, c) || (BuiltInCategory != BuiltInCategory.INVALID && c.BuiltInCategory == BuiltInCategory));
+        public override int GetHashCode() => BuiltInCategory != BuiltInCategory.INVALID ? BuiltInCategory.GetHashCode() : System.Runtime.CompilerServices.RuntimeHelpers.GetHashCode(this);
+
         public Category Parent { get; }
-        public CategoryNameMap SubCategories => new CategoryNameMap(subCategories.Where(c => c.style.IsValidObject && c.style.Document.IsValidObject));
+        public CategoryNameMap SubCategories => new CategoryNameMap(subCategories.Where(c => c.style.IsValidObject));
 
         public Color LineColor
         {
@@ -48,10 +68,10 @@ namespace Autodesk.Revit.DB
             lineWeights[graphicsStyleType] = lineWeight;
         }
 
-        /// <summary>A sub-category changes inside a transaction of its document; a top category has no document here.</summary>
+        /// <summary>A category reached through a document changes inside a transaction of it.</summary>
         void Change(Action undo)
         {
-            var document = style?.Document;
+            var document = style != null ? style.Document : this.document;
             if (document == null) return;
             document.EnsureModifiable();
             document.Record(undo);
@@ -60,15 +80,21 @@ namespace Autodesk.Revit.DB
 
         internal Category NewSubcategory(Document document, string name)
         {
+            if (this.document != document) return Of(document, BuiltInCategory).NewSubcategory(document, name);
             document.EnsureModifiable();
             if (Parent != null) throw new Exceptions.ArgumentException("The category cannot have sub-categories.");
-            if (subCategories.Any(c => c.style.Document == document && c.style.IsValidObject && string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase)))
+            if (subCategories.Any(c => c.style.IsValidObject && string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase)))
                 throw new Exceptions.ArgumentException($"The name {name} is already in use.");
             var subCategory = new Category(this, name, document.CreateElement(new GraphicsStyle { Name = name }));
             subCategories.Add(subCategory);
             document.Record(() => subCategories.Remove(subCategory));
             return subCategory;
         }
+    }
+
+    public partial class Document
+    {
+        internal readonly Dictionary<BuiltInCategory, Category> categories = new Dictionary<BuiltInCategory, Category>();
     }
 
     public partial class Categories

@@ -39,7 +39,7 @@ namespace Autodesk.Revit.DB
     public partial class Categories
     {
         internal Categories() { }
-        public Category get_Item(BuiltInCategory builtInCategory) => Category.Of(builtInCategory);
+        public Category get_Item(BuiltInCategory builtInCategory) => Category.Of(document, builtInCategory);
     }
 
     /// <summary>The document's bindings, in insertion order; a definition is kept by its parameter element.</summary>
