@@ -27,6 +27,7 @@ namespace Resources
             [149] = "WireInConduit R",
             [150] = "WireInConduit S",
             [151] = "WireInConduit X",
+            [205] = "Resources/zalrator.ico", // the window and App icon (020: Properties.Resources.zalrator)
             [291] = ",",
             [309] = ", ",
             [310] = "-#",
