@@ -1,7 +1,9 @@
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using zalrator.Revit.UI;
 using zalrator.Tests.Support;
+using zalrator.WireInConduit.Revit;
 using Xunit;
 
 namespace zalrator.Tests.WireInConduit
@@ -25,6 +27,22 @@ namespace zalrator.Tests.WireInConduit
                 Assert.Equal(("GenericAnnotation", (byte)255, (byte)0, (byte)0), colours["WireInConduit P"]);
                 Assert.Equal(("GenericAnnotation", (byte)0, (byte)128, (byte)0), colours["WireInConduit G"]);
                 Assert.Equal(255, run.Host.Application.BackgroundColor.Red);
+            }
+        }
+
+        [Fact]
+        public void AppMenuOrderSortsThePanelsOfTheTabAndPutsPanelZalratorFirstOnceRevitIsInitialized()
+        {
+            using (var run = new HostRun())
+            {
+                // under Mono the ribbon App cannot start (WPF images): its AppMenuOrder is started as the App does
+                var application = run.Host.UIControlledApplication;
+                foreach (var title in new[] { "WireInConduit", "zalrator", "Circuits" })
+                    application.CreatePanel("zalrator", title);
+                AppMenuOrder.OnStartup(application);
+
+                run.Host.Startup();
+                Assert.Equal(new[] { "zalrator", "Circuits", "WireInConduit" }, "zalrator".GetRibbonTab().Panels.Select(p => p.Source.Title));
             }
         }
     }
