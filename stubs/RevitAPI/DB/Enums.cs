@@ -41,6 +41,9 @@ namespace Autodesk.Revit.DB
         OST_TelephoneDevices = -2000068,
         OST_ConduitStandards,
         OST_ElectricalCircuitTags,
+        OST_MultiCategoryTags,
+        OST_ElectricalFixtureTags,
+        OST_GenericAnnotation,
     }
 
     public enum BuiltInParameter
@@ -214,6 +217,9 @@ namespace Autodesk.Revit.DB
         RBS_ELEC_WIRE_TYPE_PARAM,
         RBS_ELEC_WIRE_TYPE_PARAM_UNIT_LENGTH,
         RBS_CTC_GROUND_CONTINUITY,
+        LEADER_LINE,
+        LEADER_END_CONDITION,
+        FAMILY_ROTATE_WITH_COMPONENT,
         RBS_CTC_NEUTRAL_SIZING_TO_COMPUTE,
     }
 

@@ -4,7 +4,8 @@ using System.IO;
 namespace CircuitParameterHelpers
 {
     /// <summary>
-    /// FamilyRotationChecker: opens a project's family for editing and keeps it as the template family of the edit folder
+    /// FamilyRotationChecker: opens a project's family for editing and keeps it as the template family of the edit folder;
+    /// tells whether a family rotates with its component
     /// </summary>
     public class FamilyRotationChecker
     {
@@ -25,6 +26,14 @@ namespace CircuitParameterHelpers
                 familyDocument.Close(false);
             }
             return path;
+        }
+
+        /// <summary>
+        /// Whether the (tag) family turns with the element it is placed on: its "Rotate with component" parameter
+        /// </summary>
+        public bool A(Family family)
+        {
+            return family?.get_Parameter(BuiltInParameter.FAMILY_ROTATE_WITH_COMPONENT)?.AsInteger() == 1;
         }
     }
 }

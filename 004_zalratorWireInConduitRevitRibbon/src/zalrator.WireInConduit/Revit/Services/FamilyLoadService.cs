@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using CircuitParameterHelpers;
+using System.Linq;
 
 namespace zalrator.WireInConduit.Revit.Services
 {
@@ -23,6 +24,20 @@ namespace zalrator.WireInConduit.Revit.Services
                 transaction.Commit();
                 return family;
             }
+        }
+
+        /// <summary>
+        /// The family of that name when the document has it with its types, else its family file loaded (null when the file is not there)
+        /// </summary>
+        public Family LoadFamily(Document document, string familyName, bool overwriteParameterValues)
+        {
+            var family = new FilteredElementCollector(document)
+                .OfClass(typeof(Family))
+                .Cast<Family>()
+                .FirstOrDefault(f => f.Name == familyName);
+            if (family != null && family.GetFamilySymbolIds().Any()) return family;
+
+            return ReLoadFamily(document, familyName, overwriteParameterValues);
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using App.ConnectorTools;
 using CircuitParameterHelpers;
 using Resources;
 using zalrator.WireInConduit;
+using zalrator.WireInConduit.Extensions;
 using zalrator.WireInConduit.Models;
 using zalrator.WireInConduit.Revit.Services;
 using zalrator.WireInConduit.Revit.Views;
@@ -132,7 +133,7 @@ namespace Commands
                 Dictionary<Autodesk.Revit.DB.ElementId, List<SuperWire>> wiresByElement;
                 wiresByElement = sw.Dictionary();
 
-                using (ProgressDialog w = new ProgressDialog(StringTable.Text105(), FamilySymbolTagsInstances.Count, false))
+                using (UpdaterDisposable w = new UpdaterDisposable(StringTable.Text105(), FamilySymbolTagsInstances.Count, false))
                 {
                     foreach (Autodesk.Revit.DB.Element element in FamilySymbolTagsInstances)
                     {
@@ -152,7 +153,7 @@ namespace Commands
                             this.DeleteTagsOnElement(doc, tagView, element);
                         }
 
-                        if (w.D()) break;
+                        if (w.Update()) break;
                     }
                 }
                 transactionGroup.Assimilate();
@@ -292,7 +293,7 @@ namespace Commands
 
                 wiresByElement = sw.Dictionary();
 
-                using (ProgressDialog w = new ProgressDialog(StringTable.Text105(), tagsByView.Count, false))
+                using (UpdaterDisposable w = new UpdaterDisposable(StringTable.Text105(), tagsByView.Count, false))
                 {
                     foreach (KeyValuePair<Autodesk.Revit.DB.ElementId, List<Autodesk.Revit.DB.IndependentTag>> Element in tagsByView)
                     {
@@ -310,12 +311,12 @@ namespace Commands
 
                             List<Autodesk.Revit.DB.Element> FamilySymbolTags;
 
-                            FamilySymbolTags = Element.Value.Select(n => global::App.ConnectorTools.f.a(n))
+                            FamilySymbolTags = Element.Value.Select(n => this.inderIndependentTagService.GetHostElementId(n))
                                 .Distinct()
                                 .Select(n => doc.GetElement(n))
                                 .ToList();
 
-                            using (ProgressDialog w2 = new ProgressDialog(StringTable.StringAt860() + currentView.Name, FamilySymbolTags.Count, false))
+                            using (UpdaterDisposable w2 = new UpdaterDisposable(StringTable.StringAt860() + currentView.Name, FamilySymbolTags.Count, false))
                             {
                                 foreach (Autodesk.Revit.DB.Element FamilySymbolTag in FamilySymbolTags)
                                 {
@@ -332,7 +333,7 @@ namespace Commands
                                         untaggedCount++;
                                     }
 
-                                    w2.c();
+                                    w2.Update();
                                 }
                             }
 
@@ -398,7 +399,7 @@ namespace Commands
 
         private IEnumerable<Autodesk.Revit.DB.FamilySymbol> CreateElectricalTagSymbols(List<SuperWire> SW)
         {
-            return new WireFamilyGenerator(GetUIApplication()).CreateFamilySymbols(SW);
+            return new zalrator.WireInConduit.WireInConduit(GetUIApplication()).SelectPowerFamilySymbol(SW);
         }
         
         private String GetWireSize(SuperWire sw)
@@ -448,11 +449,11 @@ namespace Commands
                     var GroupObjects = LabelGroupUtils
                         .GroupObjects(item.Value, n => n.GetName(true));
 
-                    using (ProgressDialog w = new ProgressDialog(StringTable.Text105(), GroupObjects.Count, false))
+                    using (UpdaterDisposable w = new UpdaterDisposable(StringTable.Text105(), GroupObjects.Count, false))
                     {
                         foreach (var EachWireLabel in GroupObjects.OrderBy(n => StringExtensions.PadLeftTo(n.Value.First().GetName(true), 5)))
                         {
-                            w.D();
+                            w.Update();
 
                             String TagMaterialName;
 
@@ -497,11 +498,11 @@ namespace Commands
             }
             else
             {
-                using (ProgressDialog w = new ProgressDialog(StringTable.Text105(), each.Count, false))
+                using (UpdaterDisposable w = new UpdaterDisposable(StringTable.Text105(), each.Count, false))
                 {
                     foreach (var item in each.OrderBy(n => StringExtensions.PadLeftTo(n.Value.First().GetName(true), 5)))
                     {
-                        w.D();
+                        w.Update();
 
                         String TagMaterialName;
 
@@ -616,7 +617,7 @@ namespace Commands
                         VALUE_AsInteger.Set(eachCount);
                     }
 
-                    WireFamilyGenerator.FitBoundingBoxIndex(doc, familySymbol, 0, 32);
+                    zalrator.WireInConduit.WireInConduit.FamilySymbolWireConfigureDPlus(doc, familySymbol, 0, 32);
 
                     transaction.Commit();
                 }
@@ -1033,7 +1034,7 @@ namespace Commands
                 .OfPoint(n.TagHeadPosition).X);
 
             Autodesk.Revit.DB.Element element;
-            element = global::App.ConnectorTools.f.A(Tags.First());
+            element = tagService.GetHostElement(Tags.First());
 
             Autodesk.Revit.DB.XYZ hostPosition;
 

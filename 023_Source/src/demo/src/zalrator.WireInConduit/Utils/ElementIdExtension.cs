@@ -1,5 +1,6 @@
 using System.Linq;
 using Autodesk.Revit.DB;
+using zalrator.WireInConduit;
 
 namespace App.ConnectorTools
 {

@@ -1,0 +1,12 @@
+// Part of the stand-in for Autodesk Revit: a rectangle in screen pixels (a view window's place on the screen).
+namespace Autodesk.Revit.DB
+{
+    public partial class Rectangle
+    {
+        public Rectangle(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
+        public int Left { get; set; }
+        public int Top { get; set; }
+        public int Right { get; set; }
+        public int Bottom { get; set; }
+    }
+}
