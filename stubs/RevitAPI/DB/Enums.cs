@@ -38,11 +38,11 @@ namespace Autodesk.Revit.DB
         OST_SpecialityEquipment,
         OST_Sprinklers,
         OST_SwitchSystem = -2008101,
+        OST_MultiCategoryTags = -2005022, // Revit's value: the code also names it by value
+        OST_ElectricalFixtureTags,
         OST_TelephoneDevices = -2000068,
         OST_ConduitStandards,
         OST_ElectricalCircuitTags,
-        OST_MultiCategoryTags,
-        OST_ElectricalFixtureTags,
         OST_GenericAnnotation,
     }
 
@@ -185,6 +185,15 @@ namespace Autodesk.Revit.DB
         RBS_CALCULATED_SIZE,
         FAMILY_FEATURE_HOSTED_FLAG,
         ELEM_HOST_PARAM,
+        LEADER_LINE,
+        LEADER_END_CONDITION,
+        LEADER_ARROWHEAD,
+        LEADER_ARROW_WIDTH,
+        ARROW_TYPE,
+        ARROW_SIZE,
+        ARROW_CLOSED,
+        ARROW_FILLED,
+        FAMILY_ROTATE_WITH_COMPONENT,
         RBS_ELEC_CIRCUIT_SWITCH_ID,
         RBS_ELEC_PANEL_WIRE_SWITCH_ID,
         // the switch id: the code also names it by its value, (BuiltInParameter)(-1140110)
@@ -217,9 +226,6 @@ namespace Autodesk.Revit.DB
         RBS_ELEC_WIRE_TYPE_PARAM,
         RBS_ELEC_WIRE_TYPE_PARAM_UNIT_LENGTH,
         RBS_CTC_GROUND_CONTINUITY,
-        LEADER_LINE,
-        LEADER_END_CONDITION,
-        FAMILY_ROTATE_WITH_COMPONENT,
         RBS_CTC_NEUTRAL_SIZING_TO_COMPUTE,
     }
 

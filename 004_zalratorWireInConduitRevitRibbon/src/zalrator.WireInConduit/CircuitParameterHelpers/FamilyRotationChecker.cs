@@ -29,7 +29,7 @@ namespace CircuitParameterHelpers
         }
 
         /// <summary>
-        /// Whether the (tag) family turns with the element it is placed on: its "Rotate with component" parameter
+        /// Whether the (tag) family turns with the element it is on: its "Rotate with component" parameter is on
         /// </summary>
         public bool A(Family family)
         {

@@ -1,4 +1,4 @@
-// Part of the stand-in for Autodesk Revit: collecting the elements that a view owns (tags, annotations, detail items).
+// Part of the stand-in for Autodesk Revit: the elements a view owns (tags, annotations).
 namespace Autodesk.Revit.DB
 {
     public partial class FilteredElementCollector
