@@ -33,13 +33,13 @@ namespace Autodesk.Revit.DB
 
     public partial class Settings
     {
-        public Categories Categories { get; } = new Categories();
+        public Categories Categories => new Categories { document = document };
     }
 
     public partial class Categories
     {
         internal Categories() { }
-        public Category get_Item(BuiltInCategory builtInCategory) => Category.Of(builtInCategory);
+        public Category get_Item(BuiltInCategory builtInCategory) => Category.Of(document, builtInCategory);
     }
 
     /// <summary>The document's bindings, in insertion order; a definition is kept by its parameter element.</summary>
