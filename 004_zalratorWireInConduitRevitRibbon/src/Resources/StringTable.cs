@@ -15,11 +15,24 @@ namespace Resources
         private static readonly Dictionary<int, string> Texts = new Dictionary<int, string>
         {
             [4] = ".",
+            [9] = "",
             [28] = "(",
             [29] = ")",
             [30] = " ",
+            [48] = "https://tools.example",
             [89] = "WireInConduit",
+            [91] = "DataInConduit",
+            [92] = "TagInConduit",
+            [97] = "-",
+            [98] = "None",
+            [105] = "Wire",
+            [112] = "N",
             [115] = " (",
+            [117] = "Create/Duplicate FamilySymbol",
+            [118] = "Circuit",
+            [119] = "Size",
+            [121] = "Family ",
+            [122] = " Not Found!",
             // sub-categories of SubCategoryColorizer (no twin holds them: 15 characters, as 023's table reads them)
             [146] = "WireInConduit P",
             [147] = "WireInConduit N",
@@ -31,6 +44,7 @@ namespace Resources
             [291] = ",",
             [309] = ", ",
             [310] = "-#",
+            [320] = "Create Tag",
             [336] = "Select Green Elements",
             [337] = "Select Red Elements",
         };
