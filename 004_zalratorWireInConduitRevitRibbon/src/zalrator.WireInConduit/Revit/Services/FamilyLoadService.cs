@@ -27,12 +27,17 @@ namespace zalrator.WireInConduit.Revit.Services
         }
 
         /// <summary>
-        /// The family of that name in the document, else loaded from its family file (null when the file is not there)
+        /// The family of that name when the document has it with its types, else its family file loaded (null when the file is not there)
         /// </summary>
-        public Family LoadFamily(Document document, string familyName, bool overwriteParameterValues = false)
+        public Family LoadFamily(Document document, string familyName, bool overwriteParameterValues)
         {
-            var family = new FilteredElementCollector(document).OfClass(typeof(Family)).Cast<Family>().FirstOrDefault(x => x.Name == familyName);
-            return family ?? this.ReLoadFamily(document, familyName, overwriteParameterValues);
+            var family = new FilteredElementCollector(document)
+                .OfClass(typeof(Family))
+                .Cast<Family>()
+                .FirstOrDefault(f => f.Name == familyName);
+            if (family != null && family.GetFamilySymbolIds().Any()) return family;
+
+            return ReLoadFamily(document, familyName, overwriteParameterValues);
         }
 
         /// <summary>

@@ -1,6 +1,6 @@
-using zalrator.WireInConduit;
 using System.Linq;
 using Autodesk.Revit.DB;
+using zalrator.WireInConduit;
 
 namespace App.ConnectorTools
 {

@@ -2,12 +2,12 @@ using Autodesk.Revit.DB;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace App.ConnectorTools
+namespace CircuitParameterHelpers
 {
     /// <summary>
-    /// PartTypeResolver: finds a family, its types and its instances by category and family name
+    /// The category, family, types and instances of the wire-length tag family (the wire schedule)
     /// </summary>
-    internal static class PartTypeResolver
+    internal static partial class PartTypeResolver
     {
         /// <summary>
         /// Name of the category in the document
@@ -18,19 +18,11 @@ namespace App.ConnectorTools
         }
 
         /// <summary>
-        /// First instance of the family
+        /// First instance of the family, or null
         /// </summary>
         public static Element A(Document document, BuiltInCategory category, string familyName)
         {
             return a(document, category, familyName).FirstOrDefault();
-        }
-
-        /// <summary>
-        /// Type of the family with that name
-        /// </summary>
-        public static FamilySymbol A(Document document, BuiltInCategory category, string familyName, string typeName)
-        {
-            return C(document, category, familyName).OfType<FamilySymbol>().FirstOrDefault(x => x.Name == typeName);
         }
 
         /// <summary>
@@ -43,7 +35,7 @@ namespace App.ConnectorTools
         }
 
         /// <summary>
-        /// Type of the family whose name is that name in any case
+        /// Type of the family whose name is that name in any case, or null
         /// </summary>
         public static FamilySymbol a(Document document, BuiltInCategory category, string familyName, string typeName)
         {
@@ -51,15 +43,7 @@ namespace App.ConnectorTools
         }
 
         /// <summary>
-        /// First type of the family
-        /// </summary>
-        public static FamilySymbol b(Document document, BuiltInCategory category, string familyName)
-        {
-            return C(document, category, familyName).OfType<FamilySymbol>().FirstOrDefault();
-        }
-
-        /// <summary>
-        /// The family
+        /// The family of a category with that name, or null
         /// </summary>
         public static Family B(Document document, BuiltInCategory category, string familyName)
         {
@@ -71,8 +55,7 @@ namespace App.ConnectorTools
         /// </summary>
         public static IEnumerable<Element> C(Document document, BuiltInCategory category, string familyName)
         {
-            return new FilteredElementCollector(document).OfCategory(category).WhereElementIsElementType()
-                .OfType<FamilySymbol>().Where(x => x.FamilyName == familyName);
+            return zalrator.WireInConduit.Extensions.UtilFamily.GetFamilySymbols(document, category, familyName);
         }
     }
 }
