@@ -15,6 +15,11 @@ namespace Resources
         private static readonly Dictionary<int, string> Texts = new Dictionary<int, string>
         {
             [4] = ".",
+            // the empty text, the help link, the vendor (020's twins: "", the link of Log.Show, "zalrator"), a type name "-" (021)
+            [9] = "",
+            [48] = "https://wireinconduit.example",
+            [49] = "zalrator",
+            [97] = "-",
             [28] = "(",
             [29] = ")",
             [30] = " ",

@@ -6,6 +6,7 @@ using zalrator.WireInConduit.Revit.Core.Circuit;
 using zalrator.WireInConduit.Revit.Core.Diagram;
 using zalrator.WireInConduit.Revit.Core.ViewFinder;
 using zalrator.WireInConduit.Revit.Services;
+using zalrator.WireInConduit.Extensions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -87,7 +88,7 @@ namespace CircuitParameterHelpers
             double space = BaseSpacing;
 
             var graphic = doc.GetElement(graphidId);
-            var element = ConnectorExtensions.GetPipingNeighbors(graphic).FirstOrDefault() as ElectricalSystem;
+            var element = ConnectorExtensions.GetPipingNeighbors(graphic).OfType<ElectricalSystem>().FirstOrDefault(e => !electricalSystems.Contains(e));
             var name = StringExtensions.RemoveForbiddenChars(graphic.Name);
 
             List<FamilyInstance> allDrawing = new List<FamilyInstance>();
@@ -182,7 +183,7 @@ namespace CircuitParameterHelpers
                                 }
                                 else
                                 {
-                                    if (Parameters.HasDrDiCurrent(electricalSystem))
+                                    if (Parameters.IsDIDR(electricalSystem))
                                     {
                                         if (countDRSAll == 0)
                                         {
@@ -417,9 +418,9 @@ namespace CircuitParameterHelpers
                 var resources = GetDiagramFamilyNames();
                 var count = resources.Count;
 
-                using (ProgressDialog progress = new ProgressDialog(name, count, false))
+                using (UpdaterDisposable progress = new UpdaterDisposable(name, count, false))
                 {
-                    familyLoadService.LoadFamilyFromDocument(doc, (family) => { progress.Increment(); }, resources);
+                    familyLoadService.LoadFamilyFromDocument(doc, (family) => { progress.Update(); }, resources);
                 }
 
                 var resourceName = resources.FirstOrDefault();

@@ -53,7 +53,7 @@ namespace Autodesk.Revit.DB
             BuiltInParameter builtIn;
             var definition = Enum.TryParse(name, out builtIn) && builtIn != BuiltInParameter.INVALID
                 ? new InternalDefinition { Name = name, BuiltInParameter = builtIn, Id = new ElementId(builtIn) }
-                : new InternalDefinition { Name = name };
+                : new InternalDefinition { Name = name, Id = this is FamilySymbol || this is FamilyInstance ? InternalDefinition.FamilyParameterId(name) : ElementId.InvalidElementId };
             return AddParameter(definition, storageType, value);
         }
 

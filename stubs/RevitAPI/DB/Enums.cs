@@ -4,6 +4,7 @@ namespace Autodesk.Revit.DB
 {
     public enum BuiltInCategory
     {
+        OST_Lines = -2000051,
         INVALID = -1,
         OST_GenericModel = -2000100,
         OST_Walls,
@@ -41,10 +42,15 @@ namespace Autodesk.Revit.DB
         OST_TelephoneDevices = -2000068,
         OST_ConduitStandards,
         OST_ElectricalCircuitTags,
+        OST_MultiCategoryTags,
+        OST_ElectricalFixtureTags,
+        OST_GenericAnnotation,
     }
 
     public enum BuiltInParameter
     {
+        ROOM_NAME = -1006920,
+        EXIT_NUMBER = -1001005,
         INVALID = -1,
         ALL_MODEL_INSTANCE_COMMENTS = -1000100,
         ALL_MODEL_MARK,

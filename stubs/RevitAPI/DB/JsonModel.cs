@@ -68,7 +68,7 @@ namespace Autodesk.Revit.DB
             return element;
         }
 
-        static void ReadParameter(Element element, string name, JToken token)
+        internal static void ReadParameter(Element element, string name, JToken token)
         {
             var full = token as JObject;
             var value = full != null && full["value"] != null ? full["value"] : token;

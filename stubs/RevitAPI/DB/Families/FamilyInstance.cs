@@ -36,7 +36,7 @@ namespace Autodesk.Revit.DB
         internal ElementId hostId = ElementId.InvalidElementId, superComponentId = ElementId.InvalidElementId;
         MEPModel mepModel;
 
-        public FamilySymbol Symbol => Document?.GetElement(TypeId) as FamilySymbol;
+        public FamilySymbol Symbol { get => Document?.GetElement(TypeId) as FamilySymbol; set => ChangeTypeId(value.Id); }
         public Element Host => Document?.GetElement(hostId);
         public Element SuperComponent => Document?.GetElement(superComponentId);
         public ICollection<ElementId> GetSubComponentIds() => Document.Elements.OfType<FamilyInstance>().Where(f => f.superComponentId == Id).Select(f => f.Id).ToList();

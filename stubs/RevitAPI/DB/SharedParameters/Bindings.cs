@@ -33,7 +33,7 @@ namespace Autodesk.Revit.DB
 
     public partial class Settings
     {
-        public Categories Categories { get; } = new Categories();
+        public Categories Categories => new Categories { document = document };
     }
 
     public partial class Categories

@@ -66,5 +66,27 @@ namespace zalrator.WireInConduit.Revit.Extensions
         public static bool GroundLightingFixturesParameter(this WireType wireType) => new SharedGroundLightingFixtures().GetValue(wireType);
         public static bool GroundElectricalFixturesParameter(this WireType wireType) => new SharedGroundElectricalFixtures().GetValue(wireType);
         public static bool GroundElectricalEquipmentParameter(this WireType wireType) => new SharedGroundElectricalEquipment().GetValue(wireType);
+
+        /// <summary>
+        /// True when the circuit carries a ground conductor: its wire type grounds the category of one of its loads
+        /// (lighting devices, lighting fixtures, electrical fixtures, electrical equipment: the wire type's ground
+        /// parameters), and a load of any other category is grounded
+        /// </summary>
+        public static bool HasGroundParameter(this ElectricalSystem electricalSystem)
+        {
+            var wireType = electricalSystem.GetWireType();
+            if (wireType is null) return true;
+            return electricalSystem.Elements.Cast<Element>().Any(element =>
+            {
+                switch ((BuiltInCategory)(element.Category?.Id.IntegerValue ?? -1))
+                {
+                    case BuiltInCategory.OST_LightingDevices: return wireType.GroundLightingDevicesParameter();
+                    case BuiltInCategory.OST_LightingFixtures: return wireType.GroundLightingFixturesParameter();
+                    case BuiltInCategory.OST_ElectricalFixtures: return wireType.GroundElectricalFixturesParameter();
+                    case BuiltInCategory.OST_ElectricalEquipment: return wireType.GroundElectricalEquipmentParameter();
+                    default: return true;
+                }
+            });
+        }
     }
 }

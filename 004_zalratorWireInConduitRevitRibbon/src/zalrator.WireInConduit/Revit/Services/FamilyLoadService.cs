@@ -1,5 +1,8 @@
 using Autodesk.Revit.DB;
 using CircuitParameterHelpers;
+using System;
+using System.Collections.Generic;
+using System.Linq;
 
 namespace zalrator.WireInConduit.Revit.Services
 {
@@ -23,6 +26,25 @@ namespace zalrator.WireInConduit.Revit.Services
                 transaction.Commit();
                 return family;
             }
+        }
+
+        /// <summary>
+        /// Load the families of those names into the document from the other open document that holds the first of them
+        /// (over the document's own); <paramref name="loaded"/> is called for each family loaded. The loaded families.
+        /// </summary>
+        public List<Family> LoadFamilyFromDocument(Document document, Action<Family> loaded, IList<string> familyNames)
+        {
+            var families = new FamilyLoadOpenDocumentService().LoadFamilyFromDocument(document, familyNames.FirstOrDefault(), familyNames.ToArray());
+            foreach (var family in families) loaded?.Invoke(family);
+            return families;
+        }
+
+        /// <summary>
+        /// The family of that name in the document, null when there is none
+        /// </summary>
+        public Family SelectFamily(Document document, string familyName)
+        {
+            return new FamilyService().SelectFamily(document, familyName);
         }
 
         /// <summary>

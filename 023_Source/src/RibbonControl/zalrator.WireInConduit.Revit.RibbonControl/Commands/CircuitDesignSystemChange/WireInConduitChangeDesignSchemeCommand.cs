@@ -12,6 +12,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using zalrator.WireInConduit.Revit.Core.Circuit;
 using zalrator.WireInConduit.Revit.Core.ViewFinder;
+using ElectricalSystemExtensions = App.ConnectorTools.ElectricalSystemExtensions;
 
 namespace CircuitParameterHelpers
 {
@@ -131,11 +132,11 @@ namespace CircuitParameterHelpers
 
             var baseEquipmentIdElectricalSystems = GetBaseEquipmentIds(doc);
 
-            using (var progress = new ProgressDialog(Resources.StringTable.ProgressBarFamilyTypeUpdate(), baseEquipIds.Count(), false))
+            using (var progress = new UpdaterDisposable(Resources.StringTable.ProgressBarFamilyTypeUpdate(), baseEquipIds.Count(), false))
             {
                 foreach (var baseEquipmentId in baseEquipIds)
                 {
-                    if (progress.IsUnload()) break;
+                    if (progress.IsClosed()) break;
                     if (!baseEquipmentIdElectricalSystems.TryGetValue(baseEquipmentId, out var systems)) continue;
 
                     using (var tg = new TransactionGroup(doc))
@@ -159,7 +160,7 @@ namespace CircuitParameterHelpers
                                 UpdateFamilyType(doc, instances, !first);
                             }
                             first = true;
-                            progress.Increment();
+                            progress.Update();
                         }
 
                         tg.Assimilate();
@@ -241,7 +242,7 @@ namespace CircuitParameterHelpers
 
         public void RefreshCircuitParameters(Document doc)
         {
-            Parameters.CreateParameters(doc);
+            Parameters.AddElectricalSystemParameters(doc);
 
             var settings = doc.Settings.ElectricalSetting;
 
@@ -308,7 +309,7 @@ namespace CircuitParameterHelpers
                 if (tableTagParameters == null) continue;
 
                 var scheduleField = ScheduleHelpers.AddFieldWithParameter(scheduleDefinition, ScheduleFieldType.Instance, tableTagParameters.Id, Resources.StringTable.Text9());
-                UnitSymbols.SetTheUnit(scheduleField, parameter.UnitSymbol);
+                UtilUnits.SetTheUnit(scheduleField, parameter.UnitSymbol);
 
                 string name = parameter.Name;
                 if (name.Contains(Resources.StringTable.GetPowerFactorSymbol())) ScheduleHelpers.ShadeRed(scheduleField);

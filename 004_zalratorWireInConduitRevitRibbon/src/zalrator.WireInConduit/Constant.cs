@@ -1,0 +1,10 @@
+namespace zalrator.WireInConduit
+{
+    /// <summary>
+    /// Constant
+    /// </summary>
+    internal static class Constant
+    {
+        public const string EmptyString = "";
+    }
+}

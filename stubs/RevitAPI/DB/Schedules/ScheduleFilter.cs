@@ -1,0 +1,21 @@
+// Part of the stand-in for Autodesk Revit: a filter of a schedule (a field compared with a value).
+namespace Autodesk.Revit.DB
+{
+    public enum ScheduleFilterType { Equal = 0, NotEqual = 1, GreaterThan = 2, GreaterThanOrEqual = 3, LessThan = 4, LessThanOrEqual = 5, Contains = 6, NotContains = 7, BeginsWith = 8, NotBeginsWith = 9, EndsWith = 10, NotEndsWith = 11, HasParameter = 12, HasValue = 13, HasNoValue = 14 }
+
+    public partial class ScheduleFilter
+    {
+        public ScheduleFilter(ScheduleFieldId fieldId, ScheduleFilterType filterType, string value)
+        {
+            FieldId = fieldId;
+            FilterType = filterType;
+            Value = value;
+        }
+
+        public ScheduleFieldId FieldId { get; set; }
+        public ScheduleFilterType FilterType { get; set; }
+        internal string Value { get; }
+
+        public string GetStringValue() => Value;
+    }
+}
