@@ -44,8 +44,6 @@ namespace Autodesk.Revit.DB
         OST_TelephoneDevices = -2000068,
         OST_ConduitStandards,
         OST_ElectricalCircuitTags,
-        OST_MultiCategoryTags,
-        OST_ElectricalFixtureTags,
         OST_GenericAnnotation,
     }
 
