@@ -239,7 +239,6 @@ namespace Autodesk.Revit.DB
             copy.Category = Category;
             copy.FamilyName = FamilyName;
             foreach (var parameter in parameters) copy.AddParameter(parameter.Definition, parameter.StorageType, parameter.RawValue, parameter.SharedGuid).IsReadOnly = parameter.IsReadOnly;
-            if (this is FamilySymbol symbol) { ((FamilySymbol)copy).familyId = symbol.familyId; copy.BoxMin = BoxMin; copy.BoxMax = BoxMax; }
             if (this is Electrical.ConduitType conduitType) ((Electrical.ConduitType)copy).IsWithFitting = conduitType.IsWithFitting;
             if (this is FamilySymbol symbol) ((FamilySymbol)copy).familyId = symbol.familyId;
             copy.BoxMin = BoxMin; copy.BoxMax = BoxMax;
