@@ -15,16 +15,25 @@ namespace Resources
         private static readonly Dictionary<int, string> Texts = new Dictionary<int, string>
         {
             [4] = ".",
-            // the empty text, the help link, the vendor (020's twins: "", the link of Log.Show, "zalrator"), a type name "-" (021)
             [9] = "",
-            [48] = "https://wireinconduit.example",
-            [49] = "zalrator",
-            [97] = "-",
+            [49] = "zalrator", // the vendor of ViewFinderService's schema (020's twin)
             [28] = "(",
             [29] = ")",
             [30] = " ",
+            [48] = "https://tools.example",
             [89] = "WireInConduit",
+            [91] = "DataInConduit",
+            [92] = "TagInConduit",
+            [97] = "-",
+            [98] = "None",
+            [105] = "Wire",
+            [112] = "N",
             [115] = " (",
+            [117] = "Create/Duplicate FamilySymbol",
+            [118] = "Circuit",
+            [119] = "Size",
+            [121] = "Family ",
+            [122] = " Not Found!",
             // sub-categories of SubCategoryColorizer (no twin holds them: 15 characters, as 023's table reads them)
             [146] = "WireInConduit P",
             [147] = "WireInConduit N",
@@ -32,9 +41,11 @@ namespace Resources
             [149] = "WireInConduit R",
             [150] = "WireInConduit S",
             [151] = "WireInConduit X",
+            [205] = "Resources/zalrator.ico", // the window and App icon (020: Properties.Resources.zalrator)
             [291] = ",",
             [309] = ", ",
             [310] = "-#",
+            [320] = "Create Tag",
             [336] = "Select Green Elements",
             [337] = "Select Red Elements",
         };

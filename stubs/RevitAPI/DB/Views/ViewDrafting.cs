@@ -1,4 +1,4 @@
-// Part of the stand-in for Autodesk Revit: drafting views, a view's discipline and its view template.
+// Part of the stand-in for Autodesk Revit: drafting views, a view's discipline, its view template and its title.
 // JSON: {"class":"ViewDrafting"}
 namespace Autodesk.Revit.DB
 {
@@ -8,6 +8,9 @@ namespace Autodesk.Revit.DB
     {
         ViewDiscipline discipline = ViewDiscipline.Coordination;
         ElementId viewTemplateId = ElementId.InvalidElementId;
+
+        /// <summary>As the title bar shows it: the kind of view and its name.</summary>
+        public string Title => $"{ViewType}: {Name}";
 
         public ViewDiscipline Discipline
         {

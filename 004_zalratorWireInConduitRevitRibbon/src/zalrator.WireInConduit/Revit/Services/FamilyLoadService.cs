@@ -48,6 +48,20 @@ namespace zalrator.WireInConduit.Revit.Services
         }
 
         /// <summary>
+        /// The family of that name when the document has it with its types, else its family file loaded (null when the file is not there)
+        /// </summary>
+        public Family LoadFamily(Document document, string familyName, bool overwriteParameterValues)
+        {
+            var family = new FilteredElementCollector(document)
+                .OfClass(typeof(Family))
+                .Cast<Family>()
+                .FirstOrDefault(f => f.Name == familyName);
+            if (family != null && family.GetFamilySymbolIds().Any()) return family;
+
+            return ReLoadFamily(document, familyName, overwriteParameterValues);
+        }
+
+        /// <summary>
         /// OnFamilyLoadOverWrite: always load the family again
         /// </summary>
         public class OnFamilyLoadOverWrite : IFamilyLoadOptions

@@ -191,11 +191,11 @@ namespace CircuitParameterHelpers
                 var tagCountMax = services.TagInConduitFactory.GetSymbols().Count;
                 var tagRowLimit = 1 + tagCountMax / (tagCountMax / tagPerRow + 1);
 
-                using (var progress = new ProgressDialog(StringTable.Text349(), tagCountMax, false))
+                using (var progress = new zalrator.WireInConduit.Extensions.UpdaterDisposable(StringTable.Text349(), tagCountMax, false))
                 {
                     foreach (var keyValue in services.TagInConduitFactory.GetSymbols())
                     {
-                        progress.Increment();
+                        progress.Update();
                         var element = doc.GetElement(keyValue.Key);
                         var symbolList = keyValue.Value;
 
