@@ -75,5 +75,51 @@ namespace zalrator.Tests.WireInConduit
                 Assert.Equal(tag.Id, Assert.Single(TagsOn(document, 12)).Id);
             }
         }
+
+        /// <summary>WireUpdateCommand's RetagWires walks the views that hold wire tags and gives each tagged conduit the
+        /// tag types of its wires now (RetagWiresInViews names the WPF SelectElementView: under Mono it cannot run, so
+        /// this walks what it walks).</summary>
+        [Fact]
+        public void RetagFindsTheViewsOfTheWireTagsAndTheNewTypesOfChangedWires()
+        {
+            using (var run = new HostRun())
+            {
+                var routes = RouteTests.Routes.Replace(@"""name"": ""1"", ""wireType""", @"""name"": ""1"", ""systemType"": ""Data"", ""wireType""");
+                run.Model(@"{ ""title"": ""tags"", ""activeView"": 40, ""elements"": [" + WireSizeTests.Catalogue + routes + Tags + "] }");
+                var document = run.Host.ActiveDocument;
+                run.Host.Select(new long[] { 12 });
+                var command = new Commands.WireTagCommand(run.Host.UIApplication);
+                command.AddTagsToWires(Wires(document));
+                using (var transaction = new Transaction(document, "rename"))
+                {
+                    transaction.Start();
+                    document.GetElement(new ElementId(7)).Name = "2";
+                    transaction.Commit();
+                }
+
+                var group = new System.Collections.Generic.List<string> { "DataInConduit", "WireInConduit", "TagInConduit" };
+                var tagsByView = App.ConnectorTools.TagCollector.TagRegistry.GroupFilteredTags(document, BuiltInCategory.OST_MultiCategoryTags, group);
+                var tag = Assert.Single(Assert.Single(tagsByView, v => v.Key.Value == 40).Value);
+                Assert.Equal("1-6", tag.Name);
+                var types = command.GetFamilySymbolsForElement(document, document.GetElement(new ElementId(12)), Wires(document).Dictionary());
+                Assert.Equal("2-6", Assert.Single(types).Name);
+            }
+        }
+
+        [Fact]
+        public void WireUpdateAndDataInConduitStopAtTheLicenceCheck()
+        {
+            using (var run = new HostRun("zalrator.WireInConduit.addin"))
+            {
+                run.Model(@"{ ""title"": ""tags"", ""activeView"": 40, ""elements"": [" + WireSizeTests.Catalogue + RouteTests.Routes + Tags + "] }");
+                run.Host.Select(new long[] { 10 });
+
+                // RetagWires and ExecuteAddTags check LicenseChecker.IsUnlicensed first (under Mono it cannot load: the
+                // commands report the error)
+                Assert.NotEqual(Autodesk.Revit.UI.Result.Succeeded, run.Command("zalrator.WireInConduit.Revit.Command.WireUpdateCommand"));
+                Assert.NotEqual(Autodesk.Revit.UI.Result.Succeeded, run.Command("zalrator.WireInConduit.Revit.Command.DataInConduitCommand"));
+                Assert.Empty(TagsOn(run.Host.ActiveDocument, 10));
+            }
+        }
     }
 }
