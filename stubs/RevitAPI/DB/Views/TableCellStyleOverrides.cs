@@ -1,4 +1,4 @@
-// Part of the stand-in for Autodesk Revit: which settings of a cell style override the table's.
+// Part of the stand-in for Autodesk Revit: which parts of a table cell's style override the defaults.
 namespace Autodesk.Revit.DB
 {
     public partial class TableCellStyleOverrideOptions
@@ -10,7 +10,7 @@ namespace Autodesk.Revit.DB
     {
         TableCellStyleOverrideOptions overrideOptions = new TableCellStyleOverrideOptions();
 
-        public TableCellStyleOverrideOptions GetCellStyleOverrideOptions() => overrideOptions;
+        public TableCellStyleOverrideOptions GetCellStyleOverrideOptions() => new TableCellStyleOverrideOptions { BackgroundColor = overrideOptions.BackgroundColor };
         public void SetCellStyleOverrideOptions(TableCellStyleOverrideOptions options) => overrideOptions = options;
     }
 }
