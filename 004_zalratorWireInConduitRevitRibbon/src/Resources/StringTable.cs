@@ -27,11 +27,21 @@ namespace Resources
             [149] = "WireInConduit R",
             [150] = "WireInConduit S",
             [151] = "WireInConduit X",
+            [290] = "Name",
             [291] = ",",
             [309] = ", ",
             [310] = "-#",
+            [312] = "TransactionName",
             [336] = "Select Green Elements",
             [337] = "Select Red Elements",
+            // ConduitTagger's transactions and progress (the literals of its twin, 020's TagInConduitController)
+            [345] = "Load Family",
+            [346] = "Create Legend",
+            [347] = "Create New Selected Elements Tag",
+            [348] = "Delete All Tags",
+            [349] = "Tags",
+            [350] = "Add Tag Storage",
+            [351] = "Move Legend",
         };
 
         /// <summary>

@@ -7,5 +7,6 @@ namespace zalrator.WireInConduit
     {
         public const string WireInConduit = "WireInConduit";
         public const string DataInConduit = "DataInConduit";
+        public const string TagInConduit = "TagInConduit";
     }
 }

@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using App.ConnectorTools;
 using zalrator.WireInConduit.Extensions;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,7 +21,7 @@ namespace zalrator.WireInConduit.Revit.Services
                 .OrderBy(e => this.independentTagService.GetFamilySymbol(e).Name.ToCompareSpecial())
                 .OrderBy(e => this.independentTagService.GetFamily(e).Name)
                 .OrderByDescending(e => this.independentTagService.GetFamily(e).Name == WireInUtil.TagInConduit)
-                .OrderByDescending(e => e.IsElementVisibleInView())
+                .OrderByDescending(e => e.IsVisibleInView())
                 .ToList();
 
             return independentTags;
