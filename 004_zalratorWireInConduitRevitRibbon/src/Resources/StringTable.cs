@@ -15,11 +15,24 @@ namespace Resources
         private static readonly Dictionary<int, string> Texts = new Dictionary<int, string>
         {
             [4] = ".",
+            [9] = "",
             [28] = "(",
             [29] = ")",
             [30] = " ",
+            [48] = "https://tools.example",
             [89] = "WireInConduit",
+            [91] = "DataInConduit",
+            [92] = "TagInConduit",
+            [97] = "-",
+            [98] = "None",
+            [105] = "Wire",
+            [112] = "N",
             [115] = " (",
+            [117] = "Create/Duplicate FamilySymbol",
+            [118] = "Circuit",
+            [119] = "Size",
+            [121] = "Family ",
+            [122] = " Not Found!",
             // sub-categories of SubCategoryColorizer (no twin holds them: 15 characters, as 023's table reads them)
             [146] = "WireInConduit P",
             [147] = "WireInConduit N",
@@ -27,11 +40,13 @@ namespace Resources
             [149] = "WireInConduit R",
             [150] = "WireInConduit S",
             [151] = "WireInConduit X",
+            [205] = "Resources/zalrator.ico", // the window and App icon (020: Properties.Resources.zalrator)
             [290] = "Name",
             [291] = ",",
             [309] = ", ",
             [310] = "-#",
             [312] = "TransactionName",
+            [320] = "Create Tag",
             [336] = "Select Green Elements",
             [337] = "Select Red Elements",
             // ConduitTagger's transactions and progress (the literals of its twin, 020's TagInConduitController)
