@@ -16,6 +16,7 @@ namespace Resources
         {
             [4] = ".",
             [9] = "",
+            [49] = "zalrator", // the vendor of ViewFinderService's schema (020's twin)
             [28] = "(",
             [29] = ")",
             [30] = " ",
