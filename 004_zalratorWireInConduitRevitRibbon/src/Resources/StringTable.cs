@@ -73,6 +73,7 @@ namespace Resources
             [205] = "Resources/zalrator.ico", // the window and App icon (020: Properties.Resources.zalrator)
             [290] = "Name",
             [291] = ",",
+            [307] = "*", // WireComboBoxColorViewModel: the filter of the selected wires (its SelectedCode)
             [309] = ", ",
             [310] = "-#",
             [312] = "TransactionName",

@@ -1,8 +1,6 @@
 using zalrator.Revit.UI;
 using zalrator.WireInConduit.Models;
 using zalrator.WireInConduit.Revit.Core.ExternalEvents;
-using zalrator.WireInConduit.Revit.OutOfData;
-using zalrator.WireInConduit.Revit.Resource;
 using zalrator.WireInConduit.Revit.RibbonControl;
 using zalrator.WireInConduit.Resource;
 using System;
@@ -28,7 +26,7 @@ namespace zalrator.WireInConduit.Revit.Views
         private void InitializeWindow(string title = "", string question = "")
         {
             InitializeComponent();
-            Extensions.WindowExtension.InitializeWindow(this, false);
+            Extensions.WindowExtensions.InitializeWindow(this, false);
             Title = title;
             QuestionLabel.Content = question;
             DataContext = WireViewModel;

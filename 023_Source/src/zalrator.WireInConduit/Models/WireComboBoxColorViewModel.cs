@@ -6,6 +6,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using CircuitParameterHelpers;
 using Resources;
+using zalrator.Revit.Mvvm;
 using zalrator.WireInConduit.Revit.Views;
 
 namespace zalrator.WireInConduit.Models

@@ -20,7 +20,7 @@ namespace zalrator.WireInConduit.Revit.Views
             InitializeButtons();
             this.InitializeCloseEvents();
 
-            this.Icon = global::zalrator.WireInConduit.Properties.Resources.zalrator.GetBitmapSource();
+            this.Icon = global::zalrator.WireInConduit.Resource.ResourceWire.zalrator.GetBitmapSource();
         }
         private void InitializeButtons()
         {
@@ -39,7 +39,7 @@ namespace zalrator.WireInConduit.Revit.Views
             this.InitializeWindow(true);
         }
 
-        ImageSource ImageColor => global::zalrator.WireInConduit.Properties.Resources.Color.GetBitmapSource();
+        ImageSource ImageColor => global::zalrator.WireInConduit.Resource.ResourceWire.Color.GetBitmapSource();
         ImageSource ImageSetGreen => BitmapExtension.GetBitmapSource("/UIFrameworkRes;component/resources/images/shortcut_assign.ico");
         ImageSource ImageSetRed => BitmapExtension.GetBitmapSource("/UIFrameworkRes;component/resources/images/shortcut_remove.ico");
         ImageSource ImageClear => BitmapExtension.GetBitmapSource("/UIFrameworkRes;component/ribbon/images/overrides_reset.ico");

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace zalrator.Tests.WireInConduit
 {
-    public class WireLengthTests
+    public class WireCommandTests
     {
         /// <summary>The wire-length tag family (a generic annotation), a drafting view type and the project parameter
         /// "Wires" on conduits.</summary>
@@ -26,9 +26,9 @@ namespace zalrator.Tests.WireInConduit
             return run.Host.ActiveDocument;
         }
 
-        /// <summary>CommandWireLength refuses behind LicenseChecker (no user signed in; under Mono its ApiController cannot
-        /// load); its job begins behind the check: the schedule builder tags each wire with its length, the sum of the
-        /// conduits it runs through, and the wires are written to the conduits' parameter.</summary>
+        /// <summary>CommandWireLength (WireCommand.RunParameterUpdate, behind LicenseChecker; under Mono WireCommand cannot
+        /// load: its static fields are of WPF types) begins behind the check: the schedule builder tags each wire with its
+        /// length, the sum of the conduits it runs through, and the wires are written to the conduits' parameter.</summary>
         [Fact]
         public void WireLengthsGoToTheScheduleAndTheConduitsParameter()
         {
@@ -53,6 +53,40 @@ namespace zalrator.Tests.WireInConduit
 
                 Assert.Equal(3, document.GetElement(new ElementId(10)).LookupParameter("Wires").AsString().Split('\n').Length);
                 Assert.Equal("", document.GetElement(new ElementId(30)).LookupParameter("Wires").AsString());
+            }
+        }
+
+        /// <summary>CommandWireAutomagic (WireCommand.Run behind the check) with a selection: the wires of the document's
+        /// graph (WireCache) tag the selected conduit in the active view.</summary>
+        [Fact]
+        public void AutomagicTagsTheSelectedConduitWithTheWiresOfTheCache()
+        {
+            using (var run = new HostRun("zalrator.WireInConduit.addin"))
+            {
+                run.Model(@"{ ""title"": ""tags"", ""activeView"": 40, ""elements"": [" + WireSizeTests.Catalogue + RouteTests.Routes + WireTagTests.Tags + "] }");
+                var document = run.Host.ActiveDocument;
+                run.Host.Select(new long[] { 10 });
+
+                Assert.True(WireCache.Contains(document));
+                var wires = WireCache.GetOrCreate(document);
+                WireCache.Release(document);
+                new Commands.WireTagCommand(run.Host.UIApplication).AddTagsToWires(wires);
+
+                var tag = Assert.Single(new FilteredElementCollector(document, new ElementId(40)).OfClass(typeof(IndependentTag)).Cast<IndependentTag>());
+                Assert.Equal(10, tag.GetTaggedReferences()[0].ElementId.Value);
+            }
+        }
+
+        /// <summary>CommandWireLength cancels on a Revit build at or below the warned one (the same major version).</summary>
+        [Fact]
+        public void WarningVersionCancelsOnlyOnTheSameMajorVersionUpToItsMinor()
+        {
+            using (var run = new HostRun())
+            {
+                var application = run.Host.UIApplication.Application;
+                Assert.True(application.WarningVersionEquals("24.0", "update"));
+                Assert.False(application.WarningVersionEquals("22.1"));
+                Assert.False(application.WarningVersionEquals("no version"));
             }
         }
     }
