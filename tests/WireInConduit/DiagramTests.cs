@@ -29,10 +29,12 @@ namespace zalrator.Tests.WireInConduit
   { ""id"": 33, ""class"": ""FamilySymbol"", ""name"": ""Point"", ""family"": 32, ""category"": ""OST_GenericAnnotation"", ""box"": { ""min"": [0, 0, 0], ""max"": [0.01, 0.01, 0.01] } },
   { ""id"": 34, ""class"": ""Family"", ""name"": ""WireInConduit Diagram Out"" },
   { ""id"": 35, ""class"": ""FamilySymbol"", ""name"": ""Out"", ""family"": 34, ""category"": ""OST_GenericAnnotation"", ""box"": { ""min"": [0, 0, 0], ""max"": [0.06, 0.01, 0.01] } },
+  { ""id"": 36, ""class"": ""Family"", ""name"": ""WireInConduit Diagram Spare"" },
+  { ""id"": 37, ""class"": ""FamilySymbol"", ""name"": ""Spare"", ""family"": 36, ""category"": ""OST_GenericAnnotation"", ""box"": { ""min"": [0, 0, 0], ""max"": [0.06, 0.01, 0.01] } },
   { ""id"": 20, ""class"": ""ViewPlan"", ""name"": ""Level 1"" } ] }";
 
-        static int Outs(Document document, View view) => new FilteredElementCollector(document, view.Id).OfClass(typeof(FamilyInstance))
-            .Cast<FamilyInstance>().Count(i => i.Symbol.FamilyName == "WireInConduit Diagram Out");
+        static int Outs(Document document, View view, string code = "Out") => new FilteredElementCollector(document, view.Id).OfClass(typeof(FamilyInstance))
+            .Cast<FamilyInstance>().Count(i => i.Symbol.FamilyName == "WireInConduit Diagram " + code);
 
         [Fact]
         public void TheDiagramOfAPanelHasOneBranchPerCircuitInADraftingView()
@@ -78,6 +80,39 @@ namespace zalrator.Tests.WireInConduit
                 Assert.Equal(view.Id, run.Host.UIApplication.ActiveUIDocument.ActiveView.Id);
                 Assert.Equal(2, Outs(document, view));
                 Assert.Single(new FilteredElementCollector(document).OfClass(typeof(ViewDrafting)).ToElements());
+            }
+        }
+
+        [Fact]
+        public void TheRaisedDiagramEventDrawsItsPanelsAtIdling()
+        {
+            using (var run = new HostRun())
+            {
+                run.Model(Panel);
+                var diagram = new zalrator.WireInConduit.Revit.Core.ExternalEvents.ExternalDiagramCreate();
+                diagram.AddElementId(new ElementId(5));
+
+                diagram.Raise();
+                run.Host.Idle();
+
+                Assert.Equal(3, Outs(run.Host.ActiveDocument, run.Host.UIApplication.ActiveUIDocument.ActiveView));
+            }
+        }
+
+        [Fact]
+        public void ASpareOfThePanelIsDrawnAsASpareBranch()
+        {
+            using (var run = new HostRun())
+            {
+                run.Model(Panel.Replace("{ \"id\": 20,", @"{ ""id"": 13, ""class"": ""ElectricalSystem"", ""category"": ""OST_ElectricalInternalCircuits"", ""circuitType"": ""Spare"",
+                    ""baseEquipment"": 5, ""parameters"": { ""RBS_ELEC_CIRCUIT_START_SLOT"": 4 } }, { ""id"": 20,"));
+                var document = run.Host.ActiveDocument;
+
+                new CircuitParameterUpdater(run.Host.UIApplication).UpdateEquipmentCircuits(document, new[] { new ElementId(5) }.ToList());
+
+                var view = run.Host.UIApplication.ActiveUIDocument.ActiveView;
+                Assert.Equal(1, Outs(document, view, "Spare"));
+                Assert.Equal(4, Outs(document, view));
             }
         }
     }

@@ -29,8 +29,8 @@ namespace Autodesk.Revit.DB
         OST_DuctCurves,
         OST_DuctFitting,
         OST_DuctTerminal,
-        OST_ElectricalInternalCircuits,
-        OST_FireAlarmDevices,
+        OST_ElectricalInternalCircuits = -2008152, // Revit's value: the code also names it by value
+        OST_FireAlarmDevices = -2008076,
         OST_MechanicalEquipment,
         OST_NurseCallDevices,
         OST_PipeCurves,
