@@ -14,7 +14,7 @@ namespace CircuitParameterHelpers
         /// </summary>
         public static string A(Document document, BuiltInCategory category)
         {
-            return Category.GetCategory(document, category)?.Name ?? category.ToString();
+            return GetCategoryName(document, category);
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace CircuitParameterHelpers
         /// </summary>
         public static Family B(Document document, BuiltInCategory category, string familyName)
         {
-            return b(document, category, familyName)?.Family;
+            return FindFamily(document, category, familyName);
         }
 
         /// <summary>
