@@ -72,7 +72,8 @@ namespace Autodesk.Revit.DB
         void Change<T>(List<T> list, T item)
         {
             Schedule.Document.EnsureModifiable();
-            if (item == null || GetField((ScheduleFieldId)(item is ScheduleFilter f ? f.FieldId : ((ScheduleSortGroupField)(object)item).FieldId)) == null)
+            var fieldId = item is ScheduleFilter f ? f.FieldId : (item as ScheduleSortGroupField)?.FieldId;
+            if (fieldId == null || !order.Any(x => x.FieldId == fieldId))
                 throw new Exceptions.ArgumentException("The field is not in the schedule.");
             list.Add(item);
             Schedule.Document.Record(() => list.Remove(item));
