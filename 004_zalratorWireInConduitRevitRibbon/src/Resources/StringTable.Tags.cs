@@ -1,15 +1,10 @@
 namespace Resources
 {
-    // Texts of the wire tags (WireTagCommand, TagCollector, ParameterInitializer): 020's DataInConduit and 021's
+    // Texts of the wire tags (WireTagCommand, TagCollector): 020's DataInConduit and 021's
     // GlobalSettingConfig spell them out
     internal partial class StringTable
     {
         public static string fF() => "x";
-        public static string dK() => "Global Parameter";
-        public static string dk() => "Global Parameters";
-        public static string dL() => "Create WireLength Parameter";
-        public static string dl() => "Create WireTag Parameter";
-        public static string dM() => "Create WireData Parameter";
         public static string StringAt858() => "Update Wires in View";
         public static string StringAt859() => "Update Wires";
         public static string StringAt860() => "Wire - ";

@@ -5,6 +5,7 @@ using zalrator.WireInConduit;
 using zalrator.WireInConduit.Extensions;
 using zalrator.WireInConduit.Models;
 using zalrator.WireInConduit.Revit.Services;
+using zalrator.WireInConduit.Revit.Core.GlobalSetting;
 using zalrator.WireInConduit.Revit.Views;
 using System;
 using System.Collections.Generic;
@@ -77,7 +78,7 @@ namespace Commands
                 type
             };
 
-            ParameterInitializer.CreateParameters(doc);
+            GlobalSettingConfig.WireGlobalParameter(doc);
 
             ConduitSelectionCommand selectionCommand;
             selectionCommand = new ConduitSelectionCommand(uiapp);
@@ -225,7 +226,7 @@ namespace Commands
                 type
             };
 
-            ParameterInitializer.CreateParameters(doc);
+            GlobalSettingConfig.WireGlobalParameter(doc);
 
             Autodesk.Revit.DB.View activeView;
 
@@ -434,7 +435,7 @@ namespace Commands
 
             var superWireDocument = SuperWire.Circuit?.Document;
             if (superWireDocument != null)
-                LabelGroupUtils.GroupNotation = ParameterInitializer.DataSeparatorAccess.GetDataSeparator(superWireDocument);
+                LabelGroupUtils.GroupNotation = GlobalSettingConfig.WireData.GetSeparator(superWireDocument);
             
             Dictionary<String, List<SuperWire>> each;
 
@@ -809,7 +810,7 @@ namespace Commands
                         IndependentTag.TagHeadPosition = middlePosition;
                     }
 
-                    if (ParameterInitializer.TagSettingAccess.IsTagRotation(document) && inderIndependentTagService.IsFamilyRotateWithComponent(IndependentTag))
+                    if (GlobalSettingConfig.WireTag.IsRotation(document) && inderIndependentTagService.IsFamilyRotateWithComponent(IndependentTag))
                     {
                         IndependentTag.TagHeadPosition = position;
                     }

@@ -7,6 +7,7 @@ using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB;
 using App.ConnectorTools;
 using CircuitParameterHelpers;
+using zalrator.WireInConduit.Revit.Core.GlobalSetting;
 
 namespace Commands
 {
@@ -183,7 +184,7 @@ namespace Commands
 
             this.conduits.AddRange(this.trays);
 
-            double cropValue = ParameterInitializer.TagSettingAccess.GetTagLength(doc);
+            double cropValue = GlobalSettingConfig.WireTag.Length(doc);
             if (cropValue > 0)
             {
                 var result = this.conduits.Where(w => ConduitExtensions.ReadResolvedDoubleParameter(w) > cropValue).ToList();
@@ -281,7 +282,7 @@ namespace Commands
         private List<Element> FilterByClearance(Document doc, List<Element> element)
         {
             var view = doc.ActiveView;
-            var cropValue = ParameterInitializer.TagSettingAccess.GetTagLength(doc);
+            var cropValue = GlobalSettingConfig.WireTag.Length(doc);
             if (cropValue > 0)
             {
                 var result = element.Where(w => ConduitExtensions.ReadResolvedDoubleParameter(w) > cropValue || this.tagIds.Contains(w.Id)).ToList();
