@@ -4,6 +4,7 @@ namespace Autodesk.Revit.DB
 {
     public enum BuiltInCategory
     {
+        OST_Lines = -2000051,
         INVALID = -1,
         OST_GenericModel = -2000100,
         OST_Walls,
@@ -28,8 +29,8 @@ namespace Autodesk.Revit.DB
         OST_DuctCurves,
         OST_DuctFitting,
         OST_DuctTerminal,
-        OST_ElectricalInternalCircuits,
-        OST_FireAlarmDevices,
+        OST_ElectricalInternalCircuits = -2008152, // Revit's value: the code also names it by value
+        OST_FireAlarmDevices = -2008076,
         OST_MechanicalEquipment,
         OST_NurseCallDevices,
         OST_PipeCurves,
@@ -48,6 +49,8 @@ namespace Autodesk.Revit.DB
 
     public enum BuiltInParameter
     {
+        ROOM_NAME = -1006920,
+        EXIT_NUMBER = -1001005,
         INVALID = -1,
         ALL_MODEL_INSTANCE_COMMENTS = -1000100,
         ALL_MODEL_MARK,
