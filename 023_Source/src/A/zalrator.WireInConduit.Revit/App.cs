@@ -38,5 +38,12 @@ namespace zalrator.WireInConduit.Revit
         {
             return BitmapExtension.GetBitmapSource(StringTable.Text205());
         }
+        /// <summary>
+        /// TextResource
+        /// </summary>
+        public static class TextResource
+        {
+            public static string WiresColorTitle => "Wires Color";
+        }
     }
 }
