@@ -38,14 +38,6 @@ namespace zalrator.Revit.DB
         }
 
         /// <summary>
-        /// The integer value of the id.
-        /// </summary>
-        public static long GetValue(this ElementId elementId)
-        {
-            return elementId.Value;
-        }
-
-        /// <summary>
         /// Is the id the id of the built-in category.
         /// </summary>
         public static bool AreEquals(this ElementId elementId, BuiltInCategory builtInCategory)

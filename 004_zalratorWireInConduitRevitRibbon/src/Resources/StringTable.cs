@@ -22,7 +22,6 @@ namespace Resources
             [30] = " ",
             // the wire schedule (WireScheduleBuilder) and others: the literals of the twins
             [48] = "https://tools.example",
-            [49] = "zalrator",
             [62] = "Panel",
             [89] = "WireInConduit",
             [90] = "WireLength",

@@ -11,10 +11,6 @@ namespace jalviNo
         /// </summary>
         public static global::zalrator.Revit.Api.IApiController Controller { get; } = new global::zalrator.Revit.Api.ApiController();
 
-        /// <summary>
-        /// FileService
-        /// </summary>
-        public static global::zalrator.Revit.Api.Services.IFileService FileService => Controller.GetFileService();
         private static bool IsInDevelop()
         {
             try
@@ -46,11 +42,6 @@ namespace jalviNo
             if (IsInDevelop()) return true;
             return Controller.Check();
         }
-
-        /// <summary>
-        /// IsNotFull
-        /// </summary>
-        public static bool IsNotFull => !IsFull;
 
         /// <summary>
         /// IsFull

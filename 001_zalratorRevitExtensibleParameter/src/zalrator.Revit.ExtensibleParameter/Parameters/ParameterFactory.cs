@@ -13,12 +13,6 @@ namespace zalrator.Revit.ExtensibleParameter.Parameters
     {
         private T value = default;
 
-        public ParameterFactory(Parameter parameter)
-        {
-            Parameter = parameter;
-            Element = parameter?.Element;
-        }
-
         public ParameterFactory(Element element, BuiltInParameter builtInParameter)
         {
             Element = element;

@@ -32,11 +32,6 @@ namespace zalrator.WireInConduit.Extensions
             return IsClosed();
         }
 
-        public void UpdateName(string name)
-        {
-            Title = name;
-        }
-
         public bool IsClosed() => closed;
 
         public void Dispose()
