@@ -23,11 +23,13 @@ namespace zalrator.Tests.WireInConduit
                 run.Model(@"{ ""title"": ""project"", ""elements"": [ {""id"":2,""class"":""ViewPlan"",""name"":""Level 1""} ]}");
 
                 Assert.Equal(Result.Succeeded, run.Command(Commands + "CommandLineStyle"));
-                var colours = new FilteredElementCollector(run.Host.ActiveDocument).OfClass(typeof(GraphicsStyle)).Cast<GraphicsStyle>()
-                    .Select(s => s.GraphicsStyleCategory).ToDictionary(c => c.Name, c => (c.Parent.Name, c.LineColor.Red, c.LineColor.Green, c.LineColor.Blue));
+                var document = run.Host.ActiveDocument;
+                Assert.Equal(6, new FilteredElementCollector(document).OfClass(typeof(GraphicsStyle)).GetElementCount());
+                var colours = Category.GetCategory(document, BuiltInCategory.OST_GenericAnnotation).SubCategories.Cast<Category>()
+                    .ToDictionary(c => c.Name, c => (c.LineColor.Red, c.LineColor.Green, c.LineColor.Blue));
                 Assert.Equal(6, colours.Count);
-                Assert.Equal(("GenericAnnotation", (byte)255, (byte)0, (byte)0), colours["WireInConduit P"]);
-                Assert.Equal(("GenericAnnotation", (byte)0, (byte)128, (byte)0), colours["WireInConduit G"]);
+                Assert.Equal(((byte)255, (byte)0, (byte)0), colours["WireInConduit P"]);
+                Assert.Equal(((byte)0, (byte)128, (byte)0), colours["WireInConduit G"]);
                 Assert.Equal(255, run.Host.Application.BackgroundColor.Red);
             }
         }

@@ -25,7 +25,6 @@ namespace Autodesk.Revit.DB
         public ParameterSet Parameters => new ParameterSet(parameters);
 
         public ElementId GetTypeId() => TypeId;
-        public bool CanHaveTypeAssigned() => !(this is ElementType);
         public virtual Element ChangeTypeId(ElementId typeId) { Document?.EnsureModifiable(); var old = TypeId; TypeId = typeId; Document?.Record(() => TypeId = old); Document?.Modified(this); Document?.TypeChanged(this); return this; }
 
         public Parameter LookupParameter(string name) => parameters.FirstOrDefault(p => p.Definition.Name == name);
@@ -67,7 +66,6 @@ namespace Autodesk.Revit.DB
     public partial class ElementType : Element
     {
         public string FamilyName { get; internal set; }
-        public bool CanBeDeleted => true;
     }
 
     public partial class ProjectInfo : Element

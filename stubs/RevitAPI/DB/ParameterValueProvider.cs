@@ -3,8 +3,6 @@ namespace Autodesk.Revit.DB
 {
     public partial class ParameterValueProvider
     {
-        public ParameterValueProvider(ElementId parameter) { Parameter = parameter; }
-
-        public ElementId Parameter { get; set; }
+        public ParameterValueProvider(ElementId parameter) { }
     }
 }

@@ -11,10 +11,7 @@ namespace Autodesk.Revit.DB
 {
     public enum GraphicsStyleType { Projection }
 
-    public partial class GraphicsStyle : Element
-    {
-        public Category GraphicsStyleCategory { get; internal set; }
-    }
+    public partial class GraphicsStyle : Element { }
 
     public partial class Category
     {
@@ -30,7 +27,6 @@ namespace Autodesk.Revit.DB
             BuiltInCategory = BuiltInCategory.INVALID;
             Id = style.Id;
             this.style = style;
-            style.GraphicsStyleCategory = this;
         }
 
         Category(BuiltInCategory builtIn, Document document) : this(builtIn) { this.document = document; }

@@ -8,7 +8,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public enum TagOrientation { Horizontal, Vertical, AnyModelDirection }
+    public enum TagOrientation { Horizontal }
 
     public enum LeaderEndCondition { Attached, Free }
 

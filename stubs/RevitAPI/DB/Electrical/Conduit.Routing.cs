@@ -107,7 +107,6 @@ namespace Autodesk.Revit.DB.Electrical
         public double InnerDiameter { get; }
         public double OuterDiameter { get; }
         public bool UsedInSizeLists => true;
-        public bool UsedInSizing => true;
     }
 
     public partial class ConduitSizes : IEnumerable<ConduitSize>

@@ -23,8 +23,6 @@ namespace Autodesk.Revit.DB
             return new Arc(center, radius, startAngle, endAngle, xAxis, yAxis);
         }
 
-        public XYZ Center => center;
-        public double Radius => radius;
         public override XYZ GetEndPoint(int index) => Evaluate(index == 0 ? 0 : 1, true);
         public override double Length => radius * (endAngle - startAngle);
         public override XYZ Evaluate(double parameter, bool normalized)

@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public enum LinePatternSegmentType { Dash = 0, Space = 1, Dot = 2, Invalid = 3 }
+    public enum LinePatternSegmentType { Dash = 0, Space = 1 }
 
     public partial class LinePatternSegment
     {
@@ -19,15 +19,12 @@ namespace Autodesk.Revit.DB
 
         public LinePattern(string name) { Name = name; }
         public string Name { get; set; }
-        public IList<LinePatternSegment> GetSegments() => segments.ToList();
         public void SetSegments(IList<LinePatternSegment> segments) => this.segments = segments.ToList();
     }
 
     public partial class LinePatternElement : Element
     {
         LinePattern pattern;
-
-        public LinePattern GetLinePattern() => pattern;
 
         public static LinePatternElement GetLinePatternElementByName(Document document, string name) =>
             new FilteredElementCollector(document).OfClass(typeof(LinePatternElement)).Cast<LinePatternElement>().FirstOrDefault(e => e.Name == name);

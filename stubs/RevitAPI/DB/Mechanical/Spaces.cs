@@ -4,8 +4,6 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public partial class SpatialElement : Element { }
-
     public partial class FamilyInstance
     {
         /// <summary>The space whose extent holds the instance's point.</summary>
@@ -23,5 +21,5 @@ namespace Autodesk.Revit.DB
 
 namespace Autodesk.Revit.DB.Mechanical
 {
-    public partial class Space : SpatialElement { }
+    public partial class Space : Element { }
 }

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public enum ScheduleFieldType { Instance = 0, ElementType = 1, Count = 2, ViewBased = 3, Formula = 4, Percentage = 5, Room = 6, FromRoom = 7, ToRoom = 8, ProjectInfo = 9, Material = 10, MaterialQuantity = 11, RevitLinkInstance = 12, RevitLinkType = 13, StructuralMaterial = 14, Space = 15, Analytical = 16 }
+    public enum ScheduleFieldType { Instance = 0, ElementType = 1, Count = 2 }
 
     public partial class ScheduleField
     {
@@ -28,10 +28,7 @@ namespace Autodesk.Revit.DB
         }
 
         public ScheduleField GetField(int index) => order[index];
-        public int GetFilterCount() => filters.Count;
         public ScheduleFilter GetFilter(int index) => filters[index];
-        public int GetSortGroupFieldCount() => sortGroupFields.Count;
-        public ScheduleSortGroupField GetSortGroupField(int index) => sortGroupFields[index];
 
         public ScheduleField AddField(ScheduleFieldType fieldType) =>
             fieldType == ScheduleFieldType.Count ? Add(fieldType, ElementId.InvalidElementId, "Count") : throw new Exceptions.ArgumentException("The field type needs a parameter.");

@@ -3,10 +3,7 @@ namespace Autodesk.Revit.DB
 {
     public partial class ScheduleFilter
     {
-        public ScheduleFilter(ScheduleFieldId fieldId, ScheduleFilterType filterType, int value) : this(fieldId, filterType, value.ToString()) { IsIntegerValue = true; }
-
-        public bool IsIntegerValue { get; }
-        public int GetIntegerValue() => int.Parse(Value);
+        public ScheduleFilter(ScheduleFieldId fieldId, ScheduleFilterType filterType, int value) : this(fieldId, filterType, value.ToString()) { }
     }
 
     public partial class ScheduleSortGroupField

@@ -1,13 +1,12 @@
 // Part of the stand-in for Autodesk Revit: a field a schedule sorts or groups its rows by.
 namespace Autodesk.Revit.DB
 {
-    public enum ScheduleSortOrder { Ascending = 0, Descending = 1 }
+    public enum ScheduleSortOrder { Ascending = 0 }
 
     public partial class ScheduleSortGroupField
     {
         public ScheduleSortGroupField() { }
         public ScheduleSortGroupField(ScheduleFieldId fieldId) { FieldId = fieldId; }
-        public ScheduleSortGroupField(ScheduleFieldId fieldId, ScheduleSortOrder sortOrder) { FieldId = fieldId; SortOrder = sortOrder; }
 
         public ScheduleFieldId FieldId { get; set; }
         public ScheduleSortOrder SortOrder { get; set; }

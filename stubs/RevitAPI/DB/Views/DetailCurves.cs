@@ -9,8 +9,6 @@ namespace Autodesk.Revit.DB
     {
         readonly List<Curve> curves = new List<Curve>();
 
-        public int Size => curves.Count;
-        public Curve get_Item(int index) => curves[index];
         public void Append(Curve curve) => curves.Add(curve);
         public IEnumerator GetEnumerator() => curves.GetEnumerator();
     }
@@ -35,8 +33,6 @@ namespace Autodesk.Revit.DB
     {
         internal readonly List<DetailCurve> curves = new List<DetailCurve>();
 
-        public int Size => curves.Count;
-        public DetailCurve get_Item(int index) => curves[index];
         public IEnumerator GetEnumerator() => curves.GetEnumerator();
     }
 }

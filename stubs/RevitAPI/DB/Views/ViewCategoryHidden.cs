@@ -7,8 +7,6 @@ namespace Autodesk.Revit.DB
     {
         readonly HashSet<ElementId> hiddenCategories = new HashSet<ElementId>();
 
-        public bool GetCategoryHidden(ElementId categoryId) => hiddenCategories.Contains(categoryId);
-
         public void SetCategoryHidden(ElementId categoryId, bool hide)
         {
             Document.EnsureModifiable();

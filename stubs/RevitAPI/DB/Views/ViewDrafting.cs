@@ -2,7 +2,7 @@
 // JSON: {"class":"ViewDrafting"}
 namespace Autodesk.Revit.DB
 {
-    public enum ViewDiscipline { Architectural = 1, Structural = 2, Mechanical = 4, Electrical = 8, Plumbing = 16, Coordination = 4095 }
+    public enum ViewDiscipline { Electrical = 8, Coordination = 4095 }
 
     public partial class View
     {
