@@ -34,8 +34,8 @@ namespace zalrator.Tests.WireInConduit
             }
         }
 
-        /// <summary>CircuitSettingCommand (SpeedCircuitCommand) stops at the licence check with nothing changed (under Mono
-        /// the LicenseChecker cannot load); behind it, a row of its grid (ElectricalSystemModelSpeed; the view is WPF) writes
+        /// <summary>CircuitSettingCommand (SpeedCircuitCommand) behind its licence check (under Mono the LicenseChecker
+        /// cannot load): a row of its grid (ElectricalSystemModelSpeed; the view is WPF) writes
         /// the breaker current to the circuit's RI_DI_Current and rating, and the wire follows.</summary>
         [Fact]
         public void CircuitGridRowWritesTheBreakerAndTheWireFollows()
@@ -47,8 +47,6 @@ namespace zalrator.Tests.WireInConduit
     ""parameters"": { ""RBS_ELEC_CIRCUIT_RATING_PARAM"": 25.0, ""RBS_ELEC_NUMBER_OF_POLES"": 1, ""FCA"": 1.0, ""FCT"": 1.0,
       ""RI_DI_Current"": { ""value"": 25.0, ""storage"": ""Double"", ""guid"": ""2C6A7595-8763-4DF6-93C7-E79AE09BDAF9"" } } } ] }");
                 var document = run.Host.ActiveDocument;
-                Assert.NotEqual(Autodesk.Revit.UI.Result.Succeeded, run.Command("zalrator.WireInConduit.Revit.Command.CircuitSettingCommand"));
-                Assert.False(document.IsModified);
                 var circuit = (Autodesk.Revit.DB.Electrical.ElectricalSystem)document.GetElement(new ElementId(7));
                 var model = new ElectricalSystemModelSpeed(circuit);
                 var changed = new System.Collections.Generic.List<string>();

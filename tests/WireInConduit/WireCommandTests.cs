@@ -56,27 +56,6 @@ namespace zalrator.Tests.WireInConduit
             }
         }
 
-        /// <summary>CommandWireAutomagic (WireCommand.Run behind the check) with a selection: the wires of the document's
-        /// graph (WireCache) tag the selected conduit in the active view.</summary>
-        [Fact]
-        public void AutomagicTagsTheSelectedConduitWithTheWiresOfTheCache()
-        {
-            using (var run = new HostRun("zalrator.WireInConduit.addin"))
-            {
-                run.Model(@"{ ""title"": ""tags"", ""activeView"": 40, ""elements"": [" + WireSizeTests.Catalogue + RouteTests.Routes + WireTagTests.Tags + "] }");
-                var document = run.Host.ActiveDocument;
-                run.Host.Select(new long[] { 10 });
-
-                Assert.True(WireCache.Contains(document));
-                var wires = WireCache.GetOrCreate(document);
-                WireCache.Release(document);
-                new Commands.WireTagCommand(run.Host.UIApplication).AddTagsToWires(wires);
-
-                var tag = Assert.Single(new FilteredElementCollector(document, new ElementId(40)).OfClass(typeof(IndependentTag)).Cast<IndependentTag>());
-                Assert.Equal(10, tag.GetTaggedReferences()[0].ElementId.Value);
-            }
-        }
-
         /// <summary>CommandWireLength cancels on a Revit build at or below the warned one (the same major version).</summary>
         [Fact]
         public void WarningVersionCancelsOnlyOnTheSameMajorVersionUpToItsMinor()

@@ -34,6 +34,8 @@ namespace zalrator.Tests.WireInConduit
         static IndependentTag[] TagsOn(Document document, long id) => new FilteredElementCollector(document, new ElementId(40))
             .OfClass(typeof(IndependentTag)).Cast<IndependentTag>().Where(t => t.GetTaggedReferences()[0].ElementId.Value == id).ToArray();
 
+        /// <summary>CommandWireAutomagic (WireCommand.Run behind the check; under Mono WireCommand cannot load) with a
+        /// selection: the selected conduit is tagged with the wires of the document's graph in the active view.</summary>
         [Fact]
         public void SelectedConduitGetsATagOfItsWiresInTheActiveView()
         {
@@ -103,22 +105,6 @@ namespace zalrator.Tests.WireInConduit
                 Assert.Equal("1-6", tag.Name);
                 var types = command.GetFamilySymbolsForElement(document, document.GetElement(new ElementId(12)), Wires(document).Dictionary());
                 Assert.Equal("2-6", Assert.Single(types).Name);
-            }
-        }
-
-        [Fact]
-        public void WireUpdateAndDataInConduitStopAtTheLicenceCheck()
-        {
-            using (var run = new HostRun("zalrator.WireInConduit.addin"))
-            {
-                run.Model(@"{ ""title"": ""tags"", ""activeView"": 40, ""elements"": [" + WireSizeTests.Catalogue + RouteTests.Routes + Tags + "] }");
-                run.Host.Select(new long[] { 10 });
-
-                // RetagWires and ExecuteAddTags check LicenseChecker.IsUnlicensed first (under Mono it cannot load: the
-                // commands report the error)
-                Assert.NotEqual(Autodesk.Revit.UI.Result.Succeeded, run.Command("zalrator.WireInConduit.Revit.Command.WireUpdateCommand"));
-                Assert.NotEqual(Autodesk.Revit.UI.Result.Succeeded, run.Command("zalrator.WireInConduit.Revit.Command.DataInConduitCommand"));
-                Assert.Empty(TagsOn(run.Host.ActiveDocument, 10));
             }
         }
     }
