@@ -35,13 +35,6 @@ namespace Autodesk.Revit.ApplicationServices
             return document;
         }
 
-        public Document NewProjectDocument(string templateFileName)
-        {
-            var document = JsonModel.Empty(this, "Project" + (documents.Count + 1));
-            documents.Add(document);
-            return document;
-        }
-
         internal void CloseDocument(Document document)
         {
             OnDocumentClosing(document);

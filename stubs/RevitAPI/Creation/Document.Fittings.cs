@@ -34,12 +34,6 @@ namespace Autodesk.Revit.Creation
             return NewFitting(BuiltInParameter.RBS_CURVETYPE_DEFAULT_TRANSITION_PARAM, connector1, connector2);
         }
 
-        public FamilyInstance NewTeeFitting(Connector connector1, Connector connector2, Connector connector3)
-        {
-            if (!IsInLine(connector1, connector2)) throw new Autodesk.Revit.Exceptions.InvalidOperationException("The run of a tee needs connectors in line.");
-            return NewFitting(BuiltInParameter.RBS_CURVETYPE_DEFAULT_TEE_PARAM, connector1, connector2, connector3);
-        }
-
         static bool IsInLine(Connector a, Connector b) => a.CoordinateSystem.BasisZ.IsAlmostEqualTo(-b.CoordinateSystem.BasisZ, 1e-6);
 
         FamilyInstance NewFitting(BuiltInParameter routing, params Connector[] connectors)

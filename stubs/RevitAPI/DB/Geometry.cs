@@ -39,13 +39,6 @@ namespace Autodesk.Revit.DB
             var d = GetLength() * o.GetLength();
             return d < 1e-12 ? 0 : Math.Acos(Math.Max(-1, Math.Min(1, DotProduct(o) / d)));
         }
-        public double AngleOnPlaneTo(XYZ right, XYZ normal)
-        {
-            var a = Subtract(normal.Multiply(DotProduct(normal)));
-            var b = right.Subtract(normal.Multiply(right.DotProduct(normal)));
-            var angle = Math.Atan2(normal.DotProduct(b.CrossProduct(a)), b.DotProduct(a));
-            return angle < 0 ? angle + 2 * Math.PI : angle;
-        }
 
         public static XYZ operator +(XYZ a, XYZ b) => a.Add(b);
         public static XYZ operator -(XYZ a, XYZ b) => a.Subtract(b);
@@ -59,9 +52,7 @@ namespace Autodesk.Revit.DB
 
     public abstract partial class GeometryObject
     {
-        public ElementId GraphicsStyleId { get; internal set; } = ElementId.InvalidElementId;
         public Visibility Visibility { get; internal set; } = Visibility.Visible;
-        public bool IsElementGeometry { get; internal set; }
     }
 
     public enum Visibility { Invisible = 0, Visible = 1 }
@@ -119,8 +110,6 @@ namespace Autodesk.Revit.DB
         public XYZ BasisX { get; set; }
         public XYZ BasisY { get; set; }
         public XYZ BasisZ { get; set; }
-        public bool IsIdentity => Origin.IsZeroLength() && BasisX.IsAlmostEqualTo(XYZ.BasisX) && BasisY.IsAlmostEqualTo(XYZ.BasisY) && BasisZ.IsAlmostEqualTo(XYZ.BasisZ);
-        public bool IsTranslation => BasisX.IsAlmostEqualTo(XYZ.BasisX) && BasisY.IsAlmostEqualTo(XYZ.BasisY) && BasisZ.IsAlmostEqualTo(XYZ.BasisZ);
         public double Determinant => BasisX.TripleProduct(BasisY, BasisZ);
 
         public XYZ OfVector(XYZ v) => BasisX * v.X + BasisY * v.Y + BasisZ * v.Z;

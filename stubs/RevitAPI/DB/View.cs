@@ -12,7 +12,6 @@ namespace Autodesk.Revit.DB
         public XYZ ViewDirection { get; internal set; } = XYZ.BasisZ;
         public XYZ RightDirection { get; internal set; } = XYZ.BasisX;
         public XYZ UpDirection { get; internal set; } = XYZ.BasisY;
-        public Level GenLevel { get; internal set; }
 
         internal override void ReadJson(Newtonsoft.Json.Linq.JObject json)
         {

@@ -7,6 +7,5 @@ namespace Autodesk.Revit.UI.Events
 
     public partial class IdlingEventArgs : RevitAPIEventArgs
     {
-        public void SetRaiseWithoutDelay() { }
     }
 }

@@ -26,7 +26,6 @@ namespace Autodesk.Revit.UI
     {
         internal ExternalCommandData(UIApplication application) { Application = application; }
         public UIApplication Application { get; }
-        public IDictionary<string, string> JournalData { get; } = new Dictionary<string, string>();
         public View View => Application.ActiveUIDocument?.Document.ActiveView;
     }
 }

@@ -25,7 +25,6 @@ namespace Autodesk.Revit.UI
 
         public int Id { get; }
         public string Name { get; }
-        public bool CanHaveShortcut => true;
 
         /// <summary>The command by its name or another of its ids; an add-in's command by its ribbon id ("CustomCtrl_..."); else null.</summary>
         public static RevitCommandId LookupCommandId(string name)

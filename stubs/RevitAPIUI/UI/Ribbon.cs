@@ -105,8 +105,6 @@ namespace Autodesk.Revit.UI
     {
         internal SplitButton(SplitButtonData data, RibbonPanel panel) : base(data, panel) { }
         public override RibbonItemType ItemType => RibbonItemType.SplitButton;
-        public bool IsSynchronizedWithCurrentItem { get; set; } = true;
-        public PushButton CurrentButton { get => items.FirstOrDefault(); set { } }
     }
 
     public partial class RibbonPanel
@@ -145,7 +143,6 @@ namespace Autodesk.Revit.UI
         public IList<RibbonItem> AddStackedItems(RibbonItemData a, RibbonItemData b) => new List<RibbonItem> { AddItem(a), AddItem(b) };
         public IList<RibbonItem> AddStackedItems(RibbonItemData a, RibbonItemData b, RibbonItemData c) => new List<RibbonItem> { AddItem(a), AddItem(b), AddItem(c) };
         public void AddSeparator() { }
-        public void AddSlideOut() { }
         public IList<RibbonItem> GetItems() => items.ToList();
     }
 

@@ -23,17 +23,12 @@ namespace Autodesk.Revit.UI
         public bool TitleAutoPrefix { get; set; }
         public string MainInstruction { get; set; }
         public string MainContent { get; set; }
-        public string ExpandedContent { get; set; }
-        public string FooterText { get; set; }
-        public string VerificationText { get; set; }
         public TaskDialogIcon MainIcon { get; set; }
         public TaskDialogCommonButtons CommonButtons { get; set; } = TaskDialogCommonButtons.Close;
         public TaskDialogResult DefaultButton { get; set; } = TaskDialogResult.None;
-        public bool AllowCancellation { get; set; } = true;
 
         public void AddCommandLink(TaskDialogCommandLinkId id, string mainContent) => links.Add(id);
         public void AddCommandLink(TaskDialogCommandLinkId id, string mainContent, string supportingContent) => links.Add(id);
-        public bool WasVerificationChecked() => false;
 
         public TaskDialogResult Show()
         {

@@ -18,12 +18,6 @@ namespace Autodesk.Revit.UI
 
         public event EventHandler<IdlingEventArgs> Idling { add => UIHost.Idling += value; remove => UIHost.Idling -= value; }
 
-        public UIDocument OpenAndActivateDocument(string fileName)
-        {
-            var document = Application.Documents.FirstOrDefault(d => d.PathName == System.IO.Path.GetFullPath(fileName)) ?? Application.OpenDocumentFile(fileName);
-            UIHost.Activate(document);
-            return new UIDocument(document);
-        }
     }
 
     public partial class UIControlledApplication
@@ -44,9 +38,7 @@ namespace Autodesk.Revit.UI
         public Application Application => Document.Application;
         public Selection.Selection Selection => new Selection.Selection(Document);
         public View ActiveView { get => Document.ActiveView; set { Document.ActiveView = value; } }
-        public View ActiveGraphicalView => Document.ActiveView;
 
-        public void RefreshActiveView() { }
         public void ShowElements(ElementId id) { }
         public void ShowElements(ICollection<ElementId> ids) { }
 

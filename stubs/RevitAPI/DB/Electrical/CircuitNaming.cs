@@ -51,8 +51,6 @@ namespace Autodesk.Revit.DB.Electrical
     {
         internal readonly List<TableCellCombinedParameterData> combinedParameters = new List<TableCellCombinedParameterData>();
 
-        public IList<TableCellCombinedParameterData> GetCombinedParameters() => combinedParameters.Select(p => p.Copy()).ToList();
-
         public static bool IsNameUnique(Document document, string name) => !document.Elements.OfType<CircuitNamingScheme>().Any(s => s.Name == name);
 
         public static CircuitNamingScheme Create(Document document, string name, IList<TableCellCombinedParameterData> dataArray)

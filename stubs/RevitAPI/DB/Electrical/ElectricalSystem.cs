@@ -37,8 +37,6 @@ namespace Autodesk.Revit.DB.Electrical
         public double ApparentCurrentPhaseA => Double(BuiltInParameter.RBS_ELEC_APPARENT_CURRENT_PHASEA_PARAM);
         public double ApparentCurrentPhaseB => Double(BuiltInParameter.RBS_ELEC_APPARENT_CURRENT_PHASEB_PARAM);
         public double ApparentCurrentPhaseC => Double(BuiltInParameter.RBS_ELEC_APPARENT_CURRENT_PHASEC_PARAM);
-        public double TrueLoad => Double(BuiltInParameter.RBS_ELEC_TRUE_LOAD);
-        public double PowerFactor => Double(BuiltInParameter.RBS_ELEC_POWER_FACTOR, 1);
         public double Length => Double(BuiltInParameter.RBS_ELEC_CIRCUIT_LENGTH_PARAM);
         public int StartSlot => Integer(BuiltInParameter.RBS_ELEC_CIRCUIT_START_SLOT, 0);
         public string PhaseLabel => Text(BuiltInParameter.RBS_ELEC_PHASE_LABEL) ?? "";

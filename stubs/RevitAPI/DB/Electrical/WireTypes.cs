@@ -85,15 +85,6 @@ namespace Autodesk.Revit.DB.Electrical
 
         public void RemoveTemperatureRatingType(TemperatureRatingType temperatureRatingType) => Document.Delete(temperatureRatingType.Id);
 
-        public GroundConductorSize AddGroundConductorSize(string conductorSize, double ampacity)
-        {
-            Document.EnsureModifiable();
-            var size = new GroundConductorSize(conductorSize, ampacity);
-            groundConductorSizes.Add(size);
-            Document.Record(() => groundConductorSizes.Remove(size));
-            return size;
-        }
-
         public void RemoveGroundConductorSize(GroundConductorSize groundConductorSize)
         {
             Document.EnsureModifiable();

@@ -136,8 +136,6 @@ namespace Autodesk.Revit.DB
         public Entity GetEntity(Schema schema) =>
             schema != null && entities.TryGetValue(schema.GUID, out var entity) ? entity.Copy() : new Entity();
 
-        public IList<Guid> GetEntitySchemaGuids() => entities.Keys.ToList();
-
         public void SetEntity(Entity entity)
         {
             if (entity == null || !entity.IsValid()) throw new Exceptions.ArgumentException("The entity is not valid.");

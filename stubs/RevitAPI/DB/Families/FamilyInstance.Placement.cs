@@ -92,7 +92,6 @@ namespace Autodesk.Revit.DB
         public XYZ FacingOrientation => Axes.BasisY;
         public XYZ HandOrientation => Axes.BasisX;
         public bool FacingFlipped { get; private set; }
-        public bool CanFlipFacing => true;
 
         /// <summary>Mirrors the instance across the plane of its hand and up directions.</summary>
         public bool flipFacing()

@@ -12,7 +12,6 @@ namespace Autodesk.Revit.DB
         internal ReferenceWithContext(Reference reference, double proximity) { this.reference = reference; Proximity = proximity; }
         public double Proximity { get; }
         public Reference GetReference() => reference;
-        public Transform GetInstanceTransform() => Transform.Identity;
     }
 
     public partial class ReferenceIntersector
@@ -28,8 +27,6 @@ namespace Autodesk.Revit.DB
             target = targetType;
             view = view3d ?? throw new Exceptions.ArgumentNullException("view3d");
         }
-
-        public FindReferenceTarget TargetType => target;
 
         public IList<ReferenceWithContext> Find(XYZ origin, XYZ direction)
         {

@@ -91,8 +91,6 @@ namespace Autodesk.Revit.DB
     {
         View3D() { ViewType = ViewType.ThreeD; ViewDirection = new XYZ(-1, -1, 1).Normalize(); RightDirection = new XYZ(1, -1, 0).Normalize(); UpDirection = ViewDirection.CrossProduct(RightDirection); }
 
-        public bool IsPerspective => false;
-
         public static View3D CreateIsometric(Document document, ElementId viewFamilyTypeId)
         {
             if (!(document.GetElement(viewFamilyTypeId) is ViewFamilyType type) || type.ViewFamily != ViewFamily.ThreeDimensional)

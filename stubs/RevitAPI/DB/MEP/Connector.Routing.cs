@@ -119,7 +119,6 @@ namespace Autodesk.Revit.DB
     {
         internal MEPConnectorInfo(Connector connector) { Connector = connector; }
         internal Connector Connector { get; }
-        public bool IsPrimary => Connector.Id == 0;
     }
 
     public partial class MEPFamilyConnectorInfo : MEPConnectorInfo

@@ -100,7 +100,6 @@ namespace Autodesk.Revit.DB
         internal ConnectorManager(Element owner) { Owner = owner; }
         public Element Owner { get; }
         public ConnectorSet Connectors => new ConnectorSet(DB.Connectors.Of(Owner));
-        public ConnectorSet UnusedConnectors => new ConnectorSet(DB.Connectors.Of(Owner).Where(c => !c.IsConnected));
         public Connector Lookup(int index) => DB.Connectors.Of(Owner).FirstOrDefault(c => c.Id == index);
     }
 

@@ -20,6 +20,5 @@ namespace Autodesk.Revit.DB
             return a.Length.CompareTo(b.Length);
         }
 
-        public static bool IsValidName(string name) => !string.IsNullOrEmpty(name) && name.IndexOfAny(@"{}[]|;<>?`~\:".ToCharArray()) < 0;
     }
 }

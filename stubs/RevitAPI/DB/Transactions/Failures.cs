@@ -73,7 +73,6 @@ namespace Autodesk.Revit.DB.Events
         internal FailuresProcessingEventArgs(FailuresAccessor accessor) { this.accessor = accessor; }
         public FailuresAccessor GetFailuresAccessor() => accessor;
         public void SetProcessingResult(FailureProcessingResult result) => this.result = result;
-        public FailureProcessingResult GetProcessingResult() => result;
     }
 }
 

@@ -24,9 +24,7 @@ namespace Autodesk.Revit.DB
         IFailuresPreprocessor preprocessor;
         internal FailureHandlingOptions() { }
         public FailureHandlingOptions SetFailuresPreprocessor(IFailuresPreprocessor failuresPreprocessor) { preprocessor = failuresPreprocessor; return this; }
-        public IFailuresPreprocessor GetFailuresPreprocessor() => preprocessor;
         public FailureHandlingOptions SetClearAfterRollback(bool clearAfterRollback) => this;
-        public FailureHandlingOptions SetForcedModalHandling(bool forcedModalHandling) => this;
     }
 
     public partial class Transaction

@@ -23,7 +23,6 @@ namespace Autodesk.Revit.DB
             addInId = id ?? throw new Exceptions.ArgumentNullException(nameof(id));
             guid = updaterGuid;
         }
-        public AddInId GetAddInId() => addInId;
         public Guid GetGUID() => guid;
         public override bool Equals(object obj) => obj is UpdaterId other && other.guid == guid && other.addInId.GetGUID() == addInId.GetGUID();
         public override int GetHashCode() => guid.GetHashCode();

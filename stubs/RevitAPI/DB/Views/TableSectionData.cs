@@ -70,7 +70,6 @@ namespace Autodesk.Revit.DB
         public bool CanInsertColumn(int column) => column >= FirstColumnNumber && column <= LastColumnNumber + 1;
         public void InsertColumn(int column) { if (!CanInsertColumn(column)) throw new Exceptions.ArgumentException("column"); columns++; }
         public bool CanRemoveRow(int row) => IsRow(row) && rows > 1;
-        public void RemoveRow(int row) { if (!CanRemoveRow(row)) throw new Exceptions.ArgumentException("row"); rows--; }
         public bool CanRemoveColumn(int column) => IsColumn(column) && columns > 1;
         public void RemoveColumn(int column) { if (!CanRemoveColumn(column)) throw new Exceptions.ArgumentException("column"); columns--; }
 
@@ -87,7 +86,6 @@ namespace Autodesk.Revit.DB
         public CellType GetCellType(int row, int column) { Cell(row, column); return paramIds.ContainsKey(column) ? CellType.Parameter : CellType.Text; }
         public TableMergedCell GetMergedCell(int row, int column) { Cell(row, column); return merged.TryGetValue((row, column), out var m) ? m : new TableMergedCell(row, column, row, column); }
         public void SetMergedCell(int row, int column, TableMergedCell mergedCell) { Cell(row, column); merged[(row, column)] = mergedCell; }
-        public string GetCellText(int row, int column) { Cell(row, column); return texts.TryGetValue((row, column), out var t) ? t : ""; }
         public void SetCellText(int row, int column, string text) { Cell(row, column); texts[(row, column)] = text; }
         public void RefreshData() { }
 

@@ -39,7 +39,6 @@ namespace Autodesk.Revit.DB
     public partial class Grid : DatumPlane
     {
         public Curve Curve { get; internal set; }
-        public bool IsCurved => !(Curve is Line);
 
         internal override IList<GeometryObject> BuildGeometry(bool references)
         {
