@@ -96,7 +96,7 @@ namespace zalrator.Tests.EasyConduit
                 run.Host.Select(new long[] { 20, 21 });
                 new jalviNo.EasyConduit(run.Host.UIApplication).AutoConnectWithConduitTypeId(new ElementId(10), 0.0656);
                 Assert.Equal(conduits, Conduits(document).Count);
-                Assert.Equal(elbows, new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_ConduitFitting).WhereElementIsNotElementType().GetElementCount());
+                Assert.Equal(elbows, new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_ConduitFitting).WhereElementIsNotElementType().Count());
                 Assert.True(ConnectorOf(document, 21).IsConnected);
             }
         }

@@ -148,7 +148,7 @@ namespace zalrator.Tests.SuperDimension
                 var none = RevitTaskDimension.ExecuteHorizontal();
                 run.Host.Idle();
                 Assert.False(none.Result);
-                Assert.Equal(2, new FilteredElementCollector(run.Host.ActiveDocument).OfClass(typeof(Dimension)).GetElementCount());
+                Assert.Equal(2, new FilteredElementCollector(run.Host.ActiveDocument).OfClass(typeof(Dimension)).Count());
             }
         }
         [Fact]

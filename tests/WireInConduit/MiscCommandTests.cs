@@ -24,7 +24,7 @@ namespace zalrator.Tests.WireInConduit
 
                 Assert.Equal(Result.Succeeded, run.Command(Commands + "CommandLineStyle"));
                 var document = run.Host.ActiveDocument;
-                Assert.Equal(6, new FilteredElementCollector(document).OfClass(typeof(GraphicsStyle)).GetElementCount());
+                Assert.Equal(6, new FilteredElementCollector(document).OfClass(typeof(GraphicsStyle)).Count());
                 var colours = Category.GetCategory(document, BuiltInCategory.OST_GenericAnnotation).SubCategories.Cast<Category>()
                     .ToDictionary(c => c.Name, c => (c.LineColor.Red, c.LineColor.Green, c.LineColor.Blue));
                 Assert.Equal(6, colours.Count);

@@ -8,8 +8,6 @@ namespace Autodesk.Revit.ApplicationServices
 {
     public enum LanguageType { Unknown = -1, English_USA = 0, German, Spanish, French, Italian, Dutch, Chinese_Simplified, Chinese_Traditional, Japanese, Korean, Russian, Czech, Polish, Hungarian, Brazilian_Portuguese, English_GB }
 
-    public enum ProductType { Unknown, Revit, MEP, Architecture, Structure, LT }
-
     public partial class Application
     {
         internal readonly List<Document> documents = new List<Document>();
@@ -17,10 +15,8 @@ namespace Autodesk.Revit.ApplicationServices
         internal Application() { }
 
         public string VersionNumber => "2024";
-        public string SubVersionNumber => "2024.0";
         public string VersionName => "Autodesk Revit 2024";
         public string VersionBuild => "24.0.0.0";
-        public ProductType Product => ProductType.Revit;
         public LanguageType Language { get; internal set; } = LanguageType.English_USA;
         public string Username => "";
         public static bool IsLoggedIn => false;
@@ -52,10 +48,8 @@ namespace Autodesk.Revit.ApplicationServices
         internal Application Application { get; }
 
         public string VersionNumber => Application.VersionNumber;
-        public string SubVersionNumber => Application.SubVersionNumber;
         public string VersionName => Application.VersionName;
         public string VersionBuild => Application.VersionBuild;
-        public ProductType Product => Application.Product;
         public LanguageType Language => Application.Language;
     }
 

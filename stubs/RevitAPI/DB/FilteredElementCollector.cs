@@ -105,7 +105,6 @@ namespace Autodesk.Revit.DB
         public ICollection<ElementId> ToElementIds() => elements.Select(e => e.Id).ToList();
         public Element FirstElement() => elements.FirstOrDefault();
         public ElementId FirstElementId() => elements.FirstOrDefault()?.Id ?? ElementId.InvalidElementId;
-        public int GetElementCount() => elements.Count();
         public IEnumerator<Element> GetEnumerator() => elements.ToList().GetEnumerator();
         System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
         public void Dispose() { }

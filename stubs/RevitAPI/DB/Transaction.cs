@@ -20,8 +20,6 @@ namespace Autodesk.Revit.DB
         public string GetName() => name;
         public void SetName(string name) => this.name = name;
         public TransactionStatus GetStatus() => status;
-        public bool HasStarted() => status != TransactionStatus.Uninitialized;
-        public bool HasEnded() => status == TransactionStatus.Committed || status == TransactionStatus.RolledBack;
 
         public TransactionStatus Start(string name) { this.name = name; return Start(); }
         public TransactionStatus Start()

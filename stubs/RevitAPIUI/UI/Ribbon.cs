@@ -6,7 +6,6 @@ using System.Windows.Media;
 
 namespace Autodesk.Revit.UI
 {
-    public enum RibbonItemType { PushButton, PulldownButton, SplitButton, ToggleButton, RadioButtonGroup, ComboBox, TextBox, SplitButtonItem }
 
     public abstract partial class RibbonItemData
     {
@@ -19,11 +18,10 @@ namespace Autodesk.Revit.UI
 
     public abstract partial class ButtonData : RibbonItemData
     {
-        internal object image, largeImage, toolTipImage;
+        internal object image, largeImage;
         protected ButtonData(string name, string text) : base(name) { Text = text; }
         public ImageSource Image { get => (ImageSource)image; set => image = value; }
         public ImageSource LargeImage { get => (ImageSource)largeImage; set => largeImage = value; }
-        public ImageSource ToolTipImage { get => (ImageSource)toolTipImage; set => toolTipImage = value; }
     }
 
     public partial class PushButtonData : ButtonData
@@ -61,19 +59,16 @@ namespace Autodesk.Revit.UI
         public string LongDescription { get; set; }
         public bool Enabled { get => m_RibbonItem.IsEnabled; set => m_RibbonItem.IsEnabled = value; }
         public bool Visible { get => m_RibbonItem.IsVisible; set => m_RibbonItem.IsVisible = value; }
-        public abstract RibbonItemType ItemType { get; }
         internal RibbonPanel Panel { get; }
         Autodesk.Windows.RibbonItem getRibbonItem() => m_RibbonItem;
     }
 
     public partial class RibbonButton : RibbonItem
     {
-        object image, largeImage, toolTipImage;
-        protected RibbonButton(ButtonData data, RibbonPanel panel) : base(data, panel) { image = data.image; largeImage = data.largeImage; toolTipImage = data.toolTipImage; }
+        object image, largeImage;
+        protected RibbonButton(ButtonData data, RibbonPanel panel) : base(data, panel) { image = data.image; largeImage = data.largeImage; }
         public ImageSource Image { get => (ImageSource)image; set => image = value; }
         public ImageSource LargeImage { get => (ImageSource)largeImage; set => largeImage = value; }
-        public ImageSource ToolTipImage { get => (ImageSource)toolTipImage; set => toolTipImage = value; }
-        public override RibbonItemType ItemType => RibbonItemType.PushButton;
     }
 
     public partial class PushButton : RibbonButton
@@ -88,7 +83,6 @@ namespace Autodesk.Revit.UI
     {
         internal readonly List<PushButton> items = new List<PushButton>();
         internal PulldownButton(PulldownButtonData data, RibbonPanel panel) : base(data, panel) { }
-        public override RibbonItemType ItemType => RibbonItemType.PulldownButton;
         public PushButton AddPushButton(PushButtonData data)
         {
             var b = new PushButton(data, Panel);
@@ -104,7 +98,6 @@ namespace Autodesk.Revit.UI
     public partial class SplitButton : PulldownButton
     {
         internal SplitButton(SplitButtonData data, RibbonPanel panel) : base(data, panel) { }
-        public override RibbonItemType ItemType => RibbonItemType.SplitButton;
     }
 
     public partial class RibbonPanel
@@ -140,8 +133,6 @@ namespace Autodesk.Revit.UI
             return item;
         }
 
-        public IList<RibbonItem> AddStackedItems(RibbonItemData a, RibbonItemData b) => new List<RibbonItem> { AddItem(a), AddItem(b) };
-        public IList<RibbonItem> AddStackedItems(RibbonItemData a, RibbonItemData b, RibbonItemData c) => new List<RibbonItem> { AddItem(a), AddItem(b), AddItem(c) };
         public void AddSeparator() { }
         public IList<RibbonItem> GetItems() => items.ToList();
     }
@@ -180,12 +171,6 @@ namespace Autodesk.Revit.UI
             return result;
         }
 
-        internal static List<RibbonPanel> GetPanels(string tab)
-        {
-            if (tab != AddInsTab && !Tabs.Contains(tab)) throw new Autodesk.Revit.Exceptions.ArgumentException($"The tab {tab} does not exist.");
-            return Panels.Where(p => p.TabName == tab).ToList();
-        }
-
         /// <summary>The push button at "Tab/Panel/Button" (by name or text, also inside pulldown and split buttons),
         /// where the panel stands now on AdWindows' ribbon (a removed panel has no buttons to press).</summary>
         internal static PushButton Find(string path)
@@ -207,8 +192,6 @@ namespace Autodesk.Revit.UI
         public void CreateRibbonTab(string tabName) => Ribbon.CreateTab(tabName);
         public RibbonPanel CreateRibbonPanel(string panelName) => Ribbon.CreatePanel(Ribbon.AddInsTab, panelName);
         public RibbonPanel CreateRibbonPanel(string tabName, string panelName) => Ribbon.CreatePanel(tabName, panelName);
-        public List<RibbonPanel> GetRibbonPanels() => Ribbon.GetPanels(Ribbon.AddInsTab);
-        public List<RibbonPanel> GetRibbonPanels(string tabName) => Ribbon.GetPanels(tabName);
     }
 
     public partial class UIApplication
@@ -216,7 +199,5 @@ namespace Autodesk.Revit.UI
         public void CreateRibbonTab(string tabName) => Ribbon.CreateTab(tabName);
         public RibbonPanel CreateRibbonPanel(string panelName) => Ribbon.CreatePanel(Ribbon.AddInsTab, panelName);
         public RibbonPanel CreateRibbonPanel(string tabName, string panelName) => Ribbon.CreatePanel(tabName, panelName);
-        public List<RibbonPanel> GetRibbonPanels() => Ribbon.GetPanels(Ribbon.AddInsTab);
-        public List<RibbonPanel> GetRibbonPanels(string tabName) => Ribbon.GetPanels(tabName);
     }
 }

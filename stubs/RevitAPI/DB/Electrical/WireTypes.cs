@@ -51,7 +51,6 @@ namespace Autodesk.Revit.DB.Electrical
         public string Size { get; }
         public double Ampacity { get; }
         public double Diameter { get; }
-        public bool InUse => false;
         public bool IsValidObject => true;
     }
 
@@ -60,7 +59,6 @@ namespace Autodesk.Revit.DB.Electrical
         internal GroundConductorSize(string conductorSize, double ampacity) { ConductorSize = conductorSize; Ampacity = ampacity; }
         public string ConductorSize { get; }
         public double Ampacity { get; }
-        public bool InUse => false;
     }
 
     public partial class WireMaterialType : ElementType

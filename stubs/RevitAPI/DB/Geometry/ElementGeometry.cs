@@ -104,7 +104,6 @@ namespace Autodesk.Revit.DB
         internal Edge(Curve curve) { this.curve = curve; }
         public Reference Reference { get; internal set; }
         public Curve AsCurve() => curve;
-        public double ApproximateLength => curve.Length;
     }
 
     public partial class Plane

@@ -47,8 +47,6 @@ namespace Autodesk.Revit.DB
 
         public bool IsValidObject => true;
         public TransactionStatus GetStatus() => status;
-        public bool HasStarted() => status != TransactionStatus.Uninitialized;
-        public bool HasEnded() => status == TransactionStatus.Committed || status == TransactionStatus.RolledBack;
 
         public TransactionStatus Start()
         {
