@@ -55,7 +55,7 @@ namespace Autodesk.Revit.DB
         public Visibility Visibility { get; internal set; } = Visibility.Visible;
     }
 
-    public enum Visibility { Invisible = 0, Visible = 1 }
+    public enum Visibility { Visible = 1 }
 
     public abstract partial class Curve : GeometryObject
     {

@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed, Pending, Error, Proceed }
+    public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed, Pending, Error }
 
     public partial class Transaction : IDisposable
     {

@@ -1,7 +1,7 @@
 // Part of the stand-in for Autodesk Revit: views.
 namespace Autodesk.Revit.DB
 {
-    public enum ViewType { Undefined, FloorPlan, CeilingPlan, Elevation, ThreeD, Schedule, DrawingSheet, ProjectBrowser, Report, DraftingView, Legend, EngineeringPlan, AreaPlan, Section, Detail, CostReport, LoadsReport, PresureLossReport, ColumnSchedule, PanelSchedule, Walkthrough, Rendering, SystemBrowser, Internal }
+    public enum ViewType { Undefined, FloorPlan, CeilingPlan, Elevation, ThreeD, Schedule, Report, DraftingView, Legend, AreaPlan, Section, Detail, PanelSchedule, Walkthrough, Internal }
 
     public partial class View : Element
     {

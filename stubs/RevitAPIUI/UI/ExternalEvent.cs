@@ -3,7 +3,7 @@ using System;
 
 namespace Autodesk.Revit.UI
 {
-    public enum ExternalEventRequest { Accepted, Pending, Denied, TimedOut }
+    public enum ExternalEventRequest { Accepted, Pending, Denied }
 
     public interface IExternalEventHandler
     {

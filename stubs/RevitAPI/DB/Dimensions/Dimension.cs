@@ -11,7 +11,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public enum DimensionStyleType { Linear, Angular, Radial, ArcLength, SpotElevation, SpotCoordinate, Diameter, LinearFixed, SpotSlope, AlignmentStationLabel }
+    public enum DimensionStyleType { Linear, Diameter }
 
     public partial class DimensionType : ElementType
     {

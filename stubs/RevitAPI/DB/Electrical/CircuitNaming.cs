@@ -165,7 +165,7 @@ namespace Autodesk.Revit.DB
 namespace Autodesk.Revit.DB.Electrical
 {
     /// <summary>How a circuit is connected to its panel (the stand-in's own values).</summary>
-    public enum CircuitConnectionType { NotApplicable, Breaker, FeedThroughLugs }
+    public enum CircuitConnectionType { NotApplicable, Breaker }
 
     public partial class ElectricalSystem
     {

@@ -18,7 +18,7 @@ namespace Autodesk.Revit.DB
 namespace Autodesk.Revit.DB.Electrical
 {
     public enum PanelScheduleType { Unknown = -1, Branch = 0, Switchboard = 1, Data = 2 }
-    public enum PanelConfiguration { OneColumn = 0, TwoColumnsCircuitsAcross = 1, TwoColumnsCircuitsDown = 2 }
+    public enum PanelConfiguration { OneColumn = 0 }
     public enum PanelSchedulePhaseLoadType { NoPhaseLoads = 0, ShowPhaseLoads = 1 }
 
     public partial class PanelScheduleData

@@ -1,7 +1,7 @@
 // Part of the stand-in for Autodesk Revit: the handler of duplicate type names when elements are copied.
 namespace Autodesk.Revit.DB
 {
-    public enum DuplicateTypeAction { Abort, UseDestinationTypes }
+    public enum DuplicateTypeAction { UseDestinationTypes }
 
     public partial class DuplicateTypeNamesHandlerArgs
     {

@@ -8,7 +8,7 @@ using Autodesk.Revit.DB.Structure;
 
 namespace Autodesk.Revit.DB.Structure
 {
-    public enum StructuralType { NonStructural, Beam, Brace, Column, Footing, UnknownFraming }
+    public enum StructuralType { NonStructural, Column }
 }
 
 namespace Autodesk.Revit.Creation

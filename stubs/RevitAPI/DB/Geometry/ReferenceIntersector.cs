@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public enum FindReferenceTarget { Element, Mesh, Edge, Curve, Face, All }
+    public enum FindReferenceTarget { Element, Edge, Curve, Face, All }
 
     public partial class ReferenceWithContext
     {

@@ -7,7 +7,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public enum ViewFamily { Invalid, ThreeDimensional, Walkthrough, FloorPlan, CeilingPlan, AreaPlan, StructuralPlan, Section, Elevation, Detail, Drafting, Sheet, Legend, Schedule }
+    public enum ViewFamily { Invalid, ThreeDimensional, Walkthrough, FloorPlan, CeilingPlan, AreaPlan, Section, Elevation, Detail, Drafting, Legend, Schedule }
 
     public partial class SketchPlane : Element
     {

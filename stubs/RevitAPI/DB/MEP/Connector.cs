@@ -10,9 +10,9 @@ using Newtonsoft.Json.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public enum Domain { DomainUndefined, DomainHvac, DomainElectrical, DomainPiping, DomainCableTrayConduit }
+    public enum Domain { DomainUndefined, DomainElectrical, DomainCableTrayConduit }
 
-    public enum ConnectorType { Invalid = 0, End = 1, Curve = 2, Physical = 19, Logical = 64, Reference = 128, NodeReference = 256, MasterSurface = 512 }
+    public enum ConnectorType { Invalid = 0, End = 1, Curve = 2, Logical = 64, Reference = 128, MasterSurface = 512 }
 
     public partial class Connector
     {

@@ -6,7 +6,7 @@ using System.Linq;
 namespace Autodesk.Revit.DB
 {
     public enum ScheduleFieldDisplayType { Standard = 0, Totals = 1, MinMax = 2, Max = 3, Min = 4 }
-    public enum ScheduleHeadingOrientation { Horizontal = 0, Vertical = 1 }
+    public enum ScheduleHeadingOrientation { Horizontal = 0 }
     public enum ScheduleHorizontalAlignment { Left = 0, Center = 1, Right = 2 }
 
     public partial class ScheduleFieldId

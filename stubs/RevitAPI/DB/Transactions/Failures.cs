@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB
 {
-    public enum FailureSeverity { None, Warning, Error, DocumentCorruption }
+    public enum FailureSeverity { None, Error }
 
     public interface ITransactionFinalizer
     {

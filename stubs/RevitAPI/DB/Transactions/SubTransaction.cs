@@ -5,7 +5,7 @@ using System;
 
 namespace Autodesk.Revit.DB
 {
-    public enum FailureProcessingResult { Continue, ProceedWithCommit, ProceedWithRollBack, WaitForUserInput }
+    public enum FailureProcessingResult { Continue, ProceedWithCommit, ProceedWithRollBack }
 
     public interface IFailuresPreprocessor
     {

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public enum UnitSystem { Imperial, Metric }
+    public enum UnitSystem { Metric }
 
     /// <summary>The stand-in's own: which units a spec may show, how many of each make one internal unit, and their symbols.</summary>
     internal static class UnitCatalog
