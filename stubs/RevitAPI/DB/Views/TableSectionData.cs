@@ -6,7 +6,7 @@ namespace Autodesk.Revit.DB
 {
     public enum HorizontalAlignmentStyle { Left = 1, Center = 2, Right = 4 }
     public enum VerticalAlignmentStyle { Top = 0, Middle = 1, Bottom = 2 }
-    public enum CellType { Text = 0, Parameter = 1, Inherited = 6 }
+    public enum CellType { Text = 0, Parameter = 1 }
 
     public partial class TableCellStyle
     {

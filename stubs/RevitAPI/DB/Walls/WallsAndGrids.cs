@@ -9,9 +9,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public partial class HostObject : Element { }
-
-    public partial class Wall : HostObject
+    public partial class Wall : Element
     {
         public double Width { get; internal set; } = 0.5;
         internal double Height { get; set; } = 10;
@@ -34,9 +32,7 @@ namespace Autodesk.Revit.DB
         internal override void WriteJson(JObject json) { json["width"] = Width; json["height"] = Height; }
     }
 
-    public partial class DatumPlane : Element { }
-
-    public partial class Grid : DatumPlane
+    public partial class Grid : Element
     {
         public Curve Curve { get; internal set; }
 
