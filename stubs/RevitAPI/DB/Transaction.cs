@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed, Pending, Error, Proceed }
+    public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed, Pending, Error }
 
     public partial class Transaction : IDisposable
     {
@@ -20,8 +20,6 @@ namespace Autodesk.Revit.DB
         public string GetName() => name;
         public void SetName(string name) => this.name = name;
         public TransactionStatus GetStatus() => status;
-        public bool HasStarted() => status != TransactionStatus.Uninitialized;
-        public bool HasEnded() => status == TransactionStatus.Committed || status == TransactionStatus.RolledBack;
 
         public TransactionStatus Start(string name) { this.name = name; return Start(); }
         public TransactionStatus Start()

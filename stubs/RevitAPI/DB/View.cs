@@ -1,7 +1,7 @@
 // Part of the stand-in for Autodesk Revit: views.
 namespace Autodesk.Revit.DB
 {
-    public enum ViewType { Undefined, FloorPlan, CeilingPlan, Elevation, ThreeD, Schedule, DrawingSheet, ProjectBrowser, Report, DraftingView, Legend, EngineeringPlan, AreaPlan, Section, Detail, CostReport, LoadsReport, PresureLossReport, ColumnSchedule, PanelSchedule, Walkthrough, Rendering, SystemBrowser, Internal }
+    public enum ViewType { Undefined, FloorPlan, CeilingPlan, Elevation, ThreeD, Schedule, Report, DraftingView, Legend, AreaPlan, Section, Detail, PanelSchedule, Walkthrough, Internal }
 
     public partial class View : Element
     {
@@ -12,7 +12,6 @@ namespace Autodesk.Revit.DB
         public XYZ ViewDirection { get; internal set; } = XYZ.BasisZ;
         public XYZ RightDirection { get; internal set; } = XYZ.BasisX;
         public XYZ UpDirection { get; internal set; } = XYZ.BasisY;
-        public Level GenLevel { get; internal set; }
 
         internal override void ReadJson(Newtonsoft.Json.Linq.JObject json)
         {

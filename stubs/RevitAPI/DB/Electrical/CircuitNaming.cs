@@ -51,8 +51,6 @@ namespace Autodesk.Revit.DB.Electrical
     {
         internal readonly List<TableCellCombinedParameterData> combinedParameters = new List<TableCellCombinedParameterData>();
 
-        public IList<TableCellCombinedParameterData> GetCombinedParameters() => combinedParameters.Select(p => p.Copy()).ToList();
-
         public static bool IsNameUnique(Document document, string name) => !document.Elements.OfType<CircuitNamingScheme>().Any(s => s.Name == name);
 
         public static CircuitNamingScheme Create(Document document, string name, IList<TableCellCombinedParameterData> dataArray)
@@ -167,7 +165,7 @@ namespace Autodesk.Revit.DB
 namespace Autodesk.Revit.DB.Electrical
 {
     /// <summary>How a circuit is connected to its panel (the stand-in's own values).</summary>
-    public enum CircuitConnectionType { NotApplicable, Breaker, FeedThroughLugs }
+    public enum CircuitConnectionType { NotApplicable, Breaker }
 
     public partial class ElectricalSystem
     {

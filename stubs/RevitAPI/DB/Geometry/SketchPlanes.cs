@@ -7,7 +7,7 @@ using Newtonsoft.Json.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public enum ViewFamily { Invalid, ThreeDimensional, Walkthrough, FloorPlan, CeilingPlan, AreaPlan, StructuralPlan, Section, Elevation, Detail, Drafting, Sheet, Legend, Schedule }
+    public enum ViewFamily { Invalid, ThreeDimensional, Walkthrough, FloorPlan, CeilingPlan, AreaPlan, Section, Elevation, Detail, Drafting, Legend, Schedule }
 
     public partial class SketchPlane : Element
     {
@@ -90,8 +90,6 @@ namespace Autodesk.Revit.DB
     public partial class View3D : View
     {
         View3D() { ViewType = ViewType.ThreeD; ViewDirection = new XYZ(-1, -1, 1).Normalize(); RightDirection = new XYZ(1, -1, 0).Normalize(); UpDirection = ViewDirection.CrossProduct(RightDirection); }
-
-        public bool IsPerspective => false;
 
         public static View3D CreateIsometric(Document document, ElementId viewFamilyTypeId)
         {

@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB
 {
-    public enum FailureSeverity { None, Warning, Error, DocumentCorruption }
+    public enum FailureSeverity { None, Error }
 
     public interface ITransactionFinalizer
     {
@@ -73,7 +73,6 @@ namespace Autodesk.Revit.DB.Events
         internal FailuresProcessingEventArgs(FailuresAccessor accessor) { this.accessor = accessor; }
         public FailuresAccessor GetFailuresAccessor() => accessor;
         public void SetProcessingResult(FailureProcessingResult result) => this.result = result;
-        public FailureProcessingResult GetProcessingResult() => result;
     }
 }
 

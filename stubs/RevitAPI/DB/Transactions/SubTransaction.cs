@@ -5,7 +5,7 @@ using System;
 
 namespace Autodesk.Revit.DB
 {
-    public enum FailureProcessingResult { Continue, ProceedWithCommit, ProceedWithRollBack, WaitForUserInput }
+    public enum FailureProcessingResult { Continue, ProceedWithCommit, ProceedWithRollBack }
 
     public interface IFailuresPreprocessor
     {
@@ -24,9 +24,7 @@ namespace Autodesk.Revit.DB
         IFailuresPreprocessor preprocessor;
         internal FailureHandlingOptions() { }
         public FailureHandlingOptions SetFailuresPreprocessor(IFailuresPreprocessor failuresPreprocessor) { preprocessor = failuresPreprocessor; return this; }
-        public IFailuresPreprocessor GetFailuresPreprocessor() => preprocessor;
         public FailureHandlingOptions SetClearAfterRollback(bool clearAfterRollback) => this;
-        public FailureHandlingOptions SetForcedModalHandling(bool forcedModalHandling) => this;
     }
 
     public partial class Transaction
@@ -49,8 +47,6 @@ namespace Autodesk.Revit.DB
 
         public bool IsValidObject => true;
         public TransactionStatus GetStatus() => status;
-        public bool HasStarted() => status != TransactionStatus.Uninitialized;
-        public bool HasEnded() => status == TransactionStatus.Committed || status == TransactionStatus.RolledBack;
 
         public TransactionStatus Start()
         {
