@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using CircuitParameterHelpers;
 using zalrator.Tests.Support;
 using zalrator.WireInConduit.Revit.Core.SharedSetting;
 using zalrator.WireInConduit.Revit.Models.Model;
@@ -35,19 +36,25 @@ namespace zalrator.Tests.WireInConduit
         }
 
         /// <summary>CircuitSettingCommand (SpeedCircuitCommand) behind its licence check (under Mono the LicenseChecker
-        /// cannot load): a row of its grid (ElectricalSystemModelSpeed; the view is WPF) writes
-        /// the breaker current to the circuit's RI_DI_Current and rating, and the wire follows.</summary>
+        /// cannot load): it creates the circuit parameters with their defaults (the breaker for the rating), then a row
+        /// of its grid (ElectricalSystemModelSpeed; the view is WPF) writes the breaker current to the circuit's
+        /// DI_Current and rating, and the wire follows.</summary>
         [Fact]
-        public void CircuitGridRowWritesTheBreakerAndTheWireFollows()
+        public void CircuitSettingCreatesTheParametersAndAGridRowWritesTheBreakerAndTheWireFollows()
         {
             using (var run = new HostRun("zalrator.WireInConduit.addin"))
             {
                 run.Model(@"{ ""title"": ""circuits"", ""elements"": [" + WireSizeTests.Catalogue + @"
   { ""id"": 7, ""class"": ""ElectricalSystem"", ""category"": ""OST_ElectricalCircuit"", ""name"": ""1"", ""wireType"": 4,
-    ""parameters"": { ""RBS_ELEC_CIRCUIT_RATING_PARAM"": 25.0, ""RBS_ELEC_NUMBER_OF_POLES"": 1, ""FCA"": 1.0, ""FCT"": 1.0,
-      ""RI_DI_Current"": { ""value"": 25.0, ""storage"": ""Double"", ""guid"": ""2C6A7595-8763-4DF6-93C7-E79AE09BDAF9"" } } } ] }");
+    ""parameters"": { ""RBS_ELEC_CIRCUIT_RATING_PARAM"": 25.0, ""RBS_ELEC_NUMBER_OF_POLES"": 1, ""FCA"": 1.0, ""FCT"": 1.0 } } ] }");
                 var document = run.Host.ActiveDocument;
                 var circuit = (Autodesk.Revit.DB.Electrical.ElectricalSystem)document.GetElement(new ElementId(7));
+                new CircuitParameterUpdater(run.Host.UIApplication).UpdateElectricalSystems(document, false);
+                Assert.Equal("DI_Current", circuit.get_Parameter(new System.Guid("9D0E2093-F5B6-4624-8674-CC8936F9FE39")).Definition.Name);
+                Assert.Equal(25, circuit.LookupParameter("DI_Current").AsDouble());
+                Assert.Equal("1000VI", circuit.get_Parameter(new System.Guid("BCC53FD8-354D-41C3-9C7D-79DC14E83E7D")).AsString());
+                Assert.NotNull(circuit.get_Parameter(new System.Guid("8301D533-4398-44E7-B600-E8623D90390C")));
+
                 var model = new ElectricalSystemModelSpeed(circuit);
                 var changed = new System.Collections.Generic.List<string>();
                 model.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
@@ -58,7 +65,7 @@ namespace zalrator.Tests.WireInConduit
                     model.DIcurrent = 40;
                     transaction.Commit();
                 }
-                Assert.Equal(40, circuit.LookupParameter("RI_DI_Current").AsDouble());
+                Assert.Equal(40, circuit.LookupParameter("DI_Current").AsDouble());
                 Assert.Equal(40, circuit.Rating);
                 Assert.Equal("8", model.Wire.Name);
                 Assert.Contains("DIcurrent", changed);

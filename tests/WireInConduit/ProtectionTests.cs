@@ -38,7 +38,7 @@ namespace zalrator.Tests.WireInConduit
                     transaction.Commit();
                 }
                 Assert.Equal(20, a.DI_Current().Value);
-                Assert.Equal("C", a.DI_Type().Value);
+                Assert.Equal("1000VI", a.DI_Type().Value);
                 Assert.Equal(new[] { 3, 3 }, new[] { a.DR_Poles().Value, b.DR_Poles().Value });
                 Assert.Equal(new[] { 25.0, 25.0 }, new[] { a.DR_Current().Value, b.DR_Current().Value });
             }

@@ -92,10 +92,17 @@ namespace Autodesk.Revit.DB
     {
         public static ForgeParameterType Number { get; } = SpecTypeId.Number;
         public static ForgeParameterType Length { get; } = SpecTypeId.Length;
+        public static ForgeParameterType Current { get; } = SpecTypeId.Current;
+        public static ForgeParameterType ElectricalPotential { get; } = SpecTypeId.ElectricalPotential;
 
         public static class Boolean
         {
             public static ForgeParameterType YesNo { get; } = SpecTypeId.Boolean.YesNo;
+        }
+
+        public static class Int
+        {
+            public static ForgeParameterType Integer { get; } = SpecTypeId.Int.Integer;
         }
 
         public static class String

@@ -20,7 +20,7 @@ namespace Autodesk.Revit.DB
         OST_ElectricalFixtures,
         OST_LightingFixtures = -2001120, // Revit's values: the code also names these three by value
         OST_LightingDevices = -2008087,
-        OST_ElectricalCircuit,
+        OST_ElectricalCircuit = -2008037, // Revit's value: the code also names it by value
         OST_ElectricalLoadClassifications,
         OST_Wire,
         OST_Materials,

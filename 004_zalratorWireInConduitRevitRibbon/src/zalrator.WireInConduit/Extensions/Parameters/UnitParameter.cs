@@ -21,40 +21,31 @@ namespace zalrator.WireInConduit.Extensions.Parameters
     /// </summary>
     public class UnitParameter<T> : IUnitParameter
     {
-        public UnitParameter(string name, string guid, ForgeTypeId type, UtilUnits.TheUnit unitSymbol, T defaultValue)
-        {
-            Name = name;
-            Guid = new Guid(guid);
-            Type = type;
-            UnitSymbol = unitSymbol;
-            DefaultValue = defaultValue;
-        }
-
-        public string Name { get; }
-        public Guid Guid { get; }
-        public ForgeTypeId Type { get; }
-        public UtilUnits.TheUnit UnitSymbol { get; }
-        public T DefaultValue { get; }
-
-        public SharedParameterSetting Setting => new SharedParameterSetting()
-        {
-            Name = Name,
-            Guid = Guid,
-            Type = Type,
-            Group = ForgeGroupTypeId.ElectricalLoads,
-            Categories = new[] { BuiltInCategory.OST_ElectricalCircuit },
-            Instance = true,
-            UserModifiable = true,
-        };
+        public string Name { get; set; }
+        public Guid Guid { get; set; }
+        public ForgeParameterType Type { get; set; }
+        public ForgeGroupType Group { get; set; }
+        public BuiltInCategory Category { get; set; }
+        public T Value { get; set; }
+        public UtilUnits.TheUnit UnitSymbol { get; set; }
 
         public bool Create(Document document)
         {
-            return new SharedParameterService().CreateOrUpdate(document, Setting);
+            return new SharedParameterService().CreateOrUpdate(document, new SharedParameterSetting()
+            {
+                Name = Name,
+                Guid = Guid,
+                Type = Type,
+                Group = Group,
+                Categories = new[] { Category },
+                Instance = true,
+                UserModifiable = true,
+            });
         }
 
         public UnitParameterFactory<T> Factory(Element element)
         {
-            return new UnitParameterFactory<T>(new ParameterFactory<T>(element, Guid), DefaultValue);
+            return new UnitParameterFactory<T>(new ParameterFactory<T>(element, Guid), Value);
         }
     }
 

@@ -1,5 +1,6 @@
 using Autodesk.Revit.DB;
 using CircuitParameterHelpers;
+using UnitSymbols = zalrator.WireInConduit.Extensions.UtilUnits;
 using zalrator.WireInConduit.Extensions.Parameters;
 using System;
 
