@@ -101,6 +101,32 @@ namespace zalrator.Tests.EasyConduit
             }
         }
 
+        [Theory]
+        [InlineData(20, 21, 22)]
+        [InlineData(22, 21, 20)]
+        public void EngineRunsLeaveEachConnectorAlongItsDirectionWhateverTheOrderAndSkipATouchingPair(long first, long second, long third)
+        {
+            // B (21) behind A, both pointing +X: a U out of A and into B; C (22) touches A and has no run to B.
+            using (var run = new HostRun("jalviNo.addin"))
+            {
+                run.Model(Model.Replace(@"""origin"": [10, 5, 0], ""direction"": [0, -1, 0]", @"""origin"": [-10, 5, 0], ""direction"": [1, 0, 0]")
+                    .Replace(@"""origin"": [0, 9, 0], ""direction"": [0, 0, 1]", @"""origin"": [0, 0, 0], ""direction"": [0, -1, 0]"));
+                var document = run.Host.ActiveDocument;
+                run.Host.Select(new[] { first, second, third });
+                new jalviNo.EasyConduit(run.Host.UIApplication).AutoConnectWithConduitTypeId(new ElementId(10), 0.0656);
+                Assert.Equal(new[] { "(-10,5)-(2.4344,5)", "(0,0)-(2.4344,0)", "(2.5,0.0656)-(2.5,4.9344)" }, Conduits(document)
+                    .Select(c => string.Join("-", new[] { 0, 1 }.Select(i => ((LocationCurve)c.Location).Curve.GetEndPoint(i)).Select(p => $"({Math.Round(p.X, 4)},{Math.Round(p.Y, 4)})").OrderBy(p => p, StringComparer.Ordinal))).OrderBy(l => l, StringComparer.Ordinal));
+                Assert.Equal(2, new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_ConduitFitting).WhereElementIsNotElementType().Count());
+                Assert.False(ConnectorOf(document, 22).IsConnected);
+                foreach (var connector in new[] { 20, 21 }.Select(id => ConnectorOf(document, id)))
+                {
+                    var curve = ((LocationCurve)connector.AllRefs.Cast<Connector>().Single().Owner.Location).Curve;
+                    var far = curve.GetEndPoint(0).IsAlmostEqualTo(connector.Origin) ? curve.GetEndPoint(1) : curve.GetEndPoint(0);
+                    Assert.True((far - connector.Origin).Normalize().IsAlmostEqualTo(connector.CoordinateSystem.BasisZ));
+                }
+            }
+        }
+
         [Fact]
         public void CreateConduitsInConnectorStartsAConduitOnEachOpenConnector() => Command("jalviNo.Revit.Command.CTesteCreateConduitsInConnector", document =>
         {

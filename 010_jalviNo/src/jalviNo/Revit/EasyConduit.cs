@@ -58,7 +58,7 @@ namespace jalviNo
                     var groupB = Group(connectorB.Owner.Id);
                     if (groupA == groupB) continue;
 
-                    Connect(document, conduitTypeId, diameter, connectorA, connectorB);
+                    if (!Connect(document, conduitTypeId, diameter, connectorA, connectorB)) continue;
 
                     group[groupB] = groupA;
                     used.Add(connectorA);
@@ -69,10 +69,11 @@ namespace jalviNo
             }
         }
 
-        private void Connect(Document document, ElementId conduitTypeId, double diameter, Connector connectorA, Connector connectorB)
+        private bool Connect(Document document, ElementId conduitTypeId, double diameter, Connector connectorA, Connector connectorB)
         {
             var levelId = GetLevelId(document, connectorA.Owner);
             var points = Route(connectorA.CoordinateSystem, connectorB.CoordinateSystem);
+            if (points == null) return false;
 
             var conduits = new List<Conduit>();
             for (int i = 0; i + 1 < points.Count; i++)
@@ -86,11 +87,13 @@ namespace jalviNo
             conduits.First().ConnectTo(connectorA);
             conduits.Last().ConnectTo(connectorB);
             conduits.Aggregate((conduit1, conduit2) => conduit1.Trim(conduit2));
+            return true;
         }
 
         /// <summary>
-        /// The points of the run: straight when the other connector lies ahead on the line, an L when it lies to the
-        /// side, a Z when the connectors face each other side by side.
+        /// The points of the run: it leaves A along A's direction and enters B against B's. Straight when the connectors
+        /// face each other in line, an L when the two directions meet ahead of both, a Z (or a U when both point the same
+        /// way) when they are side by side; null when the directions give no such run (or the connectors touch).
         /// </summary>
         private static IList<XYZ> Route(Transform connectorA, Transform connectorB)
         {
@@ -101,19 +104,31 @@ namespace jalviNo
 
             var delta = pointB - pointA;
             var ahead = delta.DotProduct(directionA);
+            var aheadB = -delta.DotProduct(directionB);
+            var cos = directionA.DotProduct(directionB);
+
+            // The legs out of A and into B; a Z or U crosses between them square to both directions.
+            double legA, legB;
+            if (directionB.IsAlmostEqualTo(-directionA))
+                legA = legB = ahead / 2;
+            else if (directionB.IsAlmostEqualTo(directionA))
+            {
+                legA = System.Math.Max(ahead, 0) + (delta - directionA * ahead).GetLength() / 2;
+                legB = legA - ahead;
+            }
+            else
+            {
+                legA = (ahead + cos * aheadB) / (1 - cos * cos);
+                legB = (aheadB + cos * ahead) / (1 - cos * cos);
+            }
+            if (legA < UtilDouble.Tolerance || legB < UtilDouble.Tolerance) return null;
 
             var points = new List<XYZ> { pointA };
-            if (ahead > UtilDouble.Tolerance && !(delta - directionA * ahead).IsZeroLength())
+            if (!delta.CrossProduct(directionA).IsZeroLength())
             {
-                if (directionB.IsAlmostEqualTo(-directionA))
-                {
-                    points.Add(pointA + directionA * (ahead / 2));
-                    points.Add(pointB + directionB * (ahead / 2));
-                }
-                else
-                {
-                    points.Add(pointA + directionA * ahead);
-                }
+                points.Add(pointA + directionA * legA);
+                if (!points.Last().IsAlmostEqualTo(pointB + directionB * legB))
+                    points.Add(pointB + directionB * legB);
             }
             points.Add(pointB);
             return points;
