@@ -247,10 +247,10 @@ namespace zalrator.Tests.EasyConduit
 
 
         [Fact]
-        public void ConnectTeesPlacesTheTypesTeeWhereAConduitEndsOnTheTrayAndSplitsTheTray()
+        public void ConnectTeesPlacesTheTypesTeeWhereEachConduitEndsOnTheTrayAndSplitsTheTray()
         {
-            // A cable tray (60) along X whose type (50) gets the "Tee Conduit" parameter naming the tee (51), and a conduit
-            // (40) along Y that ends inside the tray; the tee's connectors: round back along -Y, rectangular along the tray.
+            // A cable tray (60) along X whose type (50) gets the "Tee Conduit" parameter naming the tee (51), and two conduits
+            // (40, 41) along Y that end inside the tray; the tee's connectors: round back along -Y, rectangular along the tray.
             const string trays = @"{ ""title"": ""Trays"", ""elements"": [
                 { ""id"": 10, ""class"": ""ConduitType"", ""category"": ""OST_Conduit"", ""name"": ""EMT"" },
                 { ""id"": 50, ""class"": ""CableTrayType"", ""category"": ""OST_CableTray"", ""name"": ""Ladder"" },
@@ -262,6 +262,8 @@ namespace zalrator.Tests.EasyConduit
                 { ""id"": 60, ""class"": ""CableTray"", ""category"": ""OST_CableTray"", ""type"": 50, ""location"": { ""curve"": [[0, 0, 0], [20, 0, 0]] },
                   ""parameters"": { ""RBS_CABLETRAY_WIDTH_PARAM"": 1.0, ""RBS_CABLETRAY_HEIGHT_PARAM"": 0.25 } },
                 { ""id"": 40, ""class"": ""Conduit"", ""category"": ""OST_Conduit"", ""type"": 10, ""location"": { ""curve"": [[10, -5, 0], [10, -0.4, 0]] },
+                  ""parameters"": { ""RBS_CONDUIT_DIAMETER_PARAM"": 0.0984 } },
+                { ""id"": 41, ""class"": ""Conduit"", ""category"": ""OST_Conduit"", ""type"": 10, ""location"": { ""curve"": [[15, -5, 0], [15, -0.4, 0]] },
                   ""parameters"": { ""RBS_CONDUIT_DIAMETER_PARAM"": 0.0984 } } ] }";
             using (var run = new HostRun("jalviNo.addin"))
             {
@@ -279,14 +281,19 @@ namespace zalrator.Tests.EasyConduit
                 }
                 run.Host.Idle();
 
-                var tee = (FamilyInstance)Assert.Single(new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)));
-                Assert.Equal(51, tee.GetTypeId().Value);
+                var tees = new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToList();
+                Assert.Equal(new long[] { 51, 51 }, tees.Select(t => t.GetTypeId().Value));
                 var trayLines = new FilteredElementCollector(document).OfClass(typeof(CableTray)).Select(t => ((LocationCurve)t.Location).Curve).ToList();
-                Assert.Equal(new[] { 9.5, 9.5 }, trayLines.Select(c => Math.Round(c.Length, 9)));
-                var teeConnectors = tee.MEPModel.ConnectorManager.Connectors.Cast<Connector>().ToList();
-                Assert.All(teeConnectors, c => Assert.True(c.IsConnected));
-                Assert.Equal(0.0492, teeConnectors[0].Radius, 9);
-                Assert.True(teeConnectors[0].IsConnectedTo(((Conduit)Get(document, 40)).ConnectorManager.Lookup(1)));
+                Assert.Equal(new[] { 9.5, 4, 4.5 }, trayLines.Select(c => Math.Round(c.Length, 9)));
+                Assert.All(tees.SelectMany(t => t.MEPModel.ConnectorManager.Connectors.Cast<Connector>()), c => Assert.True(c.IsConnected));
+                foreach (var (id, x) in new[] { (40L, 10.0), (41L, 15.0) })
+                {
+                    var end = ((Conduit)Get(document, id)).ConnectorManager.Lookup(1);
+                    Assert.True(end.Origin.IsAlmostEqualTo(new XYZ(x, -0.25, 0)));
+                    var teeConnector = end.AllRefs.Cast<Connector>().Single();
+                    Assert.Contains(teeConnector.Owner.Id, tees.Select(t => t.Id));
+                    Assert.Equal(0.0492, teeConnector.Radius, 9);
+                }
             }
         }
 }

@@ -69,8 +69,8 @@ namespace CableTrayConduit
         public Conduit GetConduit() => conduit;
         public Connector GetConduitConnector() => connector;
 
-        /// <summary>The point of the tray's axis nearest the conduit's end.</summary>
-        public XYZ GetPoint() => TrayCurve().Project(connector.Origin).XYZPoint;
+        /// <summary>The point of the tray's axis nearest the conduit's end (on its line: a tee may have cut the tray short of it).</summary>
+        public XYZ GetPoint() => Line.CreateUnbound(TrayCurve().GetEndPoint(0), TrayCurve().GetEndPoint(1) - TrayCurve().GetEndPoint(0)).Project(connector.Origin).XYZPoint;
 
         /// <summary>At the point: BasisY along the tray, BasisZ up (the world's, or across when the tray is vertical), BasisX across.</summary>
         public Transform GetTrayTransform()
