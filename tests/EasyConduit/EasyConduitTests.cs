@@ -101,6 +101,32 @@ namespace zalrator.Tests.EasyConduit
             }
         }
 
+        [Theory]
+        [InlineData(20, 21, 22)]
+        [InlineData(22, 21, 20)]
+        public void EngineRunsLeaveEachConnectorAlongItsDirectionWhateverTheOrderAndSkipATouchingPair(long first, long second, long third)
+        {
+            // B (21) behind A, both pointing +X: a U out of A and into B; C (22) touches A and has no run to B.
+            using (var run = new HostRun("jalviNo.addin"))
+            {
+                run.Model(Model.Replace(@"""origin"": [10, 5, 0], ""direction"": [0, -1, 0]", @"""origin"": [-10, 5, 0], ""direction"": [1, 0, 0]")
+                    .Replace(@"""origin"": [0, 9, 0], ""direction"": [0, 0, 1]", @"""origin"": [0, 0, 0], ""direction"": [0, -1, 0]"));
+                var document = run.Host.ActiveDocument;
+                run.Host.Select(new[] { first, second, third });
+                new jalviNo.EasyConduit(run.Host.UIApplication).AutoConnectWithConduitTypeId(new ElementId(10), 0.0656);
+                Assert.Equal(new[] { "(-10,5)-(2.4344,5)", "(0,0)-(2.4344,0)", "(2.5,0.0656)-(2.5,4.9344)" }, Conduits(document)
+                    .Select(c => string.Join("-", new[] { 0, 1 }.Select(i => ((LocationCurve)c.Location).Curve.GetEndPoint(i)).Select(p => $"({Math.Round(p.X, 4)},{Math.Round(p.Y, 4)})").OrderBy(p => p, StringComparer.Ordinal))).OrderBy(l => l, StringComparer.Ordinal));
+                Assert.Equal(2, new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_ConduitFitting).WhereElementIsNotElementType().Count());
+                Assert.False(ConnectorOf(document, 22).IsConnected);
+                foreach (var connector in new[] { 20, 21 }.Select(id => ConnectorOf(document, id)))
+                {
+                    var curve = ((LocationCurve)connector.AllRefs.Cast<Connector>().Single().Owner.Location).Curve;
+                    var far = curve.GetEndPoint(0).IsAlmostEqualTo(connector.Origin) ? curve.GetEndPoint(1) : curve.GetEndPoint(0);
+                    Assert.True((far - connector.Origin).Normalize().IsAlmostEqualTo(connector.CoordinateSystem.BasisZ));
+                }
+            }
+        }
+
         [Fact]
         public void CreateConduitsInConnectorStartsAConduitOnEachOpenConnector() => Command("jalviNo.Revit.Command.CTesteCreateConduitsInConnector", document =>
         {
@@ -221,10 +247,10 @@ namespace zalrator.Tests.EasyConduit
 
 
         [Fact]
-        public void ConnectTeesPlacesTheTypesTeeWhereAConduitEndsOnTheTrayAndSplitsTheTray()
+        public void ConnectTeesPlacesTheTypesTeeWhereEachConduitEndsOnTheTrayAndSplitsTheTray()
         {
-            // A cable tray (60) along X whose type (50) gets the "Tee Conduit" parameter naming the tee (51), and a conduit
-            // (40) along Y that ends inside the tray; the tee's connectors: round back along -Y, rectangular along the tray.
+            // A cable tray (60) along X whose type (50) gets the "Tee Conduit" parameter naming the tee (51), and two conduits
+            // (40, 41) along Y that end inside the tray; the tee's connectors: round back along -Y, rectangular along the tray.
             const string trays = @"{ ""title"": ""Trays"", ""elements"": [
                 { ""id"": 10, ""class"": ""ConduitType"", ""category"": ""OST_Conduit"", ""name"": ""EMT"" },
                 { ""id"": 50, ""class"": ""CableTrayType"", ""category"": ""OST_CableTray"", ""name"": ""Ladder"" },
@@ -236,6 +262,8 @@ namespace zalrator.Tests.EasyConduit
                 { ""id"": 60, ""class"": ""CableTray"", ""category"": ""OST_CableTray"", ""type"": 50, ""location"": { ""curve"": [[0, 0, 0], [20, 0, 0]] },
                   ""parameters"": { ""RBS_CABLETRAY_WIDTH_PARAM"": 1.0, ""RBS_CABLETRAY_HEIGHT_PARAM"": 0.25 } },
                 { ""id"": 40, ""class"": ""Conduit"", ""category"": ""OST_Conduit"", ""type"": 10, ""location"": { ""curve"": [[10, -5, 0], [10, -0.4, 0]] },
+                  ""parameters"": { ""RBS_CONDUIT_DIAMETER_PARAM"": 0.0984 } },
+                { ""id"": 41, ""class"": ""Conduit"", ""category"": ""OST_Conduit"", ""type"": 10, ""location"": { ""curve"": [[15, -5, 0], [15, -0.4, 0]] },
                   ""parameters"": { ""RBS_CONDUIT_DIAMETER_PARAM"": 0.0984 } } ] }";
             using (var run = new HostRun("jalviNo.addin"))
             {
@@ -253,14 +281,19 @@ namespace zalrator.Tests.EasyConduit
                 }
                 run.Host.Idle();
 
-                var tee = (FamilyInstance)Assert.Single(new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)));
-                Assert.Equal(51, tee.GetTypeId().Value);
+                var tees = new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().ToList();
+                Assert.Equal(new long[] { 51, 51 }, tees.Select(t => t.GetTypeId().Value));
                 var trayLines = new FilteredElementCollector(document).OfClass(typeof(CableTray)).Select(t => ((LocationCurve)t.Location).Curve).ToList();
-                Assert.Equal(new[] { 9.5, 9.5 }, trayLines.Select(c => Math.Round(c.Length, 9)));
-                var teeConnectors = tee.MEPModel.ConnectorManager.Connectors.Cast<Connector>().ToList();
-                Assert.All(teeConnectors, c => Assert.True(c.IsConnected));
-                Assert.Equal(0.0492, teeConnectors[0].Radius, 9);
-                Assert.True(teeConnectors[0].IsConnectedTo(((Conduit)Get(document, 40)).ConnectorManager.Lookup(1)));
+                Assert.Equal(new[] { 9.5, 4, 4.5 }, trayLines.Select(c => Math.Round(c.Length, 9)));
+                Assert.All(tees.SelectMany(t => t.MEPModel.ConnectorManager.Connectors.Cast<Connector>()), c => Assert.True(c.IsConnected));
+                foreach (var (id, x) in new[] { (40L, 10.0), (41L, 15.0) })
+                {
+                    var end = ((Conduit)Get(document, id)).ConnectorManager.Lookup(1);
+                    Assert.True(end.Origin.IsAlmostEqualTo(new XYZ(x, -0.25, 0)));
+                    var teeConnector = end.AllRefs.Cast<Connector>().Single();
+                    Assert.Contains(teeConnector.Owner.Id, tees.Select(t => t.Id));
+                    Assert.Equal(0.0492, teeConnector.Radius, 9);
+                }
             }
         }
 }
