@@ -108,5 +108,11 @@ namespace Resources
         public static string ElementArgumentName() => "element";
 
         public static string Ea() => "Update Color";
+
+        // LineDetailFamilyController's dialog title (the literal of DeleteSharedParametersCommand's twin, Utilidades)
+        public static string Text538() => "Revit";
+
+        // the text of BoolItem, ShowItem and TextItem (no twin holds it): label and value
+        public static string gW() => "{0}: {1}";
     }
 }

@@ -6,5 +6,6 @@ namespace zalrator.WireInConduit
     internal static class Constant
     {
         public const string EmptyString = "";
+        public const string Symbol = "_";
     }
 }

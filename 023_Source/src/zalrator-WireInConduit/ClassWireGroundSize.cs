@@ -39,7 +39,7 @@ public class ClassWireGroundSize
         this.Size = value.ConductorSize;
         try
         {
-            this.Ampacity = value.Ampacity;
+            this.Ampacity = (long)value.Ampacity;
         }
         catch (Exception)
         {

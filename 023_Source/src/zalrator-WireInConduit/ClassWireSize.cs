@@ -53,7 +53,7 @@ public class ClassWireSize
         this.Size = value.Size;
         try
         {
-            this.Ampacity = value.Ampacity;
+            this.Ampacity = (long)value.Ampacity;
         }
         catch (Exception)
         {

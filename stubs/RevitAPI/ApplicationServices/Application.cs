@@ -22,6 +22,8 @@ namespace Autodesk.Revit.ApplicationServices
         public static bool IsLoggedIn => false;
         public string LoginUserId => "";
         public DocumentSet Documents => new DocumentSet(documents);
+        /// <summary>Revit's: the shortest curve it draws, in feet (about 0.78 mm).</summary>
+        public double ShortCurveTolerance => 0.00256026455729167;
 
         public Document OpenDocumentFile(string fileName)
         {

@@ -1,4 +1,5 @@
-// Part of the stand-in for Autodesk Revit: Document.Create, the creation methods (model curves, dimensions, reference planes).
+// Part of the stand-in for Autodesk Revit: Document.Create, the creation methods (model curves, dimensions, reference planes),
+// and Document.FamilyCreate, those of a family document.
 using System.Linq;
 using Autodesk.Revit.DB;
 
@@ -43,10 +44,21 @@ namespace Autodesk.Revit.Creation
     }
 }
 
+namespace Autodesk.Revit.Creation
+{
+    public partial class FamilyItemFactory : ItemFactoryBase
+    {
+        readonly DB.Document document;
+        internal FamilyItemFactory(DB.Document document) { this.document = document; }
+        internal override DB.Document Owner => document;
+    }
+}
+
 namespace Autodesk.Revit.DB
 {
     public partial class Document
     {
         public Creation.Document Create => new Creation.Document(this);
+        public Creation.FamilyItemFactory FamilyCreate => new Creation.FamilyItemFactory(this);
     }
 }

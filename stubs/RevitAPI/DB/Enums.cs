@@ -21,7 +21,7 @@ namespace Autodesk.Revit.DB
         OST_LightingFixtures = -2001120, // Revit's values: the code also names these three by value
         OST_LightingDevices = -2008087,
         OST_ElectricalCircuit,
-        OST_ElectricalLoadClassifications,
+        OST_ElectricalLoadClassifications = -2008143, // Revit's value: the code also names it by value
         OST_Wire,
         OST_Materials,
         OST_CommunicationDevices,
@@ -45,6 +45,7 @@ namespace Autodesk.Revit.DB
         OST_ConduitStandards,
         OST_ElectricalCircuitTags,
         OST_GenericAnnotation,
+        OST_Sheets,
     }
 
     public enum BuiltInParameter
@@ -231,6 +232,8 @@ namespace Autodesk.Revit.DB
         RBS_ELEC_WIRE_TYPE_PARAM_UNIT_LENGTH,
         RBS_CTC_GROUND_CONTINUITY,
         RBS_CTC_NEUTRAL_SIZING_TO_COMPUTE,
+        RBS_ELEC_PANEL_APPARENT_LOAD_PARAM,
+        MODEL_GRAPHICS_STYLE,
     }
 
     public enum StorageType { None, Integer, Double, String, ElementId }

@@ -13,6 +13,12 @@ namespace zalrator.Revit.ExtensibleParameter.Parameters
     {
         private T value = default;
 
+        public ParameterFactory(Parameter parameter)
+        {
+            Parameter = parameter;
+            Element = parameter?.Element;
+        }
+
         public ParameterFactory(Element element, BuiltInParameter builtInParameter)
         {
             Element = element;
@@ -62,7 +68,7 @@ namespace zalrator.Revit.ExtensibleParameter.Parameters
         public Parameter GetParameter() => Parameter;
 
         /// <inheritdoc/>
-        public T GetValue()
+        public virtual T GetValue()
         {
             if (Parameter is null) return value;
             object result;
@@ -82,7 +88,7 @@ namespace zalrator.Revit.ExtensibleParameter.Parameters
         }
 
         /// <inheritdoc/>
-        public void SetValue(T value)
+        public virtual void SetValue(T value)
         {
             this.value = value;
             if (Parameter is null) return;

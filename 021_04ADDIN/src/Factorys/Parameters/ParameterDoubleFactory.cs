@@ -1,6 +1,7 @@
 using System;
 using zalrator.WireInConduit.Extensions;
 using Autodesk.Revit.DB;
+using zalrator.Revit.ExtensibleParameter.Parameters;
 
 namespace zalrator.WireInConduit.Factorys.Parameters
 {

@@ -3,6 +3,7 @@ using App.ConnectorTools;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Electrical;
 using Resources;
+using zalrator.WireInConduit.Extensions.Electricals;
 
 namespace CircuitParameterHelpers;
 
@@ -24,18 +25,18 @@ internal class WireMaterialUpdater
         UnitSettings.ApplyElectricalUnits(document);
         Transaction transaction = new Transaction(document);
         transaction.Start(StringTable.Text153());
-        foreach (WireMaterialType item in WireElectricalExtensions.GetWireMaterialTypes(electricalSetting))
+        foreach (WireMaterialType item in UtilElectricalWireMaterial.GetWireMaterialTypes(electricalSetting))
         {
             if (!item.Name.Equals(StringTable.Text154()))
             {
-                TemperatureRatingType temperatureRatingType = WireElectricalExtensions.GetTemperatureRatings(WireElectricalExtensions.EnsureWireMaterialType(item, StringTable.Text155())).FirstOrDefault();
+                TemperatureRatingType temperatureRatingType = UtilElectricalWireMaterial.GetTemperatureRatings(UtilElectricalWireMaterial.Rename(item, StringTable.Text155())).FirstOrDefault();
                 if (temperatureRatingType == null)
                 {
                     break;
                 }
-                WireElectricalExtensions.MaterialTypeSession session = new WireElectricalExtensions.MaterialTypeSession(document);
-                WireElectricalExtensions.EnsureTemperatureRatingType(temperatureRatingType, StringTable.Text156());
-                session.Restore();
+                UtilElectricalWireMaterial.ClassWireTypes session = new UtilElectricalWireMaterial.ClassWireTypes(document);
+                UtilElectricalWireMaterial.Rename(temperatureRatingType, StringTable.Text156());
+                session.Dispose();
                 break;
             }
         }

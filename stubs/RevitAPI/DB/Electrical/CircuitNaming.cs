@@ -1,6 +1,6 @@
 // Part of the stand-in for Autodesk Revit: circuit naming. A panel (the ElectricalEquipment model of an electrical
 // equipment instance) names its circuits by a naming type or by a circuit naming scheme; the project keeps a default
-// scheme in its CircuitNamingSchemeSettings. Load classifications carry an abbreviation.
+// scheme in its CircuitNamingSchemeSettings. Load classifications carry an abbreviation and a space load class.
 // JSON: {"class":"CircuitNamingScheme","name":"Circuit Name","combinedParameters":[{"category":id,"param":id,"sample":"-"}]},
 //       {"class":"CircuitNamingSchemeSettings","circuitNamingScheme":id},
 //       {"class":"ElectricalLoadClassification","category":"OST_ElectricalLoadClassifications","name":"Lighting","abbreviation":"L"},
@@ -112,9 +112,12 @@ namespace Autodesk.Revit.DB.Electrical
         internal override void WriteJson(JObject json) { json["circuitNamingScheme"] = circuitNamingSchemeId.Value; }
     }
 
+    public enum ElectricalLoadClassificationSpace { }
+
     public partial class ElectricalLoadClassification : Element
     {
         string abbreviation = "";
+        ElectricalLoadClassificationSpace spaceLoadClass;
 
         internal ElectricalLoadClassification() { Category = Category.Of(BuiltInCategory.OST_ElectricalLoadClassifications); }
 
@@ -133,8 +136,15 @@ namespace Autodesk.Revit.DB.Electrical
             }
         }
 
-        internal override void ReadJson(JObject json) { abbreviation = (string)json["abbreviation"] ?? ""; }
-        internal override void WriteJson(JObject json) { json["abbreviation"] = abbreviation; }
+        /// <summary>The load class the space of its loads counts it in (JSON "spaceLoadClass", Revit's number).</summary>
+        public ElectricalLoadClassificationSpace SpaceLoadClass
+        {
+            get => spaceLoadClass;
+            set { Document.EnsureModifiable(); var old = spaceLoadClass; spaceLoadClass = value; Document.Record(() => spaceLoadClass = old); Document.Modified(this); }
+        }
+
+        internal override void ReadJson(JObject json) { abbreviation = (string)json["abbreviation"] ?? ""; spaceLoadClass = (ElectricalLoadClassificationSpace)((int?)json["spaceLoadClass"] ?? 0); }
+        internal override void WriteJson(JObject json) { json["abbreviation"] = abbreviation; json["spaceLoadClass"] = (int)spaceLoadClass; }
     }
 }
 

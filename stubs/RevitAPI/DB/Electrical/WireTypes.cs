@@ -43,6 +43,8 @@ namespace Autodesk.Revit.DB.Electrical
         internal CorrectionFactor(double temperature, double factor) { Temperature = temperature; Factor = factor; }
         public double Temperature { get; }
         public double Factor { get; }
+        /// <summary>The temperature in whole degrees (the older API's getter).</summary>
+        public int GetTemperature() => (int)System.Math.Round(Temperature);
     }
 
     public partial class WireSize
