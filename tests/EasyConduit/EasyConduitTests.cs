@@ -13,8 +13,9 @@ namespace zalrator.Tests.EasyConduit
     public class EasyConduitTests
     {
         // A level, the EMT and PVC standards with their sizes, an elbow and a union, fitting angles 90 and 30, the EMT
-        // conduit type (10) and three boxes with an open round conduit connector each: 20 points along X at the origin,
-        // 21 points back along -Y from (10, 5, 0), 22 has its radius driven by its parameter "Conduit Radius" (7).
+        // conduit type (10), the PVC type (11) with no default fittings, "Project Units" (9, no category) and three boxes
+        // with an open round conduit connector each: 20 points along X at the origin, 21 points back along -Y from
+        // (10, 5, 0), 22 has its radius driven by its parameter "Conduit Radius" (7).
         internal const string Model = @"{ ""title"": ""EasyConduit"", ""elements"": [
             { ""id"": 1, ""class"": ""Level"", ""name"": ""Level 1"" },
             { ""id"": 2, ""class"": ""ElementType"", ""category"": ""OST_ConduitStandards"", ""name"": ""EMT"" },
@@ -23,9 +24,11 @@ namespace zalrator.Tests.EasyConduit
             { ""id"": 4, ""class"": ""FamilySymbol"", ""category"": ""OST_ConduitFitting"", ""name"": ""Elbow"" },
             { ""id"": 8, ""class"": ""FamilySymbol"", ""category"": ""OST_ConduitFitting"", ""name"": ""Union"" },
             { ""id"": 5, ""class"": ""ElectricalSetting"", ""fittingAngles"": [90, 30] },
+            { ""id"": 9, ""class"": ""Element"", ""name"": ""Project Units"" },
             { ""id"": 7, ""class"": ""ParameterElement"", ""name"": ""Conduit Radius"", ""spec"": ""autodesk.spec.aec:length"", ""group"": """" },
             { ""id"": 10, ""class"": ""ConduitType"", ""category"": ""OST_Conduit"", ""name"": ""EMT"", ""parameters"": {
                 ""RBS_CONDUIT_STANDARD_TYPE_PARAM"": { ""id"": 2 }, ""RBS_CURVETYPE_DEFAULT_ELBOW_PARAM"": { ""id"": 4 }, ""RBS_CURVETYPE_DEFAULT_UNION_PARAM"": { ""id"": 8 } } },
+            { ""id"": 11, ""class"": ""ConduitType"", ""category"": ""OST_Conduit"", ""name"": ""PVC"", ""parameters"": { ""RBS_CONDUIT_STANDARD_TYPE_PARAM"": { ""id"": 6 } } },
             { ""id"": 20, ""class"": ""FamilyInstance"", ""category"": ""OST_ElectricalFixtures"", ""name"": ""Box A"", ""level"": 1, ""location"": { ""point"": [0, 0, 0] },
               ""connectors"": [ { ""origin"": [0, 0, 0], ""direction"": [1, 0, 0], ""shape"": ""Round"", ""radius"": 0.02 } ] },
             { ""id"": 21, ""class"": ""FamilyInstance"", ""category"": ""OST_ElectricalFixtures"", ""name"": ""Box B"", ""level"": 1, ""location"": { ""point"": [10, 5, 0] },
@@ -155,8 +158,13 @@ namespace zalrator.Tests.EasyConduit
             var output = Command("jalviNo.Revit.Command.CommandUnionLenght", document => Assert.Empty(Conduits(document)));
             Assert.Contains("Union EMT", output);
             Assert.Contains("Elbow EMT", output);
+            Assert.DoesNotContain("PVC", output);
             Assert.Contains("\t(-0.065600000, 0.000000000, 0.000000000)", output);
         }
+
+        [Fact]
+        public void ProjectUnitPrintsTheUncategorizedProjectUnits() =>
+            Assert.EndsWith("[9]\tProject Units\t\n1", Command("jalviNo.Revit.Command.Tests.CommandProjectUnit", document => { }).Trim().Replace("\r", ""));
 
         [Fact]
         public void FittingAnglesProbesOnlyTheElbowsTheSettingAllows()

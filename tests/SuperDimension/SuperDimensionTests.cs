@@ -124,12 +124,13 @@ namespace zalrator.Tests.SuperDimension
         {
             using (var run = new HostRun("zalrator.SuperDimension.addin"))
             {
-                run.Model(Model);
+                // One linear dimension type: the window lists it.
+                run.Model(Model.Replace(@"{""id"":4,""class"":""DimensionType"",""name"":""Linear B"",""styleType"":""Linear""},", ""));
                 run.Host.Select(new long[] { 8 });
                 RevitTask.Initialize();
                 var types = RevitTaskDimension.SelectDimensionTypes();
                 run.Host.Idle();
-                var type = types.Result.Single(t => t.Name == "Linear B");
+                var type = Assert.Single(types.Result);
                 RevitTaskDimension.SetDimensionType(new DimensionTypeModel(type));
                 var horizontal = RevitTaskDimension.ExecuteHorizontal();
                 run.Host.Idle();

@@ -15,7 +15,7 @@ namespace Autodesk.Revit.DB
         public Document Document { get; internal set; }
         public ElementId Id { get; internal set; } = ElementId.InvalidElementId;
         public string UniqueId { get; internal set; }
-        public virtual string Name { get => name; set { Document?.Record(NameUndo(name)); name = value; Document?.Modified(this); } }
+        public virtual string Name { get => name ?? ""; set { Document?.Record(NameUndo(name)); name = value; Document?.Modified(this); } }
         public Category Category { get; internal set; }
         public ElementId LevelId { get; internal set; } = ElementId.InvalidElementId;
         public ElementId OwnerViewId { get; internal set; } = ElementId.InvalidElementId;

@@ -29,7 +29,7 @@ namespace Autodesk.Revit.DB
         public ElementCategoryFilter(BuiltInCategory category, bool inverted) : this(category) { Inverted = inverted; }
         public ElementCategoryFilter(ElementId categoryId) { this.categoryId = categoryId; }
         public ElementCategoryFilter(ElementId categoryId, bool inverted) : this(categoryId) { Inverted = inverted; }
-        internal override bool Matches(Element element) => element.Category?.Id == categoryId;
+        internal override bool Matches(Element element) => (element.Category?.Id ?? ElementId.InvalidElementId) == categoryId;
     }
 
     public partial class ElementMulticategoryFilter : ElementFilter

@@ -109,7 +109,7 @@ namespace Autodesk.Revit.DB
         static JObject WriteElement(Element element)
         {
             var json = new JObject { ["id"] = element.Id.Value, ["class"] = element.GetType().Name, ["uniqueId"] = element.UniqueId };
-            if (element.Name != null) json["name"] = element.Name;
+            if (element.Name != "") json["name"] = element.Name;
             if (element.Category != null) json["category"] = element.Category.BuiltInCategory.ToString();
             if (element.TypeId != ElementId.InvalidElementId) json["type"] = element.TypeId.Value;
             if (element.LevelId != ElementId.InvalidElementId) json["level"] = element.LevelId.Value;

@@ -18,7 +18,7 @@ namespace Autodesk.Revit.DB
         public DimensionStyleType StyleType { get; internal set; } = DimensionStyleType.Linear;
 
         public ICollection<ElementId> GetSimilarTypes() =>
-            Document.Elements.OfType<DimensionType>().Where(t => t.StyleType == StyleType && t.Id != Id).Select(t => t.Id).ToList();
+            Document.Elements.OfType<DimensionType>().Where(t => t.StyleType == StyleType).Select(t => t.Id).ToList();
 
         internal override void ReadJson(JObject json) { if (json["styleType"] != null) StyleType = (DimensionStyleType)Enum.Parse(typeof(DimensionStyleType), (string)json["styleType"]); }
         internal override void WriteJson(JObject json) { json["styleType"] = StyleType.ToString(); }

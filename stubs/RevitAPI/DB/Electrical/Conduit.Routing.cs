@@ -94,7 +94,14 @@ namespace Autodesk.Revit.DB.Electrical
         /// <summary>True for a type that is joined by fittings, false for one joined by bends.</summary>
         public bool IsWithFitting { get; internal set; } = true;
 
-        internal override void ReadJson(JObject json) { IsWithFitting = (bool?)json["withFitting"] ?? true; }
+        internal override void ReadJson(JObject json)
+        {
+            IsWithFitting = (bool?)json["withFitting"] ?? true;
+            // Every conduit type carries its default fittings, an invalid id where none is set.
+            foreach (var fitting in new[] { BuiltInParameter.RBS_CURVETYPE_DEFAULT_ELBOW_PARAM, BuiltInParameter.RBS_CURVETYPE_DEFAULT_UNION_PARAM,
+                BuiltInParameter.RBS_CURVETYPE_DEFAULT_TRANSITION_PARAM, BuiltInParameter.RBS_CURVETYPE_DEFAULT_TEE_PARAM })
+                if (get_Parameter(fitting) == null) AddParameter(fitting.ToString(), StorageType.ElementId, ElementId.InvalidElementId);
+        }
         internal override void WriteJson(JObject json) { json["withFitting"] = IsWithFitting; }
     }
 
