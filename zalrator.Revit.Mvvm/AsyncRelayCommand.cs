@@ -51,6 +51,6 @@ namespace zalrator.Revit.Mvvm
     public class AsyncRelayCommand<T> : AsyncRelayCommand
     {
         public AsyncRelayCommand(Func<T, Task> execute, Predicate<T> canExecute = null)
-            : base(p => execute((T)p), canExecute is null ? (Func<object, bool>)null : p => (p is T || p is null) && canExecute((T)p)) { }
+            : base(p => execute((T)p), canExecute is null ? (Func<object, bool>)null : p => (p is T || p is null && default(T) is null) && canExecute((T)p)) { }
     }
 }

@@ -49,7 +49,7 @@ namespace zalrator.Revit.Mvvm
         public void NotifyCanExecuteChanged() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
         public bool CanExecute(T parameter) => canExecute?.Invoke(parameter) != false;
         public void Execute(T parameter) { if (CanExecute(parameter)) execute(parameter); }
-        public bool CanExecute(object parameter) => parameter is T || parameter is null ? CanExecute((T)parameter) : false;
+        public bool CanExecute(object parameter) => parameter is T || parameter is null && default(T) is null ? CanExecute((T)parameter) : false;
         public void Execute(object parameter) { if (CanExecute(parameter)) execute((T)parameter); }
     }
 }

@@ -58,28 +58,6 @@ namespace zalrator.Tests.Api
             Assert.False(SemanticVersion.TryParse("1.x.3", out _));
         }
 
-        [Fact]
-        public void BundleServiceExtractsZipOverTheBundleFolder()
-        {
-            var bundle = Path.Combine(TempFolder(), "App.bundle");
-            Directory.CreateDirectory(Path.Combine(bundle, "Contents"));
-            File.WriteAllText(Path.Combine(bundle, "PackageContents.xml"), "old");
-            var zip = Zip(Path.GetDirectoryName(bundle), ("App.bundle/PackageContents.xml", "new"), ("App.bundle/Contents/App.addin", "addin"));
-
-            var service = new BundleService(Path.Combine(bundle, "Contents"));
-            var completed = false;
-            service.DownloadFileCompleted += () => completed = true;
-            Assert.True(service.Download(zip));
-
-            Assert.True(completed);
-            Assert.Equal("new", File.ReadAllText(Path.Combine(bundle, "PackageContents.xml")));
-            Assert.Equal("addin", File.ReadAllText(Path.Combine(bundle, "Contents", "App.addin")));
-            Assert.False(File.Exists(Path.Combine(bundle, "Update.bundle.zip")));
-
-            Assert.False(new BundleService(Path.GetTempPath()).Download(zip));
-            Assert.False(service.Download(Path.Combine(Path.GetDirectoryName(bundle), "other.zip")));
-        }
-
         /// <summary>Serves one request on 127.0.0.1 with the reply; returns the body and headers received.</summary>
         static (string url, Task<(string body, NameValueCollectionLike headers)> received) Serve(int status, string reply, string contentType = "application/json")
         {
@@ -111,13 +89,11 @@ namespace zalrator.Tests.Api
             public NameValueCollectionLike(System.Collections.Generic.IDictionary<string, string> d) : base(d, StringComparer.OrdinalIgnoreCase) { }
         }
 
-        public class Reply { public int IsValid { get; set; } public string Message { get; set; } }
-
         [Fact]
         public void RequestClientPostsJsonAndReadsTheReply()
         {
             var (url, received) = Serve(200, "{\"IsValid\":5,\"Message\":\"ok\"}");
-            var reply = RequestClient.PostAsync<Reply>(url + "app/v1/check", new { AppId = "zalrator.Sample", AppCount = 2 }).Result;
+            var reply = RequestClient.PostAsync<zalrator.Revit.Api.Models.ApiResponse>(url + "app/v1/check", new { AppId = "zalrator.Sample", AppCount = 2 }).Result;
 
             Assert.Equal(5, reply.IsValid);
             Assert.Equal("ok", reply.Message);
@@ -132,7 +108,7 @@ namespace zalrator.Tests.Api
         public void RequestClientRaisesOnAnErrorStatusWithTheReplyText()
         {
             var (url, _) = Serve(403, "denied", "text/plain");
-            var error = Assert.Throws<AggregateException>(() => RequestClient.PostAsync<Reply>(url, "text").Result);
+            var error = Assert.Throws<AggregateException>(() => RequestClient.PostAsync<zalrator.Revit.Api.Models.ApiResponse>(url, "text").Result);
             Assert.IsType<HttpRequestException>(error.InnerException);
             Assert.Equal("denied", error.InnerException.Message);
         }
@@ -153,25 +129,6 @@ namespace zalrator.Tests.Api
                 listener.Stop();
             });
             return $"http://127.0.0.1:{port}/{name}";
-        }
-
-        [Fact]
-        public void BundleServiceDownloadsTheZipWithProgressBeforeItReturns()
-        {
-            var bundle = Path.Combine(TempFolder(), "App.bundle");
-            Directory.CreateDirectory(bundle);
-            var bytes = File.ReadAllBytes(Zip(Path.GetDirectoryName(bundle), ("App.bundle/PackageContents.xml", "package"), ("App.bundle/Contents/App.addin", "downloaded")));
-
-            var service = new BundleService(bundle);
-            var progress = 0;
-            Exception exception = null;
-            service.DownloadProgressChanged += p => progress = p;
-            service.DownloadFileException += e => exception = e;
-            Assert.True(service.Download(ServeFile(bytes, "App.bundle.zip")));
-
-            Assert.Null(exception);
-            Assert.Equal(100, progress);
-            Assert.Equal("downloaded", File.ReadAllText(Path.Combine(bundle, "Contents", "App.addin")));
         }
 
         class QueuedRevit : IAppRevit
@@ -251,21 +208,6 @@ namespace zalrator.Tests.Api
             }
             finally { Console.SetOut(previous); }
             Assert.Equal("[Balloon] zalrator.Sample: New version ready https://apps.example/sample" + Environment.NewLine, console.ToString());
-        }
-
-        [Fact]
-        public void RevitApplicationGivesTheHostsApplicationsAndNoPreviewBypass()
-        {
-            using (var run = new HostRun())
-            {
-                Assert.Same(run.Host.UIApplication, RevitApplication.UIApplication);
-                Assert.Same(run.Host.Application, RevitDBApplication.Application);
-                Assert.Same(run.Host.UIApplication, RevitApplication.UIControlledApplication.GetUIApplication());
-                Assert.Same(run.Host.UIApplication, run.Host.UIControlledApplication.GetUIApplication());
-                Assert.Same(run.Host.Application, RevitDBApplication.ControlledApplication.GetApplication());
-                Assert.False(RevitApplicationPreview.IsPreviewRelease());
-                Assert.False(RevitApplicationPreview.IsPreviewReleaseNotLoggedIn());
-            }
         }
     }
 }

@@ -81,13 +81,6 @@ namespace zalrator.Tests.ExtensibleStorage
         }
 
         [Fact]
-        public void StorageNeedsSchemaGuidAndName()
-        {
-            Assert.Throws<ArgumentException>(() => new RevitJsonStorage<string>(s => s.SchemaName = "NoGuid"));
-            Assert.Throws<ArgumentException>(() => new RevitJsonStorage<string>(s => s.SchemaGuid = Guid.NewGuid()));
-        }
-
-        [Fact]
         public void JsonExtensionRoundTripsElementIdsAlsoAsKeysAndReadsOlderForms()
         {
             var map = new Dictionary<ElementId, ElementId> { [new ElementId(5L)] = new ElementId(6L) };

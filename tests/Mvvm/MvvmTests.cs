@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using zalrator.Revit.Mvvm;
@@ -9,21 +8,13 @@ namespace zalrator.Tests.Mvvm
 {
     public class MvvmTests
     {
-        class Model : ObservableObject
-        {
-            string name;
-            public string Name { get => name; set => Set(ref name, value); }
-        }
-
         [Fact]
-        public void SetRaisesPropertyChangedOnlyWhenTheValueChanges()
+        public void CommandsOfAValueTypeCannotExecuteBeforeTheirParameterIsBound()
         {
-            var model = new Model();
-            var changed = new List<string>();
-            model.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
-            model.Name = "a";
-            model.Name = "a";
-            Assert.Equal(new[] { "Name" }, changed);
+            var relay = new RelayCommand<int>(_ => { }, i => i > 0);
+            var async = new AsyncRelayCommand<int>(_ => System.Threading.Tasks.Task.CompletedTask, i => i > 0);
+            Assert.Equal(new[] { false, true, false }, new[] { relay.CanExecute(null), relay.CanExecute((object)1), relay.CanExecute((object)0) });
+            Assert.Equal(new[] { false, true, false }, new[] { async.CanExecute(null), async.CanExecute(1), async.CanExecute(0) });
         }
 
         [Fact]

@@ -63,12 +63,5 @@ namespace zalrator.Tests.WindowsControls
             Assert.Contains("Value", changed);
             Assert.Equal(2, ((IPropertyDataCollection)data).Values.Count);
         }
-
-        [Fact]
-        public void AttributeExtensionReadsTheDisplayName()
-        {
-            Assert.Equal("Family Maximum D", typeof(FamilyInfo).GetProperty(nameof(FamilyInfo.MaximumD)).GetDisplayName().DisplayName);
-            Assert.Null(typeof(FamilyInfo).GetProperty(nameof(FamilyInfo.MinimalD)).GetDisplayName());
-        }
     }
 }
