@@ -1,4 +1,4 @@
-// Part of the stand-in for Autodesk Revit: AdWindows' ribbon (tabs, panels and items); Revit's ribbon calls fill it.
+// Part of the stand-in for Autodesk Revit: AdWindows' ribbon (tabs, panels and items) and application menu; Revit's ribbon calls fill it.
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
@@ -9,6 +9,13 @@ namespace Autodesk.Windows
     public static partial class ComponentManager
     {
         public static RibbonControl Ribbon { get; } = RibbonControl.Create();
+        public static ApplicationMenu ApplicationMenu { get; } = new ApplicationMenu();
+    }
+
+    /// <summary>Revit's application menu (the "R" menu) with its Options button.</summary>
+    public partial class ApplicationMenu
+    {
+        public RibbonButton OptionsButton { get; } = new RibbonButton();
     }
 
     public partial class RibbonControl
@@ -41,6 +48,8 @@ namespace Autodesk.Windows
         public string Name { get; set; }
         public string Title { get; set; }
         public bool IsVisible { get; set; } = true;
+        /// <summary>Whether the tab is the ribbon's active tab; setting it activates the tab.</summary>
+        public bool IsActive { get => ComponentManager.Ribbon.ActiveTab == this; set { if (value) ComponentManager.Ribbon.ActiveTab = this; else if (IsActive) ComponentManager.Ribbon.ActiveTab = null; } }
         public ObservableCollection<RibbonPanel> Panels { get; } = new ObservableCollection<RibbonPanel>();
         public RibbonPanel FindPanel(string id) => Panels.FirstOrDefault(p => p.Source?.Id == id);
         public RibbonItem FindItem(string id) => Panels.Select(p => p.FindItem(id)).FirstOrDefault(i => i != null);
@@ -75,6 +84,7 @@ namespace Autodesk.Windows
         public string Id { get; set; }
         public string Name { get; set; }
         public string Text { get; set; }
+        public string Description { get; set; }
         public object ToolTip { get; set; }
         public bool IsVisible { get; set; } = true;
         public bool IsEnabled { get; set; } = true;

@@ -20,6 +20,14 @@ namespace Resources
             [28] = "(",
             [29] = ")",
             [30] = " ",
+            // AppAW's ribbon ids and the automation ids of the Place-by-Workplane button (the literals of 020's twin)
+            [38] = "CustomCtrl_%",
+            [40] = "CustomCtrl_%CustomCtrl_%",
+            [41] = "Modify_PanelBarScrollViewer",
+            [42] = "Dialog_Essentials_GenhostCreate",
+            [43] = "_RibbonItemControl",
+            [44] = "Dialog_Essentials_GenhostCreate:Control_Essentials_PlaceByWorkplane_RibbonItemControl",
+            [45] = "Dialog_Essentials_GenhostCreate:Control_Essentials_PlaceByWorkplane",
             // the wire schedule (WireScheduleBuilder) and others: the literals of the twins
             [48] = "https://tools.example",
             [62] = "Panel",
@@ -108,5 +116,9 @@ namespace Resources
         public static string ElementArgumentName() => "element";
 
         public static string Ea() => "Update Color";
+
+        // ConduitExecute.ExecuteAngle's log: the member and file it writes from (020's twin passes them as its caller)
+        public static string Text728() => "ExecuteAngle";
+        public static string Text729() => "ConduitExecute.cs";
     }
 }

@@ -39,6 +39,14 @@ namespace Autodesk.Revit.DB
             var d = GetLength() * o.GetLength();
             return d < 1e-12 ? 0 : Math.Acos(Math.Max(-1, Math.Min(1, DotProduct(o) / d)));
         }
+        /// <summary>The angle from this vector to right, both projected on the plane of normal, counterclockwise (0 to 2 pi).</summary>
+        public double AngleOnPlaneTo(XYZ right, XYZ normal)
+        {
+            var n = normal.Normalize();
+            XYZ p = this - n * DotProduct(n), q = right - n * right.DotProduct(n);
+            var angle = Math.Atan2(p.CrossProduct(q).DotProduct(n), p.DotProduct(q));
+            return angle < 0 ? angle + 2 * Math.PI : angle;
+        }
 
         public static XYZ operator +(XYZ a, XYZ b) => a.Add(b);
         public static XYZ operator -(XYZ a, XYZ b) => a.Subtract(b);
@@ -61,6 +69,7 @@ namespace Autodesk.Revit.DB
     {
         public abstract XYZ GetEndPoint(int index);
         public abstract double Length { get; }
+        public double ApproximateLength => Length;
         public bool IsBound { get; protected set; } = true;
         public abstract XYZ Evaluate(double parameter, bool normalized);
         public abstract Curve CreateTransformed(Transform transform);

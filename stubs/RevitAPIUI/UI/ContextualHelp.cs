@@ -1,7 +1,7 @@
 // Part of the stand-in for Autodesk Revit: the contextual (F1) help of ribbon items; the stand-in only keeps it.
 namespace Autodesk.Revit.UI
 {
-    public enum ContextualHelpType { None, Url }
+    public enum ContextualHelpType { None, Url, ChmFile }
 
     public partial class ContextualHelp
     {

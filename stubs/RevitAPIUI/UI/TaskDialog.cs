@@ -9,10 +9,14 @@ namespace Autodesk.Revit.UI
 
     public enum TaskDialogResult { None = 0, Ok = 1, Cancel = 2, Retry = 4, Yes = 6, No = 7, Close = 8 }
 
+    public enum TaskDialogCommandLinkId { CommandLink1 = 1001, CommandLink2 = 1002, CommandLink3 = 1003, CommandLink4 = 1004 }
+
     public enum TaskDialogIcon { TaskDialogIconNone, TaskDialogIconWarning, TaskDialogIconError, TaskDialogIconInformation }
 
     public partial class TaskDialog
     {
+        readonly List<TaskDialogCommandLinkId> links = new List<TaskDialogCommandLinkId>();
+
         public TaskDialog(string title) { Title = title; }
 
         public string Title { get; set; }
@@ -23,10 +27,13 @@ namespace Autodesk.Revit.UI
         public TaskDialogCommonButtons CommonButtons { get; set; } = TaskDialogCommonButtons.Close;
         public TaskDialogResult DefaultButton { get; set; } = TaskDialogResult.None;
 
+        public void AddCommandLink(TaskDialogCommandLinkId id, string mainContent) => links.Add(id);
+
         public TaskDialogResult Show()
         {
             Console.WriteLine($"[TaskDialog] {Title}: {MainInstruction}{(string.IsNullOrEmpty(MainContent) ? "" : " " + MainContent)}");
             if (DefaultButton != TaskDialogResult.None) return DefaultButton;
+            if (links.Count > 0) return (TaskDialogResult)links[0];
             foreach (TaskDialogCommonButtons button in Enum.GetValues(typeof(TaskDialogCommonButtons)))
                 if (button != TaskDialogCommonButtons.None && CommonButtons.HasFlag(button))
                     return (TaskDialogResult)Enum.Parse(typeof(TaskDialogResult), button.ToString());

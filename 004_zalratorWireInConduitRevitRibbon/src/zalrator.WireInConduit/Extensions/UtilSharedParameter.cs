@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using System.Collections.Generic;
 using System.Linq;
 
 namespace zalrator.WireInConduit.Extensions
@@ -8,6 +9,14 @@ namespace zalrator.WireInConduit.Extensions
     /// </summary>
     public static class UtilSharedParameter
     {
+        /// <summary>
+        /// The shared parameters of the document
+        /// </summary>
+        public static List<SharedParameterElement> GetSharedParameterElements(Document document)
+        {
+            return new FilteredElementCollector(document).OfClass(typeof(SharedParameterElement)).Cast<SharedParameterElement>().ToList();
+        }
+
         /// <summary>
         /// Delete the shared parameter of that name from the document (with its values); false when there is none
         /// </summary>

@@ -5,11 +5,11 @@ namespace zalrator.WireInConduit.Revit.Models.Model
 {
     public class ElectricalSystemViewModel
     {
-        public ElectricalSystemViewModel(IEnumerable<ElectricalSystemModel> electricalSystemModels)
+        public ElectricalSystemViewModel(IEnumerable<ElectricalSystemModelSpeed> electricalSystemModels)
         {
-            View = new ObservableCollection<ElectricalSystemModel>(electricalSystemModels);
+            View = new ObservableCollection<ElectricalSystemModelSpeed>(electricalSystemModels);
         }
 
-        public ObservableCollection<ElectricalSystemModel> View { get; set; }
+        public ObservableCollection<ElectricalSystemModelSpeed> View { get; set; }
     }
 }

@@ -1,3 +1,6 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using zalrator.WireInConduit.Extensions;
 using zalrator.WireInConduit.Extensions.Parameters;
 
 namespace zalrator.WireInConduit.Revit.Core

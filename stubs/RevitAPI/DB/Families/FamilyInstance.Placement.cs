@@ -91,6 +91,13 @@ namespace Autodesk.Revit.DB
         Transform Axes => axes ?? Transform.Identity;
         public XYZ FacingOrientation => Axes.BasisY;
         public XYZ HandOrientation => Axes.BasisX;
+        public Transform GetTransform()
+        {
+            var transform = Transform.Identity;
+            transform.BasisX = Axes.BasisX; transform.BasisY = Axes.BasisY; transform.BasisZ = Axes.BasisZ;
+            transform.Origin = (Location as LocationPoint)?.Point ?? XYZ.Zero;
+            return transform;
+        }
         public bool FacingFlipped { get; private set; }
 
         /// <summary>Mirrors the instance across the plane of its hand and up directions.</summary>

@@ -1,4 +1,5 @@
 using Autodesk.Revit.DB;
+using System.Linq;
 using zalrator.WireInConduit.Revit.Core.ExternalEvents.Base;
 
 namespace zalrator.WireInConduit.Revit.Core.ExternalEvents

@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace zalrator.WireInConduit.Extensions.Electricals
 {
-    internal static class UtilElectricalSystem
+    internal static partial class UtilElectricalSystem
     {
         readonly static char WIRE_SPLIT = '-';
         readonly static char WIRE_TRIN_PREFIX = '#';
