@@ -1,4 +1,4 @@
-// Part of the stand-in for Autodesk Revit: task dialogs write their title and text to standard output and answer their default button.
+// Part of the stand-in for Autodesk Revit: task dialogs write their title and text to standard output and answer their default button (else their first command link).
 using System;
 using System.Collections.Generic;
 
