@@ -1,5 +1,5 @@
-// 025's inner classes of UtilElectricalSystem (025_zalratorWireInConduitRevit/src/source/Extensions/Electricals/UtilElectricalSystem.cs),
-// which the built 020 copy lacks: they read its constants WIRE_SPLIT, WIRE_TRIN_PREFIX, WIRE_SPLIT_SEPARATOR and WIRE_RUNS_OF
+// The inner classes WireSizeVariables and WireSizeVariable of 025's UtilElectricalSystem, moved out of UtilElectricalSystem.cs beside it
+// so that they build beside the built 020 copy, which lacks them: they read its constants WIRE_SPLIT, WIRE_TRIN_PREFIX, WIRE_SPLIT_SEPARATOR and WIRE_RUNS_OF
 using System.Collections.Generic;
 using System.Linq;
 using ElectricalSystem = Autodesk.Revit.DB.Electrical.ElectricalSystem;
