@@ -48,8 +48,8 @@ namespace Autodesk.Windows
         public string Name { get; set; }
         public string Title { get; set; }
         public bool IsVisible { get; set; } = true;
-        /// <summary>Whether the tab is the ribbon's active tab; setting it activates the tab.</summary>
-        public bool IsActive { get => ComponentManager.Ribbon.ActiveTab == this; set { if (value) ComponentManager.Ribbon.ActiveTab = this; else if (IsActive) ComponentManager.Ribbon.ActiveTab = null; } }
+        /// <summary>Whether the tab is the ribbon's active tab.</summary>
+        public bool IsActive => ComponentManager.Ribbon.ActiveTab == this;
         public ObservableCollection<RibbonPanel> Panels { get; } = new ObservableCollection<RibbonPanel>();
         public RibbonPanel FindPanel(string id) => Panels.FirstOrDefault(p => p.Source?.Id == id);
         public RibbonItem FindItem(string id) => Panels.Select(p => p.FindItem(id)).FirstOrDefault(i => i != null);

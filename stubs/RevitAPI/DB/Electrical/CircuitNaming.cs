@@ -137,11 +137,7 @@ namespace Autodesk.Revit.DB.Electrical
         }
 
         /// <summary>The load class the space of its loads counts it in (JSON "spaceLoadClass", Revit's number).</summary>
-        public ElectricalLoadClassificationSpace SpaceLoadClass
-        {
-            get => spaceLoadClass;
-            set { Document.EnsureModifiable(); var old = spaceLoadClass; spaceLoadClass = value; Document.Record(() => spaceLoadClass = old); Document.Modified(this); }
-        }
+        public ElectricalLoadClassificationSpace SpaceLoadClass => spaceLoadClass;
 
         internal override void ReadJson(JObject json) { abbreviation = (string)json["abbreviation"] ?? ""; spaceLoadClass = (ElectricalLoadClassificationSpace)((int?)json["spaceLoadClass"] ?? 0); }
         internal override void WriteJson(JObject json) { json["abbreviation"] = abbreviation; json["spaceLoadClass"] = (int)spaceLoadClass; }
