@@ -61,11 +61,22 @@ namespace zalrator.Revit.ExtensibleParameter.Parameters
                 _blue = _blue + _blue;
             }
 
-            red = Convert.ToByte(_red, 16);
-            green = Convert.ToByte(_green, 16);
-            blue = Convert.ToByte(_blue, 16);
-            alpha = Convert.ToByte(_alpha, 16);
-            return true;
+            try
+            {
+                red = Convert.ToByte(_red, 16);
+                green = Convert.ToByte(_green, 16);
+                blue = Convert.ToByte(_blue, 16);
+                alpha = Convert.ToByte(_alpha, 16);
+                return true;
+            }
+            catch (FormatException)
+            {
+                red = 0;
+                green = 0;
+                blue = 0;
+                alpha = 0;
+                return false;
+            }
         }
 
         /// <summary>
