@@ -25,7 +25,7 @@ namespace zalrator.Revit.ExtensibleParameter.Parameters
             switch (globalParameter.GetValue())
             {
                 case IntegerParameterValue integer: value = integer.Value; break;
-                case DoubleParameterValue number: value = number.Value; break;
+                case DoubleParameterValue number: value = typeof(T) == typeof(string) ? UnitFormatUtils.Format(globalParameter.Document.GetUnits(), globalParameter.GetDefinition().GetDataType(), number.Value, false) : (object)number.Value; break;
                 case StringParameterValue text: value = text.Value; break;
                 case ElementIdParameterValue elementId: value = elementId.Value; break;
                 default: return default;
