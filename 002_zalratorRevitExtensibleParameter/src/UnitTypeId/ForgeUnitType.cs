@@ -14,10 +14,10 @@ namespace Autodesk.Revit.DB
 #pragma warning disable IDE1006 // Naming Styles
         public static implicit operator ForgeUnitType(DisplayUnitType value) { return new ForgeUnitType(value); }
         public static implicit operator DisplayUnitType(ForgeUnitType type) { return type.value; }
-        public static bool operator ==(DisplayUnitType lhs, ForgeUnitType rhs) { return rhs.Equals(lhs); }
-        public static bool operator !=(DisplayUnitType lhs, ForgeUnitType rhs) { return !rhs.Equals(lhs); }
-        public static bool operator ==(ForgeUnitType lhs, DisplayUnitType rhs) { return lhs.Equals(rhs); }
-        public static bool operator !=(ForgeUnitType lhs, DisplayUnitType rhs) { return !lhs.Equals(rhs); }
+        public static bool operator ==(DisplayUnitType lhs, ForgeUnitType rhs) { return rhs.Equals((ForgeUnitType)lhs); }
+        public static bool operator !=(DisplayUnitType lhs, ForgeUnitType rhs) { return !rhs.Equals((ForgeUnitType)lhs); }
+        public static bool operator ==(ForgeUnitType lhs, DisplayUnitType rhs) { return lhs.Equals((ForgeUnitType)rhs); }
+        public static bool operator !=(ForgeUnitType lhs, DisplayUnitType rhs) { return !lhs.Equals((ForgeUnitType)rhs); }
         public static bool operator ==(ForgeUnitType lhs, ForgeUnitType rhs) { return lhs.Equals(rhs); }
         public static bool operator !=(ForgeUnitType lhs, ForgeUnitType rhs) { return !lhs.Equals(rhs); }
 #pragma warning restore IDE1006 // Naming Styles
