@@ -99,7 +99,7 @@ namespace zalrator.Revit.ExtensibleIdling
             IList<ElementId> ids = SelectDocumentElementId(document);
 
             var source = e.GetElementIds();
-            foreach (var id in source) ids.Add(id);
+            foreach (var id in source) if (!ids.Contains(id)) ids.Add(id);
             DocumentHashElementIdChanged?.Invoke(this, new DocumentElementIdChangedEventArgs(document, e.GetElementIds(), ElementIdOperation.Added));
         }
 
