@@ -20,15 +20,19 @@ namespace zalrator.Revit.ExtensibleIdling.Events
     /// </summary>
     public class DocumentElementIdChangedEventArgs : EventArgs
     {
+        private readonly Document document;
         private readonly List<ElementId> elementIds;
 
         public DocumentElementIdChangedEventArgs(Document document, IEnumerable<ElementId> elementIds, ElementIdOperation operation)
         {
+            this.document = document;
             this.elementIds = elementIds.ToList();
             Operation = operation;
         }
 
         public ElementIdOperation Operation { get; }
+
+        public Document GetDocument() => document;
 
         public ICollection<ElementId> GetElementIds() => elementIds;
     }
