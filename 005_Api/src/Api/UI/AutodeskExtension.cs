@@ -19,7 +19,7 @@ namespace zalrator.Revit.Api.UI
         {
             var handle = Autodesk.Windows.ComponentManager.ApplicationWindow;
             var source = HwndSource.FromHwnd(handle);
-            return source.RootVisual as Window; // use the source to access its content a visual
+            return source?.RootVisual as Window; // use the source to access its content a visual
         }
 
     }
