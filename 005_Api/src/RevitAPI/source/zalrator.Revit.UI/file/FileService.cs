@@ -374,6 +374,7 @@ namespace zalrator.Revit.Api.Services
 
         private string GetEmbeddedFileString(string name)
         {
+            if (name == null) return null;
             using (Stream stream = GetAssembly().GetManifestResourceStream(name))
             {
                 if (stream == null) return null;
