@@ -117,7 +117,7 @@ namespace zalrator.Revit.Api.Services
 
                         DownloadFileCompleted?.Invoke();
                     }
-                    catch (Exception ex) { DownloadFileException?.Invoke(ex); }
+                    catch (Exception ex) { DownloadFileException?.Invoke(ex); return false; }
                     return true;
                 }
                 DownloadFile(path, address).Wait();
@@ -148,8 +148,8 @@ namespace zalrator.Revit.Api.Services
                     httpClient.DefaultRequestHeaders.Add("User-Agent", this.GetType().Assembly.GetName().Name);
                     using var file = await httpClient.GetAsync(address);
                     using var contentStream = await file.Content.ReadAsStreamAsync();
-                    using var fileStream = new FileStream(zipPath, FileMode.Create);
-                    await contentStream.CopyToAsync(fileStream, (progress) => { this.DownloadProgressChanged?.Invoke(progress); });
+                    using (var fileStream = new FileStream(zipPath, FileMode.Create))
+                        await contentStream.CopyToAsync(fileStream, (progress) => { this.DownloadProgressChanged?.Invoke(progress); });
                     ExtractZipFile(extractPath, zipPath);
 
                     this.DownloadFileCompleted?.Invoke();
@@ -221,7 +221,10 @@ namespace zalrator.Revit.Api.Services
                     try
                     {
                         string extractFileName = file.FullName.Substring(entryPath.Length).TrimStart('/');
-                        string destinationPath = Path.Combine(destinationDirectoryName, extractFileName);
+                        string rootPath = Path.GetFullPath(destinationDirectoryName).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+                        string destinationPath = Path.GetFullPath(Path.Combine(destinationDirectoryName, extractFileName));
+                        if (!destinationPath.Equals(rootPath, StringComparison.OrdinalIgnoreCase) && !destinationPath.StartsWith(rootPath + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
+                            throw new IOException($"Entry '{file.FullName}' is outside the target directory.");
                         var destinationDirectory = Path.GetDirectoryName(destinationPath);
 
                         Debug.WriteLine(destinationPath + " |\t " + extractFileName + " |\t " + entryPath);
@@ -251,9 +254,9 @@ namespace zalrator.Revit.Api.Services
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                DownloadFileException?.Invoke(ex);
+                throw;
             }
         }
     }
