@@ -139,7 +139,7 @@ namespace zalrator.AppLoader.Services
         private static string CallInDirectory(string toolCmd)
         {
             using (new CurrentDirectory(Path.GetDirectoryName(toolCmd)))
-                return new CmdService().Run("call " + toolCmd);
+                return new CmdService().Run("call \"" + toolCmd + "\"");
         }
 
         private string ExtractToDirectory(string archiveFileName)
