@@ -115,7 +115,9 @@ namespace zalrator.CircuitName.Models
         }
         private string GetPanelName()
         {
-            return familyInstance.Name;
+            var parameter = familyInstance.get_Parameter(BuiltInParameter.RBS_ELEC_PANEL_NAME);
+            if (parameter is not null) return parameter.AsString();
+            return "";
         }
         private void SetPanelName(string value)
         {
