@@ -34,11 +34,12 @@ namespace jalviNo
                 .Where(e => e != null)
                 .ToList();
 
+            var connectors = elements.Select(e => e.GetConnectorCableTrayConduitRoundIsConnected(false).ToList()).ToList();
             var pairs = new List<(Connector A, Connector B)>();
             for (int i = 0; i < elements.Count; i++)
                 for (int j = i + 1; j < elements.Count; j++)
-                    foreach (var connectorA in elements[i].GetConnectorCableTrayConduitRoundIsConnected(false))
-                        foreach (var connectorB in elements[j].GetConnectorCableTrayConduitRoundIsConnected(false))
+                    foreach (var connectorA in connectors[i])
+                        foreach (var connectorB in connectors[j])
                             pairs.Add((connectorA, connectorB));
 
             if (!pairs.Any()) return;
