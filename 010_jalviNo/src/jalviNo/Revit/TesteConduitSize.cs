@@ -220,6 +220,11 @@ namespace jalviNo
             {
                 AppLogger.Log("IsValidConduitType");
             }
+            else
+            {
+                tr.RollBack();
+                return;
+            }
 
             var conduit = Conduit.Create(document, typeId, p1, p2, levelId);
             if (conduit is null)
