@@ -276,7 +276,7 @@ namespace jalviNo.ViewModels
 
                 if (hasSelection)
                 {
-                    Window = null;
+                    IsEnabled = false;
                 }
             });
         }
