@@ -20,7 +20,7 @@ public class ConduitSizeService
         var sizes = GetConduitSizes(conduitType);
         if (sizes != null)
         {
-            diameter = sizes.FirstOrDefault().NominalDiameter;
+            diameter = sizes.FirstOrDefault()?.NominalDiameter ?? 0;
         }
 
         return diameter;
