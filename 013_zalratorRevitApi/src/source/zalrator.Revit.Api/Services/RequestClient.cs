@@ -117,7 +117,7 @@ namespace zalrator.Revit.Api.Services
         /// <returns>A task representing the asynchronous operation, with a result of the response stream.</returns>
         public static async Task<Stream> GetStreamAsync(string requestUri, string authorization = null)
         {
-            using var client = SetAuthorization(HttpClient, authorization);
+            var client = SetAuthorization(HttpClient, authorization);
             return await client.GetStreamAsync(requestUri);
         }
 
