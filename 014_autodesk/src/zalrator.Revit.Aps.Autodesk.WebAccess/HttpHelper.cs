@@ -52,6 +52,7 @@ namespace Http
             {
                 var httpContent = CreateHttpContent(data);
                 var response = await httpClient.PostAsync(url, httpContent);
+                response.EnsureSuccessStatusCode();
 
                 var content = await response.Content.ReadAsStringAsync();
                 return content;
@@ -71,6 +72,7 @@ namespace Http
             {
                 var httpContent = CreateHttpContent(data);
                 var response = await httpClient.PutAsync(url, httpContent);
+                response.EnsureSuccessStatusCode();
 
                 var content = await response.Content.ReadAsStringAsync();
                 return content;
@@ -89,6 +91,7 @@ namespace Http
             using (var httpClient = DefaultClient().WithAuthorization(token))
             {
                 var response = await httpClient.DeleteAsync(url);
+                response.EnsureSuccessStatusCode();
                 var content = await response.Content.ReadAsStringAsync();
                 return content;
             }
@@ -104,14 +107,14 @@ namespace Http
         // DOWNLOAD
         public static async Task<Stream> GetStreamAsync(string url, string token = null)
         {
-            using (var httpClient = DefaultClient().WithAuthorization(token))
-                return await httpClient.GetStreamAsync(url);
+            var httpClient = DefaultClient().WithAuthorization(token);
+            return await httpClient.GetStreamAsync(url);
         }
 
         public static async Task<string> DownloadFileAsync(string url, string fileName = null, string token = null)
         {
             if (string.IsNullOrWhiteSpace(fileName))
-                fileName = Path.GetFileName(url);
+                fileName = Path.GetFileName(new Uri(url).LocalPath);
 
             using (var httpClient = DefaultClient().WithAuthorization(token))
             using (var stream = await httpClient.GetStreamAsync(url))
