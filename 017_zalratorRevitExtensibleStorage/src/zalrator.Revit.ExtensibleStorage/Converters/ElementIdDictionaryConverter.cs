@@ -32,6 +32,8 @@ namespace zalrator.Revit.ExtensibleStorage.Converters
             var keyType = genericArguments[0];
             var valueType = genericArguments[1];
 
+            if (reader.TokenType == JsonToken.Null) { return null; }
+
             var jObject = JObject.Load(reader);
 
             IDictionary dictionary;
