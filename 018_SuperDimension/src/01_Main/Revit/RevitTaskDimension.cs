@@ -47,12 +47,13 @@ namespace zalrator.SuperDimension.Controllers
             {
                 var document = uiapp?.ActiveUIDocument?.Document;
                 if (document == null) return new List<DimensionType>();
-                var dimensionTypes = new FilteredElementCollector(document)
+                IEnumerable<DimensionType> dimensionTypes = new FilteredElementCollector(document)
                 .WhereElementIsElementType()
                 .OfClass(typeof(DimensionType))
                 .OfType<DimensionType>()
                 .Where(e => e.StyleType == DimensionStyleType.Linear)
-                .Where(e => e.GetSimilarTypes().Any());
+                .Where(e => e.GetSimilarTypes().Any())
+                .ToList();
                 return dimensionTypes;
             });
         }
@@ -63,7 +64,7 @@ namespace zalrator.SuperDimension.Controllers
             try
             {
                 dimensionType = document.GetElement(DimensionTypeModel.Id) as DimensionType;
-                return true;
+                if (dimensionType != null) return true;
             }
             catch
             {
