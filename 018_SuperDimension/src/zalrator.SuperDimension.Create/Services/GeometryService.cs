@@ -82,6 +82,7 @@ namespace zalrator.SuperDimension.Services
         {
             var geometryFaces = new List<GeometryFace>();
             var geometryElement = GetGeometryElement(element, view, false);
+            if (geometryElement is null) return geometryFaces;
             foreach (var geometryObject in geometryElement)
             {
                 if (!onlySymbol)
@@ -124,6 +125,7 @@ namespace zalrator.SuperDimension.Services
         {
             var geometryLines = new List<GeometryLine>();
             var geometryElement = GetGeometryElement(element, view);
+            if (geometryElement is null) return geometryLines;
             foreach (var geometryObject in geometryElement)
             {
                 if (!onlySymbol)
@@ -198,7 +200,7 @@ namespace zalrator.SuperDimension.Services
         public IEnumerable<GeometryReference> GetGeometryReferences(Element element, View? view = null, Func<GeometryReference, bool>? filter = null)
         {
             var geometryReferences = new List<GeometryReference>();
-            var geometryElement = element.get_Geometry(new Options() { View = view });
+            var geometryElement = view != null ? element.get_Geometry(new Options() { View = view }) : element.get_Geometry(new Options());
             if (geometryElement is null)
             {
                 var isLevel = element.Category.Id == new ElementId(BuiltInCategory.OST_Levels);
@@ -576,7 +578,7 @@ namespace zalrator.SuperDimension.Services
                 if (view is null)
                     return XYZ.BasisZ;
                 if (view is View3D v3d)
-                    return v3d.SketchPlane.GetPlane().Normal;
+                    return v3d.SketchPlane?.GetPlane().Normal ?? v3d.ViewDirection;
                 return view.ViewDirection;
             }
 
@@ -609,7 +611,7 @@ namespace zalrator.SuperDimension.Services
                     if (view is View3D view3D)
                     {
                         result = XYZ.BasisZ;
-                        var normalView = view3D.SketchPlane.GetPlane().Normal;
+                        var normalView = view3D.SketchPlane?.GetPlane().Normal ?? view3D.ViewDirection;
                         result = result.CrossProduct(normalView);
                     }
                 }
