@@ -74,7 +74,7 @@ namespace zalrator.Windows.Controls.Extensions
         {
             if (sender is DataGrid dataGrid)
             {
-                if (e.Key == Key.Delete)
+                if (e.Key == Key.Delete && !(e.OriginalSource is System.Windows.Controls.Primitives.TextBoxBase))
                 {
                     ClearSelectedDataGrid(dataGrid);
                 }
@@ -250,7 +250,7 @@ namespace zalrator.Windows.Controls.Extensions
         private static object GetDataGridCellInfoObject(DataGridCellInfo cellInfo)
         {
             var path = ((Binding)cellInfo.Column.ClipboardContentBinding).Path.Path;
-            var property = cellInfo.Item.GetType().TryGetProperty(path);
+            var property = cellInfo.Item.GetType().TryGetProperty(path.Split('.').First());
 
             if (property != null)
             {
@@ -280,7 +280,9 @@ namespace zalrator.Windows.Controls.Extensions
 
             var typeSourceItem = sourceItem.GetType();
 
-            var path = ((Binding)columnDataGrid.ClipboardContentBinding).Path.Path;
+            if (!(columnDataGrid.ClipboardContentBinding is Binding binding))
+                return;
+            var path = binding.Path.Path;
             var paths = path.Split('.');
             var first = paths.First();
             var propertyInfo = typeSourceItem.TryGetProperty(first);
@@ -331,7 +333,7 @@ namespace zalrator.Windows.Controls.Extensions
 
             try
             {
-                Type propertyInfoType = propertyInfo.GetValue(sourceItem)?.GetType() ?? value?.GetType();
+                Type propertyInfoType = propertyInfo.GetValue(sourceItem)?.GetType() ?? propertyInfo.PropertyType;
 
                 if (typeof(ICommand).IsAssignableFrom(propertyInfoType))
                     return false; // skip Command
@@ -354,7 +356,7 @@ namespace zalrator.Windows.Controls.Extensions
             {
                 try
                 {
-                    Type propertyInfoType = propertyInfo.GetValue(sourceItem)?.GetType() ?? value?.GetType();
+                    Type propertyInfoType = propertyInfo.GetValue(sourceItem)?.GetType() ?? Nullable.GetUnderlyingType(propertyInfo.PropertyType) ?? propertyInfo.PropertyType;
                     var str = value.ToString();
 
                     if (str == string.Empty)
@@ -511,6 +513,8 @@ namespace zalrator.Windows.Controls.Extensions
                 if (!Changed)
                     return;
                 Changed = false;
+                if (!(DataGridCellChanged.Column?.ClipboardContentBinding is Binding))
+                    return;
                 var valuer = DataGridExtension.GetDataGridCellInfoObject(DataGridCellChanged);
                 foreach (var cellInfoSelected in DataGridCellSelected)
                 {
