@@ -62,7 +62,7 @@ namespace zalrator.Windows.Controls
         /// ToolTipRow
         /// </summary>
         public static readonly DependencyProperty ToolTipRowProperty =
-            DependencyProperty.Register(nameof(ToolTipRow), typeof(string), typeof(PropertyGrid), new PropertyMetadata("ToolTip"));
+            DependencyProperty.Register(nameof(ToolTipRow), typeof(string), typeof(PropertyGrid), new PropertyMetadata("ToolTip", OnToolTipRowChanged));
 
         /// <summary>
         /// ToolTipRow
@@ -71,6 +71,15 @@ namespace zalrator.Windows.Controls
         {
             get => (string)GetValue(ToolTipRowProperty);
             set => SetValue(ToolTipRowProperty, value);
+        }
+        static void OnToolTipRowChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (sender is PropertyGrid propertyGrid)
+            {
+                var rowStyle = new Style(typeof(DataGridRow));
+                rowStyle.Setters.Add(new Setter(ToolTipService.ToolTipProperty, new Binding(propertyGrid.ToolTipRow)));
+                propertyGrid.RowStyle = rowStyle;
+            }
         }
 
         /// <summary>
