@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.ComponentModel.DataAnnotations;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
@@ -507,8 +508,8 @@ public partial class DataGridTable : DataGrid
                     else if (type.Equals(typeof(double)))
                     {
                         double doub = 0;
-                        valueString = valueString.Replace(".", ",");
-                        if (Double.TryParse(valueString, out doub))
+                        valueString = valueString.Replace(",", ".");
+                        if (Double.TryParse(valueString, NumberStyles.Float, CultureInfo.InvariantCulture, out doub))
                         {
                             pi.SetValue(cellInfo.Item, doub);
                         }
@@ -516,8 +517,8 @@ public partial class DataGridTable : DataGrid
                     else if (type.Equals(typeof(int)))
                     {
                         double doub = 0;
-                        valueString = valueString.Replace(".", ",");
-                        if (Double.TryParse(valueString, out doub))
+                        valueString = valueString.Replace(",", ".");
+                        if (Double.TryParse(valueString, NumberStyles.Float, CultureInfo.InvariantCulture, out doub))
                         {
                             pi.SetValue(cellInfo.Item, (int)doub);
                         }
