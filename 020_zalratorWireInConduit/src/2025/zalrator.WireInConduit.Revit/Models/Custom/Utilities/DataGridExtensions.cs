@@ -40,11 +40,12 @@ public static class DataGridExtensions
 
         if (prs == null)
         {
-            grid.ScrollIntoView(row, grid.Columns[column]);
+            grid.ScrollIntoView(row.Item, grid.Columns[column]);
+            grid.UpdateLayout();
             prs = GetVisualChild<DataGridCellsPresenter>(row);
         }
 
-        var cell = (DataGridCell)prs.ItemContainerGenerator.ContainerFromIndex(column);
+        var cell = (DataGridCell?)prs?.ItemContainerGenerator.ContainerFromIndex(column);
         return cell;
     }
 
