@@ -432,7 +432,7 @@ namespace zalrator.WireInConduit.Revit.Services
                 }
                 else if (l is LocationCurve locationCurve)
                 {
-                    var dir = (locationCurve.Curve as Line).Direction;
+                    var dir = (locationCurve.Curve as Line)?.Direction ?? locationCurve.Curve.ComputeDerivatives(0.5, true).BasisX.Normalize();
 
                     var tto = view.CropBox.Transform;
                     tto.Origin = new XYZ(0, 0, 0);
