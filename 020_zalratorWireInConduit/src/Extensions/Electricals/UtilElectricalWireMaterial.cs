@@ -247,6 +247,9 @@ namespace zalrator.WireInConduit.Extensions.Electricals
             
             var wireSizeNew = temperatureRatingType.AddWireSize(size, ampacity, diameter);
 
+            try { temperatureRatingType.RemoveWireSize(wireSize); }
+            catch { }
+
             return wireSizeNew;
         }
         /// <summary>
