@@ -98,7 +98,7 @@ namespace zalrator.WireInConduit
             if(dispose)
                 return;
             dispose = true;
-            this.GetDocument().UnitsElectricalBegin();
+            this.GetDocument().UnitsElectricalRestore();
         }
     }
 
