@@ -57,7 +57,7 @@ namespace zalrator.WireInConduit.Schemas
         public static bool GetValueWireDiameter(this Entity entity, string fieldName, out double value)
         {
             value = 0;
-            var dictionary = entity.Get<IDictionary<string, double>>(entity.Schema.GetField(WireDiameterIdName));
+            var dictionary = entity.Get<IDictionary<string, double>>(entity.Schema.GetField(WireDiameterIdName), WireDiameterIdDisplayUnitType);
             return dictionary != null && dictionary.TryGetValue(fieldName, out value);
         }
 
