@@ -69,7 +69,9 @@ namespace zalrator.WireInConduit.Revit.Services
             }
 
             var revitLinkInstance = link.GetElement(linkElementId.LinkInstanceId) as RevitLinkInstance;
-            var linkedDocument = revitLinkInstance.GetLinkDocument();
+            var linkedDocument = revitLinkInstance?.GetLinkDocument();
+            if (linkedDocument is null)
+                return false;
             var linkedFamilyInstance = linkedDocument.GetElement(linkElementId.LinkedElementId) as FamilyInstance;
 
             var service = new PanelScheduleTemplateService();
