@@ -428,9 +428,9 @@ namespace zalrator.WireInConduit
             {
                 newPathNode = PathSuperNode(startNode, targetNodes);
             }
-            catch (Exception)
+            catch (IndexOutOfRangeException)
             {
-                HeapMultiplay *= 2;
+                HeapMultiplay = checked(HeapMultiplay * 2);
                 newPathNode = TryPathSuperNode(startNode, targetNodes);
             }
 
