@@ -578,8 +578,8 @@ namespace zalrator.WireInConduit.Revit.Models.Model
                 {
                     var parameterPanelName = f.get_Parameter(wasGuid.RBS_ELEC_PANEL_NAME);
                     if (parameterPanelName == null) return false;
-                    var panelId = parameterPanelName.AsElementId();
-                    return panelId != Autodesk.Revit.DB.ElementId.InvalidElementId;
+                    var panelName = parameterPanelName.AsString();
+                    return !string.IsNullOrEmpty(panelName);
                 })
                 .ToList();
             return panelIDs;
