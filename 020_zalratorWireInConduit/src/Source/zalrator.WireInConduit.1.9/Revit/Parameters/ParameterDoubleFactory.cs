@@ -9,6 +9,8 @@ public class ParameterDoubleFactory : ParameterFactory<double>
 
     public ParameterDoubleFactory(Parameter parameter) : base(parameter)
     {
+        if (parameter != null)
+            this.Factor = UtilUnits.UnitsConvertFactor(parameter.Element.Document, parameter.Definition);
     }
 
     public ParameterDoubleFactory(Element element, BuiltInParameter builtInParameter) : base(element, builtInParameter)
