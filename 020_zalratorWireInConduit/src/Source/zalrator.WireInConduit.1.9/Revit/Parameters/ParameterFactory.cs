@@ -54,7 +54,8 @@ public class ParameterFactory<T> : IParameterFactory<T>
         if (Parameter != null)
         {
             var value = Parameter?.GetValueObject();
-            return (T)value;
+            if (value is T typed) return typed;
+            return Parameter.GetValue<T>();
         }
         return _value;
     }
