@@ -125,8 +125,8 @@ namespace zalrator.WireInConduit.Revit.Core.Diagram
                 var neutral = electricalSystem.GetNeutralConductorsNumber();
                 var ground = electricalSystem.HasGroundParameter() ? 1 : 0;
 
-                var elements1 = CreateDi(document, view, GetStep(view, x + 0, y), phaseA, neutral, ground);
-                var elements2 = CreateOut(document, view, GetStep(view, x + 5, y), phaseA, neutral, ground);
+                var elements1 = CreateDi(document, view, point + GetStep(view, x + 0, y), phaseA, neutral, ground);
+                var elements2 = CreateOut(document, view, point + GetStep(view, x + 5, y), phaseA, neutral, ground);
 
                 // Connector
                 diagramController.UpdateElementParameters(elements1.Where(e => e is FamilyInstance).Cast<FamilyInstance>().ToList(), electricalSystem);
@@ -284,6 +284,9 @@ namespace zalrator.WireInConduit.Revit.Core.Diagram
                 {
                     point = point + width / 2 * XYZ.BasisX;
                 }
+
+                if (!familySymbol.IsActive)
+                    familySymbol.Activate();
 
                 familyInstance = document.Create.NewFamilyInstance(point, familySymbol, view);
 
