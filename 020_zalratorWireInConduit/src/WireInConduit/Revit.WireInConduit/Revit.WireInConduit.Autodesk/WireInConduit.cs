@@ -74,7 +74,7 @@ namespace zalrator.WireInConduit
                     var wiresGround = wiresOrdered.Where(w => w.IsTypeGround());
 
                     var currentElectricalSystem = document.GetElement(electricalSystemId) as ElectricalSystem;
-                    if (currentElectricalSystem != null && currentElectricalSystem.WireType.ModelParameter().ToLower() == "join")
+                    if (currentElectricalSystem != null && currentElectricalSystem.WireType.ModelParameter().ToLower() == "join" && wiresOrdered.Any())
                     {
                         tagName = wiresOrdered.Select(w => w.TagName()).Aggregate((a, b) => a + b);
                         sizeName = wiresOrdered.Select(w => w.SizeName(false)).Distinct().Aggregate((a, b) => a + "+" + b);
@@ -281,7 +281,7 @@ namespace zalrator.WireInConduit
                 {
                     tagType = document.GetFamilySymbol(BuiltInCategory.OST_MultiCategoryTags, familyName);
                     var circuit = WireGetCircuitByFamilyName(name);
-                    if (circuit != "")
+                    if (circuit != "" && tagType != null)
                     {
                         tagType = tagType.Duplicate(name) as FamilySymbol;
                         FamilySymbolWireConfigureParameterByName(tagType, name);
