@@ -149,7 +149,7 @@ namespace zalrator.WireInConduit.Extensions.Electricals
             {
                 var result = doc.Select(familyCategory, familyName)
                     .Where(e => e.OwnerViewId == view.Id)
-                    .GroupBy(f => f.GetHostElement().Id)
+                    .GroupBy(f => f.GetHostElement()?.Id ?? ElementId.InvalidElementId)
                     .ToDictionary(f => f.Key, f => f.ToList());
                 return result;
             }
