@@ -42,7 +42,7 @@ namespace zalrator.WireInConduit.Revit.Services
                         if (!IsBetween(curveA, point))
                         {
                             var referencePoint = curveA.Tessellate().OrderBy(p => p.DistanceTo(point)).First();
-                            if (point.DistanceTo(referencePoint) < 1e9)
+                            if (point.DistanceTo(referencePoint) > document.Application.ShortCurveTolerance && point.DistanceTo(referencePoint) < 1e9)
                             {
                                 var detailCurve = NewDetailCurve(document, view, point, referencePoint);
                                 detailCurves.Add(detailCurve);
@@ -64,7 +64,7 @@ namespace zalrator.WireInConduit.Revit.Services
                         if (!IsBetween(curveB, point))
                         {
                             var referencePoint = curveB.Tessellate().OrderBy(p => p.DistanceTo(point)).First();
-                            if (point.DistanceTo(referencePoint) < 1e9)
+                            if (point.DistanceTo(referencePoint) > document.Application.ShortCurveTolerance && point.DistanceTo(referencePoint) < 1e9)
                             {
                                 var detailCurve = NewDetailCurve(document, view, point, referencePoint);
                                 detailCurve.LineStyle = (document.GetElement(curveB.Reference.ElementId) as CurveElement).LineStyle;
@@ -114,7 +114,7 @@ namespace zalrator.WireInConduit.Revit.Services
             XYZ line = curve.GetEndPoint(1) - p1;
             XYZ temp = (point - p1);
             double dot1 = line.DotProduct(temp);
-            if (dot1 > tolerance && line.GetLength() >= temp.GetLength())
+            if (dot1 >= -tolerance && line.GetLength() >= temp.GetLength())
                 isBetween = true;
 
             return isBetween;
