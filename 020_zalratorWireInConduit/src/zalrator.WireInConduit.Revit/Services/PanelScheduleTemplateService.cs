@@ -437,6 +437,7 @@ namespace zalrator.WireInConduit.Revit.Services
             tableData.UpdateIsSectionHidden(SectionType.Footer, true);
             tableData.UpdateIsSectionHidden(SectionType.None, true);
             tableData.UpdateIsSectionHidden(SectionType.Summary, true);
+            panelScheduleTemplate.SetTableData(tableData);
 
             var headerTable = panelScheduleTemplate.GetSectionData(SectionType.Header);
             var bodyTable = panelScheduleTemplate.GetSectionData(SectionType.Body);
@@ -683,6 +684,8 @@ namespace zalrator.WireInConduit.Revit.Services
         /// <returns></returns>
         private static ElectricalSystem GetBaseElectricalSystem(FamilyInstance baseEquipment)
         {
+            if (baseEquipment is null)
+                return null;
             var electricalSystems = (baseEquipment.MEPModel as ElectricalEquipment).GetElectricalSystems();
             var baseElectricalSystem = electricalSystems.FirstOrDefault(e => e.BaseEquipment?.Id != baseEquipment.Id);
             return baseElectricalSystem;
@@ -712,6 +715,9 @@ namespace zalrator.WireInConduit.Revit.Services
                 return 1;
 
             var numberHotHireInPanel = distSyst.NumWires - 1;
+
+            if (distSyst.ElectricalPhase != ElectricalPhase.Single)
+                return 3;
 
             if (distSyst.ElectricalPhase == ElectricalPhase.Single)
             {
