@@ -1,5 +1,7 @@
 using Autodesk.Revit.UI;
 using Autodesk.Windows;
+using RibbonPanel = Autodesk.Windows.RibbonPanel;
+using RibbonItem = Autodesk.Windows.RibbonItem;
 using Newtonsoft.Json;
 using System;
 using System.Diagnostics;
@@ -112,6 +114,7 @@ namespace zalrator.WireInConduit
         }
         static void toggleButton(AutomationElement button)
         {
+            if (button == null) return;
             // Get the element's supported behavioral patterns
             foreach (var p in button.GetSupportedPatterns())
             {
@@ -132,7 +135,7 @@ namespace zalrator.WireInConduit
         // Return the child AutomationElement of rootElement that has AutomationId == automationId
         static AutomationElement getChildElementByAutomationId(AutomationElement rootElement, string automationId)
         {
-            return rootElement.FindFirst(TreeScope.Children,
+            return rootElement?.FindFirst(TreeScope.Children,
                 new PropertyCondition(AutomationElement.AutomationIdProperty, automationId));
         }
 
