@@ -27,6 +27,8 @@ namespace zalrator.WireInConduit.Revit.Core.ExternalEvents
             {
                 view.SetElementOverrides(elementId, overrideGraphicSettings);
             }
+            public bool IsValid => view.IsValidObject;
+            public bool IsInDocument(Document document) => view.Document.Equals(document);
             public override string ToString() => $"{elementId}";
         }
 
@@ -175,9 +177,17 @@ namespace zalrator.WireInConduit.Revit.Core.ExternalEvents
 
         void Dequeue()
         {
-            while (ElementIdOverrideGraphicSettings.Count > 0)
+            var document = uiapp.ActiveUIDocument.Document;
+            var count = ElementIdOverrideGraphicSettings.Count;
+            for (int i = 0; i < count; i++)
             {
-                ElementIdOverrideGraphicSettings.Dequeue().SetElementOverrides();
+                var setting = ElementIdOverrideGraphicSettings.Dequeue();
+                if (!setting.IsValid)
+                    continue;
+                if (setting.IsInDocument(document))
+                    setting.SetElementOverrides();
+                else
+                    ElementIdOverrideGraphicSettings.Enqueue(setting);
             }
         }
     }
