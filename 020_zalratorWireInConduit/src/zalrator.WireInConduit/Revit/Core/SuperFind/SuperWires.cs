@@ -273,7 +273,7 @@ namespace zalrator.WireInConduit
 
                         try
                         {
-                            AddWires(smallGrid, electricalSystem, switchSystems, elementsNeighbourNeutral, elementsNeighbourGround, elementsNeighbourPhase, penaltyValue);
+                            AddWires(smallGrid, electricalSystem, switchSystems, elementsNeighbourGround, elementsNeighbourNeutral, elementsNeighbourPhase, penaltyValue);
                         }
                         catch (System.Exception)
                         {
@@ -563,8 +563,12 @@ namespace zalrator.WireInConduit
                     var pathCommand = smallGrid.PathElements(elementCommand);
                     for (int i = 0; i < returnNumber; i++)
                     {
-                        AddSwitchWire(switchSystem, pathReturn, SuperWireType.Return);
-                        AddSwitchWire(switchSystem, pathCommand, superWireType);
+                        var superWireReturn = new SuperWire(switchSystem, SuperWireType.Return);
+                        superWireReturn.AddElements(pathReturn);
+                        AddSuperWire(superWireReturn);
+                        var superWireCommand = new SuperWire(switchSystem, superWireType);
+                        superWireCommand.AddElements(pathCommand);
+                        AddSuperWire(superWireCommand);
                     }
                     return;
                 }
