@@ -649,7 +649,7 @@ namespace zalrator.WireInConduit.Revit.Models.Model
                 .OfClass(typeof(FamilyInstance))
                 .Cast<FamilyInstance>()
                 .Where(f => partTypes.Contains(f.GetFamilyPartType()))
-                .Where(f => f.get_Parameter(BuiltInParameter.RBS_ELEC_PANEL_NUMCIRCUITS_PARAM) is Parameter parameter && parameter.AsElementId() != ElementId.InvalidElementId)
+                .Where(f => f.get_Parameter(BuiltInParameter.RBS_ELEC_PANEL_NUMCIRCUITS_PARAM) is Parameter parameter && parameter.HasValue)
                 .ToList();
 
             return panels;
