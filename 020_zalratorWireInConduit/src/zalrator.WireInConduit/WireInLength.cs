@@ -204,7 +204,7 @@ namespace zalrator.WireInConduit
                                 var comments = $"-";
                                 if (tagName == "F")
                                 {
-                                    while (phase > 3)
+                                    while (phase >= 3)
                                         phase -= 3;
 
                                     if (phase == 0) tagName = "A"; // A
@@ -515,7 +515,7 @@ namespace zalrator.WireInConduit
                     tableDef.AddFilter(
                         new ScheduleFilter(
                             tableDef.GetFieldByName("Panel").FieldId,
-                            ScheduleFilterType.GreaterThan,
+                            ScheduleFilterType.Equal,
                             panel
                             )
                         );
