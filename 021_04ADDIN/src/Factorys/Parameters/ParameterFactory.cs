@@ -58,7 +58,11 @@ namespace zalrator.WireInConduit.Factorys.Parameters
 
         public virtual T GetValue()
         {
-            return Parameter is null ? _value : (T)Parameter?.GetValueObject();
+            if (Parameter is null) return _value;
+            object value = Parameter.GetValueObject();
+            if (value is int intValue && typeof(T) == typeof(bool)) value = intValue != 0;
+            else if (value is ElementId id && typeof(Element).IsAssignableFrom(typeof(T))) value = Element?.Document?.GetElement(id);
+            return (T)value;
         }
 
         public virtual void ClearValue()
