@@ -74,6 +74,7 @@ namespace zalrator.WireInConduit.Factorys.Parameters
         /// </summary>
         public static bool SetValue(this Parameter parameter, object value)
         {
+            if (value is null) { return parameter.SetValueClear(); }
             var type = value.GetType();
             if (type.Equals(typeof(int))) { return parameter.Set((int)value); }
             if (type.Equals(typeof(bool))) { return parameter.Set((bool)value ? 1 : 0); }
