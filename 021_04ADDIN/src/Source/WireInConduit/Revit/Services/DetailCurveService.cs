@@ -42,7 +42,7 @@ namespace zalrator.WireInConduit.Revit.Services
                         if(IsBetween(curve1, intersectionPoint) == false)
                         {
                             XYZ extendPoint = curve1.Tessellate().OrderBy(p => p.DistanceTo(intersectionPoint)).First();
-                            if (intersectionPoint.DistanceTo(extendPoint) < 1e9)
+                            if (intersectionPoint.DistanceTo(extendPoint) > document.Application.ShortCurveTolerance && intersectionPoint.DistanceTo(extendPoint) < 1e9)
                             {
                                 var newCurve = NewDetailCurve(document, view, intersectionPoint, extendPoint);
                                 result.Add(newCurve);
@@ -61,7 +61,7 @@ namespace zalrator.WireInConduit.Revit.Services
                         if (IsBetween(curve2, intersectionPoint) == false)
                         {
                             XYZ extendPoint = curve2.Tessellate().OrderBy(p => p.DistanceTo(intersectionPoint)).First();
-                            if (intersectionPoint.DistanceTo(extendPoint) < 1e9)
+                            if (intersectionPoint.DistanceTo(extendPoint) > document.Application.ShortCurveTolerance && intersectionPoint.DistanceTo(extendPoint) < 1e9)
                             {
                                 var newCurve = NewDetailCurve(document, view, intersectionPoint, extendPoint);
                                 newCurve.LineStyle = (document.GetElement(curve2.Reference.ElementId) as CurveElement).LineStyle;
