@@ -95,7 +95,9 @@ namespace zalrator.WireInConduit.Revit.Services
                 return false;
             }
             var linkInstance = document.GetElement(linkedElementId.LinkInstanceId) as RevitLinkInstance;
-            var linkDocument = linkInstance.GetLinkDocument();
+            var linkDocument = linkInstance?.GetLinkDocument();
+            if (linkDocument is null)
+                return false;
             var linkedElement = linkDocument.GetElement(linkedElementId.LinkedElementId);
 
             var panelInstance = linkedElement as FamilyInstance;
