@@ -160,7 +160,7 @@ namespace zalrator.WireInConduit.Revit.Services
 
             int nFreeRow = FindFreeRow(panelScheduleView, nRow, nCol, nextRowStart, nextRowEnd);
 
-            if (panelScheduleView.CanMoveSlotTo(nextRowEnd, nCol, nFreeRow, nCol))
+            if (panelScheduleView.CanMoveSlotTo(nextRowStart, nCol, nFreeRow, nCol))
             {
                 using (var sub = new SubTransaction(panelScheduleView.Document))
                 {
