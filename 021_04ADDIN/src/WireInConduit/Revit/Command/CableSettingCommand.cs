@@ -417,9 +417,11 @@ namespace zalrator.WireInConduit.Revit.Command
 						action?.Invoke(document);
 						transaction.CommitIgnoreFailure();
 					}
-					catch (Exception)
+					catch (Exception ex)
 					{
 						transaction.RollBack();
+						Log.Error($"{name} Error {ex}");
+						TaskDialog.Show(name ?? "Cable Setting", ex.Message);
 					}
 				}
 			}
