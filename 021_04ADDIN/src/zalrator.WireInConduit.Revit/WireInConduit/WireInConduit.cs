@@ -388,10 +388,10 @@ internal class WireInConduit
                 document.Regenerate();
 
                 // Check Diff
-                tagType.get_BoundingBox(null);
-                var sizeOriginSmall = bboxOrigin.Max - bboxOrigin.Min;
+                var bboxOriginSmall = tagType.get_BoundingBox(null);
+                var sizeOriginSmall = bboxOriginSmall.Max - bboxOriginSmall.Min;
 
-                var bboxSmall = FamilySymbolParameterBoundingBoxService.Instance.Get(tagType, i, offsetConduits);
+                var bboxSmall = FamilySymbolParameterBoundingBoxService.Instance.Get(tagType, i - 1, offsetConduits);
                 var bboxSmallSize = bboxSmall.Max - bboxSmall.Min;
 
                 var diffSize = bboxSize.X - bboxSmallSize.X;
