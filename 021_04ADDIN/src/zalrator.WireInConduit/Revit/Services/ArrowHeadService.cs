@@ -21,7 +21,7 @@ namespace zalrator.WireInConduit.Revit.Services
 
             var elementTypes = new FilteredElementCollector(document)
                 .OfClass(typeof(ElementType))
-                .Where(e => e.get_Parameter(BuiltInParameter.TEXT_SIZE) is not null)
+                .Where(e => e.get_Parameter(BuiltInParameter.LEADER_ARROWHEAD_LENGTH) is not null)
                 .Cast<ElementType>()
                 .ToList();
 
