@@ -77,6 +77,9 @@ namespace zalrator.WireInConduit.Revit.Services
             tmin = System.Math.Max(tmin, System.Math.Min(ty1, ty2));
             tmax = System.Math.Min(tmax, System.Math.Max(ty1, ty2));
 
+            tmin = System.Math.Max(tmin, 0.0);
+            tmax = System.Math.Min(tmax, p1.DistanceTo(p2));
+
             return tmax >= tmin;
         }
     }
