@@ -103,7 +103,7 @@ namespace zalrator.WireInConduit.Revit.Services
             var currentGroup = new List<Label<T>> { list[0] };
             for (Int32 i = 1; i < list.Count; i++)
             {
-                if (list[i].Number == end + 1)
+                if (list[i].Number == end || list[i].Number == end + 1)
                 {
                     end = list[i].Number;
                     currentGroup.Add(list[i]);
