@@ -215,7 +215,10 @@ namespace zalrator.WireInConduit
                                 // Ignore case only first system for baseEquipment
                                 var electricalSystemsPanel =
                                     mepSystems.OfType<ElectricalSystem>()
-                                    .Where(e => electricalSystem.BaseEquipment?.Id == e.BaseEquipment?.Id)
+                                    .Where(e => electricalSystem.BaseEquipment?.Id == e.BaseEquipment?.Id
+                                        && e.SystemType != ElectricalSystemType.PowerCircuit
+                                        && e.SystemType != ElectricalSystemType.PowerBalanced
+                                        && e.SystemType != ElectricalSystemType.PowerUnBalanced)
                                     .OrderBy(e => e.StartSlot).ToList();
                                 var electricalSystemFirst = electricalSystemsPanel.FirstOrDefault();
                                 if (electricalSystemFirst.Id != electricalSystem.Id)
@@ -591,8 +594,13 @@ namespace zalrator.WireInConduit
                     var pathRR2 = smallGrid.PathElements(totalReturn);
                     for (int i = 0; i < returnNumber; i++)
                     {
-                        AddSwitchWire(switchSystem, pathRR1, SuperWireType.Return);
-                        AddSwitchWire(switchSystem, pathRR2, type);
+                        var superWireReturn = new SuperWire(switchSystem, SuperWireType.Return, 0);
+                        superWireReturn.AddElements(pathRR1);
+                        AddSuperWire(superWireReturn);
+
+                        var superWireCommand = new SuperWire(switchSystem, type, 0);
+                        superWireCommand.AddElements(pathRR2);
+                        AddSuperWire(superWireCommand);
                     }
                     return;
                 }
