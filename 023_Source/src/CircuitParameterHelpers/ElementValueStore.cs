@@ -130,7 +130,7 @@ namespace CircuitParameterHelpers
         {
             value = 0.0;
             var field = entity.Schema.GetField(MapName());
-            var dictionary = entity.Get<IDictionary<string, double>>(field);
+            var dictionary = entity.Get<IDictionary<string, double>>(field, UnitDefault());
             return dictionary?.TryGetValue(key, out value) == true;
         }
 
