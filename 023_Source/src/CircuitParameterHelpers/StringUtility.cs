@@ -51,7 +51,7 @@ namespace CircuitParameterHelpers
             int start = value.IndexOf(OpenParenthesis);
             int end = value.LastIndexOf(CloseParenthesis);
 
-            if (start != -1 && end != -1)
+            if (start != -1 && end > start)
             {
                 parenthetical = value.Substring(start, end - start + 1);
                 return value.Remove(start, end - start + 1);
@@ -189,7 +189,7 @@ namespace CircuitParameterHelpers
                 value = value.Trim();
                 foreach (var c in value)
                 {
-                    if ((c < '0' || c > '9') && !(c == '-' || c == '+' || c == '.'))
+                    if ((c < '0' || c > '9') && !(((c == '-' || c == '+') && text.Length == 0) || c == '.'))
                         break;
 
                     text += c;
