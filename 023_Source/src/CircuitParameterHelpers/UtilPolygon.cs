@@ -44,7 +44,7 @@ namespace CircuitParameterHelpers
                 var third = points[(i + 2) % count];
                 if (AreCollinear(first, second, third))
                     continue;
-                result.Add(first);
+                result.Add(second);
             }
 
             return result;
