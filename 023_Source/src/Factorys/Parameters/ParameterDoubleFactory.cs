@@ -8,6 +8,8 @@ namespace zalrator.WireInConduit.Factorys.Parameters
         private double Unit { get; set; } = 1;
         public ParameterDoubleFactory(Parameter parameter) : base(parameter)
         {
+            if (parameter != null)
+                Unit = UtilUnits.UnitsConvertFactor(parameter.Element.Document, parameter.Definition);
         }
         public ParameterDoubleFactory(Element element, BuiltInParameter builtInParameter) : base(element, builtInParameter)
         {
