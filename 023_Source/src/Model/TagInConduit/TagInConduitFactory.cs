@@ -45,8 +45,9 @@ namespace zalrator.WireInConduit.Revit.Services
         private bool Exist(IEnumerable<FamilySymbol> familys, out ElementId componentId)
         {
             long sum = Sum(familys);
+            var ids = new HashSet<ElementId>(familys.Select(e => e.Id));
 
-            var select = dictionaryFamilySymbols.Where(kp => Sum(kp.Value) == sum);
+            var select = dictionaryFamilySymbols.Where(kp => Sum(kp.Value) == sum && ids.SetEquals(kp.Value.Select(e => e.Id)));
 
             componentId = ElementId.InvalidElementId;
             if (select.Any())
