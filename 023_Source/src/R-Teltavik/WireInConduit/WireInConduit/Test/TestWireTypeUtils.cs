@@ -214,6 +214,7 @@ namespace App.ConnectorTools
             var wireSizeFirst = temperatureRatingType.GetWireSizes().First();
             var wireSizeByName = temperatureRatingType.GetWireSizes().FirstOrDefault(x => x.SameSizeAs(name));
             var wireSizeByAmpacity = temperatureRatingType.GetWireSizes().FirstOrDefault(x => x.Ampacity.Equals(ampacity));
+            if (wireSizeByName != null && wireSizeByAmpacity != null && wireSizeByAmpacity.SameSizeAs(name)) wireSizeByAmpacity = null;
 
             if (wireSizeByName != null)
             {
@@ -620,6 +621,7 @@ namespace App.ConnectorTools
                 var setting = Document.Settings.ElectricalSetting;
                 var name = StringTable.Text154();
                 var wireMaterialTypeNew = setting.CreateWireMaterialType(name);
+                if (wireMaterialTypeNew == null) return;
                 var temperatureRatingType = wireMaterialTypeNew.GetTemperatureRatings().Where(x => x.IsNameEqual(name)).First();
                 var insulationType = temperatureRatingType.GetInsulationTypes().Where(x => x.IsNameEqual(name)).First();
                 temperatureRatingType.GetWireSizes().Where(x => x.SameSizeAs(name)).First();
@@ -653,7 +655,7 @@ namespace App.ConnectorTools
                     wireType.SetBuiltInParameterValue(BuiltInParameter.RBS_WIRE_INSULATION_PARAM, wireTypeInsulationIds[i]);
                     wireType.SetBuiltInParameterValue(BuiltInParameter.RBS_WIRE_MAX_CONDUCTOR_SIZE_PARAM, wireTypeSizes[i]);
                 }
-                setting.RemoveWireMaterialType(wireMaterialType);
+                if (wireMaterialType != null) setting.RemoveWireMaterialType(wireMaterialType);
             }
         }
     }
