@@ -41,7 +41,7 @@ namespace zalrator.WireInConduit.Revit.Models.Data
 
         public override string StrValue()
         {
-            return m_val.ToString();
+            return Value.ToString();
         }
 
         public override string ToString()
@@ -70,7 +70,7 @@ namespace zalrator.WireInConduit.Revit.Models.Data
 
         public override string StrValue()
         {
-            return m_val.ToString();
+            return Value.ToString();
         }
 
         public override string ToString()
@@ -99,7 +99,7 @@ namespace zalrator.WireInConduit.Revit.Models.Data
 
         public override string StrValue()
         {
-            return m_val.ToString();
+            return Value.ToString();
         }
 
         public override string ToString()
