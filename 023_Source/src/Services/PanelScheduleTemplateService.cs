@@ -480,7 +480,7 @@ namespace zalrator.WireInConduit.Revit.Services
                                 {
                                     continue; // Not allowed 
                                 }
-                                bodySectionData.GetCellFormatOptions(j, i, document);
+                                bodySectionData.SetCellFormatOptions(j, i, options);
                             }
                             catch (Exception)
                             {
@@ -958,7 +958,7 @@ namespace zalrator.WireInConduit.Revit.Services
                 .OfClass(typeof(FamilyInstance))
                 .Cast<FamilyInstance>()
                 .FirstOrDefault(e => GetPartType(e) == PartType.SwitchBoard)
-                .Id;
+                ?.Id ?? ElementId.InvalidElementId;
         }
 
         public PartType GetPartType(FamilyInstance familyInstance)
@@ -1039,7 +1039,8 @@ namespace zalrator.WireInConduit.Revit.Services
             Console.WriteLine(panelScheduleTemplate.Name);
 
             var elementIdPanel = GetElementIdFindFirst(document);
-            PanelScheduleView.CreateInstanceView(document, panelScheduleTemplate.Id, elementIdPanel);
+            if (elementIdPanel != ElementId.InvalidElementId)
+                PanelScheduleView.CreateInstanceView(document, panelScheduleTemplate.Id, elementIdPanel);
 
             return panelScheduleTemplate;
         }
