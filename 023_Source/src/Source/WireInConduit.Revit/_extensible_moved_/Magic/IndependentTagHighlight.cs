@@ -125,7 +125,7 @@ internal static class TagCollector
             var independentTags = TagCollector.FindTags(Document, builtInCategory, elementNames);
             return independentTags.
                 Where(e => e.OwnerViewId == view.Id).
-                GroupBy(g => TagElementResolver.GetTaggedElement(g).Id).
+                GroupBy(g => TagElementResolver.GetTaggedElement(g)?.Id ?? ElementId.InvalidElementId).
                 ToDictionary(g => g.Key, g => g.ToList());
         }
 
