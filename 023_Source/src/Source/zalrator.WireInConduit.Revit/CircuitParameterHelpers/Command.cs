@@ -484,10 +484,10 @@ namespace CircuitParameterHelpers
 
                     doc.Regenerate();
 
-                    fz.get_BoundingBox(null);
+                    boundingBox = fz.get_BoundingBox(null);
                     var vs5 = boundingBox.Max - boundingBox.Min;
 
-                    var boundingBox3 = FamilySymbolParameterBoundingBoxService.Instance.Get(fz, i, padding);
+                    var boundingBox3 = FamilySymbolParameterBoundingBoxService.Instance.Get(fz, i - 1, padding);
                     var vs3 = boundingBox3.Max - boundingBox3.Min;
 
                     var remaing = vs2.X - vs3.X;
