@@ -33,7 +33,7 @@ namespace zalrator.WireInConduit.Revit.Services
 
             long total = 1;
             bool foundTerm = false;
-            foreach (var part in runsPart.Split(Separator))
+            foreach (var part in runsPart.TrimEnd(Separator).Split(Separator))
             {
                 if (int.TryParse(part, out int num))
                 {
