@@ -22,7 +22,7 @@ namespace CircuitParameterHelpers
             }
             else
             {
-                return (T)Convert.ChangeType(value, type);
+                return value is T ? (T)value : (T)Convert.ChangeType(value, type);
             }
         }
         public static object ReadStorageValue(this Parameter parameter)
@@ -55,7 +55,7 @@ namespace CircuitParameterHelpers
                 return parameter.Set((string)value);
             if (type.Equals(typeof(ElementId)))
                 return parameter.Set((ElementId)value);
-            if (type.Equals(typeof(Element)))
+            if (value is Element)
                 return parameter.Set(((Element)value).Id);
 
             return false;
