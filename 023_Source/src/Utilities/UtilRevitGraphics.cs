@@ -90,7 +90,7 @@ namespace CircuitParameterHelpers
                 if (predicate(view.GetElementOverrides(elementId))) view.SetElementOverrides(elementId, settings);
                 if (document.GetElement(elementId) is FamilyInstance familyInstance)
                     foreach (ElementId subComponentId in familyInstance.GetSubComponentIds())
-                        if (predicate(view.GetElementOverrides(elementId))) view.SetElementOverrides(subComponentId, settings);
+                        if (predicate(view.GetElementOverrides(subComponentId))) view.SetElementOverrides(subComponentId, settings);
             }
         }
         public static void ApplyOverride(this View view, ElementId elementId, Color color)
