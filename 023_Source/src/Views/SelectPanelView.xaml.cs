@@ -81,7 +81,7 @@ namespace zalrator.WireInConduit.Revit.Views
             }
             catch
             {
-                this.Close();
+                base.Close();
             }
         }
 
