@@ -62,7 +62,7 @@ namespace zalrator.WireInConduit.Revit.Views
             }
             catch
             {
-                this.Close();
+                base.Close();
             }
         }
 
