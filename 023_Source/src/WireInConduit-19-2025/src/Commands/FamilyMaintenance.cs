@@ -92,7 +92,7 @@ namespace CircuitParameterHelpers
 
             var wireTagCollection = new FilteredElementCollector(document)
                 .OfClass(typeof(IndependentTag))
-                .WherePasses(quickFilterRule)
+                .Where(e => (document.GetElement(e.GetTypeId()) as FamilySymbol)?.FamilyName == familyName)
                 .Cast<IndependentTag>()
                 .ToList();
 
