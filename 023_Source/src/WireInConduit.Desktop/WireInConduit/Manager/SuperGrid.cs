@@ -463,9 +463,9 @@ namespace zalrator.WireInConduit
             {
                 result = FindPathSuperNode(elementId, elementIds);
             }
-            catch (Exception)
+            catch (IndexOutOfRangeException)
             {
-                minHeapSizePenalty *= 2;
+                minHeapSizePenalty = checked(minHeapSizePenalty * 2);
                 result = FindPath(elementId, elementIds);
             }
             return result;
