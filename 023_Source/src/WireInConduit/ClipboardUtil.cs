@@ -123,7 +123,7 @@ namespace zalrator.WireInConduit
             clipboardText = clipboardText.Replace("\"\"", "\"");
 
             // Use \r \n -> \r ~ Excel avaiable on Older Excel versions
-            var lines = clipboardText.Split('\r');
+            var lines = clipboardText.Split(new[] { "\r\n", "\r" }, StringSplitOptions.None);
             for (int i = 0; i < lines.Length; i++)
             {
                 if (i == lines.Length - 1 && string.IsNullOrEmpty(lines[i]))
