@@ -77,12 +77,12 @@ namespace CircuitParameterHelpers
 
             if (changed.Any())
             {
-                var hasSystem = changed
+                var hasSystem = deleted.Any() || changed
                     .Select(id => document.GetElement(id))
                     .Where(bim => IsWireElement(bim))
                     .Any();
 
-                if (hasSystem)
+                if (hasSystem && DicionarioSuperWires.ContainsKey(document.GetHashCode()))
                 {
                     Release(document); // Trow Event DocumentClosed
                 }
