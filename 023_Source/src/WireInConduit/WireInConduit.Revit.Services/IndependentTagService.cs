@@ -110,7 +110,7 @@ namespace zalrator.WireInConduit.Revit.Services
         public IndependentTag Create(Document document, View view, Element element, FamilySymbol tagType)
         {
             // Do we already have a default type for this family ?                           
-            var ecid = new ElementId(BuiltInCategory.OST_ElectricalFixtureTags);
+            var ecid = tagType.Category.Id;
             if (document.GetDefaultFamilyTypeId(ecid).Equals(ElementId.InvalidElementId))
             {
                 // No; we set our new family type as a default type for this family.              
