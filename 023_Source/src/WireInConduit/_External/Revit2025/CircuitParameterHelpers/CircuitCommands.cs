@@ -183,11 +183,11 @@ namespace CircuitParameterHelpers
             var systemType = ElectricalSystemType.PowerCircuit;
             var document = uiApplication.ActiveUIDocument.Document;
             var systems = ElectricalSystemExtensions.GetWireElectricalSystems(document);
+            systems.AddRange(ElectricalSystemExtensions.GetConduitElectricalSystems(document));
             if (systems.Count == 0)
             {
                 return;
             }
-            systems.AddRange(ElectricalSystemExtensions.GetConduitElectricalSystems(document));
             var systemsByPanel = systems
                 .GroupBy(system => system.BaseEquipment is not null ? system.BaseEquipment.Id : ElementId.InvalidElementId)
                 .ToDictionary(group => group.Key, group => group.ToList());
