@@ -459,8 +459,13 @@ namespace zalrator.WireInConduit {
 
                     for (int i = 0; i < countSwitch; i++)
                     {
-                        this.AddSuperWire(mepSystem, pathElements1, SuperWireType.Return);
-                        this.AddSuperWire(mepSystem, pathElements2, typeSwitch);
+                        SuperWire ret = new SuperWire(mepSystem, SuperWireType.Return);
+                        ret.AddElements(pathElements1);
+                        this.AddSuperWire(ret);
+
+                        SuperWire sw = new SuperWire(mepSystem, typeSwitch);
+                        sw.AddElements(pathElements2);
+                        this.AddSuperWire(sw);
                     }
                     return;
                 }
