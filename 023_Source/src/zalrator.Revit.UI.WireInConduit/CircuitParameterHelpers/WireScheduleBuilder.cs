@@ -182,7 +182,7 @@ namespace CircuitParameterHelpers
                                         string defaultWireType = StringTable.Text97();
                                         if (rowType == StringTable.Text108())
                                         {
-                                            while (phase > 3)
+                                            while (phase >= 3)
                                             {
                                                 phase -= 3;
                                             }
