@@ -76,7 +76,7 @@ namespace CircuitParameterHelpers
         public static bool TryGetDoubleValue(this Entity entity, string key, out double value)
         {
             value = 0;
-            var data = entity.Get<IDictionary<string, double>>(entity.Schema.GetField(DoubleMapFieldName));
+            var data = entity.Get<IDictionary<string, double>>(entity.Schema.GetField(DoubleMapFieldName), DoubleMapUnit);
             return data != null && data.TryGetValue(key, out value);
         }
 
