@@ -95,6 +95,7 @@ namespace CircuitParameterHelpers
                         if (ae.GetSeverity() == FailureSeverity.Error)
                         {
                             aa.DeleteAllWarnings();
+                            aa.ResolveFailure(ae);
                             return FailureProcessingResult.ProceedWithCommit;
                         }
                         else

@@ -27,6 +27,7 @@ namespace Autodesk.Revit.DB
         public IList<FailureMessageAccessor> GetFailureMessages() => new List<FailureMessageAccessor>();
         public string GetTransactionName() => Document.OpenTransaction?.GetName() ?? "";
         public void DeleteWarning(FailureMessageAccessor message) { }
+        public void ResolveFailure(FailureMessageAccessor failure) { }
     }
 }
 
