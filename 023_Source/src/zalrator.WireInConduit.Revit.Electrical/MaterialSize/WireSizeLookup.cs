@@ -39,7 +39,7 @@ internal static class WireSizeLookup
             return 0;
 
         IList<SizeGroup> configs = materialSizeData.Sizes.GroupBySize();
-        SizeGroup configActive = configs.FirstOrDefault(config => config.MatchesGroupFilter(insulation))
+        SizeGroup configActive = configs.FirstOrDefault(config => !string.IsNullOrWhiteSpace(insulation) && config.MatchesGroupFilter(insulation))
             ?? configs.FirstOrDefault(config => config.GetSizeName() == filterInsulation)
             ?? configs.FirstOrDefault(config => config.GetSizeName() == "THWN-2")
             ?? configs.FirstOrDefault();
@@ -77,11 +77,11 @@ internal static class WireSizeLookup
     {
         value = insulation;
         circuit = 3;
-        var split = insulation.Split('-');
-        if (split.Length == 2)
+        var index = insulation.LastIndexOf('-');
+        if (index > 0 && int.TryParse(insulation.Substring(index + 1), out var level))
         {
-            value = split[0];
-            circuit = int.Parse(split[1]);
+            value = insulation.Substring(0, index);
+            circuit = level;
             return true;
         }
         return false;
