@@ -28,7 +28,7 @@ namespace zalrator.WireInConduit.Revit.Services
 
             Create(dictionary[family.Id], familySymbol, value + bonusValue, stepValue, Resources.StringTable.Text120());
 
-            return dictionary[family.Id][value + bonusValue];
+            return dictionary[family.Id].TryGetValue(value + bonusValue, out var boundingBox) ? boundingBox : null;
         }
 
         #region Private
