@@ -21,7 +21,7 @@ namespace CircuitParameterHelpers
         public void Start(string aa)
         {
             group.Start(aa);
-            transaction.Start();
+            transaction.Start(aa);
         }
 
         public void Step()
