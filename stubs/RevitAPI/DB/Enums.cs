@@ -234,6 +234,7 @@ namespace Autodesk.Revit.DB
         RBS_CTC_NEUTRAL_SIZING_TO_COMPUTE,
         RBS_ELEC_PANEL_APPARENT_LOAD_PARAM,
         MODEL_GRAPHICS_STYLE,
+        ID_PARAM,
     }
 
     public enum StorageType { None, Integer, Double, String, ElementId }

@@ -14,9 +14,10 @@ namespace Autodesk.Revit.DB
         readonly ElementId value;
         internal FilterElementIdRule(ElementId parameterId, ElementId value) { this.parameterId = parameterId; this.value = value; }
 
-        /// <summary>The element's parameter of that id; the type parameters (SYMBOL_ID_PARAM, ELEM_TYPE_PARAM) read the element's type.</summary>
+        /// <summary>The element's parameter of that id; ID_PARAM reads the element's own id, the type parameters (SYMBOL_ID_PARAM, ELEM_TYPE_PARAM) its type.</summary>
         internal override bool Matches(Element element)
         {
+            if (parameterId == new ElementId(BuiltInParameter.ID_PARAM)) return element.Id == value;
             foreach (var parameter in element.parameters)
                 if (parameter.Id == parameterId) return parameter.AsElementId() == value;
             var isTypeParameter = parameterId == new ElementId(BuiltInParameter.SYMBOL_ID_PARAM) || parameterId == new ElementId(BuiltInParameter.ELEM_TYPE_PARAM);

@@ -24,7 +24,7 @@ namespace App.ConnectorTools
             var elementId = element.Id;
             var filter1 = new ElementParameterFilter(
                 ParameterFilterRuleFactory.CreateEqualsRule(
-                    new ElementId(BuiltInParameter.ELEM_HOST_PARAM),
+                    new ElementId(BuiltInParameter.ID_PARAM),
                     elementId)
                     );
 
