@@ -95,8 +95,10 @@ namespace App.ConnectorTools
                 Autodesk.Revit.DB.XYZ point = Autodesk.Revit.DB.XYZ.Zero;
                 Autodesk.Revit.DB.XYZ copy = independentTag.TagHeadPosition;
                 independentTag.Location.Move(point - copy);
-                var box = independentTag.get_BoundingBox(element.Document.ActiveView);
+                var box = independentTag.get_BoundingBox(view);
                 independentTag.Location.Move(copy - point);
+                if (box == null)
+                    return null;
 
                 box.Min += copy - point;
                 box.Max += copy - point;
