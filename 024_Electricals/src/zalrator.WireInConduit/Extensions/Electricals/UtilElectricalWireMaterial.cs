@@ -266,6 +266,8 @@ namespace zalrator.WireInConduit.Extensions.Electricals
             }
             catch { }
 
+            if (existAmpacity == null || !existAmpacity.Size.Equals(wireSize.Size)) temperatureRatingType.RemoveWireSize(wireSize);
+
             WireSize wireSizeNew = temperatureRatingType.AddWireSize(size, ampacity, diameter);
 
             foreach (var wireType in GetWireTypes(electricalSetting))
