@@ -347,7 +347,8 @@ namespace zalrator.WireInConduit
 
                     LocationCurve locationC = location as LocationCurve;
 
-                    Line lineDirection = (Line)locationC.Curve;
+                    Line lineDirection = locationC.Curve as Line;
+                    if (lineDirection is null) return false;
                     XYZ e0 = lineDirection.Direction;
                     e0 = t.Inverse.OfPoint(e0);
                     angle = Math.Atan2(e0.Y, e0.X);
@@ -405,6 +406,7 @@ namespace zalrator.WireInConduit
         private static IEnumerable<Conduit> GetConduitRun(Document doc, Element element)
         {
             Conduit conduit = element as Conduit;
+            if (conduit is null) return Enumerable.Empty<Conduit>();
             return GetConduitRun(doc, conduit);
         }
         private static IEnumerable<Conduit> GetConduitRun(Document doc, Conduit conduit)
