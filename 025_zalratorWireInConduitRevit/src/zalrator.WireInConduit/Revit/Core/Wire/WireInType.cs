@@ -136,7 +136,7 @@ namespace zalrator.WireInConduit
             var element = doc.GetElement(id);
             if (element.Category == null) return;
 
-            var materialId = element.Category.Material.Id;
+            var materialId = element.Category.Material?.Id ?? ElementId.InvalidElementId;
 
             var elements = new FilteredElementCollector(doc).WhereElementIsNotElementType().OfClass(typeof(Material))
                 .ToElements();
@@ -280,7 +280,10 @@ namespace zalrator.WireInConduit
                 try
                 {
                     if (!temperatureRating.Name.Equals(ignore))
+                    {
                         wireMaterialType.RemoveTemperatureRatingType(temperatureRating);
+                        continue;
+                    }
                 }
                 catch (Exception)
                 {
@@ -620,7 +623,7 @@ namespace zalrator.WireInConduit
             transaction.Start("Change");
             foreach (var electricalSystem in electricalSystems)
             {
-                electricalSystem.SetParameter(BuiltInParameter.RBS_ELEC_WIRE_TYPE_PARAM, ElementId.InvalidElementId);
+                electricalSystem.SetParameter(BuiltInParameter.RBS_ELEC_WIRE_TYPE_PARAM, wireDefault.Id);
                 if (electricalSystem.WireType == null)
                 {
                     Log.Show($"{electricalSystem.CircuitNumber} {wireDefault.Name}");
@@ -817,6 +820,7 @@ namespace zalrator.WireInConduit
                     }
                 }
             }
+            if (wireSizeSet == null) return;
             var size = wireSizeSet.Size;
         }
         [Serializable]
@@ -882,6 +886,9 @@ namespace zalrator.WireInConduit
         [Serializable]
         public class ClassWireGroundSize
         {
+            public ClassWireGroundSize()
+            {
+            }
             public ClassWireGroundSize(GroundConductorSize value)
             {
                 Size = value.ConductorSize;
@@ -899,6 +906,9 @@ namespace zalrator.WireInConduit
         [Serializable]
         public class ClassWireTemperatureRating
         {
+            public ClassWireTemperatureRating()
+            {
+            }
             public ClassWireTemperatureRating(TemperatureRatingType temperature)
             {
                 Name = temperature.Name;
@@ -947,6 +957,9 @@ namespace zalrator.WireInConduit
         [Serializable]
         public class ClassWireSize
         {
+            public ClassWireSize()
+            {
+            }
             public ClassWireSize(WireSize value)
             {
                 Size = value.Size;
@@ -966,6 +979,9 @@ namespace zalrator.WireInConduit
         [Serializable]
         public class ClassWireCorrectionFactor
         {
+            public ClassWireCorrectionFactor()
+            {
+            }
             public ClassWireCorrectionFactor(double factor, long temperature)
             {
                 Factor = factor;
@@ -994,6 +1010,9 @@ namespace zalrator.WireInConduit
         [Serializable]
         public class ClassWireInsulation
         {
+            public ClassWireInsulation()
+            {
+            }
             public ClassWireInsulation(InsulationType value)
             {
                 Name = value.Name;
