@@ -18,7 +18,8 @@ namespace zalrator.Revit.DB
         /// </summary>
         public static IEnumerable<T> GetElements<T>(this Document document, params ElementFilter[] filters) where T : Element
         {
-            var collector = new FilteredElementCollector(document);
+            var collector = new FilteredElementCollector(document)
+                .WherePasses(new LogicalOrFilter(new ElementIsElementTypeFilter(false), new ElementIsElementTypeFilter(true)));
             foreach (var filter in filters)
                 collector = collector.WherePasses(filter);
             return collector.OfType<T>();
