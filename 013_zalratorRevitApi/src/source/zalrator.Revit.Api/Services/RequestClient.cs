@@ -98,7 +98,7 @@ namespace zalrator.Revit.Api.Services
         /// <returns>A task representing the asynchronous operation, with a result of the file path where the content was saved.</returns>
         public static async Task<string> GetFileAsync(string requestUri, string fileName = null, string authorization = null)
         {
-            if (string.IsNullOrWhiteSpace(fileName)) fileName = Path.GetFileName(requestUri);
+            if (string.IsNullOrWhiteSpace(fileName)) fileName = Path.GetFileName(new Uri(requestUri).LocalPath);
 
             using var client = SetAuthorization(HttpClient, authorization);
             using var stream = await client.GetStreamAsync(requestUri);
