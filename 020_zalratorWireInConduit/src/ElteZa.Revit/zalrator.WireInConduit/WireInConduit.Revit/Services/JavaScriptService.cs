@@ -34,6 +34,7 @@ namespace zalrator.WireInConduit.Revit.Services
             }
             public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
             {
+                if (reader.TokenType == JsonToken.Null) return null;
                 var jsonObject = JObject.Load(reader);
                 var elementIdValue = (int)jsonObject[ElementIdKey];
                 return ElementIdUtils.New(elementIdValue);
