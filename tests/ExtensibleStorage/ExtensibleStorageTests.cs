@@ -90,6 +90,7 @@ namespace zalrator.Tests.ExtensibleStorage
             Assert.Equal(new ElementId(8L), "\"8\"".FromJson<ElementId>());
             Assert.Equal(new ElementId(9L), "9".FromJson<ElementId>());
             Assert.Equal("text", "text".FromJson<string>());
+            Assert.Null(new Data { Name = "none" }.ToJson().FromJson<Data>().Counts);
         }
     }
 }
