@@ -122,6 +122,7 @@ namespace zalrator.Tests.ExtensibleParameter
                 });
                 Assert.Equal(1500 / 304.8, new GlobalParameterFactory<double>(length).GetValue(), 9);
                 Assert.Equal("1500", length.AsValueString());
+                Assert.Equal("1500", new GlobalParameterFactory<string>(length).GetValue());
                 Assert.True(new GlobalParameterFactory<bool>(yesNo).GetValue());
                 InTransaction(document, () => Assert.ThrowsAny<Exception>(() => length.SetValue<string>("long")));
             }
