@@ -136,10 +136,12 @@ namespace zalrator.Tests.CircuitName
                     model.Classification.OfType<SystemTypeClassificationModel>().Single(c => c.Name == "Power circuit").Abbreviation = "F";
                     power.Abbreviation = "";
                     panel.Naming = panel.Namings.Single(n => n.Name == "By project");
+                    panel.Name = "LP2";
                     transaction.Commit();
                 }
                 Assert.Equal(".", ((ElectricalLoadClassification)document.GetElement(new ElementId(12))).Abbreviation);
                 Assert.Equal("", power.Abbreviation);
+                Assert.Equal("LP2", panel.Name);
                 Assert.Equal(CircuitNaming.ByProject, ((ElectricalEquipment)((FamilyInstance)document.GetElement(new ElementId(2))).MEPModel).GetCircuitNamingSchemeType());
                 run.Command(Commands + "CommandCircuitName");
                 Assert.Equal("LP1-F1", Name(document, 10));
