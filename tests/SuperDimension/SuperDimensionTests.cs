@@ -153,6 +153,29 @@ namespace zalrator.Tests.SuperDimension
             }
         }
         [Fact]
+        public void HorizontalDimensionsTheSelectionInA3DViewWithoutAWorkPlane()
+        {
+            using (var run = new HostRun("zalrator.SuperDimension.addin"))
+            {
+                run.Model(Model.Replace(@"{""id"":2,""class"":""ViewPlan"",""name"":""Plan""}", @"{""id"":2,""class"":""View3D"",""name"":""Top""}"));
+                var document = run.Host.ActiveDocument;
+                using (var transaction = new Transaction(document, "Top"))
+                {
+                    transaction.Start();
+                    ((View3D)document.GetElement(new ElementId(2))).SetOrientation(new ViewOrientation3D(new XYZ(0, 0, 10), XYZ.BasisY, -XYZ.BasisZ));
+                    transaction.Commit();
+                }
+                run.Host.Select(new long[] { 8 });
+                RevitTask.Initialize();
+                RevitTaskDimension.SetDimensionType(new DimensionTypeModel((DimensionType)document.GetElement(new ElementId(3))));
+                var horizontal = RevitTaskDimension.ExecuteHorizontal();
+                run.Host.Idle();
+                Assert.True(horizontal.Result);
+                Assert.Equal(new[] { 2.0 }, Values(new FilteredElementCollector(document).OfClass(typeof(Dimension)).Cast<Dimension>().ToArray()));
+            }
+        }
+
+        [Fact]
         public void LoaderThatCannotLoadWpfUnderMonoIsReportedAndTheManifestCommandsStillRun()
         {
             using (var run = new HostRun("zalrator.SuperDimension.addin"))
