@@ -73,7 +73,7 @@ public partial class DataGridTable : DataGrid
                 RefreshDataGrid(this);
                 return;
             }
-            if (e.Key == Key.Delete)
+            if (e.Key == Key.Delete && e.OriginalSource is not System.Windows.Controls.Primitives.TextBoxBase)
             {
                 ClearSelectedDataGrid();
             }
@@ -387,6 +387,8 @@ public partial class DataGridTable : DataGrid
             return;
 
         Changed = false;
+        if (DataGridCellChanged.Column?.ClipboardContentBinding is not Binding)
+            return;
         var objectOld = GetDataGridCellInfoObject(DataGridCellChanged);
         foreach (DataGridCellInfo cellInfo in DataGridCellSelected)
         {
@@ -419,7 +421,7 @@ public partial class DataGridTable : DataGrid
 
     private object GetDataGridCellInfoObject(DataGridCellInfo cellInfo)
     {
-        string propertyName = ((Binding)cellInfo.Column.ClipboardContentBinding).Path.Path;
+        string propertyName = ((Binding)cellInfo.Column.ClipboardContentBinding).Path.Path.Split('.').First();
         var pi = cellInfo.Item.GetType().TryGetProperty(propertyName);
         if (pi != null)
         {
@@ -455,7 +457,9 @@ public partial class DataGridTable : DataGrid
             return;
         }
 
-        string propertyName = ((Binding)column.ClipboardContentBinding).Path.Path.Split('.').First();
+        if (column.ClipboardContentBinding is not Binding binding)
+            return;
+        string propertyName = binding.Path.Path.Split('.').First();
         var pi = cellInfo.Item.GetType().TryGetProperty(propertyName);
         var pic = cellInfo.Item.GetType().TryGetProperty(propertyName + "s");
 
@@ -498,7 +502,7 @@ public partial class DataGridTable : DataGrid
             {
                 try
                 {
-                    var type = pi.GetValue(cellInfo.Item).GetType();
+                    var type = pi.GetValue(cellInfo.Item)?.GetType() ?? Nullable.GetUnderlyingType(pi.PropertyType) ?? pi.PropertyType;
                     var valueString = value.ToString();
 
                     if (valueString == "")
