@@ -387,6 +387,7 @@ namespace zalrator.WireInConduit.Revit.Models.Custom
         {
             if (!Changed) return;
             Changed = false;
+            if (!(DataGridCellChanged.Column?.ClipboardContentBinding is Binding)) return;
 
             var value = CtrlC(DataGridCellChanged);
 
@@ -417,7 +418,7 @@ namespace zalrator.WireInConduit.Revit.Models.Custom
 
         private object CtrlC(DataGridCellInfo cellInfo)
         {
-            var BindingPath = ((Binding)cellInfo.Column.ClipboardContentBinding).Path.Path;
+            var BindingPath = ((Binding)cellInfo.Column.ClipboardContentBinding).Path.Path.Split('.').First();
             var pi = cellInfo.Item.GetType().GetPropertyInfo(BindingPath);
             if (pi != null)
             {
@@ -448,7 +449,8 @@ namespace zalrator.WireInConduit.Revit.Models.Custom
             var column = cellInfo.Column;
             if (column.IsReadOnly) return;
 
-            var BindingPath = ((Binding)cellInfo.Column.ClipboardContentBinding).Path.Path.Split('.').First();
+            if (!(cellInfo.Column.ClipboardContentBinding is Binding binding)) return;
+            var BindingPath = binding.Path.Path.Split('.').First();
             var pi = cellInfo.Item.GetType().GetPropertyInfo(BindingPath);
             var pilist = cellInfo.Item.GetType().GetPropertyInfo(BindingPath + global::Resources.StringTable.Text289());
 
@@ -489,7 +491,7 @@ namespace zalrator.WireInConduit.Revit.Models.Custom
                 {
                     try
                     {
-                        var type = pi.GetValue(cellInfo.Item).GetType();
+                        var type = pi.GetValue(cellInfo.Item)?.GetType() ?? Nullable.GetUnderlyingType(pi.PropertyType) ?? pi.PropertyType;
 
                         var text = value.ToString();
                         if (text == global::Resources.StringTable.Text9())
@@ -553,7 +555,7 @@ namespace zalrator.WireInConduit.Revit.Models.Custom
         {
             if (e.Key == Key.F5) { this.RefreshDataGrid(this); }
 
-            if (e.Key == Key.Delete && Keyboard.Modifiers == ModifierKeys.None) { this.CtrlV(); }
+            if (e.Key == Key.Delete && Keyboard.Modifiers == ModifierKeys.None && !(e.OriginalSource is System.Windows.Controls.Primitives.TextBoxBase)) { this.CtrlV(); }
 
             if (Keyboard.Modifiers == ModifierKeys.Control)
             {
