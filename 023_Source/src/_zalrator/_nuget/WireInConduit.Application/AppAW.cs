@@ -208,6 +208,7 @@ namespace zalrator.WireInConduit
 
         private static void Toggle(AutomationElement element)
         {
+            if (element == null) return;
             foreach (var pattern in element.GetSupportedPatterns())
             {
                 element.TryGetCurrentPattern(pattern, out object result);
@@ -217,7 +218,7 @@ namespace zalrator.WireInConduit
             }
         }
 
-        private static AutomationElement FindById(AutomationElement element, string automationId) => element.FindFirst(TreeScope.Children, new PropertyCondition(AutomationElement.AutomationIdProperty, automationId));
+        private static AutomationElement FindById(AutomationElement element, string automationId) => element?.FindFirst(TreeScope.Children, new PropertyCondition(AutomationElement.AutomationIdProperty, automationId));
 
 
         public static void workplane()
