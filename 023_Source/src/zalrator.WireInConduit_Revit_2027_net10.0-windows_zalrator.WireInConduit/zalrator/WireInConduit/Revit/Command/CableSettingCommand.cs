@@ -119,9 +119,11 @@ namespace zalrator.WireInConduit.Revit.Command
                         action?.Invoke(document);
                         Extensions.Extensions.ErrorHandling(transaction);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
                         transaction.RollBack();
+                        Log.Error($"{name} Error {ex}");
+                        TaskDialog.Show(name, ex.Message);
                     }
                 }
             }
