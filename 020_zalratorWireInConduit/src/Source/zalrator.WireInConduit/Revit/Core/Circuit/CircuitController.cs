@@ -194,9 +194,8 @@ namespace zalrator.WireInConduit
             var systemType = ElectricalSystemType.PowerCircuit;
 
             var list = doc.GetElectricalSystem();
-            if (list.Count == 0) return;
-
             list.AddRange(doc.GetElectricalInternalCircuits());
+            if (list.Count == 0) return;
 
             var circuitPanel = list
                 .GroupBy(e =>
