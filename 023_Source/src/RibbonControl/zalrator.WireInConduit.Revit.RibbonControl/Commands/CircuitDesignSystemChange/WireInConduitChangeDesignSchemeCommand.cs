@@ -225,9 +225,8 @@ namespace CircuitParameterHelpers
             Dictionary<ElementId, List<ElectricalSystem>> dict = new Dictionary<ElementId, List<ElectricalSystem>>();
 
             var electricalSystems = ElectricalSystemExtensions.GetWireElectricalSystems(document);
-            if (electricalSystems.Count == 0) return dict;
-
             electricalSystems.AddRange(ElectricalSystemExtensions.GetConduitElectricalSystems(document));
+            if (electricalSystems.Count == 0) return dict;
             electricalSystems = electricalSystems.OrderBy(e => e.StartSlot).ToList();
             dict = electricalSystems
                 .GroupBy(e => e.BaseEquipment != null ? e.BaseEquipment.Id : ElementId.InvalidElementId)
