@@ -81,7 +81,7 @@ namespace zalrator.WireInConduit.Revit.Services
             tmin = Math.Max(tmin, Math.Min(t3, t4));
             tmax = Math.Min(tmax, Math.Max(t3, t4));
 
-            return tmax >= tmin;
+            return tmax >= tmin && tmax >= 0 && tmin <= p1.DistanceTo(p2);
         }
 
         public CollisionService()
