@@ -47,7 +47,7 @@ namespace zalrator.WireInConduit.Revit.Models.Data
 
         public override string StrValue()
         {
-            return this.m_val.ToString();
+            return this.Value.ToString();
         }
 
         public override string ToString()
@@ -75,7 +75,7 @@ namespace zalrator.WireInConduit.Revit.Models.Data
 
         public override string StrValue()
         {
-            return this.m_val.ToString();
+            return this.Value.ToString();
         }
 
         public override string ToString()
@@ -103,7 +103,7 @@ namespace zalrator.WireInConduit.Revit.Models.Data
 
         public override string StrValue()
         {
-            return this.m_val.ToString();
+            return this.Value.ToString();
         }
 
         public override string ToString()
