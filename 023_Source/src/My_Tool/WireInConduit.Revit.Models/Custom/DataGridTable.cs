@@ -36,11 +36,12 @@ namespace zalrator.WireInConduit.Revit.Models.Custom.Utilities
 
             if (presenter == null)
             {
-                grid.ScrollIntoView(row, grid.Columns[column]);
+                grid.ScrollIntoView(row.Item, grid.Columns[column]);
+                grid.UpdateLayout();
                 presenter = GetVisualChild<DataGridCellsPresenter>(row);
             }
 
-            return (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(column);
+            return (DataGridCell)presenter?.ItemContainerGenerator.ContainerFromIndex(column);
         }
 
         public static DataGridCell GetCell(this DataGrid grid, int row, int column)
