@@ -109,8 +109,8 @@ internal class ConduitDiagramDrawer
             int neutralCount = system.GetNeutralConductorsNumber();
             int groundCount = system.HasGroundParameter() ? 1 : 0;
 
-            var conductorElements = CreateConductorSymbols(document, view, GetGridPoint(view, column, row), hotCount, neutralCount, groundCount);
-            var headerElements = CreateHeaderSymbol(document, view, GetGridPoint(view, column + 5, row), hotCount, neutralCount, groundCount);
+            var conductorElements = CreateConductorSymbols(document, view, origin + GetGridPoint(view, column, row), hotCount, neutralCount, groundCount);
+            var headerElements = CreateHeaderSymbol(document, view, origin + GetGridPoint(view, column + 5, row), hotCount, neutralCount, groundCount);
             updater.UpdateInstanceParameters(conductorElements.Where(element => element is FamilyInstance).Cast<FamilyInstance>().ToList(), system);
             updater.UpdateInstanceParameters(headerElements.Where(element => element is FamilyInstance).Cast<FamilyInstance>().ToList(), system);
 
@@ -260,6 +260,8 @@ internal class ConduitDiagramDrawer
             {
                 location += (columnWidth / 2) * XYZ.BasisX;
             }
+            if (!symbol.IsActive)
+                symbol.Activate();
             instance = document.Create.NewFamilyInstance(location, symbol, view);
         }
 
