@@ -365,6 +365,11 @@ namespace CircuitParameterHelpers
                     targetPoint += (scanWidth / 2) * XYZ.BasisX;
                 }
 
+                if (!symbol.IsActive)
+                {
+                    symbol.Activate();
+                }
+
                 var item = doc.Create.NewFamilyInstance(targetPoint, symbol, view);
 
                 result.Add(item);
