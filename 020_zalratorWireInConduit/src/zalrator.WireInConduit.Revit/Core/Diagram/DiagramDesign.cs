@@ -335,6 +335,8 @@ namespace zalrator.WireInConduit.Revit.Core.Diagram
                     {
                         point += widthFootView / 2 * XYZ.BasisX;
                     }
+                    if (!familySymbol.IsActive)
+                        familySymbol.Activate();
                     var familyInstance = document.Create.NewFamilyInstance(point, familySymbol, view);
                     instances.Add(familyInstance);
                     if (offsetHalf)
