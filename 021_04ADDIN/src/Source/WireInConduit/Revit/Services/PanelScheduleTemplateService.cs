@@ -503,6 +503,7 @@ namespace zalrator.WireInConduit.Revit.Services
             panelScheduleData.UpdateIsSectionHidden(SectionType.Footer, true);
             panelScheduleData.UpdateIsSectionHidden(SectionType.None, true);
             panelScheduleData.UpdateIsSectionHidden(SectionType.Summary, true);
+            panelScheduleTemplate.SetTableData(panelScheduleData);
 
             var headerTable = panelScheduleTemplate.GetSectionData(SectionType.Header);
             var bodyTable = panelScheduleTemplate.GetSectionData(SectionType.Body);
