@@ -747,6 +747,8 @@ namespace zalrator.WireInConduit.Revit.Services
 
         private static ElectricalSystem GetBaseElectricalSystem(FamilyInstance baseEquipment)
         {
+            if (baseEquipment is null)
+                return null;
             return (baseEquipment.MEPModel as ElectricalEquipment).GetElectricalSystems().FirstOrDefault(e => e.BaseEquipment?.Id != baseEquipment.Id);
         }
 
