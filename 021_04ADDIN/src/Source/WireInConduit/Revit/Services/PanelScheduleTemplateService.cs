@@ -766,6 +766,8 @@ namespace zalrator.WireInConduit.Revit.Services
             DistributionSysType distType = electricalEquipment.DistributionSystem;
             if (distType == null) return 1; // Safeguard
             int ret = distType.NumWires - 1; // Accounts for ground
+            if (distType.ElectricalPhase != ElectricalPhase.SinglePhase)
+                return 3;
             if (distType.ElectricalPhase == ElectricalPhase.SinglePhase)
             {
                 switch (distType.ElectricalPhaseConfiguration)
