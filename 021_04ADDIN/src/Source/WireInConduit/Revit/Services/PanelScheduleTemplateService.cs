@@ -469,7 +469,7 @@ namespace zalrator.WireInConduit.Revit.Services
                             if (!body.IsCellFormattable(j, i))
                                 continue;
 
-                            var option = body.GetCellFormatOptions(j, i, document);
+                            body.SetCellFormatOptions(j, i, options);
                         }
                         catch (Exception ex)
                         {
