@@ -957,7 +957,7 @@ namespace zalrator.WireInConduit.Revit.Services
                 .OfCategory(BuiltInCategory.OST_ElectricalEquipment)
                 .OfClass(typeof(FamilyInstance))
                 .Cast<FamilyInstance>()
-                .FirstOrDefault(e => GetPartType(e) == PartType.SwitchBoard).Id;
+                .FirstOrDefault(e => GetPartType(e) == PartType.SwitchBoard)?.Id ?? ElementId.InvalidElementId;
         }
 
         public PartType GetPartType(FamilyInstance familyInstance)
@@ -1030,7 +1030,8 @@ namespace zalrator.WireInConduit.Revit.Services
             System.Console.WriteLine(panelScheduleTemplate.Name);
             var panelId = SelectPanelId(document);
 
-            PanelScheduleView.CreateInstanceView(document, panelScheduleTemplate.Id, panelId);
+            if (panelId != ElementId.InvalidElementId)
+                PanelScheduleView.CreateInstanceView(document, panelScheduleTemplate.Id, panelId);
 
             return panelScheduleTemplate;
         }
