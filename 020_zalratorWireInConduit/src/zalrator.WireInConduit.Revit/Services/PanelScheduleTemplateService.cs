@@ -901,7 +901,7 @@ namespace zalrator.WireInConduit.Revit.Services
                 .OfClass(typeof(FamilyInstance))
                 .Cast<FamilyInstance>()
                 .FirstOrDefault(e => GetPartType(e) == PartType.SwitchBoard)
-                .Id;
+                ?.Id ?? ElementId.InvalidElementId;
         }
 
         public PartType GetPartType(FamilyInstance familyInstance)
@@ -983,7 +983,8 @@ namespace zalrator.WireInConduit.Revit.Services
             Console.WriteLine(panelScheduleTemplate.Name);
 
             var panelId = this.SelectPanelId(document);
-            var view = PanelScheduleView.CreateInstanceView(document, panelScheduleTemplate.Id, panelId);
+            if (panelId != ElementId.InvalidElementId)
+                PanelScheduleView.CreateInstanceView(document, panelScheduleTemplate.Id, panelId);
 
             return panelScheduleTemplate;
         }
