@@ -513,6 +513,7 @@ namespace zalrator.WireInConduit.Revit.Services
             panelScheduleData.UpdateIsSectionHidden(SectionType.Footer, true);
             panelScheduleData.UpdateIsSectionHidden(SectionType.None, true);
             panelScheduleData.UpdateIsSectionHidden(SectionType.Summary, true);
+            panelScheduleTemplate.SetTableData(panelScheduleData);
 
 
             var header = panelScheduleTemplate.GetSectionData(SectionType.Header);
