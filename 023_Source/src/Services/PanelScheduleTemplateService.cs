@@ -719,6 +719,8 @@ namespace zalrator.WireInConduit.Revit.Services
 
         private static ElectricalSystem GetElectricalSystemFromBaseEquipment(FamilyInstance panel)
         {
+            if (panel is null)
+                return null;
             var electricalEquipment = panel.MEPModel as ElectricalEquipment;
             return electricalEquipment
                 .GetElectricalSystems()
