@@ -747,6 +747,9 @@ namespace zalrator.WireInConduit.Revit.Services
 
             var numWire = ds.NumWires - 1;
 
+            if (electricalPhase != ElectricalPhase.SinglePhase)
+                return 3;
+
             switch (electricalPhase)
             {
                 case ElectricalPhase.SinglePhase:
