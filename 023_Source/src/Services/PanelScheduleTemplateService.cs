@@ -212,7 +212,7 @@ namespace zalrator.WireInConduit.Revit.Services
                 return true;
 
             var newLocation = MoveSpareEmptyPosition(panelScheduleView, row, col, leftLower, rightLower);
-            if (panelScheduleView.CanMoveSlotTo(rightLower, col, newLocation, col))
+            if (panelScheduleView.CanMoveSlotTo(leftLower, col, newLocation, col))
             {
                 using (var subTranasction = new SubTransaction(panelScheduleView.Document))
                 {
