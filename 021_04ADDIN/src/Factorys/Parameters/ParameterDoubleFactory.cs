@@ -13,7 +13,7 @@ namespace zalrator.WireInConduit.Factorys.Parameters
     {
         private double Factor { get; set; } = 1.0;
 
-        public ParameterDoubleFactory(Parameter parameter) : base(parameter) { }
+        public ParameterDoubleFactory(Parameter parameter) : base(parameter) { if (!(parameter is null)) SetUnit(); }
         public ParameterDoubleFactory(Element element, BuiltInParameter builtInParameter) : base(element, builtInParameter) { SetUnit(); }
         public ParameterDoubleFactory(Element element, Definition definition) : base(element, definition) { SetUnit(); }
         public ParameterDoubleFactory(Element element, Guid guid) : base(element, guid) { SetUnit(); }
