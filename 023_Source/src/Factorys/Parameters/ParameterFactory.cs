@@ -55,7 +55,7 @@ namespace zalrator.WireInConduit.Factorys.Parameters
         public virtual T GetValue()
         {
             if (Parameter != null)
-                return (T)Parameter?.ReadStorageValue();
+                return Parameter.ReadStorageValue() is T typed ? typed : Parameter.ReadValue<T>();
             return ValueStorage;
         }
         public virtual void ClearValue()
