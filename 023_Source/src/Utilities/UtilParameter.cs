@@ -43,6 +43,7 @@ namespace CircuitParameterHelpers
         }
         public static bool WriteValue(this Parameter parameter, object value)
         {
+            if (value is null) return parameter.ResetValue();
             Type type = value.GetType();
 
             if (type.Equals(typeof(int)))
