@@ -33,7 +33,7 @@ namespace zalrator.WireInConduit
             str = str.Trim();
             var start = str.IndexOf(ConstWirePanelStart);
             var end = str.LastIndexOf(ConstWirePanelEnd);
-            if (start != -1 && end != -1)
+            if (start != -1 && end > start)
             {
                 parentheses = str.Substring(start, end - start + 1);
                 return str.Remove(start, end - start + 1);
