@@ -113,7 +113,7 @@ namespace zalrator.WireInConduit
                         output += chart;
                         continue;
                     }
-                    if (chart == ('+') || chart == ('-'))
+                    if ((chart == ('+') || chart == ('-')) && output.Length == 0)
                     {
                         output += chart;
                         continue;
@@ -150,7 +150,7 @@ namespace zalrator.WireInConduit
                         output += chart;
                         continue;
                     }
-                    if (chart == ('+') || chart == ('-'))
+                    if ((chart == ('+') || chart == ('-')) && output.Length == 0)
                     {
                         output += chart;
                         continue;
