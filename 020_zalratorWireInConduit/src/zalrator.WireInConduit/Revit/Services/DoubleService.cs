@@ -22,7 +22,7 @@ namespace zalrator.WireInConduit.Revit.Services
             str = str.Replace(',', '.').Trim();
             foreach (var c in str)
             {
-                if ((c >= '0' && c <= '9') || (c == '-' || c == '+' || c == '.'))
+                if ((c >= '0' && c <= '9') || ((c == '-' || c == '+') && digits.Length == 0) || c == '.')
                 {
                     digits += c;
                 }

@@ -22,7 +22,7 @@ namespace zalrator.WireInConduit.Revit.Services
 
             foreach (var item in str)
             {
-                if (((item >= '0' && item <= '9') || item == '-' || item == '+' || item == '.'))
+                if (((item >= '0' && item <= '9') || ((item == '-' || item == '+') && result.Length == 0) || item == '.'))
                 {
                     result += item;
                 }
