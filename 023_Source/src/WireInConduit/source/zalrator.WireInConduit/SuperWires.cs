@@ -155,7 +155,10 @@ namespace zalrator.WireInConduit {
                             if (electricalSystem.BaseEquipment is not null)
                             {
                                 var circuits = mepSystemQuery.OfType<ElectricalSystem>()
-                                  .Where(e => e.BaseEquipment?.Id == electricalSystem.BaseEquipment?.Id)
+                                  .Where(e => e.BaseEquipment?.Id == electricalSystem.BaseEquipment?.Id
+                                      && e.SystemType != ElectricalSystemType.PowerCircuit
+                                      && e.SystemType != ElectricalSystemType.PowerBalanced
+                                      && e.SystemType != ElectricalSystemType.PowerUnBalanced)
                                   .OrderBy(e => e.StartSlot).ToList();
 
                                 if (circuits.FirstOrDefault().Id != electricalSystem.Id)
