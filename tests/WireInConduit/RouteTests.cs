@@ -76,5 +76,25 @@ namespace zalrator.Tests.WireInConduit
                 Assert.Equal(new long[] { 5, 20, 22, 21, 6 }, Wires(document)[0].ElementIds.Select(i => i.Value));
             }
         }
+
+        [Fact]
+        public void ADataCircuitGetsItsWireWhenAPowerCircuitOfThePanelHasTheLowerSlot()
+        {
+            using (var run = new HostRun())
+            {
+                run.Model(@"{ ""title"": ""routes"", ""elements"": [" + WireSizeTests.Catalogue + Routes + @",
+  { ""id"": 8, ""class"": ""ElectricalSystem"", ""category"": ""OST_ElectricalCircuit"", ""name"": ""2"", ""systemType"": ""Data"", ""wireType"": 4, ""baseEquipment"": 5, ""elements"": [6],
+    ""parameters"": { ""RBS_ELEC_CIRCUIT_START_SLOT"": 2 } } ] }");
+                var document = run.Host.ActiveDocument;
+                var circuits = new List<Element> { document.GetElement(new ElementId(7)), document.GetElement(new ElementId(8)) };
+                var grid = new SuperGrid(document);
+                grid.AddElements(circuits);
+                var wires = new SuperWires(grid);
+                wires.CalculateWires(circuits);
+
+                var data = Assert.Single(wires.SuperWireCollection, w => w.Type == SuperWireType.Data);
+                Assert.Equal(8, data.ElectricalSystem.Id.Value);
+            }
+        }
     }
 }
