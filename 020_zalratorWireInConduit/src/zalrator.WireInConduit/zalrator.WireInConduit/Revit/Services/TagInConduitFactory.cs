@@ -52,9 +52,10 @@ namespace zalrator.WireInConduit.Revit.Services
             elementId = ElementId.InvalidElementId;
 
             var key = Sum(familys);
+            var ids = new HashSet<ElementId>(familys.Select((tag) => tag.Id));
             var contain = this.symbolDictionary.Where((e) =>
             {
-                return Sum(e.Value) == key;
+                return Sum(e.Value) == key && ids.SetEquals(e.Value.Select((tag) => tag.Id));
             });
 
             if (contain.Any())
