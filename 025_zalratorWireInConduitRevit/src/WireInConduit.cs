@@ -65,7 +65,7 @@ namespace zalrator.WireInConduit
                     var electricalWiresGround = electricalWiresWire.Where(w => w.IsTypeGround());
 
                     var WireElement = document.GetElement(id) as ElectricalSystem;
-                    if (WireElement is not null && WireElement.WireType.ModelParameter().ToLower() == "join")
+                    if (WireElement is not null && WireElement.WireType.ModelParameter().ToLower() == "join" && electricalWiresWire.Any())
                     {
                         nameTag = electricalWiresWire.Select(w => w.TagName()).Aggregate((a, b) => a + b);
                         size = electricalWiresWire.Select(w => w.SizeName(false)).Distinct().Aggregate((a, b) => a + "+" + b);
@@ -241,7 +241,7 @@ namespace zalrator.WireInConduit
                 if (bimFamilySymbol is null)
                 {
                     bimFamilySymbol = Extensions.UtilFamily.GetFamilySymbol(document, BuiltInCategory.OST_ElectricalCircuitTags, category);
-                    if (WireGetCircuitByFamilyName(name) != "")
+                    if (WireGetCircuitByFamilyName(name) != "" && bimFamilySymbol is not null)
                     {
                         bimFamilySymbol = bimFamilySymbol.Duplicate(name) as FamilySymbol;
                         FamilySymbolWireConfigureParameterByName(bimFamilySymbol, name);
