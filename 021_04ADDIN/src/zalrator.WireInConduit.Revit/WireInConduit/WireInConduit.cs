@@ -67,7 +67,7 @@ internal class WireInConduit
 
 
                 var pgwire = document.GetElement(electricalSystemID) as ElectricalSystem;
-                if (pgwire != null && pgwire.WireType.ModelParameter().ToLower() == "join")
+                if (pgwire != null && pgwire.WireType.ModelParameter().ToLower() == "join" && pWiresNotReturn.Any())
                 {
                     // Phases Name
                     nameEnd = pWiresNotReturn.Select(w => w.TagName()).Aggregate((a, b) => a + b);
@@ -271,7 +271,7 @@ internal class WireInConduit
             if (tagType == null)
             {
                 tagType = document.GetFamilySymbol(BuiltInCategory.OST_MultiCategoryTags, WireInConduitTag);
-                if (WireGetCircuitByFamilyName(name) != "")
+                if (WireGetCircuitByFamilyName(name) != "" && tagType != null)
                 {
                     tagType = tagType.Duplicate(name) as FamilySymbol;
                     FamilySymbolWireConfigureParameterByName(tagType, name);
