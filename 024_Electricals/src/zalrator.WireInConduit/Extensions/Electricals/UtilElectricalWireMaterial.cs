@@ -258,7 +258,7 @@ namespace zalrator.WireInConduit.Extensions.Electricals
             var existAmpacity = GetWireSizes(temperatureRatingType).FirstOrDefault(e => e.Ampacity.Equals(ampacity));
 
             if (exist != null) temperatureRatingType.RemoveWireSize(exist);
-            if (existAmpacity != null) temperatureRatingType.RemoveWireSize(existAmpacity);
+            if (existAmpacity != null && !existAmpacity.Size.Equals(size)) temperatureRatingType.RemoveWireSize(existAmpacity);
 
             try
             {
