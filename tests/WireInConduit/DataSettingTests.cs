@@ -41,6 +41,22 @@ namespace zalrator.Tests.WireInConduit
             }
         }
 
+        /// <summary>WireMaterialModify sets the electrical units while it works and gives the document's back at Dispose.</summary>
+        [Fact]
+        public void WireMaterialModifyGivesTheDocumentUnitsBack()
+        {
+            using (var run = new HostRun())
+            {
+                run.Model(@"{ ""title"": ""data"", ""elements"": [" + WireSizeTests.Catalogue + @"
+  { ""id"": 9, ""class"": ""WireConduitType"", ""name"": ""Steel"" } ] }");
+                var document = run.Host.ActiveDocument;
+                var accuracy = document.GetUnits().GetFormatOptions(SpecTypeId.Current).Accuracy;
+                using (new WireMaterialModify(document))
+                    Assert.Equal(1, document.GetUnits().GetFormatOptions(SpecTypeId.Current).Accuracy);
+                Assert.Equal(accuracy, document.GetUnits().GetFormatOptions(SpecTypeId.Current).Accuracy);
+            }
+        }
+
         /// <summary>The grid of DataSettingCommand's worker (CreateWiresCommand): a row's wire type is the circuit's.</summary>
         [Fact]
         public void DataGridRowSetsTheCircuitWireType()
