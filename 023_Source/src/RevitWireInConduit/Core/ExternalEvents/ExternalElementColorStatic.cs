@@ -85,6 +85,8 @@ namespace zalrator.WireInConduit.Revit.Core.ExternalEvents
             {
                 this.view.SetElementOverrides(elementId, overrideGraphicSetting);
             }
+            public bool IsValid => view.IsValidObject;
+            public bool IsInDocument(Document document) => view.Document.Equals(document);
             public override string ToString()
             {
                 return $"{elementId}";
@@ -98,10 +100,17 @@ namespace zalrator.WireInConduit.Revit.Core.ExternalEvents
         }
         private void SetElementOverrides()
         {
-            while (VIewOverrideGraphicSettingsQueue.Count > 0)
+            var doc = m_uiapp.ActiveUIDocument.Document;
+            var count = VIewOverrideGraphicSettingsQueue.Count;
+            for (int i = 0; i < count; i++)
             {
                 var data = VIewOverrideGraphicSettingsQueue.Dequeue();
-                data.SetElementOverrides();
+                if (!data.IsValid)
+                    continue;
+                if (data.IsInDocument(doc))
+                    data.SetElementOverrides();
+                else
+                    VIewOverrideGraphicSettingsQueue.Enqueue(data);
             }
         }
 
