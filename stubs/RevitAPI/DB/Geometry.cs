@@ -75,6 +75,20 @@ namespace Autodesk.Revit.DB
         public abstract Curve CreateTransformed(Transform transform);
         public Reference Reference { get; internal set; }
         public Reference GetEndPointReference(int index) => Reference == null ? null : new Reference(Reference, index);
+
+        /// <summary>The point at the parameter (Origin), the first and second derivatives there by central differences
+        /// (BasisX, BasisY) and their cross product (BasisZ).</summary>
+        public Transform ComputeDerivatives(double parameter, bool normalized)
+        {
+            const double h = 1e-4;
+            XYZ point = Evaluate(parameter, normalized), before = Evaluate(parameter - h, normalized), after = Evaluate(parameter + h, normalized);
+            var derivatives = Transform.Identity;
+            derivatives.Origin = point;
+            derivatives.BasisX = (after - before) / (2 * h);
+            derivatives.BasisY = (after - 2 * point + before) / (h * h);
+            derivatives.BasisZ = derivatives.BasisX.CrossProduct(derivatives.BasisY);
+            return derivatives;
+        }
     }
 
     public partial class Line : Curve

@@ -513,7 +513,7 @@ namespace zalrator.WireInConduit.Revit.Services
                 {
                     var viewTransform = view.CropBox.Transform;
                     viewTransform.Origin = new XYZ(0, 0, 0);
-                    var _Direction = (((_Location as LocationCurve).Curve as Line).Direction);
+                    var _Direction = (((_Location as LocationCurve).Curve as Line)?.Direction ?? (_Location as LocationCurve).Curve.ComputeDerivatives(0.5, true).BasisX.Normalize());
                     _Direction = viewTransform.Inverse.OfPoint(_Direction);
                     a = Math.Atan2(_Direction.Y, _Direction.X); ;
                     hasRotationAngle = true;
