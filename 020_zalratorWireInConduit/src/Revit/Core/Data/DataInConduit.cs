@@ -897,7 +897,7 @@ namespace zalrator.WireInConduit.Revit.Core.Data
                     Transform transformViewScaled = view.CropBox.Transform;
                     transformViewScaled.Origin = new XYZ(0, 0, 0);
 
-                    XYZ directionElement = (((location as LocationCurve).Curve) as Line).Direction;
+                    XYZ directionElement = (((location as LocationCurve).Curve) as Line)?.Direction ?? (location as LocationCurve).Curve.ComputeDerivatives(0.5, true).BasisX.Normalize();
                     directionElement = transformViewScaled.Inverse.OfPoint(directionElement);
 
                     a = Math.Atan2(directionElement.Y, directionElement.X);
