@@ -32,5 +32,23 @@ namespace zalrator.Tests.WireInConduit
                 Assert.NotNull(document.GetElement(new ElementId(61)));
             }
         }
+
+        [Fact]
+        public void UsedTypesOfTheWireTagFamilyAreKept()
+        {
+            using (var run = new HostRun("zalrator.WireInConduit.addin"))
+            {
+                run.Model(@"{ ""title"": ""tags"", ""elements"": [
+  { ""id"": 50, ""class"": ""Family"", ""name"": ""WireInConduit"" },
+  { ""id"": 52, ""class"": ""FamilySymbol"", ""name"": ""F3N1T1"", ""family"": 50 },
+  { ""id"": 54, ""class"": ""IndependentTag"", ""type"": 52 } ] }");
+                var document = run.Host.ActiveDocument;
+
+                new FamilyMaintenance(run.Host.UIApplication).DeleteUnusedFamilySymbols();
+
+                Assert.NotNull(document.GetElement(new ElementId(52)));
+                Assert.NotNull(document.GetElement(new ElementId(54)));
+            }
+        }
     }
 }
