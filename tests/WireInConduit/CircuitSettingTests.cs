@@ -1,3 +1,4 @@
+using System.Linq;
 using Autodesk.Revit.DB;
 using CircuitParameterHelpers;
 using zalrator.Tests.Support;
@@ -69,6 +70,25 @@ namespace zalrator.Tests.WireInConduit
                 Assert.Equal(40, circuit.Rating);
                 Assert.Equal("8", model.Wire.Name);
                 Assert.Contains("DIcurrent", changed);
+            }
+        }
+
+        [Fact]
+        public void AGridRowListsThePanels()
+        {
+            using (var run = new HostRun())
+            {
+                run.Model(@"{ ""title"": ""panels"", ""elements"": [
+  { ""id"": 1, ""class"": ""Family"", ""name"": ""Distribution Board"", ""parameters"": { ""FAMILY_CONTENT_PART_TYPE"": 21 } },
+  { ""id"": 2, ""class"": ""FamilySymbol"", ""name"": ""42"", ""family"": 1, ""category"": ""OST_ElectricalEquipment"" },
+  { ""id"": 5, ""class"": ""FamilyInstance"", ""category"": ""OST_ElectricalEquipment"", ""name"": ""QD1"", ""type"": 2,
+    ""parameters"": { ""RBS_ELEC_PANEL_NUMCIRCUITS_PARAM"": 42 } },
+  { ""id"": 7, ""class"": ""ElectricalSystem"", ""category"": ""OST_ElectricalCircuit"", ""name"": ""1"" } ] }");
+                var circuit = (Autodesk.Revit.DB.Electrical.ElectricalSystem)run.Host.ActiveDocument.GetElement(new ElementId(7));
+
+                var model = new ElectricalSystemModelSpeed(circuit);
+
+                Assert.Equal(new[] { 5L }, model.Panels.Select(p => p.Id.Value));
             }
         }
     }
