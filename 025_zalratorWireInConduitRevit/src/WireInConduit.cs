@@ -65,7 +65,7 @@ namespace zalrator.WireInConduit
                     var electricalWiresGround = electricalWiresWire.Where(w => w.IsTypeGround());
 
                     var WireElement = document.GetElement(id) as ElectricalSystem;
-                    if (WireElement is not null && WireElement.WireType.ModelParameter().ToLower() == "join")
+                    if (WireElement is not null && WireElement.WireType.ModelParameter().ToLower() == "join" && electricalWiresWire.Any())
                     {
                         nameTag = electricalWiresWire.Select(w => w.TagName()).Aggregate((a, b) => a + b);
                         size = electricalWiresWire.Select(w => w.SizeName(false)).Distinct().Aggregate((a, b) => a + "+" + b);
@@ -241,7 +241,7 @@ namespace zalrator.WireInConduit
                 if (bimFamilySymbol is null)
                 {
                     bimFamilySymbol = Extensions.UtilFamily.GetFamilySymbol(document, BuiltInCategory.OST_ElectricalCircuitTags, category);
-                    if (WireGetCircuitByFamilyName(name) != "")
+                    if (WireGetCircuitByFamilyName(name) != "" && bimFamilySymbol is not null)
                     {
                         bimFamilySymbol = bimFamilySymbol.Duplicate(name) as FamilySymbol;
                         FamilySymbolWireConfigureParameterByName(bimFamilySymbol, name);
@@ -347,7 +347,8 @@ namespace zalrator.WireInConduit
 
                     LocationCurve locationC = location as LocationCurve;
 
-                    Line lineDirection = (Line)locationC.Curve;
+                    Line lineDirection = locationC.Curve as Line;
+                    if (lineDirection is null) return false;
                     XYZ e0 = lineDirection.Direction;
                     e0 = t.Inverse.OfPoint(e0);
                     angle = Math.Atan2(e0.Y, e0.X);
@@ -405,6 +406,7 @@ namespace zalrator.WireInConduit
         private static IEnumerable<Conduit> GetConduitRun(Document doc, Element element)
         {
             Conduit conduit = element as Conduit;
+            if (conduit is null) return Enumerable.Empty<Conduit>();
             return GetConduitRun(doc, conduit);
         }
         private static IEnumerable<Conduit> GetConduitRun(Document doc, Conduit conduit)

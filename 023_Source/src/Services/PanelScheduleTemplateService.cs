@@ -212,7 +212,7 @@ namespace zalrator.WireInConduit.Revit.Services
                 return true;
 
             var newLocation = MoveSpareEmptyPosition(panelScheduleView, row, col, leftLower, rightLower);
-            if (panelScheduleView.CanMoveSlotTo(rightLower, col, newLocation, col))
+            if (panelScheduleView.CanMoveSlotTo(leftLower, col, newLocation, col))
             {
                 using (var subTranasction = new SubTransaction(panelScheduleView.Document))
                 {
@@ -480,7 +480,7 @@ namespace zalrator.WireInConduit.Revit.Services
                                 {
                                     continue; // Not allowed 
                                 }
-                                bodySectionData.GetCellFormatOptions(j, i, document);
+                                bodySectionData.SetCellFormatOptions(j, i, options);
                             }
                             catch (Exception)
                             {
@@ -513,6 +513,7 @@ namespace zalrator.WireInConduit.Revit.Services
             panelScheduleData.UpdateIsSectionHidden(SectionType.Footer, true);
             panelScheduleData.UpdateIsSectionHidden(SectionType.None, true);
             panelScheduleData.UpdateIsSectionHidden(SectionType.Summary, true);
+            panelScheduleTemplate.SetTableData(panelScheduleData);
 
 
             var header = panelScheduleTemplate.GetSectionData(SectionType.Header);
@@ -718,6 +719,8 @@ namespace zalrator.WireInConduit.Revit.Services
 
         private static ElectricalSystem GetElectricalSystemFromBaseEquipment(FamilyInstance panel)
         {
+            if (panel is null)
+                return null;
             var electricalEquipment = panel.MEPModel as ElectricalEquipment;
             return electricalEquipment
                 .GetElectricalSystems()
@@ -743,6 +746,9 @@ namespace zalrator.WireInConduit.Revit.Services
             var configuration = ds.ElectricalPhaseConfiguration;
 
             var numWire = ds.NumWires - 1;
+
+            if (electricalPhase != ElectricalPhase.SinglePhase)
+                return 3;
 
             switch (electricalPhase)
             {
@@ -958,7 +964,7 @@ namespace zalrator.WireInConduit.Revit.Services
                 .OfClass(typeof(FamilyInstance))
                 .Cast<FamilyInstance>()
                 .FirstOrDefault(e => GetPartType(e) == PartType.SwitchBoard)
-                .Id;
+                ?.Id ?? ElementId.InvalidElementId;
         }
 
         public PartType GetPartType(FamilyInstance familyInstance)
@@ -1039,7 +1045,8 @@ namespace zalrator.WireInConduit.Revit.Services
             Console.WriteLine(panelScheduleTemplate.Name);
 
             var elementIdPanel = GetElementIdFindFirst(document);
-            PanelScheduleView.CreateInstanceView(document, panelScheduleTemplate.Id, elementIdPanel);
+            if (elementIdPanel != ElementId.InvalidElementId)
+                PanelScheduleView.CreateInstanceView(document, panelScheduleTemplate.Id, elementIdPanel);
 
             return panelScheduleTemplate;
         }

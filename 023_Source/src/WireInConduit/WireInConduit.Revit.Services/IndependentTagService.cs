@@ -110,7 +110,7 @@ namespace zalrator.WireInConduit.Revit.Services
         public IndependentTag Create(Document document, View view, Element element, FamilySymbol tagType)
         {
             // Do we already have a default type for this family ?                           
-            var ecid = new ElementId(BuiltInCategory.OST_ElectricalFixtureTags);
+            var ecid = tagType.Category.Id;
             if (document.GetDefaultFamilyTypeId(ecid).Equals(ElementId.InvalidElementId))
             {
                 // No; we set our new family type as a default type for this family.              
@@ -513,7 +513,7 @@ namespace zalrator.WireInConduit.Revit.Services
                 {
                     var viewTransform = view.CropBox.Transform;
                     viewTransform.Origin = new XYZ(0, 0, 0);
-                    var _Direction = (((_Location as LocationCurve).Curve as Line).Direction);
+                    var _Direction = (((_Location as LocationCurve).Curve as Line)?.Direction ?? (_Location as LocationCurve).Curve.ComputeDerivatives(0.5, true).BasisX.Normalize());
                     _Direction = viewTransform.Inverse.OfPoint(_Direction);
                     a = Math.Atan2(_Direction.Y, _Direction.X); ;
                     hasRotationAngle = true;

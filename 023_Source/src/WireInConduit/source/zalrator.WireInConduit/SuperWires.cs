@@ -155,7 +155,10 @@ namespace zalrator.WireInConduit {
                             if (electricalSystem.BaseEquipment is not null)
                             {
                                 var circuits = mepSystemQuery.OfType<ElectricalSystem>()
-                                  .Where(e => e.BaseEquipment?.Id == electricalSystem.BaseEquipment?.Id)
+                                  .Where(e => e.BaseEquipment?.Id == electricalSystem.BaseEquipment?.Id
+                                      && e.SystemType != ElectricalSystemType.PowerCircuit
+                                      && e.SystemType != ElectricalSystemType.PowerBalanced
+                                      && e.SystemType != ElectricalSystemType.PowerUnBalanced)
                                   .OrderBy(e => e.StartSlot).ToList();
 
                                 if (circuits.FirstOrDefault().Id != electricalSystem.Id)
@@ -459,8 +462,13 @@ namespace zalrator.WireInConduit {
 
                     for (int i = 0; i < countSwitch; i++)
                     {
-                        this.AddSuperWire(mepSystem, pathElements1, SuperWireType.Return);
-                        this.AddSuperWire(mepSystem, pathElements2, typeSwitch);
+                        SuperWire ret = new SuperWire(mepSystem, SuperWireType.Return);
+                        ret.AddElements(pathElements1);
+                        this.AddSuperWire(ret);
+
+                        SuperWire sw = new SuperWire(mepSystem, typeSwitch);
+                        sw.AddElements(pathElements2);
+                        this.AddSuperWire(sw);
                     }
                     return;
                 }

@@ -160,7 +160,7 @@ namespace zalrator.WireInConduit.Revit.Services
 
             int nFreeRow = FindFreeRow(panelScheduleView, nRow, nCol, nextRowStart, nextRowEnd);
 
-            if (panelScheduleView.CanMoveSlotTo(nextRowEnd, nCol, nFreeRow, nCol))
+            if (panelScheduleView.CanMoveSlotTo(nextRowStart, nCol, nFreeRow, nCol))
             {
                 using (var sub = new SubTransaction(panelScheduleView.Document))
                 {
@@ -469,7 +469,7 @@ namespace zalrator.WireInConduit.Revit.Services
                             if (!body.IsCellFormattable(j, i))
                                 continue;
 
-                            var option = body.GetCellFormatOptions(j, i, document);
+                            body.SetCellFormatOptions(j, i, options);
                         }
                         catch (Exception ex)
                         {
@@ -503,6 +503,7 @@ namespace zalrator.WireInConduit.Revit.Services
             panelScheduleData.UpdateIsSectionHidden(SectionType.Footer, true);
             panelScheduleData.UpdateIsSectionHidden(SectionType.None, true);
             panelScheduleData.UpdateIsSectionHidden(SectionType.Summary, true);
+            panelScheduleTemplate.SetTableData(panelScheduleData);
 
             var headerTable = panelScheduleTemplate.GetSectionData(SectionType.Header);
             var bodyTable = panelScheduleTemplate.GetSectionData(SectionType.Body);
@@ -746,6 +747,8 @@ namespace zalrator.WireInConduit.Revit.Services
 
         private static ElectricalSystem GetBaseElectricalSystem(FamilyInstance baseEquipment)
         {
+            if (baseEquipment is null)
+                return null;
             return (baseEquipment.MEPModel as ElectricalEquipment).GetElectricalSystems().FirstOrDefault(e => e.BaseEquipment?.Id != baseEquipment.Id);
         }
 
@@ -763,6 +766,8 @@ namespace zalrator.WireInConduit.Revit.Services
             DistributionSysType distType = electricalEquipment.DistributionSystem;
             if (distType == null) return 1; // Safeguard
             int ret = distType.NumWires - 1; // Accounts for ground
+            if (distType.ElectricalPhase != ElectricalPhase.SinglePhase)
+                return 3;
             if (distType.ElectricalPhase == ElectricalPhase.SinglePhase)
             {
                 switch (distType.ElectricalPhaseConfiguration)
@@ -952,7 +957,7 @@ namespace zalrator.WireInConduit.Revit.Services
                 .OfCategory(BuiltInCategory.OST_ElectricalEquipment)
                 .OfClass(typeof(FamilyInstance))
                 .Cast<FamilyInstance>()
-                .FirstOrDefault(e => GetPartType(e) == PartType.SwitchBoard).Id;
+                .FirstOrDefault(e => GetPartType(e) == PartType.SwitchBoard)?.Id ?? ElementId.InvalidElementId;
         }
 
         public PartType GetPartType(FamilyInstance familyInstance)
@@ -1025,7 +1030,8 @@ namespace zalrator.WireInConduit.Revit.Services
             System.Console.WriteLine(panelScheduleTemplate.Name);
             var panelId = SelectPanelId(document);
 
-            PanelScheduleView.CreateInstanceView(document, panelScheduleTemplate.Id, panelId);
+            if (panelId != ElementId.InvalidElementId)
+                PanelScheduleView.CreateInstanceView(document, panelScheduleTemplate.Id, panelId);
 
             return panelScheduleTemplate;
         }
