@@ -24,23 +24,19 @@ namespace zalrator.AppLoader.Services
         public bool IsValid => !string.IsNullOrEmpty(Help());
         public string Help()
         {
-            var result = Run(DOTNET_HELP);
-            return result;
+            return Run(DOTNET_HELP);
         }
         public string List(string search = "")
         {
-            var result = Run(DOTNET_LIST, search);
-            return result;
+            return Run(DOTNET_LIST, search);
         }
         public string ListSdk()
         {
-            var result = Run(DOTNET_LIST_SDKS);
-            return result;
+            return Run(DOTNET_LIST_SDKS);
         }
         public string Help(string dotnet)
         {
-            var result = Run(DOTNET_NEW_HELP, dotnet);
-            return result;
+            return Run(DOTNET_NEW_HELP, dotnet);
         }
         public string NewWithComanyAndAuthors(string dotnet, string folder, string name, string company, string authors)
         {
@@ -51,19 +47,16 @@ namespace zalrator.AppLoader.Services
             using (new CurrentDirectory(folder))
             {
                 var parameters = CreateCommandParameters(args);
-                var result = Run(DOTNET_NEW_SOLUTION_WITH_PARAMETERS, dotnet, folder, name, parameters);
-                return result;
+                return Run(DOTNET_NEW_SOLUTION_WITH_PARAMETERS, dotnet, folder, name, parameters);
             }
         }
         public string Install(string dotnet)
         {
-            var result = Run(DOTNET_NEW_INSTALL, dotnet);
-            return result;
+            return Run(DOTNET_NEW_INSTALL, dotnet);
         }
         public string Uninstall(string dotnet)
         {
-            var result = Run(DOTNET_NEW_UNINSTALL, dotnet);
-            return result;
+            return Run(DOTNET_NEW_UNINSTALL, dotnet);
         }
 
         private string CreateCommandParameters(params object[] args)
@@ -87,13 +80,11 @@ namespace zalrator.AppLoader.Services
         private string Run(string dotnet, params object[] args)
         {
             string arguments = FormatCommand(dotnet, args);
-            var result = cmd.Run(arguments);
-            return result;
+            return cmd.Run(arguments);
         }
         private string FormatCommand(string dotnet, params object[] args)
         {
-            var result = string.Format(dotnet, args);
-            return result;
+            return string.Format(dotnet, args);
         }
 
         /// <summary>

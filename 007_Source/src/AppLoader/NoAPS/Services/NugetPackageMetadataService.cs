@@ -45,8 +45,7 @@ namespace zalrator.AppLoader.Services
         }
         private MetadataTemplateModel GetMetadataTemplateModel(string value)
         {
-            var model = value.FromJson<MetadataTemplateModel>();
-            return model;
+            return value.FromJson<MetadataTemplateModel>();
         }
         private class MetadataTemplateModel
         {

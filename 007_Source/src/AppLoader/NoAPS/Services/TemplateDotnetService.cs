@@ -49,8 +49,7 @@ namespace zalrator.AppLoader.Services
         private string GetPackageTemplateFolder()
         {
             var user = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
-            var templateEngine = Path.Combine(user, ".templateengine", "packages");
-            return templateEngine;
+            return Path.Combine(user, ".templateengine", "packages");
         }
         private string GetPackageTemplateFile(string templateDotnet)
         {
