@@ -177,8 +177,7 @@ namespace zalrator.ElectricalUtils.Services
                         .OrderByDescending(e =>
                         {
                             var center = OriginUtils.GetCenter(e);
-                            var distance = GetDistance(center, points);
-                            return distance;
+                            return GetDistance(center, points);
                         })
                         .ToList();
 

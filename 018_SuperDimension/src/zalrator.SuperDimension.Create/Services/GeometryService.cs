@@ -165,8 +165,7 @@ namespace zalrator.SuperDimension.Services
             }
             options.ComputeReferences = true;
             options.IncludeNonVisibleObjects = includeNonVisibleObjects;
-            var geometryElement = element.get_Geometry(options);
-            return geometryElement;
+            return element.get_Geometry(options);
         }
 
         public IEnumerable<T> GetGeometry<T>(Element element, View? view = null) where T : GeometryObject

@@ -33,8 +33,7 @@ namespace zalrator.Windows.Data
     {
         internal static T GetValue<T>(this IPropertyData model, object value)
         {
-            var convert = (T)Convert.ChangeType(value, typeof(T));
-            return convert;
+            return (T)Convert.ChangeType(value, typeof(T));
         }
 
         public static Type GetValueType(this IPropertyData model)

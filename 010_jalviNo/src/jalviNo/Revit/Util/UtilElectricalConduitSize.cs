@@ -77,8 +77,7 @@ namespace jalviNo
                 ElementId idConduitSizeTypeName = conduitSizeTypeName.AsElementId();
 
                 string conduitSizeName = document.GetElement(idConduitSizeTypeName).Name;
-                List<double> sizes = GetConduitSize(document, conduitSizeName).Select(size => size.NominalDiameter).ToList();
-                return sizes;
+                return GetConduitSize(document, conduitSizeName).Select(size => size.NominalDiameter).ToList();
             }
             return null;
         }
