@@ -9,8 +9,8 @@ namespace jalviNo
     {
         public static void ShowConduitSizeSettings(this Document document)
         {
-            ConduitSizeSettings cableTraySizeSettings = ConduitSizeSettings.GetConduitSizeSettings(document);
-            var iterator = cableTraySizeSettings.GetConduitSizeSettingsIterator();
+            ConduitSizeSettings conduitSizeSettings = ConduitSizeSettings.GetConduitSizeSettings(document);
+            var iterator = conduitSizeSettings.GetConduitSizeSettingsIterator();
             iterator.Reset();
             while (iterator.MoveNext())
             {
