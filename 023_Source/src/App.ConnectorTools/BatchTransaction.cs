@@ -16,17 +16,17 @@ namespace App.ConnectorTools
 
         private Stopwatch stopwatch;
 
-        public BatchTransaction(Document p, int q = 100)
+        public BatchTransaction(Document document, int batchSize = 100)
         {
-            document = p;
-            batchSize = q;
+            this.document = document;
+            this.batchSize = batchSize;
             transaction = new Autodesk.Revit.DB.Transaction(document);
         }
 
-        public TransactionStatus Start(string p)
+        public TransactionStatus Start(string name)
         {
             stopwatch = Stopwatch.StartNew();
-            return transaction.Start(p);
+            return transaction.Start(name);
         }
 
         public void Step()

@@ -10,67 +10,67 @@ namespace CircuitParameterHelpers
         private static string Marker => marker;
 
 
-        public static bool ContainsMarker(string aa) => aa.Contains(Marker);
+        public static bool ContainsMarker(string transactionName) => transactionName.Contains(Marker);
 
-        public static void AppendMarker(this Transaction aa)
+        public static void AppendMarker(this Transaction transaction)
         {
-            var ab = aa.GetName();
-            ab += StringTable.Text30() + Marker;
-            aa.SetName(ab);
+            var name = transaction.GetName();
+            name += StringTable.Text30() + Marker;
+            transaction.SetName(name);
         }
 
-        public static void CommitWithMarker(this Transaction aa)
+        public static void CommitWithMarker(this Transaction transaction)
         {
-            AppendMarker(aa);
-            aa.Commit();
+            AppendMarker(transaction);
+            transaction.Commit();
         }
 
         public sealed class SilentFailuresPreprocessor : IFailuresPreprocessor
         {
-            FailureProcessingResult IFailuresPreprocessor.PreprocessFailures(FailuresAccessor aa)
+            FailureProcessingResult IFailuresPreprocessor.PreprocessFailures(FailuresAccessor failuresAccessor)
             {
-                var ab = aa.GetFailureMessages();
+                var failureMessages = failuresAccessor.GetFailureMessages();
 
-                if (ab.Count == 0)
+                if (failureMessages.Count == 0)
                     return FailureProcessingResult.Continue;
 
-                foreach (var ad in ab)
+                foreach (var failureMessage in failureMessages)
                 {
-                    aa.DeleteAllWarnings();
+                    failuresAccessor.DeleteAllWarnings();
                 }
 
                 return FailureProcessingResult.Continue;
             }
         }
 
-        public static void CommitSilently(this Transaction aa)
+        public static void CommitSilently(this Transaction transaction)
         {
-            var ab = aa.GetFailureHandlingOptions();
-            var ad = new SilentFailuresPreprocessor();
-            ab.SetFailuresPreprocessor(ad);
-            aa.SetFailureHandlingOptions(ab);
-            aa.Commit(ab);
+            var options = transaction.GetFailureHandlingOptions();
+            var preprocessor = new SilentFailuresPreprocessor();
+            options.SetFailuresPreprocessor(preprocessor);
+            transaction.SetFailureHandlingOptions(options);
+            transaction.Commit(options);
         }
 
         public sealed class LoggingFailuresPreprocessor : IFailuresPreprocessor
         {
-            FailureProcessingResult IFailuresPreprocessor.PreprocessFailures(FailuresAccessor aa)
+            FailureProcessingResult IFailuresPreprocessor.PreprocessFailures(FailuresAccessor failuresAccessor)
             {
-                var ab = aa.GetFailureMessages();
+                var failureMessages = failuresAccessor.GetFailureMessages();
 
-                if (ab.Count == 0)
+                if (failureMessages.Count == 0)
                     return FailureProcessingResult.Continue;
 
-                Console.WriteLine($"{StringTable.StringAt887()}{ab.Count}");
+                Console.WriteLine($"{StringTable.StringAt887()}{failureMessages.Count}");
 
-                foreach (var ad in ab)
+                foreach (var failureMessage in failureMessages)
                 {
-                    Console.WriteLine($"{StringTable.StringAt888()}{ad.GetSeverity()}{StringTable.StringAt889()}{ad.GetDescriptionText()}");
+                    Console.WriteLine($"{StringTable.StringAt888()}{failureMessage.GetSeverity()}{StringTable.StringAt889()}{failureMessage.GetDescriptionText()}");
                 }
 
-                foreach (var ad in ab)
+                foreach (var failureMessage in failureMessages)
                 {
-                    aa.DeleteAllWarnings();
+                    failuresAccessor.DeleteAllWarnings();
                 }
 
                 return FailureProcessingResult.Continue;
@@ -79,36 +79,36 @@ namespace CircuitParameterHelpers
 
         public sealed class WarningFilterPreprocessor : IFailuresPreprocessor
         {
-            FailureProcessingResult IFailuresPreprocessor.PreprocessFailures(FailuresAccessor aa)
+            FailureProcessingResult IFailuresPreprocessor.PreprocessFailures(FailuresAccessor failuresAccessor)
             {
-                var ab = aa.GetTransactionName();
+                var transactionName = failuresAccessor.GetTransactionName();
 
-                var ad = aa.GetFailureMessages();
+                var failureMessages = failuresAccessor.GetFailureMessages();
 
-                if (ad.Count == 0)
+                if (failureMessages.Count == 0)
                     return FailureProcessingResult.Continue;
 
-                if (ab.Equals(StringTable.StringAt890()))
+                if (transactionName.Equals(StringTable.StringAt890()))
                 {
-                    foreach (var ae in ad)
+                    foreach (var failureMessage in failureMessages)
                     {
-                        if (ae.GetSeverity() == FailureSeverity.Error)
+                        if (failureMessage.GetSeverity() == FailureSeverity.Error)
                         {
-                            aa.DeleteAllWarnings();
-                            aa.ResolveFailure(ae);
+                            failuresAccessor.DeleteAllWarnings();
+                            failuresAccessor.ResolveFailure(failureMessage);
                             return FailureProcessingResult.ProceedWithCommit;
                         }
                         else
                         {
-                            aa.DeleteWarning(ae);
+                            failuresAccessor.DeleteWarning(failureMessage);
                         }
                     }
                 }
                 else
                 {
-                    foreach (var ag in ad)
+                    foreach (var failureMessage in failureMessages)
                     {
-                        aa.DeleteAllWarnings();
+                        failuresAccessor.DeleteAllWarnings();
                     }
                 }
 
