@@ -86,10 +86,6 @@ namespace CircuitParameterHelpers
             Document document = this.UiApplication.ActiveUIDocument.Document;
             var familyName = TextResources.GetLabelOne();
 
-            BuiltInParameter topLevelParameter = BuiltInParameter.SYMBOL_NAME_PARAM;
-            FilterStringRule filterRule = ParameterFilterRuleFactory.CreateEqualsRule(new ElementId(topLevelParameter), familyName);
-            ElementParameterFilter quickFilterRule = new ElementParameterFilter(filterRule);
-
             var wireTagCollection = new FilteredElementCollector(document)
                 .OfClass(typeof(IndependentTag))
                 .Where(e => (document.GetElement(e.GetTypeId()) as FamilySymbol)?.FamilyName == familyName)
