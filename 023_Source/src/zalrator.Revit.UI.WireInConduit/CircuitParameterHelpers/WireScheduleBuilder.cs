@@ -526,7 +526,7 @@ namespace CircuitParameterHelpers
             TextResources.GetLabelTwo();
             string familyName = TextResources.GetLabelOne();
             List<string> panels = new List<string>();
-            foreach (Element item in PartTypeResolver.C(document, (BuiltInCategory)(-2005022), familyName))
+            foreach (Element item in PartTypeResolver.C(document, BuiltInCategory.OST_MultiCategoryTags, familyName))
             {
                 FamilySymbol familySymbol = item as FamilySymbol;
                 if (!(item.Name == familySymbol.FamilyName))

@@ -4,8 +4,8 @@ namespace App.ConnectorTools
 {
     internal static class CategoryChecks
     {
-        private const BuiltInCategory CategoryNine = (BuiltInCategory)(-2008101);
-        private const BuiltInCategory CategoryEleven = (BuiltInCategory)(-2008152);
+        private const BuiltInCategory CategoryNine = BuiltInCategory.OST_SwitchSystem;
+        private const BuiltInCategory CategoryEleven = BuiltInCategory.OST_ElectricalInternalCircuits;
 
         public static bool IsOfCategory(this Element element, BuiltInCategory built)
         {

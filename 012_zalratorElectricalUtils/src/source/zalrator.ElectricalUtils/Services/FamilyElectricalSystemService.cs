@@ -28,10 +28,10 @@ namespace zalrator.ElectricalUtils.Services
 
                     if (findSwitch)
                     {
-                        var lightingFixtures = (BuiltInCategory)(-2001120);
+                        var lightingFixtures = BuiltInCategory.OST_LightingFixtures;
                         if (instance.Category.Id == new ElementId(lightingFixtures))
                         {
-                            var switchSystem = (BuiltInCategory)(-2008101);
+                            var switchSystem = BuiltInCategory.OST_SwitchSystem;
                             if (!mepSystems.OfType<MEPSystem>().Any(e => e.Category.Id == new ElementId(switchSystem)))
                             {
                                 list.Add(instance);
@@ -128,8 +128,8 @@ namespace zalrator.ElectricalUtils.Services
         public bool TryGetSwitchSystemInLightingFixtures(FamilyInstance familyInstance, out MEPSystem mepSystem, ElectricalSystemType electricalSystemType = ElectricalSystemType.UndefinedSystemType)
         {
             mepSystem = null;
-            var lightingFixtures = (BuiltInCategory)(-2001120);
-            var switchSystem = (BuiltInCategory)(-2008101);
+            var lightingFixtures = BuiltInCategory.OST_LightingFixtures;
+            var switchSystem = BuiltInCategory.OST_SwitchSystem;
             if (familyInstance.Category.Id != new ElementId(lightingFixtures)) return false;
 
             var connectors = GetElectricalConnectors(familyInstance);
@@ -152,8 +152,8 @@ namespace zalrator.ElectricalUtils.Services
         public bool TryGetSwitchSystemInLightingDevices(FamilyInstance familyInstance, out MEPSystem mepSystem, ElectricalSystemType electricalSystemType = ElectricalSystemType.UndefinedSystemType)
         {
             mepSystem = null;
-            var lightingDevices = (BuiltInCategory)(-2008087);
-            var switchSystem = (BuiltInCategory)(-2008101);
+            var lightingDevices = BuiltInCategory.OST_LightingDevices;
+            var switchSystem = BuiltInCategory.OST_SwitchSystem;
             if (familyInstance.Category.Id != new ElementId(lightingDevices)) return false;
 
             var connectors = GetConnectors(familyInstance, Domain.DomainUndefined);

@@ -26,7 +26,7 @@ namespace zalrator.WireInConduit.Revit.Services
 
         public IEnumerable<MEPSystem> RemoveSimilarSwitchId(IEnumerable<MEPSystem> switchSystems)
         {
-            return switchSystems.GroupBy(p => p.get_Parameter((BuiltInParameter)(-1140110)).AsString())
+            return switchSystems.GroupBy(p => p.get_Parameter(BuiltInParameter.RBS_ELEC_SWITCH_ID_PARAM).AsString())
                                 .Select(g => g.First())
                                 .OrderBy(e => e.Name);
         }

@@ -967,7 +967,7 @@ namespace zalrator.WireInConduit.Revit.Services
 
         public PanelConfiguration GetPanelConfiguration(FamilyInstance familyInstance)
         {
-            return (PanelConfiguration)(familyInstance.Symbol.Family?.get_Parameter((BuiltInParameter)(-1140170)).AsInteger() ?? 0);
+            return (PanelConfiguration)(familyInstance.Symbol.Family?.get_Parameter(BuiltInParameter.RBS_ELEC_PANEL_CONFIGURATION_PARAM).AsInteger() ?? 0);
         }
 
         public bool CanPanelScheduleTypeRebalanceLoads(FamilyInstance familyInstance)
