@@ -7,44 +7,44 @@ namespace CircuitParameterHelpers
 {
     internal static class ParameterExtensions
     {
-        public static bool CopyValueFrom(this Parameter aa, Parameter ab)
+        public static bool CopyValueFrom(this Parameter target, Parameter source)
         {
             try
             {
-                switch (aa.StorageType)
+                switch (target.StorageType)
                 {
                     case StorageType.Integer:
-                        if (ab.StorageType.Equals(StorageType.Integer))
+                        if (source.StorageType.Equals(StorageType.Integer))
                         {
-                            return aa.Set(ab.AsInteger());
+                            return target.Set(source.AsInteger());
                         }
-                        if (ab.StorageType.Equals(StorageType.Double))
+                        if (source.StorageType.Equals(StorageType.Double))
                         {
-                            return aa.Set((int)ab.AsDouble());
+                            return target.Set((int)source.AsDouble());
                         }
                         break;
                     case StorageType.Double:
-                        if (ab.StorageType.Equals(StorageType.Integer))
+                        if (source.StorageType.Equals(StorageType.Integer))
                         {
-                            return aa.Set((double)ab.AsInteger());
+                            return target.Set((double)source.AsInteger());
                         }
-                        if (ab.StorageType.Equals(StorageType.Double))
+                        if (source.StorageType.Equals(StorageType.Double))
                         {
-                            return aa.Set(ab.AsDouble());
+                            return target.Set(source.AsDouble());
                         }
                         break;
                     case StorageType.ElementId:
-                        if (ab.StorageType.Equals(StorageType.ElementId))
+                        if (source.StorageType.Equals(StorageType.ElementId))
                         {
-                            return aa.Set(ab.AsElementId());
+                            return target.Set(source.AsElementId());
                         }
                         break;
                     case StorageType.String:
-                        if (ab.StorageType.Equals(StorageType.String))
+                        if (source.StorageType.Equals(StorageType.String))
                         {
-                            return aa.Set(ab.AsString());
+                            return target.Set(source.AsString());
                         }
-                        return aa.Set(ab.AsValueString());
+                        return target.Set(source.AsValueString());
                     default:
                         break;
                 }
@@ -56,133 +56,133 @@ namespace CircuitParameterHelpers
             return false;
         }
 
-        public static object GetValue(this Parameter aa)
+        public static object GetValue(this Parameter parameter)
         {
-            switch (aa.StorageType)
+            switch (parameter.StorageType)
             {
                 case StorageType.Integer:
-                    return aa.AsInteger();
+                    return parameter.AsInteger();
                 case StorageType.Double:
-                    return aa.AsDouble();
+                    return parameter.AsDouble();
                 case StorageType.ElementId:
-                    return aa.AsElementId();
+                    return parameter.AsElementId();
                 case StorageType.String:
-                    return aa.AsString();
+                    return parameter.AsString();
                 default:
                     break;
             }
             return null;
         }
 
-        public static bool SetValue(this Parameter aa, object ab)
+        public static bool SetValue(this Parameter parameter, object newValue)
         {
-            if (ab == null) return false;
-            var value = ab.GetType();
-            if (value.Equals(typeof(int))) return aa.Set((int)ab);
-            if (value.Equals(typeof(double))) return aa.Set((double)ab);
-            if (value.Equals(typeof(string))) return aa.Set((string)ab);
-            if (value.Equals(typeof(ElementId))) return aa.Set((ElementId)ab);
+            if (newValue == null) return false;
+            var value = newValue.GetType();
+            if (value.Equals(typeof(int))) return parameter.Set((int)newValue);
+            if (value.Equals(typeof(double))) return parameter.Set((double)newValue);
+            if (value.Equals(typeof(string))) return parameter.Set((string)newValue);
+            if (value.Equals(typeof(ElementId))) return parameter.Set((ElementId)newValue);
             return false;
         }
 
-        public static bool ClearValue(this Parameter aa)
+        public static bool ClearValue(this Parameter parameter)
         {
-            switch (aa.StorageType)
+            switch (parameter.StorageType)
             {
                 case StorageType.Integer:
-                    return aa.Set(0);
+                    return parameter.Set(0);
                 case StorageType.Double:
-                    return aa.Set(0d);
+                    return parameter.Set(0d);
                 case StorageType.ElementId:
-                    return aa.Set(ElementId.InvalidElementId);
+                    return parameter.Set(ElementId.InvalidElementId);
                 case StorageType.String:
-                    return aa.Set(StringTable.Text9());
+                    return parameter.Set(StringTable.Text9());
                 default:
                     break;
             }
             return false;
         }
 
-        public static System.Collections.Generic.Dictionary<string, Parameter> GetParameterMap(this Element aa)
+        public static System.Collections.Generic.Dictionary<string, Parameter> GetParameterMap(this Element element)
         {
-            var ab = new System.Collections.Generic.Dictionary<string, Parameter>();
-            var ac = new System.Collections.Generic.List<Parameter>();
-            foreach (Parameter ae in aa.ParametersMap)
+            var parametersByName = new System.Collections.Generic.Dictionary<string, Parameter>();
+            var parameters = new System.Collections.Generic.List<Parameter>();
+            foreach (Parameter parameter in element.ParametersMap)
             {
-                ac.Add(ae);
+                parameters.Add(parameter);
             }
-            foreach (Parameter ah in ac)
+            foreach (Parameter parameter in parameters)
             {
-                var ai = ah.Definition;
-                var datelabel = ai as InternalDefinition;
+                var definition = parameter.Definition;
+                var datelabel = definition as InternalDefinition;
                 if (datelabel != null)
                 {
                     var rvtparameter = datelabel.BuiltInParameter;
                     if (rvtparameter.Equals(BuiltInParameter.INVALID))
                     {
-                        var labelName = ai.Name;
-                        if (!ab.ContainsKey(labelName))
+                        var labelName = definition.Name;
+                        if (!parametersByName.ContainsKey(labelName))
                         {
-                            ab.Add(labelName, ah);
+                            parametersByName.Add(labelName, parameter);
                         }
                     }
                     else
                     {
                         var labelName = LabelUtils.GetLabelFor(rvtparameter, ApiLanguage.LanguageEnglish());
-                        if (!ab.ContainsKey(labelName))
+                        if (!parametersByName.ContainsKey(labelName))
                         {
-                            ab.Add(labelName, ah);
+                            parametersByName.Add(labelName, parameter);
                         }
                         labelName = LabelUtils.GetLabelFor(rvtparameter, ApiLanguage.LanguageBrazilian());
-                        if (!ab.ContainsKey(labelName))
+                        if (!parametersByName.ContainsKey(labelName))
                         {
-                            ab.Add(labelName, ah);
+                            parametersByName.Add(labelName, parameter);
                         }
                     }
                 }
             }
-            return ab;
+            return parametersByName;
         }
 
-        public static bool CopyParameterValue(this Element aa, string ab, Parameter ac)
+        public static bool CopyParameterValue(this Element element, string parameterName, Parameter source)
         {
-            var ad = aa.LookupParameter(ab);
-            if (ad != null)
+            var target = element.LookupParameter(parameterName);
+            if (target != null)
             {
-                switch (ad.StorageType)
+                switch (target.StorageType)
                 {
                     case StorageType.Integer:
-                        if (ac.StorageType.Equals(StorageType.Integer))
+                        if (source.StorageType.Equals(StorageType.Integer))
                         {
-                            return ad.Set(ac.AsInteger());
+                            return target.Set(source.AsInteger());
                         }
-                        if (ac.StorageType.Equals(StorageType.Double))
+                        if (source.StorageType.Equals(StorageType.Double))
                         {
-                            return ad.Set((int)ac.AsDouble());
+                            return target.Set((int)source.AsDouble());
                         }
                         break;
                     case StorageType.Double:
-                        if (ac.StorageType.Equals(StorageType.Integer))
+                        if (source.StorageType.Equals(StorageType.Integer))
                         {
-                            return ad.Set((double)ac.AsInteger());
+                            return target.Set((double)source.AsInteger());
                         }
-                        if (ac.StorageType.Equals(StorageType.Double))
+                        if (source.StorageType.Equals(StorageType.Double))
                         {
-                            return ad.Set(ac.AsDouble());
+                            return target.Set(source.AsDouble());
                         }
                         break;
                     case StorageType.ElementId:
-                        if (ac.StorageType.Equals(StorageType.ElementId))
+                        if (source.StorageType.Equals(StorageType.ElementId))
                         {
-                            return ad.Set(ac.AsElementId());
+                            return target.Set(source.AsElementId());
                         }
                         break;
                     case StorageType.String:
-                        if (ac.StorageType.Equals(StorageType.String))
+                        if (source.StorageType.Equals(StorageType.String))
                         {
-                            return ad.Set(ac.AsString());
+                            return target.Set(source.AsString());
                         }
-                        return ad.Set(ac.AsValueString());
+                        return target.Set(source.AsValueString());
                     default:
                         break;
                 }
@@ -190,78 +190,78 @@ namespace CircuitParameterHelpers
             return false;
         }
 
-        public static bool SetParameterValue(this Element aa, string ab, ElementId ac)
+        public static bool SetParameterValue(this Element element, string parameterName, ElementId newValue)
         {
-            var parameter = aa.LookupParameter(ab);
-            return parameter != null && parameter.Set(ac);
+            var parameter = element.LookupParameter(parameterName);
+            return parameter != null && parameter.Set(newValue);
         }
 
-        public static bool SetParameterValue(this Element aa, string ab, double ac)
+        public static bool SetParameterValue(this Element element, string parameterName, double newValue)
         {
-            var parameter = aa.LookupParameter(ab);
-            return parameter != null && parameter.Set(ac);
+            var parameter = element.LookupParameter(parameterName);
+            return parameter != null && parameter.Set(newValue);
         }
 
-        public static bool SetParameterValue(this Element aa, string ab, int ac)
+        public static bool SetParameterValue(this Element element, string parameterName, int newValue)
         {
-            var parameter = aa.LookupParameter(ab);
-            return parameter != null && parameter.Set(ac);
+            var parameter = element.LookupParameter(parameterName);
+            return parameter != null && parameter.Set(newValue);
         }
 
-        public static bool SetParameterValue(this Element aa, string ab, string ac)
+        public static bool SetParameterValue(this Element element, string parameterName, string newValue)
         {
-            var parameter = aa.LookupParameter(ab);
-            return parameter != null && parameter.Set(ac);
+            var parameter = element.LookupParameter(parameterName);
+            return parameter != null && parameter.Set(newValue);
         }
 
-        public static bool SetParameterValue(this Element aa, string ab, object ac)
+        public static bool SetParameterValue(this Element element, string parameterName, object newValue)
         {
-            var parameter = aa.LookupParameter(ab);
+            var parameter = element.LookupParameter(parameterName);
             if (parameter != null)
             {
-                var value = ac.GetType();
+                var value = newValue.GetType();
                 if (value.Equals(typeof(int)))
                 {
-                    return parameter.Set((int)ac);
+                    return parameter.Set((int)newValue);
                 }
                 if (value.Equals(typeof(double)))
                 {
-                    return parameter.Set((double)ac);
+                    return parameter.Set((double)newValue);
                 }
                 if (value.Equals(typeof(string)))
                 {
-                    return parameter.Set((string)ac);
+                    return parameter.Set((string)newValue);
                 }
                 if (value.Equals(typeof(ElementId)))
                 {
-                    return parameter.Set((ElementId)ac);
+                    return parameter.Set((ElementId)newValue);
                 }
             }
             return false;
         }
 
-        public static bool SetBuiltInParameterValue(this Element aa, BuiltInParameter ab, ElementId ac)
+        public static bool SetBuiltInParameterValue(this Element element, BuiltInParameter builtInParameter, ElementId newValue)
         {
-            var parameter = aa.get_Parameter(ab);
-            return parameter != null && parameter.Set(ac);
+            var parameter = element.get_Parameter(builtInParameter);
+            return parameter != null && parameter.Set(newValue);
         }
 
-        public static bool SetBuiltInParameterValue(this Element aa, BuiltInParameter ab, double ac)
+        public static bool SetBuiltInParameterValue(this Element element, BuiltInParameter builtInParameter, double newValue)
         {
-            var parameter = aa.get_Parameter(ab);
-            return parameter != null && parameter.Set(ac);
+            var parameter = element.get_Parameter(builtInParameter);
+            return parameter != null && parameter.Set(newValue);
         }
 
-        public static bool SetBuiltInParameterValue(this Element aa, BuiltInParameter ab, int ac)
+        public static bool SetBuiltInParameterValue(this Element element, BuiltInParameter builtInParameter, int newValue)
         {
-            var parameter = aa.get_Parameter(ab);
-            return parameter != null && parameter.Set(ac);
+            var parameter = element.get_Parameter(builtInParameter);
+            return parameter != null && parameter.Set(newValue);
         }
 
-        public static bool SetBuiltInParameterValue(this Element aa, BuiltInParameter ab, string ac)
+        public static bool SetBuiltInParameterValue(this Element element, BuiltInParameter builtInParameter, string newValue)
         {
-            var parameter = aa.get_Parameter(ab);
-            return parameter != null && parameter.Set(ac);
+            var parameter = element.get_Parameter(builtInParameter);
+            return parameter != null && parameter.Set(newValue);
         }
     }
 }
