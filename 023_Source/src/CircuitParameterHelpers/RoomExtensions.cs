@@ -7,51 +7,51 @@ namespace CircuitParameterHelpers
 {
     internal static class RoomExtensions
     {
-        public static List<Element> FindElementsInRoomOfCategory(this Document aa, Room ab, BuiltInCategory ac)
+        public static List<Element> FindElementsInRoomOfCategory(this Document document, Room room, BuiltInCategory category)
         {
-            var ad = ab.Id;
-            var ae = new ElementParameterFilter(
-                ParameterFilterRuleFactory.CreateEqualsRule(new ElementId(BuiltInParameter.ELEM_ROOM_ID), ad));
-            var af = new ElementCategoryFilter(ac);
-            return new FilteredElementCollector(aa).
+            var roomId = room.Id;
+            var roomFilter = new ElementParameterFilter(
+                ParameterFilterRuleFactory.CreateEqualsRule(new ElementId(BuiltInParameter.ELEM_ROOM_ID), roomId));
+            var categoryFilter = new ElementCategoryFilter(category);
+            return new FilteredElementCollector(document).
                 WhereElementIsNotElementType().
-                WherePasses(af).
-                WherePasses(ae).ToList();
+                WherePasses(categoryFilter).
+                WherePasses(roomFilter).ToList();
         }
 
-        public static List<Element> FindElementsInRoom(this Document aa, Room ab)
+        public static List<Element> FindElementsInRoom(this Document document, Room room)
         {
-            var ac = ab.Id;
-            var ae = new ElementParameterFilter(
-                ParameterFilterRuleFactory.CreateEqualsRule(new ElementId(BuiltInParameter.ELEM_ROOM_ID), ac));
-            return new FilteredElementCollector(aa).
+            var roomId = room.Id;
+            var roomFilter = new ElementParameterFilter(
+                ParameterFilterRuleFactory.CreateEqualsRule(new ElementId(BuiltInParameter.ELEM_ROOM_ID), roomId));
+            return new FilteredElementCollector(document).
                 WhereElementIsNotElementType().
-                WherePasses(ae).ToList();
+                WherePasses(roomFilter).ToList();
         }
 
-        public static List<Curve> GetBoundaryCurves(this Room aa)
+        public static List<Curve> GetBoundaryCurves(this Room room)
         {
-            var ab = new List<Curve>();
-            foreach (var ag in aa.GetBoundarySegments(new SpatialElementBoundaryOptions()))
+            var curves = new List<Curve>();
+            foreach (var boundaryLoop in room.GetBoundarySegments(new SpatialElementBoundaryOptions()))
             {
-                foreach (var ae in ag)
+                foreach (var segment in boundaryLoop)
                 {
-                    ab.Add(ae.GetCurve());
+                    curves.Add(segment.GetCurve());
                 }
             }
-            return ab;
+            return curves;
         }
 
-        public static List<XYZ> GetBoundaryPoints(this Room aa)
+        public static List<XYZ> GetBoundaryPoints(this Room room)
         {
-            var ab = new List<XYZ>();
+            var points = new List<XYZ>();
 
-            foreach (var ad in GetBoundaryCurves(aa))
+            foreach (var curve in GetBoundaryCurves(room))
             {
-                ab.AddRange(ad.Tessellate());
+                points.AddRange(curve.Tessellate());
             }
 
-            return PolygonExtensions.RemoveCollinearVertices(ab).ToList();
+            return PolygonExtensions.RemoveCollinearVertices(points).ToList();
         }
     }
 }
