@@ -11,17 +11,17 @@ namespace CircuitParameterHelpers
 
         private Document document;
 
-        public GroupedTransaction(Document aa)
+        public GroupedTransaction(Document doc)
         {
-            document = aa;
+            document = doc;
             group = new Autodesk.Revit.DB.TransactionGroup(document);
             transaction = new Transaction(document);
         }
 
-        public void Start(string aa)
+        public void Start(string name)
         {
-            group.Start(aa);
-            transaction.Start(aa);
+            group.Start(name);
+            transaction.Start(name);
         }
 
         public void Step()
