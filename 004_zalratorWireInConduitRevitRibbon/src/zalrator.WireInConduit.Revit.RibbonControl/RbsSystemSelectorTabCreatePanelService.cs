@@ -141,7 +141,7 @@ public class RbsSystemSelectorTabCreatePanelService : RibbonControlTabCreatePane
         var contains = rbsSystemSelector.Items.Count >= 1;
         if (e.OldValue is null && contains)
         {
-            var First = rbsSystemSelector.Items.OfType<RibbonButton>().FirstOrDefault(ag => ag.Id == Id);
+            var First = rbsSystemSelector.Items.OfType<RibbonButton>().FirstOrDefault(button => button.Id == Id);
             if (First is not null)
             {
                 rbsSystemSelector.Current = First;
