@@ -40,6 +40,7 @@ namespace zalrator.AppLoader.Services
 
                 var proc = Process.Start(processStartInfo);
                 var output = "";
+                var errorRead = proc.StandardError.ReadToEndAsync();
 
                 using (var stdout = proc.StandardOutput)
                     output = await stdout.ReadToEndAsync();
@@ -47,7 +48,7 @@ namespace zalrator.AppLoader.Services
                 if (outputError)
                     using (var stderr = proc.StandardError)
                     {
-                        var error = await stderr.ReadToEndAsync();
+                        var error = await errorRead;
                         if(!string.IsNullOrEmpty(error))
                             output += $"ERROR\n" + error;
                     }
@@ -64,6 +65,7 @@ namespace zalrator.AppLoader.Services
                 var startInfo = NewProcessStartInfo(arguments);
 
                 var proc = Process.Start(startInfo);
+                proc.BeginErrorReadLine();
                 if (readOutput)
                     output = proc.StandardOutput.ReadToEnd();
 
