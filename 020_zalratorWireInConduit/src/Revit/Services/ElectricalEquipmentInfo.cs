@@ -25,7 +25,7 @@ namespace zalrator.WireInConduit.Revit.Services
 
         public string Name { get => Instance.Name; set => Instance.Name = value; }
 
-        public int NumPhases => new ParameterFactory<int>(this.Instance, BuiltInParameter.RBS_ELEC_NUMBER_OF_CIRCUITS).Value;
+        public int NumPhases => new ParameterFactory<int>(this.Instance, BuiltInParameter.RBS_ELEC_PANEL_NUMPHASES_PARAM).Value;
         public PartType PartType => (PartType)new ParameterFactory<int>(Instance.Symbol.Family, BuiltInParameter.FAMILY_CONTENT_PART_TYPE).Value;
         public PanelConfiguration PanelConfiguration => (PanelConfiguration)new ParameterFactory<int>(Instance.Symbol.Family, BuiltInParameter.RBS_ELEC_PANEL_CIRCUIT_BASED_DISTRIBUTION).Value;
 

@@ -36,7 +36,7 @@ namespace zalrator.WireInConduit.Revit.Services
         {
             get
             {
-                var ParameterFactory = new ParameterFactory<int>(Instance, BuiltInParameter.RBS_ELEC_NUMBER_OF_POLES);
+                var ParameterFactory = new ParameterFactory<int>(Instance, BuiltInParameter.RBS_ELEC_PANEL_NUMPHASES_PARAM);
                 return ParameterFactory.Value;
             }
         }
