@@ -44,8 +44,9 @@ namespace zalrator.Tests.WireInConduit
             }
         }
 
-        /// <summary>RoutesSuperWiresShowCommand's list is a WPF window (followed through the code); behind its "-" key
-        /// the selection becomes the red route of the listed wires' circuits and each wire is routed again.</summary>
+        /// <summary>RoutesSuperWiresShowCommand's list is a WPF window (followed through the code); it is sorted by
+        /// SuperWireComparer, and behind its "-" key the selection becomes the red route of the listed wires' circuits
+        /// and each wire is routed again.</summary>
         [Fact]
         public void WireListMinusKeyMakesTheSelectionARedRouteAndReroutesTheWire()
         {
@@ -55,6 +56,9 @@ namespace zalrator.Tests.WireInConduit
                 var document = run.Host.ActiveDocument;
                 var superWires = WireCache.CreateWiresFor(document, new[] { document.GetElement(new ElementId(7)) });
                 var wire = superWires.SuperWireCollection.First();
+                var comparer = new zalrator.WireInConduit.SuperWireComparer();
+                var other = superWires.SuperWireCollection.Last();
+                Assert.Equal(-System.Math.Sign(comparer.Compare(wire, other)), System.Math.Sign(comparer.Compare(other, wire)));
                 run.Host.Select(new long[] { 10 });
 
                 using (var transaction = new Transaction(document))

@@ -7,8 +7,8 @@ namespace zalrator.WireInConduit
         public int Compare(SuperWire x, SuperWire y)
         {
             if (x.Similar(y) == false)
-                return 1;
-            return (x == y) ? 0 : 1;
+                return string.Compare(x.ToString(), y.ToString());
+            return (x == y) ? 0 : string.Compare(x.ToString(), y.ToString());
         }
     }
 }

@@ -12,7 +12,7 @@ namespace zalrator.WireInConduit
                 if (x == y)
                     return 0;
             }
-            return 1;
+            return string.Compare(x.ToString(), y.ToString());
         }
     }
 }
