@@ -56,6 +56,29 @@ namespace zalrator.Tests.WireInConduit
             }
         }
 
+        /// <summary>WireScheduleBuilder.Run's schedule from the wire tags (behind LicenseChecker, which cannot load under
+        /// Mono): the tag on conduit 10, named after its wires, gives one length tag a conductor with the conduit's length.</summary>
+        [Fact]
+        public void TheScheduleFromTheWireTagsTagsEachConductorWithTheTaggedConduitsLength()
+        {
+            using (var run = new HostRun("zalrator.WireInConduit.addin"))
+            {
+                run.Model(@"{ ""title"": ""lengths"", ""elements"": [" + WireLength + @"
+  { ""id"": 10, ""class"": ""Conduit"", ""category"": ""OST_Conduit"", ""location"": { ""curve"": [[0, 0, 0], [10, 0, 0]] },
+    ""parameters"": { ""CURVE_ELEM_LENGTH"": 10.0 } },
+  { ""id"": 50, ""class"": ""Family"", ""name"": ""WireInConduit"" },
+  { ""id"": 51, ""class"": ""FamilySymbol"", ""category"": ""OST_MultiCategoryTags"", ""name"": ""1 FNT #12 (QD1)"", ""family"": 50 },
+  { ""id"": 52, ""class"": ""IndependentTag"", ""category"": ""OST_MultiCategoryTags"", ""name"": ""1 FNT #12 (QD1)"", ""type"": 51, ""tagged"": 10 } ] }");
+                var document = run.Host.ActiveDocument;
+                typeof(WireScheduleBuilder).GetMethod("GenerateFromFamilyTags", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(new WireScheduleBuilder(run.Host.UIApplication), new object[] { document });
+
+                var tags = new FilteredElementCollector(document).OfCategory(BuiltInCategory.OST_GenericAnnotation).WhereElementIsNotElementType().Cast<FamilyInstance>().ToList();
+                Assert.Equal(3, tags.Count);
+                Assert.All(tags, t => Assert.Equal(10.0, t.LookupParameter("Length").AsDouble(), 6));
+            }
+        }
+
         /// <summary>CommandWireLength cancels on a Revit build at or below the warned one (the same major version).</summary>
         [Fact]
         public void WarningVersionCancelsOnlyOnTheSameMajorVersionUpToItsMinor()

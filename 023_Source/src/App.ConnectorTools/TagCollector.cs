@@ -21,7 +21,7 @@ internal static class TagCollector
             .Where(e => !storageTagFinderService.Contain(e));
     }
 
-    private static Dictionary<ElementId, List<IndependentTag>> GroupTagsByElement(this Document document, BuiltInCategory builtInCategory, List<string> elementNames)
+    internal static Dictionary<ElementId, List<IndependentTag>> GroupTagsByElement(this Document document, BuiltInCategory builtInCategory, List<string> elementNames)
     {
         return FindTags(document, builtInCategory, elementNames)
             .GroupBy(e =>

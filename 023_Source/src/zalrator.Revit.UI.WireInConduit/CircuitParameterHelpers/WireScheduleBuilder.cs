@@ -63,7 +63,7 @@ namespace CircuitParameterHelpers
                 transaction2.Commit();
                 Transaction transaction3 = new Transaction(document);
                 transaction3.Start(StringTable.Text128());
-                Dictionary<ElementId, List<IndependentTag>> tagsByElement = new Dictionary<ElementId, List<IndependentTag>>();
+                Dictionary<ElementId, List<IndependentTag>> tagsByElement = document.GroupTagsByElement(BuiltInCategory.OST_MultiCategoryTags, new List<string> { TextResources.GetLabelOne() });
                 WireRowCollector collector = new WireRowCollector();
                 double lengthMultiplier = GlobalSettingConfig.WireLength.Multiply(document);
                 collector.SetLengthMultiplier(lengthMultiplier);

@@ -21,7 +21,7 @@ namespace zalrator.WireInConduit.Extensions.Electricals
             return collectorTags;
         }
 
-        private static Dictionary<ElementId, List<IndependentTag>> GetIndependentTagDictionaryHostRunId(this Document doc, BuiltInCategory familyCategory, List<string> familyNames)
+        internal static Dictionary<ElementId, List<IndependentTag>> GetIndependentTagDictionaryHostRunId(this Document doc, BuiltInCategory familyCategory, List<string> familyNames)
         {
             var result = Select(doc, familyCategory, familyNames)
                 .GroupBy(f => f.GetHostElement()?.GetElementRunId() ?? ElementId.InvalidElementId)
