@@ -74,7 +74,7 @@ namespace zalrator.WireInConduit
             Transaction newTransactionComponents = new Transaction(doc);
             newTransactionComponents.Start("New ViewDrafting");
 
-            var wires = new Dictionary<ElementId, List<IndependentTag>>();
+            var wires = doc.GetIndependentTagDictionaryHostRunId(BuiltInCategory.OST_MultiCategoryTags, new List<string> { NameElement });
 
             var groupWireLength = new GroupWireLength();
             var multiply = GlobalSettingConfig.WireLength.Multiply(doc);
@@ -439,9 +439,19 @@ namespace zalrator.WireInConduit
                 }
 
                 var elementWireLength = doc.GetInstance(BuiltInCategory.OST_GenericAnnotation, NameLength);
+                View temporaryView = null;
+                if (elementWireLength == null)
+                {
+                    temporaryView = doc.CreateViewDraftingElectrical($"{NameLength}-{Guid.NewGuid()}");
+                    elementWireLength = doc.Create.NewFamilyInstance(XYZ.Zero, familyType as FamilySymbol, temporaryView);
+                }
                 foreach (Parameter parameter in elementWireLength.GetOrderedParameters())
                 {
                     tableDef.AddFieldName(ScheduleFieldType.Instance, parameter.Id, "");
+                }
+                if (temporaryView != null)
+                {
+                    doc.Delete(temporaryView.Id);
                 }
 
                 var fieldCircuit = tableDef.GetFieldByName("Circuit");
