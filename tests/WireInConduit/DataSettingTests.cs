@@ -57,6 +57,25 @@ namespace zalrator.Tests.WireInConduit
             }
         }
 
+        /// <summary>UtilElectricalWireMaterial.ClassWireTypes in a model without wire materials, where no placeholder
+        /// material can be made: the wire types are left as they are.</summary>
+        [Fact]
+        public void WireTypesSessionWithoutAPlaceholderMaterialLeavesTheWireTypes()
+        {
+            using (var run = new HostRun())
+            {
+                run.Model(@"{ ""title"": ""data"", ""elements"": [] }");
+                var document = run.Host.ActiveDocument;
+                using (var transaction = new Transaction(document, "session"))
+                {
+                    transaction.Start();
+                    new zalrator.WireInConduit.Extensions.Electricals.UtilElectricalWireMaterial.ClassWireTypes(document).Dispose();
+                    transaction.Commit();
+                }
+                Assert.Empty(document.Settings.ElectricalSetting.WireMaterialTypes.Cast<object>());
+            }
+        }
+
         /// <summary>The grid of DataSettingCommand's worker (CreateWiresCommand): a row's wire type is the circuit's.</summary>
         [Fact]
         public void DataGridRowSetsTheCircuitWireType()

@@ -502,6 +502,8 @@ namespace zalrator.WireInConduit.Extensions.Electricals
                 
                 var nameNull = "null";
                 var wireMaterialTypeNull = electricalSetting.AddWireMaterialType(nameNull);
+                if (wireMaterialTypeNull == null)
+                    return;
                 var temperatureRatingTypeOfNull = wireMaterialTypeNull.GetTemperatureRatings().Where(e => e.NameEquals(nameNull)).First();
                 var insulationTypeOfNull = temperatureRatingTypeOfNull.GetInsulationTypes().Where(e => e.NameEquals(nameNull)).First();
                 var wireSizeOfNull = temperatureRatingTypeOfNull.GetWireSizes().Where(e => e.SizeEquals(nameNull)).First();
@@ -536,7 +538,8 @@ namespace zalrator.WireInConduit.Extensions.Electricals
                     wireType.SetParameter(BuiltInParameter.RBS_ELEC_WIRE_INSULATION_LEVEL_PARA, insulation[i]);
                     wireType.SetParameter(BuiltInParameter.RBS_ELEC_WIRE_CONDUCTOR_NAME_OF_SIZE_PARAM, sizemax[i]);
                 }
-                electricalSetting.RemoveWireMaterialType(wireMaterialTypeNull);
+                if (wireMaterialTypeNull != null)
+                    electricalSetting.RemoveWireMaterialType(wireMaterialTypeNull);
             }
         }
 

@@ -520,6 +520,8 @@ namespace zalrator.WireInConduit.Extensions.Electricals
                 string nameNull = "null";
 
                 WireMaterialType wireMaterialType = electricalSetting.AddWireMaterialType(nameNull);
+                if (wireMaterialType == null)
+                    return;
                 TemperatureRatingType temperatureRatingType = wireMaterialType.GetTemperatureRatings().Where(e => e.Name.Equals(nameNull)).First();
                 InsulationType insulationType = temperatureRatingType.GetInsulationTypes().Where(e => e.Name.Equals(nameNull)).First();
                 WireSize wireSize = temperatureRatingType.GetWireSizes().Where(e => e.Size.Equals(nameNull)).First();
@@ -557,7 +559,8 @@ namespace zalrator.WireInConduit.Extensions.Electricals
                     UtilParameter.SetParameter(wireType, BuiltInParameter.RBS_CONDUCTOR_MAXSIZE, sizemax[i]);
                 }
 
-                electricalSetting.RemoveWireMaterialType(wireMaterialTypeNull);
+                if (wireMaterialTypeNull != null)
+                    electricalSetting.RemoveWireMaterialType(wireMaterialTypeNull);
             }
         }
 
