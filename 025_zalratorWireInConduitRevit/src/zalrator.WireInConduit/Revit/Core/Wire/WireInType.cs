@@ -408,16 +408,16 @@ namespace zalrator.WireInConduit
                     }
                 }
 
-                var wireSize_1 = temperatureRatingTypeData.AddWireSize("90.0", 300, UtilDouble.MmToFoot(90));
-                var wireSize_2 = temperatureRatingTypeData.AddWireSize("50.0", 83, UtilDouble.MmToFoot(50));
-                var wireSize_3 = temperatureRatingTypeData.AddWireSize("35.0", 70, UtilDouble.MmToFoot(35));
-                var wireSize_4 = temperatureRatingTypeData.AddWireSize("25.0", 63, UtilDouble.MmToFoot(25));
-                var wireSize_5 = temperatureRatingTypeData.AddWireSize("16.0", 50, UtilDouble.MmToFoot(16));
-                var wireSize_6 = temperatureRatingTypeData.AddWireSize("10.0", 40, UtilDouble.MmToFoot(10));
-                var wireSize_7 = temperatureRatingTypeData.AddWireSize("6.0", 32, UtilDouble.MmToFoot(6));
-                var wireSize_8 = temperatureRatingTypeData.AddWireSize("4.0", 25, UtilDouble.MmToFoot(4));
-                var wireSize_9 = temperatureRatingTypeData.AddWireSize("2.5", 20, UtilDouble.MmToFoot(2.5));
-                var wireSize_10 = temperatureRatingTypeData.AddWireSize("1.5", 15, UtilDouble.MmToFoot(1.5));
+                var wireSize_1 = temperatureRatingTypeData.AddWireSize("90.0", 300, UtilDouble.MmToFoot(Math.Sqrt(4 * 90 / Math.PI)));
+                var wireSize_2 = temperatureRatingTypeData.AddWireSize("50.0", 83, UtilDouble.MmToFoot(Math.Sqrt(4 * 50 / Math.PI)));
+                var wireSize_3 = temperatureRatingTypeData.AddWireSize("35.0", 70, UtilDouble.MmToFoot(Math.Sqrt(4 * 35 / Math.PI)));
+                var wireSize_4 = temperatureRatingTypeData.AddWireSize("25.0", 63, UtilDouble.MmToFoot(Math.Sqrt(4 * 25 / Math.PI)));
+                var wireSize_5 = temperatureRatingTypeData.AddWireSize("16.0", 50, UtilDouble.MmToFoot(Math.Sqrt(4 * 16 / Math.PI)));
+                var wireSize_6 = temperatureRatingTypeData.AddWireSize("10.0", 40, UtilDouble.MmToFoot(Math.Sqrt(4 * 10 / Math.PI)));
+                var wireSize_7 = temperatureRatingTypeData.AddWireSize("6.0", 32, UtilDouble.MmToFoot(Math.Sqrt(4 * 6 / Math.PI)));
+                var wireSize_8 = temperatureRatingTypeData.AddWireSize("4.0", 25, UtilDouble.MmToFoot(Math.Sqrt(4 * 4 / Math.PI)));
+                var wireSize_9 = temperatureRatingTypeData.AddWireSize("2.5", 20, UtilDouble.MmToFoot(Math.Sqrt(4 * 2.5 / Math.PI)));
+                var wireSize_10 = temperatureRatingTypeData.AddWireSize("1.5", 15, UtilDouble.MmToFoot(Math.Sqrt(4 * 1.5 / Math.PI)));
 
 
                 foreach (WireSize wireSize in temperatureRatingTypeData.WireSizes)
