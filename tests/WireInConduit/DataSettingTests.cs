@@ -58,7 +58,7 @@ namespace zalrator.Tests.WireInConduit
         }
 
         /// <summary>UtilElectricalWireMaterial.ClassWireTypes in a model without wire materials, where no placeholder
-        /// material can be made: the wire types are left as they are.</summary>
+        /// material can be made: it neither throws nor leaves a material behind.</summary>
         [Fact]
         public void WireTypesSessionWithoutAPlaceholderMaterialLeavesTheWireTypes()
         {

@@ -57,7 +57,7 @@ namespace zalrator.Tests.WireInConduit
         }
 
         /// <summary>WireScheduleBuilder.Run's schedule from the wire tags (behind LicenseChecker, which cannot load under
-        /// Mono): the tag on conduit 10, named after its wires, gives one length tag a conductor with the conduit's length.</summary>
+        /// Mono): the tag on conduit 10, named after its wires, gives one length tag per conductor with the conduit's length.</summary>
         [Fact]
         public void TheScheduleFromTheWireTagsTagsEachConductorWithTheTaggedConduitsLength()
         {
